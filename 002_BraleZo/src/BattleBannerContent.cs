@@ -1,0 +1,8 @@
+public enum BattleBannerContent
+{
+    UNKNOWN,
+    WEBVIEW,
+    BROWSER,
+    TRANSITION,
+    NONE
+}

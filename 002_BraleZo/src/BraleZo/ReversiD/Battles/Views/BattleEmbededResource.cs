@@ -1,0 +1,83 @@
+namespace BraleZo.ReversiD.Battles.Views {
+	/// <summary>
+	/// NONE is 0. Values follow declaration order, so inserting a member shifts every later
+	/// resource's number.
+	/// </summary>
+	public enum BattleEmbededResource {
+		NONE,
+		AvoidFX,
+		GameChara,
+		GamePiece,
+		CharaThumb,
+		WorldScene,
+		GameBoardView,
+		GameBoardCellView,
+		combined,
+		block_base_mesh,
+		block_corner_mesh,
+		AreaBlock1,
+		AreaBlock2,
+		AreaBlock3,
+		Aura_mini,
+		Aura,
+		PiecePopup,
+		AvoidMark,
+		effect_decrease,
+		effect_increase,
+		promotion_lose,
+		Cell_Modify_CharaBUFF,
+		Cell_Modify_GOD,
+		Cell_Modify_DEMON,
+		Cell_Modify_DRAGON,
+		Cell_Modify_HEAL,
+		Cell_Modify_DMG,
+		Cell_Modify_SAVOID,
+		Cell_Modify_QUESTION,
+		Cell_Modify_EMPTY,
+		/// <summary>
+		/// Only these seven have _WithOwner forms; QUESTION and EMPTY exist only in the plain
+		/// Cell_Modify_ form.
+		/// </summary>
+		Cell_Modify_CharaBUFF_WithOwner,
+		Cell_Modify_GOD_WithOwner,
+		Cell_Modify_DEMON_WithOwner,
+		Cell_Modify_DRAGON_WithOwner,
+		Cell_Modify_HEAL_WithOwner,
+		Cell_Modify_DMG_WithOwner,
+		Cell_Modify_SAVOID_WithOwner,
+		Flash_CharaBUFF,
+		Flash_GOD,
+		Flash_DEMON,
+		Flash_DRAGON,
+		/// <summary>
+		/// The Flash_ group splits damage into DmgA and DmgB, where Cell_Modify_ has a single DMG.
+		/// </summary>
+		Flash_DmgA,
+		Flash_DmgB,
+		Flash_HEAL,
+		Flash_SAVOID,
+		TribeGod,
+		TribeEvil,
+		TribeDragon,
+		question,
+		void_mini,
+		void_effect,
+		PieceAtlas,
+		puttableCell_slight,
+		puttableCell,
+		puttableCell_skill,
+		puttableCell_combo,
+		selectedCell,
+		fbsub,
+		FireBall,
+		Dmg,
+		Star,
+		ComboLine,
+		ComboLineFire,
+		ComboCircle,
+		Clear,
+		PieceStar,
+		Smoke,
+		Win,
+	}
+}

@@ -1,0 +1,12 @@
+namespace BraleZo.ReversiD.Chat
+{
+    public enum ChatCategory
+    {
+        UNKNOWN,
+        RECENT,
+        HELLO,
+        POSITIVE,
+        NEGATIVE,
+        SPECIAL
+    }
+}

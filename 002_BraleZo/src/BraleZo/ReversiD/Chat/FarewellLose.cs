@@ -1,0 +1,63 @@
+using BraleZo.ReversiD;
+using BraleZo.ReversiD.Models;
+using BraleZo.ReversiD.Utils;
+using System.Collections.Generic;
+
+namespace BraleZo.ReversiD.Chat
+{
+	/// <summary>
+	/// Chat reaction at match end, drawn from four lines when the battle result reads as a win.
+	/// </summary>
+	public class FarewellLose : NPCChatAction
+	{
+		public override int ActionID
+		{
+			get
+			{
+				return 4;
+			}
+		}
+
+		public override float Weight
+		{
+			get
+			{
+				return 0.5f;
+			}
+		}
+
+		public override ChatActionPriority Priority
+		{
+			get
+			{
+				return ChatActionPriority.NORMAL;
+			}
+		}
+
+		public FarewellLose()
+		{
+			this.ChatActionList = new List<ChatActionType>
+			{
+				ChatActionType.G04,
+				ChatActionType.G05,
+				ChatActionType.G06,
+				ChatActionType.P04
+			};
+			this.FluctionTime = new FluctionTime(0f, 1f);
+		}
+
+		public override bool CheckConditions(NPCChatProxy npcChat, GameMaster gameMaster)
+		{
+			base.CheckConditions(npcChat, gameMaster);
+			// The weight draw happens on every check, so a result only passes about half the time
+			// with weight 0.5.
+			bool boolWithWeight = MathUtils.GetBoolWithWeight(this.Weight);
+			return gameMaster.UpdateBattleResult() && gameMaster.Battle.IsWin && boolWithWeight;
+		}
+
+		public override string ToString()
+		{
+			return string.Format("[FarewellLose]", new object[0]);
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace BraleZo.ReversiD.Common
+{
+    public enum GeneralMessageType
+    {
+        UNKNOWN,
+        CUP,
+        SNS_LINK,
+        BONUS
+    }
+}

@@ -1,0 +1,389 @@
+using BraleZo.ReversiD.Assets;
+using BraleZo.ReversiD.Common;
+using BraleZo.ReversiD.Services;
+using BraleZo.ReversiD.Models;
+using BraleZo.ReversiD.Utils;
+using BraleZo.ReversiD.Views;
+using pumpkin.display;
+using pumpkin.events;
+using pumpkin.swf;
+using pumpkin.text;
+using pumpkin.tweener;
+using System;
+using UnityEngine;
+
+namespace BraleZo.ReversiD.Main.Views {
+	public class DailyLoginBonusView : BraleZo.ReversiD.Views.AppDisplayObjectContainer, ILoginBonusView {
+
+		private const int SPECIAL_BANNER_SIZE_W   = 908;
+		private const int SPECIAL_BANNER_SIZE_H   = 203;
+
+		private ImmutableDailyLoginBonusModel mLoginBonus;
+		private ImmutableContinuouslyLoginBonusModel mContinuousLoginBonus;
+		private BackgroundView mBg_mc;
+		private LoginBonusThumbnail mActiveThumb_mc;
+		private Banner mSpecialBanner_mc;
+
+		public DailyLoginBonusView( ImmutableDailyLoginBonusModel loginBonus, ImmutableContinuouslyLoginBonusModel continuousLoginModel )
+		{
+			mLoginBonus = loginBonus;
+			mContinuousLoginBonus = continuousLoginModel;
+		}
+
+		public void Build()
+		{
+			AddChildren();
+			Layout();
+		}
+
+		/// <summary>
+		/// The panel starts 30 below its laid-out y and transparent, then eases back up over 0.4s
+		/// while fading in over 0.2s. The click listener is attached only after the fade finishes,
+		/// so taps during the animation do nothing. A tap hides the view and calls callback, and it
+		/// does not remove itself.
+		/// </summary>
+		public void Show( Action callback )
+		{
+			float y = mAsset_mc.y;
+			float time = 0f;
+			mAsset_mc.alpha = 0f;
+			mAsset_mc.y += 30f;
+			MoveTo(mAsset_mc, mAsset_mc.x, y, 0.4f, time, false, "easeOutExpo");
+			FadeIn(mAsset_mc, 0.2f, time, false, "linear").OnComplete(delegate
+			{
+				if (mActiveThumb_mc != null)
+				{
+					mActiveThumb_mc.Attention();
+				}
+				base.addEventListener(MouseEvent.CLICK, delegate(CEvent e)
+				{
+					visible = false;
+					callback();
+				});
+			}).OnStart(delegate
+			{
+				AudioManager.PlayAudioEvent("sfx_sys001");
+			});
+		}
+
+		/// <summary>
+		/// The banner is removed here before base.Destroy, while mAsset_mc still holds it.
+		/// </summary>
+		public override void Destroy()
+		{
+			RemoveBg();
+			RemoveSpecialBanner();
+			base.Destroy();
+		}
+
+		/// <summary>
+		/// Scales to the stage first, so the centring below uses the scaled width and height.
+		/// </summary>
+		protected override void Layout()
+		{
+			base.Layout();
+			LayoutUtils.ScaleToStageScale(mAsset_mc);
+			mAsset_mc.x = (LayoutUtils.STAGE_W - mAsset_mc.width) * 0.5f;
+			mAsset_mc.y = (LayoutUtils.STAGE_H - mAsset_mc.height) * 0.5f;
+		}
+
+		/// <summary>
+		/// The asset must exist before the banner, labels and thumbnails, because they are all
+		/// added into mAsset_mc. The background is added to this container first so it stays behind
+		/// the asset.
+		/// </summary>
+		private void AddChildren()
+		{
+			AddBg();
+			string name = typeof( DailyLoginBonusView ).Name;
+			AddAsset(LinkageSWF.CreateMovieClip(LinkageSWF.LOGIN_BONUS, name));
+			AddSpecialBanner();
+			if (mContinuousLoginBonus.IsAchievement)
+			{
+				AddAchivementLabel();
+			}
+			else
+			{
+				AddContinuousLabel();
+			}
+			AddRewards();
+			AddContinuousReward();
+		}
+
+		private void AddBg()
+		{
+			mBg_mc = new BackgroundView(0.6f, true);
+			base.addChild(mBg_mc);
+		}
+
+		private void RemoveBg()
+		{
+			if (mBg_mc != null)
+			{
+				mBg_mc.Destroy();
+				mBg_mc = null;
+			}
+		}
+
+		private void AddAchivementLabel()
+		{
+			// Like the streak label, this is offset 10 per digit of ContinuousLoginCount.
+			int num = MathUtils.GetDigit(mContinuousLoginBonus.ContinuousLoginCount) * 10;
+			TextFormat format = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_PINK, 42, TextFieldAlign.RIGHT);
+			UnityTTFBitmapTextField unityTTFBitmapTextField = ReversidText.CreateField(format);
+			unityTTFBitmapTextField.width = 500f;
+			unityTTFBitmapTextField.x = num + 7;
+			unityTTFBitmapTextField.y = 880f;
+			unityTTFBitmapTextField.text = string.Format("{0}日", mContinuousLoginBonus.ContinuousLoginCount);
+			TextFormat format2 = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_BROWN_DARK, 42);
+			UnityTTFBitmapTextField unityTTFBitmapTextField2 = ReversidText.CreateField(format2);
+			unityTTFBitmapTextField2.width = 500f;
+			unityTTFBitmapTextField2.x = num + 510;
+			unityTTFBitmapTextField2.y = 880f;
+			unityTTFBitmapTextField2.text = "連続ログイン達成！";
+			TextFormat format3 = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_BROWN_DARK, 34, TextFieldAlign.CENTER);
+			UnityTTFBitmapTextField unityTTFBitmapTextField3 = ReversidText.CreateField(format3);
+			unityTTFBitmapTextField3.width = 100f;
+			unityTTFBitmapTextField3.x = 610f;
+			unityTTFBitmapTextField3.y = 950f;
+			unityTTFBitmapTextField3.text = "明日からまたはじまるよ！";
+			mAsset_mc.addChild(unityTTFBitmapTextField);
+			mAsset_mc.addChild(unityTTFBitmapTextField2);
+			mAsset_mc.addChild(unityTTFBitmapTextField3);
+		}
+
+		private void AddContinuousLabel()
+		{
+			// Right-aligned in a 500-wide field, so each extra digit of the count moves it 10
+			// right. For example, a count of 12 gives x = 20 + 2*10 + 5 = 45.
+			int num = 20 + MathUtils.GetDigit(mContinuousLoginBonus.ContinuousLoginCount) * 10;
+			int num2 = 874;
+			TextFormat format = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_PINK, 40, TextFieldAlign.RIGHT);
+			UnityTTFBitmapTextField unityTTFBitmapTextField = ReversidText.CreateField(format);
+			unityTTFBitmapTextField.width = 500f;
+			unityTTFBitmapTextField.x = num + 5;
+			unityTTFBitmapTextField.y = num2 - 5;
+			unityTTFBitmapTextField.text = string.Format("{0}", mContinuousLoginBonus.ContinuousLoginCount);
+			TextFormat format2 = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_PINK, 34, TextFieldAlign.RIGHT);
+			UnityTTFBitmapTextField unityTTFBitmapTextField2 = ReversidText.CreateField(format2);
+			unityTTFBitmapTextField2.width = 500f;
+			unityTTFBitmapTextField2.x = unityTTFBitmapTextField.x + 35f;
+			unityTTFBitmapTextField2.y = num2;
+			unityTTFBitmapTextField2.text = "日";
+			TextFormat format3 = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_BROWN_DARK, 34);
+			UnityTTFBitmapTextField unityTTFBitmapTextField3 = ReversidText.CreateField(format3);
+			unityTTFBitmapTextField3.width = 500f;
+			unityTTFBitmapTextField3.x = unityTTFBitmapTextField2.x + 503f;
+			unityTTFBitmapTextField3.y = num2;
+			unityTTFBitmapTextField3.text = "連続ログイン中！";
+			mAsset_mc.addChild(unityTTFBitmapTextField);
+			mAsset_mc.addChild(unityTTFBitmapTextField2);
+			mAsset_mc.addChild(unityTTFBitmapTextField3);
+			// Shifts the "あと、" line 10 left for each digit of Remain beyond the first, and widens
+			// the gap before "日" by 26 per extra digit. This keeps the number from overlapping the
+			// text that follows it. A one-digit Remain gives x 440.
+			int num3 = 0 - (MathUtils.GetDigit(mContinuousLoginBonus.Remain) - 1) * 10;
+			int num4 = 925;
+			TextFormat format4 = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_BROWN_DARK, 34);
+			UnityTTFBitmapTextField unityTTFBitmapTextField4 = ReversidText.CreateField(format4);
+			unityTTFBitmapTextField4.width = 500f;
+			unityTTFBitmapTextField4.x = num3 + 440;
+			unityTTFBitmapTextField4.y = num4;
+			unityTTFBitmapTextField4.text = "あと、";
+			TextFormat format5 = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_LIGHT_GREEN, 40);
+			UnityTTFBitmapTextField unityTTFBitmapTextField5 = ReversidText.CreateField(format5);
+			unityTTFBitmapTextField5.width = 490f;
+			unityTTFBitmapTextField5.x = unityTTFBitmapTextField4.x + 97f;
+			unityTTFBitmapTextField5.y = num4 - 4;
+			unityTTFBitmapTextField5.text = string.Format("{0}", mContinuousLoginBonus.Remain);
+			TextFormat format6 = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_LIGHT_GREEN, 34);
+			UnityTTFBitmapTextField unityTTFBitmapTextField6 = ReversidText.CreateField(format6);
+			unityTTFBitmapTextField6.width = 490f;
+			unityTTFBitmapTextField6.x = unityTTFBitmapTextField5.x + 34f + (MathUtils.GetDigit(mContinuousLoginBonus.Remain) - 1) * 26;
+			unityTTFBitmapTextField6.y = num4;
+			unityTTFBitmapTextField6.text = "日";
+			TextFormat format7 = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_BROWN_DARK, 34);
+			UnityTTFBitmapTextField unityTTFBitmapTextField7 = ReversidText.CreateField(format7);
+			unityTTFBitmapTextField7.width = 500f;
+			unityTTFBitmapTextField7.x = unityTTFBitmapTextField6.x + 38f;
+			unityTTFBitmapTextField7.y = num4;
+			unityTTFBitmapTextField7.text = "連続ログインで";
+			mAsset_mc.addChild(unityTTFBitmapTextField4);
+			mAsset_mc.addChild(unityTTFBitmapTextField5);
+			mAsset_mc.addChild(unityTTFBitmapTextField6);
+			mAsset_mc.addChild(unityTTFBitmapTextField7);
+			TextFormat format8 = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_BROWN_DARK, 34, TextFieldAlign.CENTER);
+			UnityTTFBitmapTextField unityTTFBitmapTextField8 = ReversidText.CreateField(format8);
+			unityTTFBitmapTextField8.width = 500f;
+			unityTTFBitmapTextField8.x = 400f;
+			unityTTFBitmapTextField8.y = 977f;
+			unityTTFBitmapTextField8.text = "ボーナスをGET!!";
+			mAsset_mc.addChild(unityTTFBitmapTextField8);
+		}
+
+		/// <summary>
+		/// Adds the banner only once and only when a banner URL is set. It subscribes to ImageStore
+		/// before asking for the image, so an image that arrives while this runs still gets
+		/// through. If GetImage returns no material yet, OnImageStore applies it once the store
+		/// raises its event.
+		/// </summary>
+		private void AddSpecialBanner()
+		{
+			if (mSpecialBanner_mc != null || mLoginBonus.BannerURL == null)
+			{
+				return;
+			}
+			ImageStore.Instance.ImageStoreEvent += OnImageStore;
+			string bannerURL = mLoginBonus.BannerURL;
+			mSpecialBanner_mc = new Banner(bannerURL, 0.2f);
+			mSpecialBanner_mc.x = 59f;
+			mSpecialBanner_mc.y = 77f;
+			mAsset_mc.addChild(mSpecialBanner_mc);
+			mSpecialBanner_mc.ShowIndicator(454f, 101.5f);
+			SetSpecialBannerMaterial(ImageStore.Instance.GetImage(bannerURL));
+		}
+
+		/// <summary>
+		/// Unsubscribes even when no banner was added. This is harmless for a handler that was
+		/// never attached, and it stops the singleton store from keeping this view alive after
+		/// Destroy.
+		/// </summary>
+		private void RemoveSpecialBanner()
+		{
+			ImageStore.Instance.ImageStoreEvent -= OnImageStore;
+			if (mSpecialBanner_mc != null)
+			{
+				mSpecialBanner_mc.Destroy();
+				mAsset_mc.removeChild(mSpecialBanner_mc);
+				mSpecialBanner_mc = null;
+			}
+		}
+
+		/// <summary>
+		/// Always adds five slots. Slots at or past Rewards.Count get a null child, and slots past
+		/// five rewards are dropped. Progress is the zero-based index of today's reward: lower
+		/// indices are END, the equal one is ACTIVE and the rest are STILL.
+		/// </summary>
+		private void AddRewards()
+		{
+			int count = mLoginBonus.Rewards.Count;
+			for (int i = 0; i < 5; i++)
+			{
+				int column = Mathf.FloorToInt(i % 5);
+				LoginBonusThumbnail loginBonusThumbnail = null;
+				if (i < count)
+				{
+					ImmutableRewardModel reward = mLoginBonus.Rewards[i];
+					LoginBonusThumbnail loginBonusThumbnail2 = new LoginBonusThumbnail(false);
+					loginBonusThumbnail = loginBonusThumbnail2;
+					bool flag = mLoginBonus.Progress == i;
+					LoginBonusItemStatus status = LoginBonusItemStatus.UNKNOWN;
+					if (mLoginBonus.Progress > i)
+					{
+						status = LoginBonusItemStatus.END;
+					}
+					else if (mLoginBonus.Progress == i)
+					{
+						status = LoginBonusItemStatus.ACTIVE;
+					}
+					else
+					{
+						status = LoginBonusItemStatus.STILL;
+					}
+					loginBonusThumbnail2.Update(reward, status);
+					if (flag)
+					{
+						// Only the thumbnail whose index equals Progress is kept. Show plays
+						// Attention on it, and if Progress is outside 0 to 4 none is kept.
+						mActiveThumb_mc = loginBonusThumbnail2;
+					}
+					// Indices 0 to 3 share a row at 0.84 scale, spaced 167 apart from x 85. For
+					// example, index 3 sits at 3*167+85 = 586. Index 4 is the larger final-day
+					// slot with its own position and scale, and the active state shifts its
+					// Day_mc.
+					if (i != 4)
+					{
+						loginBonusThumbnail.y = 443f;
+						loginBonusThumbnail.scaleY = (loginBonusThumbnail.scaleX = 0.84f);
+						loginBonusThumbnail.x = (float)(column * 167 + 85);
+						loginBonusThumbnail.y += 38f;
+						loginBonusThumbnail.Day_mc.scaleY = (loginBonusThumbnail.Day_mc.scaleX = 1.18f);
+						if (status == LoginBonusItemStatus.ACTIVE)
+						{
+							loginBonusThumbnail.Day_mc.x = -13f;
+							loginBonusThumbnail.Day_mc.y = 170f;
+						}
+						else
+						{
+							loginBonusThumbnail.Day_mc.x = -2f;
+							loginBonusThumbnail.Day_mc.y = 179f;
+						}
+					}
+					else
+					{
+						loginBonusThumbnail.y = 440f;
+						if (status == LoginBonusItemStatus.ACTIVE)
+						{
+							loginBonusThumbnail.x = 749f;
+							loginBonusThumbnail.scaleY = (loginBonusThumbnail.scaleX = 1.09f);
+							loginBonusThumbnail.Day_mc.scaleY = (loginBonusThumbnail.Day_mc.scaleX = 1f);
+							loginBonusThumbnail.Day_mc.y = 163f;
+						}
+						else
+						{
+							loginBonusThumbnail.x = 753f;
+							loginBonusThumbnail.scaleY = (loginBonusThumbnail.scaleX = 1.1f);
+							loginBonusThumbnail.Day_mc.scaleY = (loginBonusThumbnail.Day_mc.scaleX = 1.15f);
+							loginBonusThumbnail.Day_mc.x = 1f;
+							loginBonusThumbnail.Day_mc.y = 161f;
+						}
+					}
+				}
+				mAsset_mc.addChild(loginBonusThumbnail);
+			}
+		}
+
+		private void AddContinuousReward()
+		{
+			// Takes only the first streak reward, and the list must not be empty.
+			ImmutableRewardModel reward = mContinuousLoginBonus.Rewards[0];
+			RewardThumbnail rewardThumbnail = new RewardThumbnail(true, false, false);
+			rewardThumbnail.Update(reward);
+			rewardThumbnail.scaleY = (rewardThumbnail.scaleX = 1.1f);
+			rewardThumbnail.x = 133f;
+			rewardThumbnail.y = 823f;
+			mAsset_mc.addChild(rewardThumbnail);
+		}
+
+		/// <summary>
+		/// Applies only when both the banner and the material exist. It stretches the banner to
+		/// SPECIAL_BANNER_SIZE_W by SPECIAL_BANNER_SIZE_H whatever the image size, then stops
+		/// listening, so later store events for the same URL are ignored.
+		/// </summary>
+		private void SetSpecialBannerMaterial(Material newMaterial)
+		{
+			if (!(mSpecialBanner_mc == null) && !(newMaterial == null))
+			{
+				mSpecialBanner_mc.SetMaterial(newMaterial);
+				mSpecialBanner_mc.width = 908f;
+				mSpecialBanner_mc.height = 203f;
+				if (newMaterial != null)
+				{
+					ImageStore.Instance.ImageStoreEvent -= OnImageStore;
+				}
+			}
+		}
+
+		/// <summary>
+		/// The store raises this for every loaded image, so it matches on the banner URL. Once
+		/// RemoveSpecialBanner has cleared the banner, late events do nothing.
+		/// </summary>
+		private void OnImageStore( object sender, ImageStoreEventArgs args )
+		{
+			if (!(mSpecialBanner_mc == null) && args.Url == mLoginBonus.BannerURL)
+			{
+				SetSpecialBannerMaterial(args.Mat);
+			}
+		}
+	}
+}

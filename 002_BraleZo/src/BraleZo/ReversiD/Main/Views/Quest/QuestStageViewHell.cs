@@ -1,0 +1,48 @@
+using System;
+using pumpkin.display;
+using pumpkin.tweener;
+using UnityEngine;
+using BraleZo.ReversiD.Assets;
+using BraleZo.ReversiD.Main.Models;
+using BraleZo.ReversiD.Utils;
+using BraleZo.ReversiD.Views;
+
+namespace BraleZo.ReversiD.Main.Views.Quest
+{
+	/// <summary>
+	/// 地獄 [1-x]？
+	/// </summary>
+	public class QuestStageViewHell : AbstractQuestStageView
+	{
+		public QuestStageViewHell(ImmutableBattleAreaModel area, Action<ImmutableBattleStageModel> selectStageCallback, Action closeCallback)
+			: base(area, selectStageCallback, closeCallback)
+		{
+		}
+
+		public override void Destroy()
+		{
+			base.Destroy();
+		}
+
+		protected override void Layout()
+		{
+			base.Layout();
+		}
+
+		/// <summary>
+		/// Hell variant of the title; the base class calls this factory.
+		/// </summary>
+		protected override AbstractQuestStageViewTitle CreateTitle(ImmutableBattleAreaModel area)
+		{
+			return new QuestStageViewTitleHell(area);
+		}
+
+		/// <summary>
+		/// Hell variant of the plate, receiving the same callbacks as the base view.
+		/// </summary>
+		protected override AbstractQuestStageViewPlate CreatePlate(ImmutableBattleAreaModel area, Action<ImmutableBattleStageModel> selectStageCallback, Action closeCallback)
+		{
+			return new QuestStageViewPlateHell(area, selectStageCallback, closeCallback);
+		}
+	}
+}

@@ -1,0 +1,70 @@
+using System;
+using SimpleJSON;
+
+namespace BraleZo.ReversiD.Models
+{
+	public class AppModel
+	{
+		public AppModel()
+		{
+		}
+
+        /// <summary>
+        /// True only when the node, the key and the key's value are all non-null.
+        /// </summary>
+        public static bool ValidateJSONValue(JSONNode jsonNode, string key)
+        {
+            if (key == null || jsonNode == null || jsonNode[key] == null)
+            {
+                return false;
+            }
+
+            return true;
+        }
+        /// <summary>
+        /// Converts the value's string form with Convert.ChangeType. Text that cannot be converted
+        /// throws instead of returning the default.
+        /// </summary>
+        public static T ParseJSONValue<T>(JSONNode jsonNode, string key, T defaultValue)
+        {
+            if (ValidateJSONValue(jsonNode, key) == false)
+            {
+                return defaultValue;
+            }
+
+            return (T)Convert.ChangeType(jsonNode[key].Value, typeof(T));
+        }
+
+        public static T ParseEnum<T>(JSONNode jsonNode, string key, T defaultValue)
+        {
+            var value = ParseJSONValue<string>(jsonNode, key, defaultValue.ToString());
+
+            return ParseEnum<T>(value, defaultValue);
+        }
+
+        /// <summary>
+        /// Upper-cases the input before parsing, so enum members must be named in upper case. A
+        /// parse failure is logged and returns the default.
+        /// </summary>
+        public static T ParseEnum<T>(string value, T defaultValue)
+        {
+            if (string.IsNullOrEmpty(value))
+            {
+                return defaultValue;
+            }
+
+            try
+            {
+                T returnValue = (T)Enum.Parse(typeof(T), value.ToUpper());
+
+                return returnValue;
+            }
+            catch (Exception e)
+            {
+                UnityEngine.Debug.LogWarning(e);
+            }
+
+            return defaultValue;
+        }
+	}
+}

@@ -1,0 +1,8 @@
+namespace BraleZo.ReversiD.Models
+{
+    public interface ITurnCountKeeper
+    {
+        int TurnCount { get; }
+
+    }
+}

@@ -1,0 +1,9 @@
+namespace BraleZo.ReversiD.Models
+{
+    public enum SnapShootMode
+    {
+        UNKNOWN,
+        RECORD,
+        RECOVERY,
+    }
+}

@@ -1,0 +1,14 @@
+#region Usage
+
+
+#endregion
+
+namespace BraleZo.ReversiD.Presentations
+{
+	public enum BlinkType
+	{
+		UNKNOWN,
+		SOFT,
+		HARD
+	}
+}

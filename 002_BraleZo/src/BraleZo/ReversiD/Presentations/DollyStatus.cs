@@ -1,0 +1,9 @@
+namespace BraleZo.ReversiD.Presentations
+{
+    enum DollyStatus
+    {
+        READY,
+        FOV_CHANGE,
+        DOLLY_ZOOM
+    }
+}

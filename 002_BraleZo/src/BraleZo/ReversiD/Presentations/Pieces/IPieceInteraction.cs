@@ -1,0 +1,7 @@
+namespace BraleZo.ReversiD.Presentations.Pieces
+{
+    public interface IPieceInteraction
+    {
+        void SetEnabled(PieceMessage message);
+    }
+}

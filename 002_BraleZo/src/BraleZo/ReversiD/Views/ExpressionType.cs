@@ -1,0 +1,9 @@
+namespace BraleZo.ReversiD.Views
+{
+    public enum ExpressionType
+    {
+        BONUS,
+        PENALTY,
+        ANY
+    }
+}

@@ -1,0 +1,12 @@
+using System.Collections;
+
+namespace BraleZo.ReversiD.Views
+{
+    public interface ICalculatable
+    {
+        IEnumerator Calc();
+
+        bool IsCalcurating { get; }
+
+    }
+}

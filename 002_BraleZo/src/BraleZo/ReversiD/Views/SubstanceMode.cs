@@ -1,0 +1,8 @@
+namespace BraleZo.ReversiD.Views
+{
+    public enum SubstanceMode
+    {
+        WITHOUT_CAMERAZOOM,
+        CAMERAZOOM
+    }
+}

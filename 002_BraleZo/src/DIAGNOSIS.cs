@@ -1,0 +1,24 @@
+public enum DIAGNOSIS
+{
+	/// <summary>
+	/// There are no explicit values: DECISION_1 is 0 and SELECT_1 is 9.
+	/// </summary>
+	DECISION_1,
+	DECISION_2,
+	DECISION_3,
+	DECISION_4,
+	DECISION_5,
+	DECISION_6,
+	DECISION_7,
+	DECISION_8,
+	DECISION_9,
+	SELECT_1,
+	SELECT_2,
+	SELECT_3,
+	SELECT_4,
+	SELECT_5,
+	SELECT_6,
+	SELECT_7,
+	SELECT_8,
+	SELECT_9
+};

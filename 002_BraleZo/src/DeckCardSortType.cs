@@ -1,0 +1,8 @@
+public enum DeckCardSortType
+{
+    RARITY,
+    ATK,
+    HP,
+    SKILL,
+    COMBO
+}

@@ -1,0 +1,14 @@
+public enum FBAppRequestActionType
+{
+	Send,
+	AskFor,
+	Turn,
+	Undefined
+}
+
+
+public enum FBAppRequestState
+{
+	Pending,
+	Deleted
+}

@@ -1,0 +1,7 @@
+public enum FacebookProfileImageSize
+{
+    large,
+    normal,
+    small,
+    square
+}

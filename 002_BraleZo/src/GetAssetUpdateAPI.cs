@@ -1,0 +1,26 @@
+public class GetAssetUpdateAPI : AppAPI {
+
+    private System.Action<AppAPI, SimpleJSON.JSONNode> mSucceedCallback;
+
+    public GetAssetUpdateAPI()
+        : base() {
+        mPath = "/common/getassetupdate";
+        mRequireSession = false;
+        mAllowedPlainText = true;
+    }
+
+    public void RegisterCallback(System.Action<AppAPI, SimpleJSON.JSONNode> succeedCallback, System.Action<AppAPI, APIError> failureCallback) {
+        mSucceedCallback = succeedCallback;
+        mFailureCallback = failureCallback;
+    }
+
+    protected override void OnSucceed(SimpleJSON.JSONNode node) {
+        if (mSucceedCallback != null) {
+            mSucceedCallback(this, node);
+        }
+    }
+
+    protected override void OnFailure(APIError error) {
+        // NOP
+    }
+}

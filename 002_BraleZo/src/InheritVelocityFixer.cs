@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// This component has no members and does nothing at run time.
+/// </summary>
+class InheritVelocityFixer : MonoBehaviour {
+}

@@ -1,0 +1,6 @@
+public enum SerialCodeType
+{
+    UNKNOWN,
+    INPUT_SERIALCODE,
+    FRIEND_CAMPAIGN,
+}

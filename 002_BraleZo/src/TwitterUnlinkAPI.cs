@@ -1,0 +1,23 @@
+public class TwitterUnlinkAPI : AppAPI {
+
+    private System.Action<AppAPI> mSucceedCallback;
+
+    public TwitterUnlinkAPI(global::BraleZo.ReversiD.Models.ImmutableSessionModel session) : base(session) {
+        mPath = "/auth/twitterunlink";
+    }
+
+    public void RegisterCallback(System.Action<AppAPI> succeedCallback, System.Action<AppAPI, APIError> failureCallback) {
+        mSucceedCallback = succeedCallback;
+        mFailureCallback = failureCallback;
+    }
+
+    protected override void OnSucceed(SimpleJSON.JSONNode node) {
+        if (mSucceedCallback != null) {
+            mSucceedCallback(this);
+        }
+    }
+
+    protected override void OnFailure(APIError error) {
+        // NOP
+    }
+}
