@@ -4,11 +4,7 @@ using System;
 using System.Linq;
 using UniLinq;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Main.Targeting;
 using BraleZo.ReversiD.Main.Utils;
-using BraleZo.ReversiD.ServerUtils.Retry;
-using BraleZo.ReversiD.ServerUtils;
-using BraleZo.ReversiD.Sound;
 using BraleZo.ReversiD.Utils;
 
 namespace BraleZo.ReversiD

@@ -2,7 +2,6 @@ using BraleZo.ReversiD.Caches;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
-using BraleZo.ReversiD.Views.Renderers;
 using pumpkin.display;
 using pumpkin.swf;
 using pumpkin.text;

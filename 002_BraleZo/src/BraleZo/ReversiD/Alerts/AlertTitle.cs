@@ -1,7 +1,6 @@
 using BraleZo.ReversiD.Caches;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Views;
-using BraleZo.ReversiD.Views.Renderers;
 using pumpkin.display;
 using pumpkin.text;
 

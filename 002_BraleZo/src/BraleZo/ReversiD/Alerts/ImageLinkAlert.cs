@@ -7,7 +7,6 @@ using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Assets;
-using BraleZo.ReversiD.Modals;
 
 namespace BraleZo.ReversiD.Alerts
 {

@@ -2,7 +2,6 @@ using pumpkin.display;
 using pumpkin.text;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Views;
-using BraleZo.ReversiD.Managers;
 
 namespace BraleZo.ReversiD.Alerts
 {

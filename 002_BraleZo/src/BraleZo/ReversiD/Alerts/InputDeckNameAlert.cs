@@ -1,5 +1,4 @@
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Managers;
 using BraleZo.ReversiD.Views;
 using pumpkin.display;
 

@@ -2,7 +2,6 @@ using pumpkin.display;
 using pumpkin.text;
 using pumpkin.swf;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Managers;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.UIControls;
 

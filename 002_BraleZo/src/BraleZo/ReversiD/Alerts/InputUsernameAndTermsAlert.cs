@@ -1,7 +1,6 @@
 using pumpkin.display;
 using UnityEngine;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Managers;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.UIControls;
 

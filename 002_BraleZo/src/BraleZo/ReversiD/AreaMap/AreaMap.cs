@@ -1,7 +1,6 @@
 using pumpkin.display;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Assets;
-using BraleZo.ReversiD.Util;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Audio;
 using DnSystem.DeAL;
 using BraleZo.ReversiD;
 using BraleZo.ReversiD.Utils;

@@ -4,13 +4,10 @@ using UnityEngine;
 
 using BraleZo.ReversiD.Battles;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Exceptions;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Skills;
 using BraleZo.ReversiD.Views;
-using BraleZo.ReversiD.Chat.NPCChatActions;
-using BraleZo.ReversiD.Chat.Model;
 
 namespace BraleZo.ReversiD.Chat
 {

@@ -1,11 +1,9 @@
 using System;
 using UnityEngine;
 
-using BraleZo.ReversiD.Args;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Skills;
 using BraleZo.ReversiD.Views;
-using BraleZo.ReversiD.Views.JSONs;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.AssetBundles;

@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using UniLinq;
 
 using BraleZo.ReversiD.AssetBundles;
-using BraleZo.ReversiD.AssetData;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
-using BraleZo.ReversiD.Views.Scripts.Scenes;
 namespace BraleZo.ReversiD.Dev {
     /// <summary>
     /// Developer screen that takes one board cell and one piece from the battle pools, gives the

@@ -8,7 +8,6 @@ using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Assets;
-using BraleZo.ReversiD.Global;
 
 namespace BraleZo.ReversiD.Dev
 {

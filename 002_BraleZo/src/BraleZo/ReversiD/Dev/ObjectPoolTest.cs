@@ -7,9 +7,6 @@ using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Presentations;
-using BraleZo.ReversiD.Views.Dialog;
-using BraleZo.ReversiD.APIs;
-using BraleZo.ReversiD.Views.Scripts.Scenes;
 namespace BraleZo.ReversiD.Dev {
 	/// <summary>
 	/// Developer screen that takes pieces, characters, cells and effects from the battle pools

@@ -3,13 +3,11 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using BraleZo.ReversiD.Exceptions;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.AssetBundles;
-using BraleZo.ReversiD.AssetData;
 using BraleZo.ReversiD.Models;
 
 namespace BraleZo.ReversiD.Dev {

@@ -9,20 +9,12 @@ using SimpleJSON;
 using pumpkin;
 using pumpkin.display;
 
-using BraleZo.ReversiD.Exceptions;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Contexts;
-using BraleZo.ReversiD.Measurements;
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.Models.Effect;
 using BraleZo.ReversiD.Skills;
-using BraleZo.ReversiD.Skills.Conditon;
-using BraleZo.ReversiD.Users;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
-using BraleZo.ReversiD.Views.Facades;
 using BraleZo.ReversiD.Presentations;
-using BraleZo.ReversiD.Events;
 
 namespace BraleZo.ReversiD.Dev {
     [Serializable]

@@ -3,25 +3,17 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 
-using ModelsEnv = BraleZo.ReversiD.Models.Env;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Presentation;
-using BraleZo.ReversiD.Themes;
 using BraleZo.ReversiD.PvPs;
 using BraleZo.ReversiD.Stages;
 using BraleZo.ReversiD.AssetBundles;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Utils;
-using Bgm = BraleZo.ReversiD.Bgms.Bgm;
-using BgmType = BraleZo.ReversiD.Bgms.BgmType;
 using BraleZo.ReversiD.Skills;
-using BraleZo.ReversiD.Bgms;
-using BraleZo.ReversiD.Optionals;
 using BraleZo.ReversiD.Bridge;
-using BraleZo.ReversiD.Views.Effects;
-using LayerType = BraleZo.ReversiD.Models.Env.LayerType;
 
 namespace BraleZo.ReversiD.Dev
 {

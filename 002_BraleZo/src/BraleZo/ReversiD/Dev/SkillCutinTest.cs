@@ -2,22 +2,16 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 
-using ModelsEnv = BraleZo.ReversiD.Models.Env;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Presentation;
-using BraleZo.ReversiD.Themes;
 using BraleZo.ReversiD.PvPs;
 using BraleZo.ReversiD.AssetBundles;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Utils;
-using BraleZo.ReversiD.IO.SWF;
 using BraleZo.ReversiD.Skills;
-using BraleZo.ReversiD.Bgms;
-using BraleZo.ReversiD.Optionals;
 using BraleZo.ReversiD.Bridge;
-using BraleZo.ReversiD.Views.Effects;
 
 namespace BraleZo.ReversiD.Dev
 {

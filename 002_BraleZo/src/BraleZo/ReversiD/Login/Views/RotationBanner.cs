@@ -4,7 +4,6 @@ using SimpleJSON;
 using pumpkin.events;
 using pumpkin.display;
 using BraleZo.ReversiD.Views;
-using BraleZo.ReversiD.Filters;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Services;

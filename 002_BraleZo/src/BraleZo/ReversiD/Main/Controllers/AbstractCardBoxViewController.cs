@@ -8,7 +8,6 @@ using UnityEngine;
 using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Constants;
 using BraleZo.ReversiD.Main.Controllers.CardBox;
 using BraleZo.ReversiD.Main.Events;
 using BraleZo.ReversiD.Main.Helpers;

@@ -6,7 +6,6 @@ using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Logger;
 using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Main.Reference;
 using BraleZo.ReversiD.Services;
 using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Utils;

@@ -5,7 +5,6 @@ using pumpkin.events;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Views.CardBox;
-using BraleZo.ReversiD.Main.Views.Title;
 using BraleZo.ReversiD.Main.Views.Tutorial;
 using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Assets;

@@ -5,14 +5,11 @@ using System.Collections;
 using pumpkin.display;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Views;
-using BraleZo.ReversiD.Modals;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Readers;
-using BraleZo.ReversiD.Editor;
 using BraleZo.ReversiD.Alerts;
 
 namespace BraleZo.ReversiD.Main.Controllers

@@ -3,9 +3,6 @@ using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Caches;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Factories;
-using BraleZo.ReversiD.Helpers;
-using BraleZo.ReversiD.Main.Components;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Views;
@@ -14,7 +11,6 @@ using BraleZo.ReversiD.Prefs;
 using BraleZo.ReversiD.Utils;
 using pumpkin.display;
 using pumpkin.events;
-using UI;
 using UnityEngine;
 
 namespace BraleZo.ReversiD.Main.Controllers

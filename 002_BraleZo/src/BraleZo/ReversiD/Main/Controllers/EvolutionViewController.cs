@@ -4,15 +4,12 @@ using System.Collections.Generic;
 using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Main.Factories;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Views;
 using BraleZo.ReversiD.Main.Views.CardBox;
-using BraleZo.ReversiD.Main.Views.Inputs;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Utils;
-using BraleZo.ReversiD.Sounds;
 using pumpkin.display;
 using UnityEngine;
 

@@ -7,7 +7,6 @@ using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Utils;
-using BraleZo.ReversiD.Main.Components;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Views;

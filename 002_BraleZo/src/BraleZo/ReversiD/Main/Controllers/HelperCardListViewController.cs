@@ -6,7 +6,6 @@ using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Views.CardBox;
-using BraleZo.ReversiD.Main.Views.CardBox.Tab;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;

@@ -4,8 +4,6 @@ using UnityEngine;
 using pumpkin.text;
 
 using BraleZo.ReversiD.Alerts;
-using BraleZo.ReversiD.Main.Constants;
-using BraleZo.ReversiD.Main.Data;
 using BraleZo.ReversiD.Main.Events;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;

@@ -7,8 +7,6 @@ namespace BraleZo.ReversiD.Main.Controllers
     using BraleZo.ReversiD.Alerts;
     using BraleZo.ReversiD.Assets;
     using BraleZo.ReversiD.Common;
-    using BraleZo.ReversiD.Main.Caches;
-    using BraleZo.ReversiD.Main.Constants;
     using BraleZo.ReversiD.Main.Helpers;
     using BraleZo.ReversiD.Main.Models;
     using BraleZo.ReversiD.Main.Views;

@@ -4,7 +4,6 @@ using BraleZo.ReversiD.Services;
 using BraleZo.ReversiD.Tutorial;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
-using BraleZo.ReversiD.ViewTargetSensitive;
 using UnityEngine;
 using pumpkin;
 using pumpkin.display;

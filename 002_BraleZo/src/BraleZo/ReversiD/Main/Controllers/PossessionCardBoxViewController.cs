@@ -1,6 +1,5 @@
 using System;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Main.Controllers.Card;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Models;

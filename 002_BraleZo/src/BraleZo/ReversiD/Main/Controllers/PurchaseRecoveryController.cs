@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Facebook.Unity;
 using pumpkin.display;
 using pumpkin.events;
 using pumpkin.geom;
@@ -15,10 +14,6 @@ using BraleZo.ReversiD.Services;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Alerts;
-using BraleZo.ReversiD.Notifications;
-using Logic = BraleZo.ReversiD.Main.Logics;
-using MainJSON = BraleZo.ReversiD.Main.JSON;
-using Common.Application;
 
 namespace BraleZo.ReversiD.Main.Controllers
 {

@@ -5,7 +5,6 @@ using pumpkin.geom;
 using pumpkin.text;
 using pumpkin.utils;
 using BraleZo.ReversiD.Main;
-using BraleZo.ReversiD.Main.Logics;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Views;
@@ -13,7 +12,6 @@ using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Models;
-using Logic = BraleZo.ReversiD.Main.Logics;
 
 namespace BraleZo.ReversiD.Main.Controllers
 {

@@ -5,7 +5,6 @@ using pumpkin.geom;
 using pumpkin.text;
 using pumpkin.utils;
 using BraleZo.ReversiD.Main;
-using BraleZo.ReversiD.Main.Logics;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Assets;

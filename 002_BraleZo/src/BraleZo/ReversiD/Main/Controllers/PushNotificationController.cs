@@ -7,7 +7,6 @@ using pumpkin.geom;
 using pumpkin.text;
 using BraleZo.ReversiD.Main;
 using BraleZo.ReversiD.Main.Events;
-using BraleZo.ReversiD.Main.JSON;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Views;

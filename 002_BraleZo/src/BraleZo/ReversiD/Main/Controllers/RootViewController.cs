@@ -5,10 +5,8 @@ using BraleZo.ReversiD;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Views;
-using BraleZo.ReversiD.Common.View.Tab;
 using BraleZo.ReversiD.Main.Controllers.Gacha;
 using BraleZo.ReversiD.Main.Controllers.PvPBattle;
-using BraleZo.ReversiD.Main.Controllers.Awaken;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Main.Controllers.Intro;
@@ -16,9 +14,6 @@ using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Main.Controllers.TribeTest;
 using BraleZo.ReversiD.Bridge;
 using BraleZo.ReversiD.Services;
-using BraleZo.ReversiD.Audio.SoundObjects;
-using BraleZo.ReversiD.Audio.BGMObjects;
-using BraleZo.ReversiD.Main.Controllers.Exchange;
 using BraleZo.ReversiD.Views;
 
 namespace BraleZo.ReversiD.Main.Controllers

@@ -6,7 +6,6 @@ using pumpkin.text;
 using UnityEngine;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Enums;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.UIControls;

@@ -9,7 +9,6 @@ using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Assets;
 using pumpkin.display;
 using UnityEngine;
-using IAlert = BraleZo.ReversiD.Alerts.IAlert;
 
 namespace BraleZo.ReversiD.Main.Controllers
 {

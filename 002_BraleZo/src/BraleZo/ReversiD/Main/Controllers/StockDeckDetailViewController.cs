@@ -9,7 +9,6 @@ using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Utils;
 using pumpkin.display;
 using UnityEngine;
-using IAlert = BraleZo.ReversiD.Alerts.IAlert;
 
 namespace BraleZo.ReversiD.Main.Controllers
 {

@@ -1,17 +1,13 @@
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Layout;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Utils;
 using BraleZo.ReversiD.Main.Views;
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.Network.API.Declare;
 using BraleZo.ReversiD.Prefs;
-using BraleZo.ReversiD.Resources;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
-using Kayac;
 using pumpkin.display;
 using System;
 using System.Collections;

@@ -6,9 +6,6 @@ using pumpkin.events;
 using DG.Tweening;
 
 using BraleZo.ReversiD.Assets;
-using BraleZo.ReversiD.Main.Components;
-using BraleZo.ReversiD.Main.Data;
-using BraleZo.ReversiD.PvP.Models;
 using BraleZo.ReversiD.Main.Models;
 
 namespace BraleZo.ReversiD.Main.Controllers

@@ -5,10 +5,8 @@ using pumpkin.display;
 using pumpkin.events;
 
 using BraleZo.ReversiD.Bridge;
-using BraleZo.ReversiD.Common.ErrorCode;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main;
-using BraleZo.ReversiD.Main.Extensions;
 using BraleZo.ReversiD.Main.Models;
 
 namespace BraleZo.ReversiD.Main.Controllers

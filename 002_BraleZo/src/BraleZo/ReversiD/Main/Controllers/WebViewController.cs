@@ -9,8 +9,6 @@ using BraleZo.ReversiD.Services;
 using BraleZo.ReversiD.Tutorial;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
-using BraleZo.ReversiD.ViewTargetSensitive;
-using BraleZo.ReversiD.Webviews;
 using pumpkin;
 using pumpkin.display;
 using pumpkin.events;
@@ -22,7 +20,6 @@ using pumpkin.ui;
 using pumpkin.utils;
 using SimpleJSON;
 using UnityEngine;
-using Cocos.Utility;
 
 namespace BraleZo.ReversiD.Main.Controllers {
   /// <summary>

@@ -1,16 +1,10 @@
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Input;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Main.ViewModels;
-using BraleZo.ReversiD.Ixdalor;
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.ObjectPool;
 using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Views;
-using BraleZo.ReversiD.Views.Animations;
-using BraleZo.ReversiD.Views.Layout;
 using LitJson;
 using pumpkin;
 using pumpkin.display;

@@ -1,15 +1,11 @@
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Input;
-using BraleZo.ReversiD.Main.Cores;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Utils;
 using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
-using BraleZo.ReversiD.Views.Animations;
-using BraleZo.ReversiD.Views.Layout;
 using pumpkin.display;
 using pumpkin.events;
 using pumpkin.geom;

@@ -1,10 +1,8 @@
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Main.Cores;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Utils;
-using BraleZo.ReversiD.Views.Layout;
 using pumpkin.display;
 using pumpkin.util;
 using System;

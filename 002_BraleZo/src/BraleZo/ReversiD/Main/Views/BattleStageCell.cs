@@ -1,10 +1,8 @@
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Input;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Views;
-using BraleZo.ReversiD.Views.Animations;
 using pumpkin.display;
 using pumpkin.text;
 using pumpkin.util;

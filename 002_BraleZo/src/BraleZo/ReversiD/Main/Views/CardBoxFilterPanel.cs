@@ -9,7 +9,6 @@ using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
-using  BraleZo.ReversiD.Models.APIModels;
 
 namespace BraleZo.ReversiD.Main.Views
 {

@@ -12,7 +12,6 @@ using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.UIControls;
-using BraleZo.ReversiD.Services.LogEvent;
 
 namespace BraleZo.ReversiD.Main.Views
 {

@@ -4,9 +4,6 @@ using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Commands;
-using BraleZo.ReversiD.Notifications;
-using BraleZo.ReversiD.Utility;
 
 namespace BraleZo.ReversiD.Main.Views
 {

@@ -6,7 +6,6 @@ using UnityEngine;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Controllers;
-using BraleZo.ReversiD.Fonts;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Views;
 

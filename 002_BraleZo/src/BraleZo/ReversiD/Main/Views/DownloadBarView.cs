@@ -3,7 +3,6 @@ using System.Collections;
 using pumpkin.display;
 using pumpkin.events;
 using BraleZo.ReversiD.Assets;
-using BraleZo.ReversiD.UI;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
 using pumpkin.tweener;

@@ -13,10 +13,8 @@ using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Utils;
-using BraleZo.ReversiD.Models.QuestModels;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.UIControls;
-using BraleZo.ReversiD.Principal;
 using BraleZo.ReversiD.Caches;
 using BraleZo.ReversiD.Views;
 

@@ -8,7 +8,6 @@ using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Utils;
 using pumpkin.text;
 using BraleZo.ReversiD.Assets;
-using BraleZo.ReversiD.Api.ServerAPI;
 
 namespace BraleZo.ReversiD.Main.Views
 {

@@ -8,7 +8,6 @@ using pumpkin.geom;
 using pumpkin.text;
 using pumpkin.framework;
 using pumpkin.media;
-using BraleZo.ReversiD.Api.ServerAPI;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Views;

@@ -1,4 +1,3 @@
-using Facebook.Unity;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Events;

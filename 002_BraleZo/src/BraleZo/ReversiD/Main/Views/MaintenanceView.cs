@@ -3,8 +3,6 @@ using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Events;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.Services.API;
-using BraleZo.ReversiD.Services.Sakasho;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
 using pumpkin.display;

@@ -4,9 +4,7 @@ using pumpkin.display;
 using BraleZo.ReversiD;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Utils;
-using BraleZo.ReversiD.Messages;
 using BraleZo.ReversiD.Services;
-using BraleZo.ReversiD.Services.Api;
 
 using BraleZo.ReversiD.Main.Models;
 

@@ -9,7 +9,6 @@ using UnityEngine;
 using BraleZo.ReversiD.Audio;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.Staticdata;
 using BraleZo.ReversiD.Views;
 
 namespace BraleZo.ReversiD.Main.Views

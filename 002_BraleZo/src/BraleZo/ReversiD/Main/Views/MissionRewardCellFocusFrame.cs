@@ -9,7 +9,6 @@ using pumpkin.text;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Models.Masters;
 using BraleZo.ReversiD.Main.Utils;
 using BraleZo.ReversiD.Views;
 

@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using pumpkin.display;
 using BraleZo.ReversiD.Assets;
-using BraleZo.ReversiD.Messaging;
 using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;

@@ -1,7 +1,6 @@
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Main.Scenes.AvatarListScene;
 using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;

@@ -9,9 +9,7 @@ using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Logger;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.UIControls;
-using BraleZo.ReversiD.Services.PvP;
 using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Services.Friend;
 
 namespace BraleZo.ReversiD.Main.Views
 {

@@ -8,9 +8,7 @@ using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Logger;
 using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Services.Friend;
 using BraleZo.ReversiD.UIControls;
-using BraleZo.ReversiD.Services.PvP;
 
 namespace BraleZo.ReversiD.Main.Views
 {

@@ -1,6 +1,5 @@
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Util;
 using BraleZo.ReversiD.Views;
 
 using pumpkin.display;

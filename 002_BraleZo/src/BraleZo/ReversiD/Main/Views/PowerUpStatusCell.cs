@@ -13,7 +13,6 @@ using System;
 using UnityEngine;
 using BraleZo.ReversiD.Logger;
 using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Models.Formulas;
 
 namespace BraleZo.ReversiD.Main.Views
 {

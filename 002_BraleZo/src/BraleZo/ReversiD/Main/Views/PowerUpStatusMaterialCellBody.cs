@@ -1,7 +1,6 @@
 using System;
 using BraleZo.ReversiD;
 using BraleZo.ReversiD.Assets;
-using BraleZo.ReversiD.Presenters;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Models;

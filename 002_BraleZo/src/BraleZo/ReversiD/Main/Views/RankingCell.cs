@@ -3,7 +3,6 @@ using BraleZo.ReversiD;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Main.Presenters;
 using BraleZo.ReversiD.Main.Utils;
 using pumpkin.display;
 using pumpkin.swf;

@@ -6,7 +6,6 @@ using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Views;
-using BraleZo.ReversiD.Util;
 
 namespace BraleZo.ReversiD.Main.Views
 {

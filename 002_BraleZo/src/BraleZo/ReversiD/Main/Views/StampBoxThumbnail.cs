@@ -1,6 +1,5 @@
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Common.Extensions;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;

@@ -4,7 +4,6 @@ using pumpkin.geom;
 using pumpkin.events;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Models.Masters;
 using BraleZo.ReversiD.Utils;
 using UnityEngine;
 using BraleZo.ReversiD.Views;

@@ -1,11 +1,11 @@
-using EvdeMex.App.ReversiD.Caches;
-using EvdeMex.App.ReversiD.Main.Controllers;
-using EvdeMex.App.ReversiD.Main.Views;
-using EvdeMex.App.ReversiD.Main.Views.Battle;
-using EvdeMex.App.ReversiD.Services;
+using BraleZo.ReversiD.Caches;
+using BraleZo.ReversiD.Main.Controllers;
+using BraleZo.ReversiD.Main.Views;
+using BraleZo.ReversiD.Main.Views.Battle;
+using BraleZo.ReversiD.Services;
 using UnityEngine;
 
-namespace EvdeMex.App.ReversiD.Main
+namespace BraleZo.ReversiD.Main
 {
     public class MainCaches
     {
@@ -19,7 +19,7 @@ namespace EvdeMex.App.ReversiD.Main
         public static void SaveUserCache()
         {
             // カードのキャッシュをセーブ
-            EvdeMex.App.ReversiD.Caches.APICardCache.Save(true);
+            BraleZo.ReversiD.Caches.APICardCache.Save(true);
         }
 
         /// <summary>
@@ -41,7 +41,7 @@ namespace EvdeMex.App.ReversiD.Main
         {
             SaveUserCache();
             APICacheTable.UnsetAll();
-            EvdeMex.App.ReversiD.Caches.CardBoxStateCache.UnsetAll();
+            BraleZo.ReversiD.Caches.CardBoxStateCache.UnsetAll();
         }
 
         public static void ResetViewCache()

@@ -1,16 +1,16 @@
-using EvdeMex.App.ReversiD.Alerts;
-using EvdeMex.App.ReversiD.Assets;
-using EvdeMex.App.ReversiD.Main.Controllers;
-using EvdeMex.App.ReversiD.Main.Controllers.PvPBattle;
-using EvdeMex.App.ReversiD.Main.Helpers;
-using EvdeMex.App.ReversiD.Main.Models;
-using EvdeMex.App.ReversiD.Main.Utils;
-using EvdeMex.App.ReversiD.Main.Views;
-using EvdeMex.App.ReversiD.Common;
-using EvdeMex.App.ReversiD.Utils;
-using EvdeMex.App.ReversiD.Presentations;
-using EvdeMex.App.ReversiD.Services;
-using EvdeMex.App.ReversiD.Views;
+using BraleZo.ReversiD.Alerts;
+using BraleZo.ReversiD.Assets;
+using BraleZo.ReversiD.Main.Controllers;
+using BraleZo.ReversiD.Main.Controllers.PvPBattle;
+using BraleZo.ReversiD.Main.Helpers;
+using BraleZo.ReversiD.Main.Models;
+using BraleZo.ReversiD.Main.Utils;
+using BraleZo.ReversiD.Main.Views;
+using BraleZo.ReversiD.Common;
+using BraleZo.ReversiD.Utils;
+using BraleZo.ReversiD.Presentations;
+using BraleZo.ReversiD.Services;
+using BraleZo.ReversiD.Views;
 using pumpkin.display;
 using pumpkin.tweener;
 using System;
@@ -18,7 +18,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace EvdeMex.App.ReversiD.Main
+namespace BraleZo.ReversiD.Main
 {
     /// <summary>
     /// Single scene root that builds layers, background, music and the root controller, and tears
@@ -251,7 +251,7 @@ namespace EvdeMex.App.ReversiD.Main
             BattleBoardJSON.RetrieveJSONIfRequired((errorMessage) => {
                 if (errorMessage != null) {
                     Unlock();
-                    EvdeMex.App.ReversiD.Alerts.Alert.Create(CameraHelper.AlertLayer, "エラー", errorMessage, (alert, index) => {
+                    BraleZo.ReversiD.Alerts.Alert.Create(CameraHelper.AlertLayer, "エラー", errorMessage, (alert, index) => {
                         Lock(true);
                         RetrieveBoardJSON();
                     }, "閉じる", "sfx_sys005");

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace EvdeMex.App.ReversiD.Main
+namespace BraleZo.ReversiD.Main
 {
     /// <summary>
     /// Finds the main cameras by tag and builds one container per MainLayer on the front stage.

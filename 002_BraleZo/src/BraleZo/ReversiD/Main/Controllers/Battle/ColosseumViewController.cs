@@ -11,7 +11,6 @@ namespace BraleZo.ReversiD.Main.Controllers.Battle
     using BraleZo.ReversiD.Main.Views.Battle;
     using BraleZo.ReversiD.Models;
     using BraleZo.ReversiD.Utils;
-    using Ixdalor.Common;
     using pumpkin.display;
     using pumpkin.events;
     using System;

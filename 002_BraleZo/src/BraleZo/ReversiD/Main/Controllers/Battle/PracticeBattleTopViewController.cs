@@ -7,7 +7,6 @@ namespace BraleZo.ReversiD.Main.Controllers.Battle
     using BraleZo.ReversiD.Main.Views;
     using BraleZo.ReversiD.Utils;
     using BraleZo.ReversiD.Views;
-    using Ixdalor.Common;
     using pumpkin.display;
     using pumpkin.events;
     using System;

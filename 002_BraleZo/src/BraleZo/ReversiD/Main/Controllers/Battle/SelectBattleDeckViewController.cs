@@ -12,9 +12,6 @@ using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Views;
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.Models.Cards.Extensions;
-using BraleZo.ReversiD.Models.Decks;
-using BraleZo.ReversiD.Models.Decks.Extensions;
 using BraleZo.ReversiD.Utils;
 
 namespace BraleZo.ReversiD.Main.Controllers.Battle

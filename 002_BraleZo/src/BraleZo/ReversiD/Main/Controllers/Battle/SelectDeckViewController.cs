@@ -3,7 +3,6 @@ using pumpkin.display;
 using pumpkin.events;
 using pumpkin.geom;
 using pumpkin.text;
-using BraleZo.ReversiD.Main.Data.Battle;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Views.Deck;

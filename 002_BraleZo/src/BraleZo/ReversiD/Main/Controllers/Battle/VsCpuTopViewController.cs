@@ -8,14 +8,12 @@ using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Caches;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Constants;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Utils;
 using BraleZo.ReversiD.Main.Views;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Utils;
-using BraleZo.ReversiD.UserDefault;
 
 using BattleAreaModel_List = System.Collections.Generic.List<BraleZo.ReversiD.Main.Models.BattleAreaModel>;
 using pumpkin.display;

@@ -9,7 +9,6 @@ using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Caches;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Constants;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Utils;
@@ -17,7 +16,6 @@ using BraleZo.ReversiD.Main.Views;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Utils;
-using BraleZo.ReversiD.UserDefault;
 
 using BattleAreaModel_List = System.Collections.Generic.List<BraleZo.ReversiD.Main.Models.BattleAreaModel>;
 using StringList = System.Collections.Generic.List<string>;

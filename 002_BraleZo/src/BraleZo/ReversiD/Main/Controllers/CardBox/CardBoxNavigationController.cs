@@ -1,6 +1,5 @@
 using pumpkin.display;
 using BraleZo.ReversiD.Assets;
-using BraleZo.ReversiD.Constants;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Views;

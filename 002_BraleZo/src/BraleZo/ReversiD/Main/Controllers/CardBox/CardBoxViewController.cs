@@ -1,10 +1,8 @@
-using Facebook.MiniJSON;
 using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Controllers.CardBox;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Main.Settings;
 using BraleZo.ReversiD.Main.Views;
 using BraleZo.ReversiD.Main.Views.CardBox;
 using BraleZo.ReversiD.Models;

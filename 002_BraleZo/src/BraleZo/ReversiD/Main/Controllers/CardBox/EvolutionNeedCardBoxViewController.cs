@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Assets;
-using BraleZo.ReversiD.Main.Cards;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Views;

@@ -1,13 +1,11 @@
 using System.Collections.Generic;
 using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Assets;
-using BraleZo.ReversiD.Main.Cards;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Views;
 using BraleZo.ReversiD.Main.Views.CardBox;
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.Sounds;
 using BraleZo.ReversiD.Utils;
 using pumpkin.display;
 using Routine = BraleZo.ReversiD.Utils.Routine2;

@@ -1,6 +1,5 @@
 using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Assets;
-using BraleZo.ReversiD.Main.Cards;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Views;

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using pumpkin.events;
 using pumpkin.display;
-using BraleZo.ReversiD.Main.Controllers.Archive;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Views;

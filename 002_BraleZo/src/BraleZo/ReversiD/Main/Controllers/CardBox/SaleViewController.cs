@@ -1,12 +1,10 @@
 using UnityEngine;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Audio;
-using BraleZo.ReversiD.Cameras;
 using BraleZo.ReversiD.Services;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Caches;
-using BraleZo.ReversiD.Main.Factories;
 using pumpkin.display;
 using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Main.Views.CardBox;

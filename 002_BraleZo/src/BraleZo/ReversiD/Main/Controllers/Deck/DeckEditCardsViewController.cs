@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Enums;
-using BraleZo.ReversiD.Logs;
 using BraleZo.ReversiD.Main.Controllers.CardBox;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;

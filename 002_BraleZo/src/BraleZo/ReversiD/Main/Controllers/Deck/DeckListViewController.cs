@@ -1,7 +1,6 @@
 using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Main.Controllers.Card;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Views;

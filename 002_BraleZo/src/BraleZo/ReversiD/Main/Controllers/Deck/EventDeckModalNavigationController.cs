@@ -4,7 +4,6 @@ using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
 using pumpkin.display;
-using BraleZo.ReversiD.Enums.Loader;
 
 namespace BraleZo.ReversiD.Main.Controllers.Deck
 {

@@ -3,13 +3,11 @@ using pumpkin;
 using pumpkin.display;
 using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Assets;
-using BraleZo.ReversiD.Components;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Views.Friend;
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.Resources;
 using BraleZo.ReversiD.Views;
 
 namespace BraleZo.ReversiD.Main.Controllers.Friend

@@ -11,7 +11,6 @@ using pumpkin.events;
 
 using BraleZo.ReversiD.Main.Events;
 using BraleZo.ReversiD.Main.Helpers;
-using BraleZo.ReversiD.Main.Modals;
 using BraleZo.ReversiD.Main.Views.Gacha;
 using BraleZo.ReversiD.Caches;
 using BraleZo.ReversiD.Utils;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using BraleZo.ReversiD.Caches;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Cameras;
 using BraleZo.ReversiD.Services;
 using BraleZo.ReversiD.Main.Views;
 using io = System.IO;

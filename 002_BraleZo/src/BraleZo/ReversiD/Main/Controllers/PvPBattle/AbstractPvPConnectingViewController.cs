@@ -11,9 +11,6 @@ using BraleZo.ReversiD.Main.Views.PvPBattle;
 using BraleZo.ReversiD.Main.PvP;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Services;
-using Logic = BraleZo.ReversiD.Main.Logics;
-using MainJSON = BraleZo.ReversiD.Main.JSON;
-using Common.Application;
 
 namespace BraleZo.ReversiD.Main.Controllers.PvPBattle
 {

@@ -4,13 +4,9 @@ using pumpkin.display;
 using pumpkin.geom;
 using pumpkin.text;
 using BraleZo.ReversiD.Main;
-using BraleZo.ReversiD.Main.Logics;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.PvP;
 using BraleZo.ReversiD.Common;
-using Logic = BraleZo.ReversiD.Main.Logics;
-using MainJSON = BraleZo.ReversiD.Main.JSON;
-using Common.Application;
 
 namespace BraleZo.ReversiD.Main.Controllers.PvPBattle
 {

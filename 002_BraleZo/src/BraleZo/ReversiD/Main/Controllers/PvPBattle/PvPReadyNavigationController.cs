@@ -5,12 +5,10 @@ using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Views.PvPBattle;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.PvP;
-using BraleZo.ReversiD.PvP.Matching;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Views;
-using API.Playgrounds.Models;
 
 namespace BraleZo.ReversiD.Main.Controllers.PvPBattle
 {

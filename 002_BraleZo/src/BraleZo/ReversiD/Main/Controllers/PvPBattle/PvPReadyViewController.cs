@@ -1,17 +1,10 @@
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.Intents;
 using BraleZo.ReversiD.Alerts;
-using BraleZo.ReversiD.Main.Alerts;
-using BraleZo.ReversiD.Main.Controllers.Events;
-using BraleZo.ReversiD.Main.Controllers.User;
 using BraleZo.ReversiD.Main.Events;
-using BraleZo.ReversiD.Main.Gestures;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.PvP;
-using BraleZo.ReversiD.Main.Show;
 using BraleZo.ReversiD.Main.Views.PvPBattle;
-using BraleZo.ReversiD.Main.Views.Ranking;
 using LitJson;
 using pumpkin.display;
 using System;

@@ -1,12 +1,7 @@
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.Intents;
 using BraleZo.ReversiD.Alerts;
-using BraleZo.ReversiD.Main.Alerts;
-using BraleZo.ReversiD.Main.Controllers.User;
-using BraleZo.ReversiD.Main.Gestures;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Main.Services;
 using BraleZo.ReversiD.Main.Views.PvPBattle;
 using pumpkin.display;
 using BraleZo.ReversiD.Services;

@@ -1,4 +1,3 @@
-using API.Playgrounds.Models;
 using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Main.Views.PvPBattle;
 using BraleZo.ReversiD.Main.Controllers.PvPBattle;

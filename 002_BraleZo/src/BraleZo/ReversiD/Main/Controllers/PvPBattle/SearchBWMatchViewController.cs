@@ -2,14 +2,10 @@ using BraleZo.ReversiD.Main.Controllers.PvPBattle;
 using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Main.Views.PvPBattle;
 using BraleZo.ReversiD.Main.Models;
-using API.Playgrounds.Models;
-using BraleZo.ReversiD.Main.Views.Matching;
-using BraleZo.ReversiD.Main.View.Common;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Views;
 using BraleZo.ReversiD.Main.Controllers;
-using Constants;
 
 namespace BraleZo.ReversiD.Main.Controllers.PvPBattle
 {

@@ -7,8 +7,6 @@ using BraleZo.ReversiD.Main.Events;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Views;
-using BraleZo.ReversiD.Masters;
-using BraleZo.ReversiD.Reversi;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
 

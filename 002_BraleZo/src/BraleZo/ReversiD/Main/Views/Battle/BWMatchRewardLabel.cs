@@ -1,17 +1,11 @@
-using BraleZo.ReversiD.Adapters;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Core;
-using BraleZo.ReversiD.Logic;
-using BraleZo.ReversiD.Main.Command;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Utils;
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.Repositories;
 using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
-using LibUniSWF;
 using pumpkin.display;
 using pumpkin.events;
 using pumpkin.swf;

@@ -1,13 +1,9 @@
 using BraleZo.ReversiD.Assets;
-using BraleZo.ReversiD.Core;
-using BraleZo.ReversiD.Main.Command;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Utils;
-using BraleZo.ReversiD.Repositories;
 using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
-using LibUniSWF;
 using pumpkin.display;
 using pumpkin.swf;
 using SakashoAPI.Core;

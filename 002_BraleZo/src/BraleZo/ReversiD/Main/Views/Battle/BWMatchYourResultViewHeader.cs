@@ -1,5 +1,4 @@
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Repositories;
 using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;

@@ -1,5 +1,4 @@
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Helpers;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Utils;

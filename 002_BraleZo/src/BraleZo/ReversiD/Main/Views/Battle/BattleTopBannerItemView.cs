@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using BraleZo.ReversiD.Interface;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.UGUI;

@@ -7,7 +7,6 @@ using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Main.Events;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Views;
-using BraleZo.ReversiD.Main.Views.Profile;
 using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;

@@ -1,10 +1,8 @@
 using UnityEngine;
 using pumpkin.display;
 using BraleZo.ReversiD.Assets;
-using BraleZo.ReversiD.Input;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Views;
-using BraleZo.ReversiD.UIControls.Overlay;
 using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;

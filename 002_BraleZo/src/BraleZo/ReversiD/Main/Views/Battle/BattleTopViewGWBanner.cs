@@ -2,7 +2,6 @@ using System;
 using pumpkin.display;
 using pumpkin.text;
 using BraleZo.ReversiD.Views;
-using BraleZo.ReversiD.Text;
 using BraleZo.ReversiD.Services;
 using BraleZo.ReversiD.UIControls;
 using UnityEngine;

@@ -5,9 +5,7 @@ using pumpkin.utils;
 using UnityEngine;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Main.Clients.APIClients;
 using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Models.APIModels;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
 

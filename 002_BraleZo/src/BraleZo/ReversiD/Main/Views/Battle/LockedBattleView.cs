@@ -6,7 +6,6 @@ using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.UIControls;
-using BraleZo.ReversiD.Extentions;
 using UnityEngine;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Main.Models;

@@ -9,9 +9,7 @@ using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.UIControls;
 using UnityEngine;
-using BraleZo.ReversiD.Loaders;
 using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Text;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Common;
 

@@ -5,8 +5,6 @@ using pumpkin.text;
 using UnityEngine;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.DataSourceProvider;
-using BraleZo.ReversiD.Main.Clients.APIClients;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Utils;

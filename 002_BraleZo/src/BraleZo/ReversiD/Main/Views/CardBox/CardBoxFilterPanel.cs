@@ -1,6 +1,5 @@
 using System;
 using pumpkin.display;
-using BraleZo.ReversiD.Const;
 
 namespace BraleZo.ReversiD.Main.Views.CardBox
 {

@@ -4,7 +4,6 @@ using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Events;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Text;
 using BraleZo.ReversiD.Views;
 
 namespace BraleZo.ReversiD.Main.Views.CardBox

@@ -1,7 +1,6 @@
 using pumpkin.display;
 using pumpkin.text;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Text;
 using BraleZo.ReversiD.Views;
 using UnityEngine;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using pumpkin.display;
 using pumpkin.text;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Text;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.UIControls;

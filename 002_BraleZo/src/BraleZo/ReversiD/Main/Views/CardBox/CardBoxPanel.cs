@@ -4,7 +4,6 @@ using UnityEngine;
 using pumpkin.display;
 using pumpkin.events;
 using BraleZo.ReversiD.Views;
-using BraleZo.ReversiD.Surface;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.UIControls;

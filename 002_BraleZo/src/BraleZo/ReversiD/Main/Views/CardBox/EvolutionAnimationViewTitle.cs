@@ -1,6 +1,5 @@
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Main.ContentProvider;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;

@@ -4,7 +4,6 @@ using pumpkin.events;
 using pumpkin.text;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.Staticdata;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.UIControls;

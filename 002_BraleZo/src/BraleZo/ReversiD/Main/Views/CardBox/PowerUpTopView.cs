@@ -6,12 +6,10 @@ using pumpkin.display;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Cache;
-using BraleZo.ReversiD.Main.Controls;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Utils;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.UIControls;
-using BraleZo.ReversiD.UIResources.CardBox.Components;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
 

@@ -3,7 +3,6 @@ using System;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Utils;
-using BraleZo.ReversiD.Models.ValueObjects;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
 using UnityEngine;

@@ -12,15 +12,9 @@ using BraleZo.ReversiD.Main.Models;
 
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Application;
-using BraleZo.ReversiD.Application.Data;
-using BraleZo.ReversiD.Api.Request;
-using BraleZo.ReversiD.Api.Response;
-using BraleZo.ReversiD.Api.Types;
 
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.UIControls;
-using BraleZo.ReversiD.UIControls.Dialog;
 using BraleZo.ReversiD.Views;
 
 namespace BraleZo.ReversiD.Main.Views.Deck

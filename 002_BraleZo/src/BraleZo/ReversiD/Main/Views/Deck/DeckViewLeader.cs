@@ -10,17 +10,11 @@ using BraleZo.ReversiD;
 
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Application;
 using BraleZo.ReversiD.Utils;
-using BraleZo.ReversiD.States;
-using BraleZo.ReversiD.Layer;
 
 
-using BraleZo.ReversiD.Api;
-using BraleZo.ReversiD.Api.Response;
 
 using BraleZo.ReversiD.UIControls;
-using BraleZo.ReversiD.UIControls.Dialog;
 
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Main.Models;

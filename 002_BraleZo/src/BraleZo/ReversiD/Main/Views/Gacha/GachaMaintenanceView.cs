@@ -6,7 +6,6 @@ using UnityEngine;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
-using BraleZo.ReversiD.Payment;
 
 namespace BraleZo.ReversiD.Main.Views.Gacha
 {

@@ -1,10 +1,8 @@
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Caches;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Framework;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.Socials;
 using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;

@@ -3,17 +3,13 @@ using UnityEngine;
 using pumpkin.display;
 using pumpkin.events;
 
-using Consts = BraleZo.ReversiD.Main.Defs.Consts;
 
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Services;
-using Player;
 using BraleZo.ReversiD.Main.Views;
 using BraleZo.ReversiD.Main.Controllers;
-using BraleZo.ReversiD.Main.Views.Board;
 using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Main.Models.Schema;
 
 namespace BraleZo.ReversiD.Main.Views.Menu
 {

@@ -5,7 +5,6 @@ using Unity = UnityEngine;
 using pumpkin.events;
 using pumpkin.display;
 
-using BraleZo.ReversiD.Extensions;
 
 using BraleZo.ReversiD;
 using BraleZo.ReversiD.Views;

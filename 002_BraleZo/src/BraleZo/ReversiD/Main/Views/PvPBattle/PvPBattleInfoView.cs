@@ -4,7 +4,6 @@ using pumpkin.tweener;
 using pumpkin.display;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Cards;
 using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Utils;

@@ -3,7 +3,6 @@ using UnityEngine;
 using pumpkin.display;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Cards;
 using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Utils;
 

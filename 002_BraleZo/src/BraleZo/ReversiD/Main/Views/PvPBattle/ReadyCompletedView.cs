@@ -4,7 +4,6 @@ using pumpkin.display;
 using pumpkin.tweener;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Cards;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Utils;

@@ -4,8 +4,6 @@ using pumpkin.tweener;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Net;
-using BraleZo.ReversiD.Tweener;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
 

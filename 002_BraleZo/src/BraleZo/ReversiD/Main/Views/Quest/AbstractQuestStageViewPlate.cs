@@ -10,8 +10,6 @@ using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Net;
-using BraleZo.ReversiD.Post;
 using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;

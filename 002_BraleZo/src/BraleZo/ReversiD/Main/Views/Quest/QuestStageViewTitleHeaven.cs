@@ -6,7 +6,6 @@ using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
-using BraleZo.ReversiD.Utils.TextField;
 
 namespace BraleZo.ReversiD.Main.Views.Quest
 {

@@ -1,15 +1,14 @@
 using pumpkin.display;
 using System;
 using UnityEngine;
-using movie;
-using EvdeMex.App.ReversiD.Common;
-using EvdeMex.App.ReversiD.Main.Helpers;
-using EvdeMex.App.ReversiD.Views;
-using EvdeMex.App.ReversiD.Assets;
-using EvdeMex.App.ReversiD.Utils;
-using EvdeMex.App.ReversiD.Prefs;
+using BraleZo.ReversiD.Common;
+using BraleZo.ReversiD.Main.Helpers;
+using BraleZo.ReversiD.Views;
+using BraleZo.ReversiD.Assets;
+using BraleZo.ReversiD.Utils;
+using BraleZo.ReversiD.Prefs;
 
-namespace EvdeMex.App.ReversiD.Main.Controllers
+namespace BraleZo.ReversiD.Main.Controllers
 {
 	/// <summary>
 	/// Base for tabbed ranking screens. Subclasses supply the ranking view and tab handling, and

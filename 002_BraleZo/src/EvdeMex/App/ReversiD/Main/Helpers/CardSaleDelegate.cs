@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using EvdeMex.App.ReversiD.Alerts;
-using EvdeMex.App.ReversiD.Models;
-using EvdeMex.App.ReversiD.Assets;
-using EvdeMex.App.ReversiD.Main.Models;
+using BraleZo.ReversiD.Alerts;
+using BraleZo.ReversiD.Models;
+using BraleZo.ReversiD.Assets;
+using BraleZo.ReversiD.Main.Models;
 
-namespace EvdeMex.App.ReversiD.Main.Helpers
+namespace BraleZo.ReversiD.Main.Helpers
 {
     public class CardSaleDelegate
     {

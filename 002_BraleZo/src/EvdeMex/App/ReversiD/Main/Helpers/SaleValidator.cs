@@ -1,13 +1,13 @@
-using EvdeMex.App.ReversiD.Alerts;
-using EvdeMex.App.ReversiD.Main;
-using EvdeMex.App.ReversiD.Main.Models;
-using EvdeMex.App.ReversiD.Models;
+using BraleZo.ReversiD.Alerts;
+using BraleZo.ReversiD.Main;
+using BraleZo.ReversiD.Main.Models;
+using BraleZo.ReversiD.Models;
 using pumpkin.display;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace EvdeMex.App.ReversiD.Main.Helpers
+namespace BraleZo.ReversiD.Main.Helpers
 {
     /// <summary>
     /// Static checks and confirmation dialogs for selling cards; every path ends by invoking the

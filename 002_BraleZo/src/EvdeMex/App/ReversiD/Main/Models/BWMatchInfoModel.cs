@@ -1,10 +1,10 @@
-using EvdeMex.App.ReversiD.Common;
-using EvdeMex.App.ReversiD.Models;
+using BraleZo.ReversiD.Common;
+using BraleZo.ReversiD.Models;
 using System.Collections.Generic;
 using UnityEngine;
 using SimpleJSON;
 
-namespace EvdeMex.App.ReversiD.Main.Models
+namespace BraleZo.ReversiD.Main.Models
 {
     /// <summary>
     /// 赤白対決の対戦情報を持つイミュータブルクラス

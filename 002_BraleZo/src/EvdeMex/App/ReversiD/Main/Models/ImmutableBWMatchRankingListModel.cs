@@ -1,11 +1,11 @@
-using EvdeMex.App.ReversiD.Common;
-using EvdeMex.App.ReversiD.Models;
+using BraleZo.ReversiD.Common;
+using BraleZo.ReversiD.Models;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using SimpleJSON;
 
-namespace EvdeMex.App.ReversiD.Main.Models
+namespace BraleZo.ReversiD.Main.Models
 {
     /// <summary>
     /// 赤白対決ランキングリストモデル
@@ -45,7 +45,7 @@ namespace EvdeMex.App.ReversiD.Main.Models
 		/// <returns>リストアイテムの列挙子.</returns>
 		public IEnumerator GetEnumerator()
 		{
-			return new EvdeMex.App.ReversiD.Models.ListEnumerator<ImmutableBWMatchRankingModel>(mList);
+			return new BraleZo.ReversiD.Models.ListEnumerator<ImmutableBWMatchRankingModel>(mList);
 		}
         private void Parse(JSONNode node)
         {

@@ -1,8 +1,8 @@
-using EvdeMex.App.ReversiD.Common;
-using EvdeMex.App.ReversiD.Models;
+using BraleZo.ReversiD.Common;
+using BraleZo.ReversiD.Models;
 using SimpleJSON;
 
-namespace EvdeMex.App.ReversiD.Main.Models
+namespace BraleZo.ReversiD.Main.Models
 {
     /// <summary>
     /// 赤白対決ランキングイミュータブルモデル

@@ -1,7 +1,7 @@
-using EvdeMex.App.ReversiD.Models;
+using BraleZo.ReversiD.Models;
 using SimpleJSON;
 
-namespace EvdeMex.App.ReversiD.Main.Models
+namespace BraleZo.ReversiD.Main.Models
 {
     /// <summary>
     /// デバイス連携の情報を持つイミュータブルクラス

@@ -1,6 +1,5 @@
 using UnityEngine;
 using obvato.unity.ui.uGUIProvider.Core;
-using obvato.unity.ui.uGUIProvider.Manager;
 using obvato.unity.ui.uGUIProvider.Widget;
 
 namespace obvato.unity.ui.uGUIProvider.Component {

@@ -5,7 +5,7 @@ namespace obvato.unity.ui.uGUIProvider.Component {
 	/// <summary>
 	/// Base for code-built UI objects; adds a RectTransform so layout properties work at once.
 	/// </summary>
-	public class uGUIGameObject : GameObjectComponent, Core.IuGUIGameObject {
+	public class uGUIGameObject : GameObjectComponent, IuGUIGameObject {
 		public uGUIGameObject (string objectName) : base (objectName) {
 			this.RectTransform = this.GameObject.AddComponent <RectTransform> ();
 		}
@@ -14,7 +14,7 @@ namespace obvato.unity.ui.uGUIProvider.Component {
 		/// Parents the child before calling Initialize, so Initialize can rely on the parent's
 		/// rect, for example when stretching anchors.
 		/// </summary>
-		public T AddChild <T> () where T : Core.IuGUIGameObject, new () {
+		public T AddChild <T> () where T : IuGUIGameObject, new () {
 			var child = new T ();
 
 			child.Parent = this.Transform;

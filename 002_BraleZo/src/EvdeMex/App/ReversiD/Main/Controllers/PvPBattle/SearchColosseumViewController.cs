@@ -1,11 +1,11 @@
 using pumpkin.display;
 
-using EvdeMex.App.ReversiD.Main.Views.PvPBattle;
-using EvdeMex.App.ReversiD.Models;
-using EvdeMex.App.ReversiD.Main.Helpers;
-using EvdeMex.App.ReversiD.Main.Models;
+using BraleZo.ReversiD.Main.Views.PvPBattle;
+using BraleZo.ReversiD.Models;
+using BraleZo.ReversiD.Main.Helpers;
+using BraleZo.ReversiD.Main.Models;
 
-namespace EvdeMex.App.ReversiD.Main.Controllers.PvPBattle
+namespace BraleZo.ReversiD.Main.Controllers.PvPBattle
 {
 	/// <summary>
 	/// Search screen for colosseum matches in TargetBattleArea. It has the same lifecycle as the

@@ -1,10 +1,10 @@
 using pumpkin.display;
 
-using EvdeMex.App.ReversiD.Main.Views.PvPBattle;
-using EvdeMex.App.ReversiD.Models;
-using EvdeMex.App.ReversiD.Main.Helpers;
-using EvdeMex.App.ReversiD.Main.Models;
-namespace EvdeMex.App.ReversiD.Main.Controllers.PvPBattle
+using BraleZo.ReversiD.Main.Views.PvPBattle;
+using BraleZo.ReversiD.Models;
+using BraleZo.ReversiD.Main.Helpers;
+using BraleZo.ReversiD.Main.Models;
+namespace BraleZo.ReversiD.Main.Controllers.PvPBattle
 {
 	/// <summary>
 	/// Search screen for cup matches. It uses the colosseum matching timeout, since no cup-specific

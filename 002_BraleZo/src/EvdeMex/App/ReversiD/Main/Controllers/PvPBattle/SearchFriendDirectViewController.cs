@@ -1,24 +1,17 @@
-using EvdeMex.App.ReversiD.Alerts;
+using BraleZo.ReversiD.Alerts;
 using pumpkin.display;
 using UnityEngine;
-using EvdeMex.App.ReversiD.Assets;
-using EvdeMex.App.ReversiD.Common;
-using EvdeMex.App.ReversiD.Main.Assets;
-using EvdeMex.App.ReversiD.Main.Helpers;
-using EvdeMex.App.ReversiD.Main.Models;
-using EvdeMex.App.ReversiD.Main.Views.PvPBattle;
-using EvdeMex.App.ReversiD.Main.ViewModels.Traits;
-using EvdeMex.App.ReversiD.Main.ViewModels.Maps;
-using EvdeMex.App.ReversiD.Models;
-using EvdeMex.App.ReversiD.Prefs;
-using EvdeMex.App.ReversiD.Presenters;
-using EvdeMex.App.ReversiD.Skip;
-using EvdeMex.App.ReversiD.Storages;
-using EvdeMex.App.ReversiD.Utils;
-using Dialog = EvdeMex.App.ReversiD.Main.Views.Dialog;
+using BraleZo.ReversiD.Assets;
+using BraleZo.ReversiD.Common;
+using BraleZo.ReversiD.Main.Helpers;
+using BraleZo.ReversiD.Main.Models;
+using BraleZo.ReversiD.Main.Views.PvPBattle;
+using BraleZo.ReversiD.Models;
+using BraleZo.ReversiD.Prefs;
+using BraleZo.ReversiD.Utils;
 
 
-namespace EvdeMex.App.ReversiD.Main.Controllers.PvPBattle
+namespace BraleZo.ReversiD.Main.Controllers.PvPBattle
 {
 	/// <summary>
 	/// Search by a typed player ID. The last ID entered is kept in UserPrefs and refilled into the

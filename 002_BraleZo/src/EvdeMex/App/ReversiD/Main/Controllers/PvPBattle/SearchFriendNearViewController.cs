@@ -1,13 +1,10 @@
 using pumpkin.display;
-using EvdeMex.App.ReversiD.Main.Views.PvPBattle;
-using EvdeMex.App.ReversiD.Main.ViewModels.Traits;
-using EvdeMex.App.ReversiD.Main.ViewModels.Maps;
-using EvdeMex.App.ReversiD.Presenters;
-using EvdeMex.App.ReversiD.Main.Helpers;
-using EvdeMex.App.ReversiD.Models;
-using EvdeMex.App.ReversiD.Prefs;
-using EvdeMex.App.ReversiD.Main.Models;
-namespace EvdeMex.App.ReversiD.Main.Controllers.PvPBattle
+using BraleZo.ReversiD.Main.Views.PvPBattle;
+using BraleZo.ReversiD.Main.Helpers;
+using BraleZo.ReversiD.Models;
+using BraleZo.ReversiD.Prefs;
+using BraleZo.ReversiD.Main.Models;
+namespace BraleZo.ReversiD.Main.Controllers.PvPBattle
 {
 	/// <summary>
 	/// Nearby-player search. The resulting list carries a ticket that is passed on with the

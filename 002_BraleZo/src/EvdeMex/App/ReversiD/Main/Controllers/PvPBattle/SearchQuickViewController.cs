@@ -1,12 +1,12 @@
 using pumpkin.display;
 
-using EvdeMex.App.ReversiD.Main.Views.PvPBattle;
-using EvdeMex.App.ReversiD.Models;
-using EvdeMex.App.ReversiD.Main.Helpers;
-using EvdeMex.App.ReversiD.Main.Models;
-using EvdeMex.App.ReversiD.Common;
+using BraleZo.ReversiD.Main.Views.PvPBattle;
+using BraleZo.ReversiD.Models;
+using BraleZo.ReversiD.Main.Helpers;
+using BraleZo.ReversiD.Main.Models;
+using BraleZo.ReversiD.Common;
 
-namespace EvdeMex.App.ReversiD.Main.Controllers.PvPBattle
+namespace BraleZo.ReversiD.Main.Controllers.PvPBattle
 {
 	/// <summary>
 	/// Quick battle search. It may first show a navigation panel, and starts searching only after

@@ -1,9 +1,9 @@
 using pumpkin.display;
 
-using EvdeMex.App.ReversiD.Common;
+using BraleZo.ReversiD.Common;
 using UnityEngine;
 
-namespace EvdeMex.App.ReversiD.Main.Controllers.PvPBattle
+namespace BraleZo.ReversiD.Main.Controllers.PvPBattle
 {
 	/// <summary>
 	/// Deck selection for BW matches. It uses the NORMAL deck type, and Next opens the BW search.

@@ -1,8 +1,8 @@
 using pumpkin.display;
 
-using EvdeMex.App.ReversiD.Common;
+using BraleZo.ReversiD.Common;
 
-namespace EvdeMex.App.ReversiD.Main.Controllers.PvPBattle
+namespace BraleZo.ReversiD.Main.Controllers.PvPBattle
 {
 	/// <summary>
 	/// Deck selection for class matches. It limits choices to CLASS_MATCH decks and uses the blue

@@ -1,8 +1,8 @@
 using pumpkin.display;
 
-using EvdeMex.App.ReversiD.Common;
+using BraleZo.ReversiD.Common;
 
-namespace EvdeMex.App.ReversiD.Main.Controllers.PvPBattle
+namespace BraleZo.ReversiD.Main.Controllers.PvPBattle
 {
 	/// <summary>
 	/// Deck selection for cup matches. It limits choices to CUP decks.

@@ -1,11 +1,9 @@
 using pumpkin.display;
-using EvdeMex.App.ReversiD.Skip;
-using EvdeMex.App.ReversiD.Models;
-using EvdeMex.App.ReversiD.Main.Helpers;
-using EvdeMex.App.ReversiD.Main.Models;
-using EvdeMex.App.ReversiD.Presenters;
+using BraleZo.ReversiD.Models;
+using BraleZo.ReversiD.Main.Helpers;
+using BraleZo.ReversiD.Main.Models;
 
-namespace EvdeMex.App.ReversiD.Main.Controllers.PvPBattle
+namespace BraleZo.ReversiD.Main.Controllers.PvPBattle
 {
 	/// <summary>
 	/// Placeholder top screen for the PvP ready flow. It has no title and uses the SLEEPING ready
