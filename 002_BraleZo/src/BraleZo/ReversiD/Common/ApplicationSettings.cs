@@ -27,9 +27,16 @@ namespace BraleZo.ReversiD.Common
         public static APIMode APIMode;
 
         /// <summary>
+        /// The game server stand-in (stubs/GameServer), e.g. "https://127.0.0.1:8443", from the
+        /// environment variable REVERSID_GAME_SERVER. When set, the API and matching hosts and
+        /// LocalAssetServer point at it.
+        /// </summary>
+        public static string GameServer = System.Environment.GetEnvironmentVariable("REVERSID_GAME_SERVER");
+
+        /// <summary>
         /// アセットサーバとして接続するローカルサーバ
         /// </summary>
-        public static string LocalAssetServer = "http://192.168.0.60:9100/";
+        public static string LocalAssetServer = GameServer != null ? GameServer + "/" : "http://192.168.0.60:9100/";
 
 
         /// <summary>
@@ -63,15 +70,16 @@ namespace BraleZo.ReversiD.Common
             switch (AppMode)
             {
                 // Modes without an account get fixed placeholder hosts and the fourth argument
-                // false; every other mode builds hosts from the subdomains.
+                // false; every other mode builds hosts from the subdomains, or takes GameServer
+                // when it is set.
                 case AppMode.UNKNOWN:
                 case AppMode.WITHOUT_ACCOUNT:
                     APIMode = new APIMode(AppMode, "https://exmaple.com/xxx", "https://exmaple.com/xxx", false, true);
                     break;
                 default:
                     APIMode = new APIMode(AppMode
-                                   , "https://" + ApiSubDomain + ".game.example"
-                                                   , "https://" + MatchSubDomain + ".game.example"
+                                   , GameServer ?? "https://" + ApiSubDomain + ".game.example"
+                                                   , GameServer ?? "https://" + MatchSubDomain + ".game.example"
                                                    , true, true);
                     break;
             }

@@ -9,7 +9,9 @@ namespace BraleZo.ReversiD.Utils
 
 	public class AESUtils
 	{
-		const string AES_KEY = "YOUR_AES_KEY";
+		// The key that the game and its server share, from the environment variable REVERSID_AES_KEY
+		// (16, 24 or 32 characters); the placeholder below is no valid AES key.
+		static readonly string AES_KEY = System.Environment.GetEnvironmentVariable("REVERSID_AES_KEY") ?? "YOUR_AES_KEY";
 
 		public AESUtils()
 		{
