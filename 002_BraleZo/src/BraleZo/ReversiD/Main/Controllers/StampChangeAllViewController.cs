@@ -7,6 +7,7 @@ using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
 using pumpkin.display;
+using BraleZo.ReversiD.Main.Views;
 
 namespace BraleZo.ReversiD.Main.Controllers
 {

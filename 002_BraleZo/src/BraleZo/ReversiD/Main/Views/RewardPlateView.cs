@@ -4,6 +4,7 @@ using pumpkin.text;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
+using BraleZo.ReversiD.Views;
 
 namespace BraleZo.ReversiD.Main.Views
 {

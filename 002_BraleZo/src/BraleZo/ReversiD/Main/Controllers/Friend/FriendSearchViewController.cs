@@ -8,6 +8,7 @@ using BraleZo.ReversiD.Main.Views.Friend;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
 using UnityEngine;
+using BraleZo.ReversiD.Main.Models;
 
 namespace BraleZo.ReversiD.Main.Controllers.Friend
 {

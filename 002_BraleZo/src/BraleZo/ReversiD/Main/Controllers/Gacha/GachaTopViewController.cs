@@ -27,7 +27,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Gacha
 		private MutableGachaListModel mGachaList;
 		private GachaTopView mTopView_mc;
 		
-		public GachaTopViewController (Views.AppDisplayObjectContainer container) : base (container)
+		public GachaTopViewController (AppDisplayObjectContainer container) : base (container)
 		{
 			Content = Content.GACHA_TOP;
 			Title = "ガチャ";

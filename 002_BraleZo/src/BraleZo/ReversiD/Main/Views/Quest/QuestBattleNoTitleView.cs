@@ -3,6 +3,7 @@ using UnityEngine;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Utils;
+using BraleZo.ReversiD.Views;
 
 namespace BraleZo.ReversiD.Main.Views.Quest
 {

@@ -7,6 +7,7 @@ using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Prefs;
+using BraleZo.ReversiD.Main.Models;
 
 namespace BraleZo.ReversiD.Main.Controllers
 {

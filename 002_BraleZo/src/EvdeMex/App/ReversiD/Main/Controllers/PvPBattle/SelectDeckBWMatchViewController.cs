@@ -2,6 +2,7 @@ using pumpkin.display;
 
 using BraleZo.ReversiD.Common;
 using UnityEngine;
+using BraleZo.ReversiD.Main.Models;
 
 namespace BraleZo.ReversiD.Main.Controllers.PvPBattle
 {

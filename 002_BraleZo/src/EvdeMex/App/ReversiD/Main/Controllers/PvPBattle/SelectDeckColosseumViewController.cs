@@ -1,6 +1,7 @@
 using pumpkin.display;
 
 using BraleZo.ReversiD.Common;
+using BraleZo.ReversiD.Main.Models;
 
 namespace BraleZo.ReversiD.Main.Controllers.PvPBattle
 {

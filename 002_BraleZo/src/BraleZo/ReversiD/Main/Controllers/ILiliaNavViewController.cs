@@ -1,0 +1,9 @@
+namespace BraleZo.ReversiD.Main.Controllers
+{
+	/// <summary>
+	/// リリアナビの画面 (AbstractLiliaNavPanelViewController)
+	/// </summary>
+	public interface ILiliaNavViewController
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace BraleZo.ReversiD.Main.Views.Gacha
+{
+	/// <summary>
+	/// ガチャのプレート (AbstractGachaPlateView)
+	/// </summary>
+	public interface IGachaPlateView
+	{
+	}
+}
