@@ -1,0 +1,570 @@
+// Stands in for Unity (UnityEngine.GameObject): the engine can't be had here. A GameObject holds its
+// components; activating it runs Awake/OnEnable, deactivating it OnDisable, as in Unity.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public enum SendMessageOptions
+    {
+        RequireReceiver = 0,
+        DontRequireReceiver = 1
+    }
+
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> mComponents = new List<Component>();
+        internal bool mActiveSelf = true;
+        internal Scene mScene;
+        private Transform mTransform;
+        private string mTag = "Untagged";
+
+        public GameObject() : this("New Game Object")
+        {
+        }
+
+        public GameObject(string name) : this(name, true, typeof(Transform))
+        {
+            Activate(false);
+        }
+
+        public GameObject(string name, params Type[] components) : this(name, true, typeof(Transform))
+        {
+            foreach (var type in components)
+            {
+                if (typeof(Transform).IsAssignableFrom(type))
+                {
+                    ReplaceTransform(type);
+                }
+                else
+                {
+                    AttachComponent(type, false);
+                }
+            }
+            Activate(false);
+        }
+
+        internal GameObject(string name, bool active, Type transformType)
+        {
+            this.name = name;
+            mActiveSelf = active;
+            mTransform = (Transform)CreateComponent(transformType);
+            mTransform.mGameObject = this;
+            mComponents.Add(mTransform);
+            mScene = SceneManager.GetActiveScene();
+            FrameLoop.Register(this);
+        }
+
+        // A GameObject that is an asset (a prefab): in no scene, never woken; Instantiate copies it into the scene.
+        internal static GameObject Asset(string name)
+        {
+            var go = new GameObject(name, true, typeof(Transform));
+            go.mScene = default(Scene);
+            return go;
+        }
+
+        public GameObject gameObject
+        {
+            get { return this; }
+        }
+
+        public Transform transform
+        {
+            get { return mTransform; }
+        }
+
+        public int layer { get; set; }
+
+        public bool isStatic { get; set; }
+
+        public string tag
+        {
+            get { return mTag; }
+            set { mTag = value ?? "Untagged"; }
+        }
+
+        public Scene scene
+        {
+            get { return mScene; }
+        }
+
+        public bool activeSelf
+        {
+            get { return mActiveSelf; }
+        }
+
+        public bool activeInHierarchy
+        {
+            get
+            {
+                if (!mActiveSelf || mDestroyed)
+                {
+                    return false;
+                }
+                var p = mTransform.parent;
+                return p == null || p.gameObject.activeInHierarchy;
+            }
+        }
+
+        public bool active
+        {
+            get { return activeInHierarchy; }
+            set { SetActive(value); }
+        }
+
+        public bool CompareTag(string tag)
+        {
+            return mTag == tag;
+        }
+
+        public void SetActive(bool value)
+        {
+            if (mActiveSelf == value || mDestroyed)
+            {
+                return;
+            }
+            bool parentActive = mTransform.parent == null || mTransform.parent.gameObject.activeInHierarchy;
+            mActiveSelf = value;
+            if (!parentActive)
+            {
+                return;
+            }
+            if (value)
+            {
+                Activate(true);
+            }
+            else
+            {
+                Deactivate();
+            }
+        }
+
+        // Runs Awake and OnEnable over the active part of this hierarchy: parents first, Awake for all then OnEnable.
+        internal void Activate(bool fromSetActive)
+        {
+            if (!activeInHierarchy)
+            {
+                return;
+            }
+            var behaviours = new List<MonoBehaviour>();
+            CollectActive(behaviours);
+            foreach (var b in behaviours)
+            {
+                if (!b.mDestroyed)
+                {
+                    b.AwakeIfNeeded();
+                    b.EnableIfNeeded();
+                }
+            }
+        }
+
+        private void CollectActive(List<MonoBehaviour> into)
+        {
+            if (!mActiveSelf || mDestroyed)
+            {
+                return;
+            }
+            foreach (var c in mComponents.ToArray())
+            {
+                if (c is MonoBehaviour b)
+                {
+                    into.Add(b);
+                }
+            }
+            foreach (var child in mTransform.mChildren.ToArray())
+            {
+                child.gameObject.CollectActive(into);
+            }
+        }
+
+        internal void Deactivate()
+        {
+            foreach (var child in mTransform.mChildren.ToArray())
+            {
+                if (child.gameObject.mActiveSelf)
+                {
+                    child.gameObject.Deactivate();
+                }
+            }
+            foreach (var c in mComponents.ToArray())
+            {
+                if (c is MonoBehaviour b)
+                {
+                    b.DisableIfEnabled();
+                }
+            }
+        }
+
+        internal void MoveToScene(Scene scene)
+        {
+            mScene = scene;
+            foreach (var child in mTransform.mChildren)
+            {
+                child.gameObject.MoveToScene(scene);
+            }
+        }
+
+        internal static Component CreateComponent(Type type)
+        {
+            return (Component)Activator.CreateInstance(type, true);
+        }
+
+        internal Component AttachComponent(Type type, bool wake)
+        {
+            Component c;
+            Component.sPendingOwner = this;
+            try
+            {
+                c = CreateComponent(type);
+            }
+            finally
+            {
+                Component.sPendingOwner = null;
+            }
+            c.mGameObject = this;
+            mComponents.Add(c);
+            if (wake && c is MonoBehaviour b && activeInHierarchy)
+            {
+                b.AwakeIfNeeded();
+                b.EnableIfNeeded();
+            }
+            return c;
+        }
+
+        private void ReplaceTransform(Type type)
+        {
+            var old = mTransform;
+            Component.sPendingOwner = this;
+            try
+            {
+                mTransform = (Transform)CreateComponent(type);
+            }
+            finally
+            {
+                Component.sPendingOwner = null;
+            }
+            mTransform.mGameObject = this;
+            mTransform.TakeOver(old);
+            mComponents[mComponents.IndexOf(old)] = mTransform;
+            old.mDestroyed = true;
+        }
+
+        public T AddComponent<T>() where T : Component
+        {
+            return (T)AddComponent(typeof(T));
+        }
+
+        public Component AddComponent(Type componentType)
+        {
+            if (typeof(Transform).IsAssignableFrom(componentType))
+            {
+                if (componentType.IsInstanceOfType(mTransform))
+                {
+                    return null;
+                }
+                ReplaceTransform(componentType);
+                return mTransform;
+            }
+            foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                {
+                    if (t != null && GetComponent(t) == null)
+                    {
+                        AddComponent(t);
+                    }
+                }
+            }
+            return AttachComponent(componentType, true);
+        }
+
+        internal void RemoveComponent(Component c)
+        {
+            mComponents.Remove(c);
+        }
+
+        public T GetComponent<T>()
+        {
+            return (T)(object)GetComponent(typeof(T));
+        }
+
+        public Component GetComponent(Type type)
+        {
+            foreach (var c in mComponents)
+            {
+                if (type.IsInstanceOfType(c) && !c.mDestroyed)
+                {
+                    return c;
+                }
+            }
+            return null;
+        }
+
+        public Component GetComponent(string type)
+        {
+            foreach (var c in mComponents)
+            {
+                if ((c.GetType().Name == type || c.GetType().FullName == type) && !c.mDestroyed)
+                {
+                    return c;
+                }
+            }
+            return null;
+        }
+
+        public T[] GetComponents<T>()
+        {
+            return GetComponents(typeof(T)).Cast<T>().ToArray();
+        }
+
+        public void GetComponents<T>(List<T> results)
+        {
+            results.Clear();
+            results.AddRange(GetComponents<T>());
+        }
+
+        public Component[] GetComponents(Type type)
+        {
+            return mComponents.Where(c => type.IsInstanceOfType(c) && !c.mDestroyed).ToArray();
+        }
+
+        public T GetComponentInChildren<T>(bool includeInactive = false)
+        {
+            return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
+        }
+
+        public Component GetComponentInChildren(Type type, bool includeInactive = false)
+        {
+            return GetComponentsInChildren(type, includeInactive).FirstOrDefault();
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        {
+            return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
+        }
+
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
+        {
+            results.Clear();
+            results.AddRange(GetComponentsInChildren<T>(includeInactive));
+        }
+
+        public void GetComponentsInChildren<T>(List<T> results)
+        {
+            GetComponentsInChildren(false, results);
+        }
+
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+        {
+            var found = new List<Component>();
+            CollectInChildren(type, includeInactive, found);
+            return found.ToArray();
+        }
+
+        private void CollectInChildren(Type type, bool includeInactive, List<Component> found)
+        {
+            if (!includeInactive && !activeInHierarchy)
+            {
+                return;
+            }
+            found.AddRange(GetComponents(type));
+            foreach (var child in mTransform.mChildren)
+            {
+                child.gameObject.CollectInChildren(type, includeInactive, found);
+            }
+        }
+
+        public T GetComponentInParent<T>()
+        {
+            return (T)(object)GetComponentInParent(typeof(T));
+        }
+
+        public Component GetComponentInParent(Type type)
+        {
+            return GetComponentsInParent(type).FirstOrDefault();
+        }
+
+        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        {
+            return GetComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray();
+        }
+
+        public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
+        {
+            var found = new List<Component>();
+            for (var t = mTransform; t != null; t = t.parent)
+            {
+                if (includeInactive || t.gameObject.activeInHierarchy)
+                {
+                    found.AddRange(t.gameObject.GetComponents(type));
+                }
+            }
+            return found.ToArray();
+        }
+
+        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            if (!MonoBehaviour.Message(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
+            {
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+            }
+        }
+
+        public void SendMessage(string methodName, SendMessageOptions options)
+        {
+            SendMessage(methodName, null, options);
+        }
+
+        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            bool any = false;
+            for (var t = mTransform; t != null; t = t.parent)
+            {
+                any |= MonoBehaviour.Message(t.gameObject, methodName, value);
+            }
+            if (!any && options == SendMessageOptions.RequireReceiver)
+            {
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+            }
+        }
+
+        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            bool any = Broadcast(methodName, parameter);
+            if (!any && options == SendMessageOptions.RequireReceiver)
+            {
+                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+            }
+        }
+
+        public void BroadcastMessage(string methodName, SendMessageOptions options)
+        {
+            BroadcastMessage(methodName, null, options);
+        }
+
+        private bool Broadcast(string methodName, object parameter)
+        {
+            if (!activeInHierarchy)
+            {
+                return false;
+            }
+            bool any = MonoBehaviour.Message(this, methodName, parameter);
+            foreach (var child in mTransform.mChildren.ToArray())
+            {
+                any |= child.gameObject.Broadcast(methodName, parameter);
+            }
+            return any;
+        }
+
+        internal override void DestroyNow()
+        {
+            if (mDestroyed)
+            {
+                return;
+            }
+            if (activeInHierarchy)
+            {
+                Deactivate();
+            }
+            foreach (var child in mTransform.mChildren.ToArray())
+            {
+                child.gameObject.DestroyNow();
+            }
+            foreach (var c in mComponents.ToArray())
+            {
+                if (c is MonoBehaviour b)
+                {
+                    b.DestroyNow();
+                }
+            }
+            foreach (var c in mComponents)
+            {
+                c.mDestroyed = true;
+            }
+            mTransform.Detach();
+            mDestroyed = true;
+            FrameLoop.Unregister(this);
+        }
+
+        // Find by name (or by path "a/b/c", from a root), among active objects as Unity does.
+        public static GameObject Find(string name)
+        {
+            if (string.IsNullOrEmpty(name))
+            {
+                return null;
+            }
+            if (name.Contains('/'))
+            {
+                var parts = name.TrimStart('/');
+                int slash = parts.IndexOf('/');
+                string rootName = slash < 0 ? parts : parts.Substring(0, slash);
+                foreach (var go in FrameLoop.SceneObjects())
+                {
+                    if (go.transform.parent == null && go.name == rootName && go.activeInHierarchy)
+                    {
+                        var t = slash < 0 ? go.transform : go.transform.Find(parts.Substring(slash + 1));
+                        if (t != null && t.gameObject.activeInHierarchy)
+                        {
+                            return t.gameObject;
+                        }
+                    }
+                }
+                return null;
+            }
+            return FrameLoop.SceneObjects().FirstOrDefault(go => go.name == name && go.activeInHierarchy);
+        }
+
+        public static GameObject FindWithTag(string tag)
+        {
+            return FindGameObjectWithTag(tag);
+        }
+
+        public static GameObject FindGameObjectWithTag(string tag)
+        {
+            return FindGameObjectsWithTag(tag).FirstOrDefault();
+        }
+
+        public static GameObject[] FindGameObjectsWithTag(string tag)
+        {
+            return FrameLoop.SceneObjects().Where(go => go.mTag == tag && go.activeInHierarchy).ToArray();
+        }
+
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            return new GameObject(type.ToString());
+        }
+    }
+
+    public enum PrimitiveType
+    {
+        Sphere, Capsule, Cylinder, Cube, Plane, Quad
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        public Type m_Type0;
+        public Type m_Type1;
+        public Type m_Type2;
+
+        public RequireComponent(Type requiredComponent)
+        {
+            m_Type0 = requiredComponent;
+        }
+
+        public RequireComponent(Type requiredComponent, Type requiredComponent2)
+        {
+            m_Type0 = requiredComponent;
+            m_Type1 = requiredComponent2;
+        }
+
+        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
+        {
+            m_Type0 = requiredComponent;
+            m_Type1 = requiredComponent2;
+            m_Type2 = requiredComponent3;
+        }
+    }
+}
