@@ -1,0 +1,10 @@
+// Stand-in for uniSWF (pumpkin.swf.UnityTTFBitmapTextField): a bitmap text field whose glyphs come
+// from a TrueType font through Unity. Nothing is drawn.
+using pumpkin.text;
+
+namespace pumpkin.swf
+{
+	public class UnityTTFBitmapTextField : BitmapTextField
+	{
+	}
+}
