@@ -16,6 +16,10 @@ namespace pumpkin
 		static readonly List<MovieClip> sPlaying = new List<MovieClip>();
 		static readonly List<EventDispatcher> sEnterFrame = new List<EventDispatcher>();
 		static FrameDriverBehaviour sBehaviour;
+		static DisplayObject sDragged;
+		static bool sDragCenter;
+		static Rect sDragBounds;
+		static Vector2 sDragOffset;
 
 		internal static void AddStage(Stage stage)
 		{
@@ -35,6 +39,20 @@ namespace pumpkin
 		{
 			if (!sEnterFrame.Contains(dispatcher)) {
 				sEnterFrame.Add(dispatcher);
+			}
+			Ensure();
+		}
+
+		internal static void Drag(DisplayObject target, bool lockCenter, Rect bounds)
+		{
+			sDragged = target;
+			sDragCenter = lockCenter;
+			sDragBounds = bounds;
+			if (target != null && target.parent != null) {
+				var b = target.getBounds(target.parent);
+				sDragOffset = lockCenter
+					? new Vector2(target.x - (b.x + b.width / 2), target.y - (b.y + b.height / 2))
+					: new Vector2(target.x - target.parent.mouseX, target.y - target.parent.mouseY);
 			}
 			Ensure();
 		}
@@ -67,6 +85,12 @@ namespace pumpkin
 					clips.Add(c);
 				}
 			}
+			if (sDragged != null && sDragged.parent != null) {
+				var p = sDragged.parent;
+				sDragged.x = Mathf.Clamp(p.mouseX + sDragOffset.x, sDragBounds.xMin, sDragBounds.xMax);
+				sDragged.y = Mathf.Clamp(p.mouseY + sDragOffset.y, sDragBounds.yMin, sDragBounds.yMax);
+			}
+
 			var frame = new CEvent(CEvent.ENTER_FRAME);
 			foreach (var c in clips) {
 				c.updateFrame(frame);

@@ -20,6 +20,8 @@ namespace pumpkin.display
 		public bool mouseEnabled = true;
 		public Color colorTransform = Color.white;
 		public Rect clipRect;
+		/// <summary>Whether clipRect applies.</summary>
+		public bool hasClipRect;
 		public int blendMode = BlendMode.NORMAL;
 		public object userData;
 
@@ -112,6 +114,37 @@ namespace pumpkin.display
 			float lx, ly;
 			ToRoot().Inverse().Apply(point.x, point.y, out lx, out ly);
 			return new Vector2(lx, ly);
+		}
+
+		/// <summary>The mouse position in this object's space.</summary>
+		public virtual float mouseX
+		{
+			get { return MouseHere().x; }
+		}
+
+		public virtual float mouseY
+		{
+			get { return MouseHere().y; }
+		}
+
+		Vector2 MouseHere()
+		{
+			var s = stage;
+			return s == null ? Vector2.zero : globalToLocal(new Vector2(s.mouseX, s.mouseY));
+		}
+
+		/// <summary>
+		/// The object follows the mouse each frame (its centre under it when lockCenter is true),
+		/// kept inside bounds (in the parent's space), until stopDrag.
+		/// </summary>
+		public void startDrag(bool lockCenter, Rect bounds)
+		{
+			FrameDriver.Drag(this, lockCenter, bounds);
+		}
+
+		public void stopDrag()
+		{
+			FrameDriver.Drag(null, false, new Rect());
 		}
 
 		/// <summary>Whether the stage point (x, y) lies in this object's bounds.</summary>

@@ -17,6 +17,12 @@ namespace pumpkin.display
 
 		public bool mouseChildrenEnabled = true;
 
+		/// <summary>The width of the content before this object's own scale.</summary>
+		public float srcWidth
+		{
+			get { return BoundsIn(Affine.Identity).width; }
+		}
+
 		public int numChildren
 		{
 			get { return mChildren.Count; }

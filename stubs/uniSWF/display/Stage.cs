@@ -54,12 +54,12 @@ namespace pumpkin.display
 			get { return Screen.height; }
 		}
 
-		public float mouseX
+		public override float mouseX
 		{
 			get { return Input.mousePosition.x; }
 		}
 
-		public float mouseY
+		public override float mouseY
 		{
 			get { return Screen.height - Input.mousePosition.y; }
 		}
