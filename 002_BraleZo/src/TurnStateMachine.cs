@@ -7,7 +7,6 @@ using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Utils;
 using Newtonsoft.Json;
 using System.Linq;
-using Reversi.Utils;
 
 /// <summary>
 /// バトル時のターンの状態遷移オブジェクトを管理する。

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System.Collections;
-using FixBugs.Dao;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Assets;
 using pumpkin.display;

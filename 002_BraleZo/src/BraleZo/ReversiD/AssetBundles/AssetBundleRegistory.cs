@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using BraleZo.ReversiD.Utils;
-using UniRx;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using BraleZo.ReversiD.Masters.Data;

@@ -5,7 +5,6 @@ using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Main.Models;
 using BattleEvents;
-using LibUniSWFPlayerFultter;
 using System;
 using SimpleJSON;
 using BraleZo.ReversiD.Common;

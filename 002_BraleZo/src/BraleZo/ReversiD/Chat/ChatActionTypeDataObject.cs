@@ -1,6 +1,4 @@
 using BraleZo.ReversiD.Battles.Models;
-using UniRx;
-using Utage;
 
 namespace BraleZo.ReversiD.Chat
 {

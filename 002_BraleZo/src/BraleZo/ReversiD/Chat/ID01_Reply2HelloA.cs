@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using BraleZo.ReversiD.Battles.Models;
 using UniLinq;
-using UniRx;
-using Utage;
 
 using BraleZo.ReversiD.Chat.NPC;
 

@@ -2,8 +2,6 @@ using System;
 using UniLinq;
 using System.Collections.Generic;
 using BraleZo.ReversiD.Battles.Models;
-using UniRx;
-using Utage;
 
 
 using BraleZo.ReversiD.Battles;

@@ -10,7 +10,6 @@ using pumpkin.text;
 using System.Collections.Generic;
 using UnityEngine;
 
-using UniSWF;
 
 using SimpleJSON;
 

@@ -5,7 +5,6 @@ using System.Linq;
 
 using pumpkin.events;
 
-using UniSWF;
 using UnityEngine;
 
 using BraleZo.ReversiD.AssetBundles;

@@ -1,5 +1,4 @@
 using System;
-using LibMedia;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Skills;
 using Newtonsoft.Json;

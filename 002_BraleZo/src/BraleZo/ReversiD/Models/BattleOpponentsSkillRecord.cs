@@ -1,5 +1,4 @@
 using UnityEngine;
-using LibMedia;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Skills;
 using Newtonsoft.Json;

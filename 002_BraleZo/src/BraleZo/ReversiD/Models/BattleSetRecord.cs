@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using LibMedia;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Skills;
 using Newtonsoft.Json;

@@ -1,4 +1,3 @@
-using LibMedia;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Skills;
 using Newtonsoft.Json;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using LibMedia;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Skills;
 using Newtonsoft.Json;

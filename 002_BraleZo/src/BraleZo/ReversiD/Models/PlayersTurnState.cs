@@ -15,7 +15,6 @@ using BraleZo.ReversiD.PvPs;
 using BraleZo.ReversiD.Services;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
-using EvdeMex.LDE.Debuggers.Loggers;
 using SimpleJSON;
 using UniLinq;
 using PlayerBS = BraleZo.ReversiD.Presentations.BackstagePresentation.PlayerBS;

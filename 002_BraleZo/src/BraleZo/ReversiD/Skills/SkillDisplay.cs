@@ -8,7 +8,6 @@ using BraleZo.ReversiD.Views;
 
 using UnityEngine;
 
-using UniRx;
 
 namespace BraleZo.ReversiD.Skills
 {

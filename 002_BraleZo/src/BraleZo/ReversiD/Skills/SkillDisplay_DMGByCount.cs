@@ -10,7 +10,6 @@ using BraleZo.ReversiD.Utils;
 
 using UnityEngine;
 
-using UniRx;
 
 namespace BraleZo.ReversiD.Skills
 {

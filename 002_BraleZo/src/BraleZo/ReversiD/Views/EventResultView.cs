@@ -1,5 +1,4 @@
 using System.Collections;
-using BraleZo.Api.Models;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Bridge;
 using BraleZo.ReversiD.Extentions;

@@ -2,7 +2,6 @@ using System;
 using pumpkin.geom;
 using pumpkin.display;
 using pumpkin.events;
-using UniSWF;
 
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Models;

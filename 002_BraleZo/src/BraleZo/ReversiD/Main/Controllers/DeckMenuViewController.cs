@@ -4,7 +4,6 @@ using pumpkin.display;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Views;
-using Neptune.Unity;
 using BraleZo.ReversiD.Common.Unity;
 
 namespace BraleZo.ReversiD.Main.Controllers

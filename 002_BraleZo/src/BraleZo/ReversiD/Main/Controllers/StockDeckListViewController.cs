@@ -11,7 +11,6 @@ using BraleZo.ReversiD.Prefs;
 using BraleZo.ReversiD.Resources;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
-using Kayac;
 using pumpkin.display;
 using System;
 using System.Collections;

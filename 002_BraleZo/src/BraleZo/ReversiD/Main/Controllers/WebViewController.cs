@@ -22,7 +22,6 @@ using pumpkin.ui;
 using pumpkin.utils;
 using SimpleJSON;
 using UnityEngine;
-using Cocos.Utility;
 
 namespace BraleZo.ReversiD.Main.Controllers {
   /// <summary>

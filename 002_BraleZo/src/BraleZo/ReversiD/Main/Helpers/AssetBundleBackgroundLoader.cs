@@ -1,5 +1,4 @@
 using SimpleJSON;
-using LibUniSWF;
 using Sakasho;
 using TouchScript;
 using BraleZo.ReversiD;

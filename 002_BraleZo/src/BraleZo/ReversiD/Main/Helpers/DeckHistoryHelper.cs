@@ -1,5 +1,4 @@
 using UnityEngine;
-using LibUniSWF;
 using BraleZo.ReversiD.Caches;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Prefs;

@@ -4,7 +4,6 @@ using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Mvc;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
-using EvdeMex.Japan.AppFebe;
 using pumpkin.display;
 using pumpkin.events;
 using pumpkin.swf;

@@ -4,7 +4,6 @@ using pumpkin.display;
 using pumpkin.text;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
-using ReversiNetwork.Models.Downloadable;
 using BraleZo.ReversiD.Views;
 
 namespace BraleZo.ReversiD.Main.Views

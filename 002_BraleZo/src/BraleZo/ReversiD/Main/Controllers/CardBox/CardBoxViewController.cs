@@ -1,4 +1,3 @@
-using Facebook.MiniJSON;
 using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Controllers.CardBox;

@@ -1,8 +1,5 @@
 using pumpkin.display;
-using SakashoAPI;
 
-using EvdeMex.Base.Loader;
-using EvdeMex.Lib.UniSWF;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Views;

@@ -14,7 +14,6 @@ using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
 using UnityEngine;
 using pumpkin.display;
-using brache;
 using pumpkin.events;
 using Loader = pumpkin.swf.Loader;
 using io = System.IO;

@@ -11,12 +11,10 @@ using BraleZo.ReversiD.Repositories;
 using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
-using LibUniSWF;
 using pumpkin.display;
 using pumpkin.events;
 using pumpkin.swf;
 using pumpkin.text;
-using SakashoAPI.Core;
 using UnityEngine;
 
 namespace BraleZo.ReversiD.Main.Views.Battle

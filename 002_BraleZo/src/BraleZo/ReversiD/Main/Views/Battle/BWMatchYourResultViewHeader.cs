@@ -7,7 +7,6 @@ using pumpkin.display;
 using pumpkin.events;
 using pumpkin.swf;
 using pumpkin.text;
-using SakashoAPI.Core;
 
 namespace BraleZo.ReversiD.Main.Views.Battle
 {

@@ -27,7 +27,6 @@ using BraleZo.ReversiD.UIControls.Dialog;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Main.Models;
 
-using EvdeMex.GrowthSDK;
 
 namespace BraleZo.ReversiD.Main.Views.Deck
 {

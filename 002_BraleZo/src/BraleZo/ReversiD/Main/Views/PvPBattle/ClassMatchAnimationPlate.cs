@@ -1,4 +1,3 @@
-using OpenRapid;
 using SimpleJSON;
 using System;
 using System.Collections;

@@ -1,7 +1,6 @@
 using pumpkin.display;
 using System;
 using UnityEngine;
-using movie;
 using EvdeMex.App.ReversiD.Common;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Views;
