@@ -1,5 +1,4 @@
 using pumpkin.display;
-using SakashoAPI;
 
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.UIControls;
