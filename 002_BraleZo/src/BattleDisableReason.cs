@@ -12,4 +12,7 @@ public enum BattleDisableReason : int
 	EXIST_UNCOMPLETE_CPU_BATTLE,
 	PVP_PENALTY_NOW,
 	PVP_PENALTY_RESULT,
+	// The battle screens compare the reason with these names for OK.
+	NONE = OK,
+	NO_ERROR = OK,
 }

@@ -1,6 +1,5 @@
 using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Common.Json;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Models;
 using SimpleJSON;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SimpleJSON;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Exceptions;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Main.Models;
 

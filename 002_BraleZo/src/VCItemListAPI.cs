@@ -1,7 +1,6 @@
 using System;
 using SimpleJSON;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Exceptions;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Main.Models;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Sakasho;
 using UnityEngine;
 
-using BraleZo.ReversiD.Constants;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Models;
 using UniLinq;

@@ -6,7 +6,6 @@ using BraleZo.ReversiD.Utils;
 using UniRx;
 using UnityEngine;
 using Object = UnityEngine.Object;
-using BraleZo.ReversiD.Masters.Data;
 using pumpkin.tl;
 using pumpkin.swf;
 

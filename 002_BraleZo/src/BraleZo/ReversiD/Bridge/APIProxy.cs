@@ -10,8 +10,6 @@ using System;
 using SimpleJSON;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.PvPs;
-using BraleZo.ReversiD.Main.Views.PvPBattles;
-using BraleZo.ReversiD.Main.Views.Misc;
 
 namespace BraleZo.ReversiD.Bridge
 {

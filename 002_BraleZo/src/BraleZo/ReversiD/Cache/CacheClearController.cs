@@ -8,19 +8,13 @@ using pumpkin.events;
 
 using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Assets;
-using BraleZo.ReversiD.Atoms.Commands;
-using BraleZo.ReversiD.Battles.Effects;
 using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Caches;
 using BraleZo.ReversiD.Cache;
-using BraleZo.ReversiD.Data;
-using BraleZo.ReversiD.Localize;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Views;
-using BraleZo.ReversiD.Mvc;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Prefs;
-using BraleZo.ReversiD.Text;
 using BraleZo.ReversiD.Utils;
 using Ixdalor.UI;
 

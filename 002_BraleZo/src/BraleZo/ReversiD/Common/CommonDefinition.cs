@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SimpleJSON;
-using BraleZo.ReversiD.Collections;
 
 namespace BraleZo.ReversiD.Common
 {

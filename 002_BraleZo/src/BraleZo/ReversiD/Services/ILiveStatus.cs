@@ -3,7 +3,6 @@
 using System.Timers;
 using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.Services.SFS;
 using SimpleJSON;
 using Timer = System.Timers.Timer;
 

@@ -1,9 +1,6 @@
-using BraleZo.ReversiD.Controllers.User;
-using BraleZo.ReversiD.Helpers;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Services;
-using BraleZo.ReversiD.Views.Bases;
 using System;
 
 namespace BraleZo.ReversiD.Main.Events

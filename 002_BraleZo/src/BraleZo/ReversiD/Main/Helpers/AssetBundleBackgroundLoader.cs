@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using BraleZo.ReversiD.Exceptions;
 
 namespace BraleZo.ReversiD.Main.Helpers
 {

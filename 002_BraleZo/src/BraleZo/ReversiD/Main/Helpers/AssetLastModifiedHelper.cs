@@ -8,7 +8,6 @@ using BraleZo.ReversiD.Caches;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Events;
-using BraleZo.ReversiD.AnimationData;
 using BraleZo.ReversiD.Main.Models;
 
 namespace BraleZo.ReversiD.Main.Helpers

@@ -6,7 +6,6 @@ using UnityEngine;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Main.Models.Managers;
 
 namespace BraleZo.ReversiD.Main.Helpers
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UniLinq;
 using UnityEngine;
 
-using BraleZo.ToyAppCore;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Controllers;

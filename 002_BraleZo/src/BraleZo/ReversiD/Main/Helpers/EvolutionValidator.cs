@@ -1,7 +1,6 @@
 using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Main.Serializable;
 using BraleZo.ReversiD.Models;
 using System;
 

@@ -1,5 +1,4 @@
 using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Serializable;
 
 namespace BraleZo.ReversiD.Main.Helpers
 {

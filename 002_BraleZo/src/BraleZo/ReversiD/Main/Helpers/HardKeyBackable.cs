@@ -1,12 +1,8 @@
 using UnityEngine;
 
 using BraleZo.ReversiD.Main.Controllers;
-using BraleZo.ReversiD.Main.Alerts;
-using BraleZo.ReversiD.Main.Misc;
 using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Main.Popup;
 using BraleZo.ReversiD.Alerts;
-using BraleZo.ReversiD.Main.Misc.Update;
 
 namespace BraleZo.ReversiD.Main.Helpers
 {

@@ -1,7 +1,6 @@
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.Serializable;
 using System.Collections.Generic;
 using UnityEngine;
 

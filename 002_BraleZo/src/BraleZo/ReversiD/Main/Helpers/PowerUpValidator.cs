@@ -1,6 +1,5 @@
 using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Serializable;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Models;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using System;
 using pumpkin.display;
-using BraleZo.ReversiD.Main.Assets;
 using BraleZo.ReversiD.Main.Controllers;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Alerts;

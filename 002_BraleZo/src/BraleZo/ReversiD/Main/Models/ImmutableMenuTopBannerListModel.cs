@@ -3,7 +3,6 @@ using System.Linq;
 using SimpleJSON;
 using BraleZo.ReversiD.Models;
 using System.Collections.Generic;
-using BraleZo.ReversiD.Facades;
 
 namespace BraleZo.ReversiD.Main.Models
 {

@@ -1,6 +1,5 @@
 using System;
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.Shared.Utility;
 using SimpleJSON;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using System;
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.Shared.Managers.Translation;
 using SimpleJSON;
 using System.Collections.Generic;
 

@@ -2,8 +2,6 @@ using System;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Main.Models;
 using SimpleJSON;
-using BraleZo.ReversiD.Facades;
-using BraleZo.ReversiD.Main.Managers;
 using BraleZo.ReversiD.Utils;
 
 

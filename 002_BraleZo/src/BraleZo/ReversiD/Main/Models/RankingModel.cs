@@ -1,5 +1,4 @@
 using SimpleJSON;
-using BraleZo.ReversiD.Facades.Repositories;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
 
