@@ -10,7 +10,7 @@ namespace BraleZo.ReversiD.Models
     /// A single server message. Missing fields fall back to UNKNOWN or an empty string instead of
     /// null.
     /// </summary>
-    public class GeneralMessageModel : AppModel, IMessage
+    public class GeneralMessageModel : AppModel
     {
         public GeneralMessageType Type
         {

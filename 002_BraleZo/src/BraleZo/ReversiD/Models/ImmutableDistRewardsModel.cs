@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using SimpleJSON;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Facades;
 using BraleZo.ReversiD.Main.Models;
 using UnityEngine;
 using UniLinq;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using SimpleJSON;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Utils;
+using BraleZo.ReversiD.Main.Models;
 
 namespace BraleZo.ReversiD.Models
 {

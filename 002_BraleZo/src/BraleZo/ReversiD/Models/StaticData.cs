@@ -1,13 +1,8 @@
 namespace BraleZo.ReversiD.Models
 {
 	using BraleZo.ReversiD.Common;
-	using BraleZo.ReversiD.Main.Backgrounds;
 	using BraleZo.ReversiD.Main.Helpers;
 	using BraleZo.ReversiD.Main.Models;
-	using BraleZo.ReversiD.Models.API;
-	using BraleZo.ReversiD.Models.Card;
-	using BraleZo.ReversiD.Resource;
-	using BraleZo.ReversiD.Resource.Models;
 	using BraleZo.ReversiD.Utils;
 	using SimpleJSON;
 	using System;

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 
 using BraleZo.ReversiD.Models;
+using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Common;
 
@@ -47,7 +48,7 @@ namespace BraleZo.ReversiD.Skills
       Random = random;
     }
 
-    public override List<ISkill> Value(ModelVisitor turnModel, List<ISkill> allSkills) {
+    public override List<ISkill> Value(ModelVisitor turnModel, ISkill skill, List<ISkill> allSkills) {
       // Skills at locations flipped this turn are excluded.
       var all = allSkills.Where((s) => !turnModel.FLines.Flips.Any((flip) => flip.Location.Equals(s.Location)));
       switch (Type)

@@ -6,8 +6,6 @@ using Newtonsoft.Json;
 using Card = BraleZo.ReversiD.Models.ICard;
 using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Core;
-using BraleZo.ReversiD.Skills.Pieces;
 using BraleZo.ReversiD.Utils;
 using SimpleJSON;
 

@@ -1,5 +1,4 @@
 using BraleZo.ReversiD.Battles.Models;
-using BraleZo.ReversiD.Battles.Skills;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Utils;
 using LitJson;

@@ -3,7 +3,6 @@ using System.Linq;
 using Newtonsoft.Json;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.Cards;
 
 namespace BraleZo.ReversiD.Battles.Models
 {

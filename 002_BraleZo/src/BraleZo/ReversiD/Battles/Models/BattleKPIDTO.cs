@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Utilities;
 using SimpleJSON;
 using UnityEngine;
 

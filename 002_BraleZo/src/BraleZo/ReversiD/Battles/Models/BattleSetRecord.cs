@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
 using BraleZo.ReversiD.Skills;
-using BraleZo.ReversiD.Networks.Messages;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.Cards;
 
 namespace BraleZo.ReversiD.Battles.Models
 {

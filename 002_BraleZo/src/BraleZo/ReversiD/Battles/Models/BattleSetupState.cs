@@ -18,9 +18,6 @@ using BraleZo.ReversiD.Services;
 using BraleZo.ReversiD.Skills;
 using BraleZo.ReversiD.Stages;
 using BraleZo.ReversiD.Utils;
-using EvdeMex.Core;
-using EvdeMex.Core.Move.Card;
-using EvdeMex.Framework.UI.BattleWorld.PlayMvc.PlayingScenes.Battle;
 using pumpkin.display;
 using UnityEngine;
 

@@ -21,6 +21,7 @@ namespace BraleZo.ReversiD.Battles.Models
         NORMAL,
         AI_SIMULATION,
         PVP_AUTO_BATTLE,
+        DEFAULT = NORMAL,
     }
 
     public interface IBattleState

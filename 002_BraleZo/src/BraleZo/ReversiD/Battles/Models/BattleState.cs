@@ -6,33 +6,20 @@ using UnityEngine;
 using pumpkin.display;
 using pumpkin.events;
 using BraleZo.ReversiD.Assets;
-using BraleZo.ReversiD.Battles.Models.Abilities;
-using BraleZo.ReversiD.Battles.Models.Masks;
 using BraleZo.ReversiD.Battles.Presentations;
-using BraleZo.ReversiD.Battles.Presentations.BossFinisher;
 using BraleZo.ReversiD.Battles.Presentations.Pieces;
-using BraleZo.ReversiD.Battles.Models.Status;
 using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Bridge;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Controlers;
 using BraleZo.ReversiD.Controllers;
-using BraleZo.ReversiD.GUICard.API;
 using BraleZo.ReversiD.Meta;
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.Paintball;
 using BraleZo.ReversiD.Presentations;
-using BraleZo.ReversiD.Presentations.GameOver;
 using BraleZo.ReversiD.PvPs;
-using BraleZo.ReversiD.Reporters;
-using BraleZo.ReversiD.Reporters.Senders.Battle;
 using BraleZo.ReversiD.Services;
-using BraleZo.ReversiD.Services.PA;
-using BraleZo.ReversiD.Schema.Records;
 using BraleZo.ReversiD.Stages;
-using BraleZo.ReversiD.UI;
 using BraleZo.ReversiD.Utils;
-using BraleZo.ReversiD.Common.Extensions;
 
 namespace BraleZo.ReversiD.Battles.Models {
   /// <summary>

@@ -1,7 +1,6 @@
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Logics;
 using BraleZo.ReversiD.Skills;
 using BraleZo.ReversiD.Utils;
 using Newtonsoft.Json;

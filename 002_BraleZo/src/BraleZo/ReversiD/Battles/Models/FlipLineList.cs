@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using BraleZo.ReversiD.Singleton.Card;
 
 namespace BraleZo.ReversiD.Battles.Models
 {

@@ -9,14 +9,9 @@ using BraleZo.ReversiD.Battles.Presentations.Pieces;
 using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Bridge;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.GUI;
 using BraleZo.ReversiD.Meta;
 using BraleZo.ReversiD.Presentations;
-using BraleZo.ReversiD.Presentations.Effects;
-using BraleZo.ReversiD.Reporters;
-using BraleZo.ReversiD.Reporters.Senders.Battle;
 using BraleZo.ReversiD.Services;
-using BraleZo.ReversiD.UI;
 using BraleZo.ReversiD.Utils;
 
 namespace BraleZo.ReversiD.Battles.Models {

@@ -1,5 +1,3 @@
-using BraleZo.ReversiD.Battles.Models.Records;
-using BraleZo.ReversiD.CellTypes;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
 using System;

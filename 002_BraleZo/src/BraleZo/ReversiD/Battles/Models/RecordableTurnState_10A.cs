@@ -1,5 +1,4 @@
 using BraleZo.ReversiD.Battles.Models;
-using BraleZo.ReversiD.Common.Constants;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Skills.Effects;
 using UnityEngine;

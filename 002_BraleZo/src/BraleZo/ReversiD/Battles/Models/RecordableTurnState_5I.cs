@@ -1,6 +1,5 @@
 using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Common.Constants;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Skills.Effects;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using BraleZo.ReversiD.Common.Constants;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Skills.Effects;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using BraleZo.ReversiD.Battles.Presentations;
-using BraleZo.ReversiD.Battles.Presentations.Effects;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.PvPs;
 using BraleZo.ReversiD.Utils;

@@ -1,7 +1,6 @@
 using BraleZo.ReversiD.Battles.Presentations;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Skills;
-using BraleZo.ReversiD.ZentatoAPI.Utility;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -231,7 +230,7 @@ namespace BraleZo.ReversiD.Battles.Models
         {
             // The region check runs before the null check and carries its own null test; a null
             // def then returns silently.
-            if (skillDef != null && skillDef.Region == ExecutionRegion.Invalid)
+            if (skillDef != null && skillDef.Region == Region.UNKNOWN)
                 throw new Exception(string.Format("{0}'s region is unknown", skillDef));
             if (skillDef == null)
                 return;

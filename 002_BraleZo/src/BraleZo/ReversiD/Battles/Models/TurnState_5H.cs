@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 using BraleZo.ReversiD.Battles.Presentations;
 using BraleZo.ReversiD.Battles.Views;
-using BraleZo.ReversiD.Resources;
 using BraleZo.ReversiD.Skills;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Common;

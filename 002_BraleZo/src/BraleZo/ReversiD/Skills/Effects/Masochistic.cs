@@ -1,5 +1,6 @@
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Models;
+using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Skills;
 using BraleZo.ReversiD.Common;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Models;
+using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Views;
 
 namespace BraleZo.ReversiD.Skills.Effects

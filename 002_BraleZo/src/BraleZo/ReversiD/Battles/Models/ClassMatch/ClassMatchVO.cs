@@ -309,13 +309,13 @@ namespace BraleZo.ReversiD.Battles.Models.ClassMatch
 			if (classMatchRegistVO.PromotionalBattle != null) {
 				// This copy of the progress is used only to find the first unplayed slot. The
 				// update itself goes through the clone's PromotionalBattle.
-				System.Collections.Generic.List<global::PromotionalBattleResult> promotionalBattleResult = new System.Collections.Generic.List<global::PromotionalBattleResult> (classMatchRegistVO.PromotionalBattle.Clone ().Progress);
+				System.Collections.Generic.List<PromotionalBattleResult> promotionalBattleResult = new System.Collections.Generic.List<PromotionalBattleResult> (classMatchRegistVO.PromotionalBattle.Clone ().Progress);
 				// Progress is filled in order, so the first NONE slot is the one for this match.
 				// If there is no NONE slot, the match is not recorded in the progress.
-				int num = promotionalBattleResult.FindIndex ((global::PromotionalBattleResult x) => x == global::PromotionalBattleResult.NONE);
+				int num = promotionalBattleResult.FindIndex ((PromotionalBattleResult x) => x == PromotionalBattleResult.NONE);
 				if (num != -1) {
 					// A draw is recorded as LOSE.
-					global::PromotionalBattleResult result2 = (result != global::BraleZo.ReversiD.Common.BattleResult.WIN) ? global::PromotionalBattleResult.LOSE : global::PromotionalBattleResult.WIN;
+					PromotionalBattleResult result2 = (result != global::BraleZo.ReversiD.Common.BattleResult.WIN) ? PromotionalBattleResult.LOSE : PromotionalBattleResult.WIN;
 					classMatchRegistVO.PromotionalBattle.UpdateProgress (result2, num);
 				}
 			}

@@ -10,7 +10,7 @@ namespace BraleZo.ReversiD.Battles.Models.ClassMatch
 	public class PromotionalBattleVO
 	{
 		[global::Newtonsoft.Json.JsonConstructor]
-		public PromotionalBattleVO (int? battleTotalCount, int? needWinCount, List<global::PromotionalBattleResult> progress, int winCount, int loseCount)
+		public PromotionalBattleVO (int? battleTotalCount, int? needWinCount, List<PromotionalBattleResult> progress, int winCount, int loseCount)
 		{
 			this.BattleTotalCount = battleTotalCount;
 			this.NeedWinCount = needWinCount;
@@ -24,7 +24,7 @@ namespace BraleZo.ReversiD.Battles.Models.ClassMatch
 		/// </summary>
 		public PromotionalBattleVO ()
 		{
-			this.Progress = new List<global::PromotionalBattleResult> ();
+			this.Progress = new List<PromotionalBattleResult> ();
 		}
 		public PromotionalBattleVO (global::SimpleJSON.JSONNode node)
 		{
@@ -37,13 +37,13 @@ namespace BraleZo.ReversiD.Battles.Models.ClassMatch
 			if (global::BraleZo.ReversiD.Models.AppModel.ValidateJSONValue (node, "progress")) {
 				// Blank or unrecognised entries become NONE, so they count as unplayed slots.
 				this.Progress = (from x in node ["progress"].AsArray.Childs
-				select string.IsNullOrEmpty (x) || !global::System.Enum.IsDefined (typeof(global::PromotionalBattleResult), x.Value.ToUpper ()) ? global::PromotionalBattleResult.NONE : ((global::PromotionalBattleResult)((int)global::System.Enum.Parse (typeof(global::PromotionalBattleResult), x.Value.ToUpper ())))).ToList<global::PromotionalBattleResult> ();
+				select string.IsNullOrEmpty (x) || !global::System.Enum.IsDefined (typeof(PromotionalBattleResult), x.Value.ToUpper ()) ? PromotionalBattleResult.NONE : ((PromotionalBattleResult)((int)global::System.Enum.Parse (typeof(PromotionalBattleResult), x.Value.ToUpper ())))).ToList<PromotionalBattleResult> ();
 				// WinCount and LoseCount are derived from Progress only here. Afterwards
 				// UpdateProgress keeps them in step.
-				this.WinCount = this.Progress.Where ((global::PromotionalBattleResult x) => x == global::PromotionalBattleResult.WIN).Count<global::PromotionalBattleResult> ();
-				this.LoseCount = this.Progress.Where ((global::PromotionalBattleResult x) => x == global::PromotionalBattleResult.LOSE).Count<global::PromotionalBattleResult> ();
+				this.WinCount = this.Progress.Where ((PromotionalBattleResult x) => x == PromotionalBattleResult.WIN).Count<PromotionalBattleResult> ();
+				this.LoseCount = this.Progress.Where ((PromotionalBattleResult x) => x == PromotionalBattleResult.LOSE).Count<PromotionalBattleResult> ();
 			} else {
-				this.Progress = new List<global::PromotionalBattleResult> ();
+				this.Progress = new List<PromotionalBattleResult> ();
 			}
 		}
 		public int? BattleTotalCount {
@@ -54,7 +54,7 @@ namespace BraleZo.ReversiD.Battles.Models.ClassMatch
 			get;
 			private set;
 		}
-		public List<global::PromotionalBattleResult> Progress {
+		public List<PromotionalBattleResult> Progress {
 			get;
 			private set;
 		}
@@ -111,20 +111,20 @@ namespace BraleZo.ReversiD.Battles.Models.ClassMatch
 			// A memberwise copy plus its own Progress list, so UpdateProgress on the copy leaves
 			// the original's list alone.
 			global::BraleZo.ReversiD.Battles.Models.ClassMatch.PromotionalBattleVO promotionalBattleVO = (global::BraleZo.ReversiD.Battles.Models.ClassMatch.PromotionalBattleVO)base.MemberwiseClone ();
-			promotionalBattleVO.Progress = new List<global::PromotionalBattleResult> (this.Progress);
+			promotionalBattleVO.Progress = new List<PromotionalBattleResult> (this.Progress);
 			return promotionalBattleVO;
 		}
 		/// <summary>
 		/// The index must lie inside Progress. Writing the same slot twice adds to the counts
 		/// twice, and a NONE result changes no count.
 		/// </summary>
-		public void UpdateProgress (global::PromotionalBattleResult result, int index)
+		public void UpdateProgress (PromotionalBattleResult result, int index)
 		{
 			this.Progress [index] = result;
-			if (result == global::PromotionalBattleResult.WIN) {
+			if (result == PromotionalBattleResult.WIN) {
 				this.WinCount++;
 			}
-			if (result == global::PromotionalBattleResult.LOSE) {
+			if (result == PromotionalBattleResult.LOSE) {
 				this.LoseCount++;
 			}
 		}
@@ -133,7 +133,7 @@ namespace BraleZo.ReversiD.Battles.Models.ClassMatch
 			return string.Format ("[PromotionalBattleVO: BattleTotalCount={0}, NeedWinCount={1}, Progress={2}, WinCount={3}, LoseCount={4}, BattleCount={5}, RemainBattleCount={6}, IsPromotionalMatchClear={7}, IsPromotionBattleEnd={8}]", new object[] {
 				this.BattleTotalCount,
 				this.NeedWinCount,
-				(this.Progress == null) ? string.Empty : this.Progress.Aggregate (string.Empty, (string a, global::PromotionalBattleResult b) => a + ", " + b),
+				(this.Progress == null) ? string.Empty : this.Progress.Aggregate (string.Empty, (string a, PromotionalBattleResult b) => a + ", " + b),
 				this.WinCount,
 				this.LoseCount,
 				this.BattleCount,
