@@ -10,6 +10,7 @@ using BraleZo.ReversiD.PvPs;
 using BraleZo.ReversiD.Services;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Common;
+using BraleZo.ReversiD.Battles.Models;
 
 using StateType = System.Int32;
 

@@ -9,6 +9,7 @@ using BraleZo.ReversiD.Bridge;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Chat;
 using BraleZo.ReversiD.Models;
+using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.PvPs;
 using BraleZo.ReversiD.Quests;

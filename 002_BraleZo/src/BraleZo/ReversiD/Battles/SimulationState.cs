@@ -5,6 +5,7 @@ using UnityEngine;
 
 using BraleZo.ReversiD.AI;
 using BraleZo.ReversiD.Common;
+using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Utils;
 
 using StateType = System.Int32;

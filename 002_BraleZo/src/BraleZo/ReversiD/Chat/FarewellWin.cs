@@ -1,5 +1,6 @@
 using BraleZo.ReversiD;
 using BraleZo.ReversiD.Models;
+using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Utils;
 using System.Collections.Generic;
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using BraleZo.ReversiD;
 using BraleZo.ReversiD.Models;
+using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Utils;
 using UniLinq;
 

@@ -4,6 +4,7 @@ using System.Collections;
 using SimpleJSON;
 
 using BraleZo.ReversiD.Models;
+using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Services;
 using BraleZo.ReversiD.Views;
