@@ -603,7 +603,7 @@ namespace BraleZo.ReversiD.Main.Helpers
 
         private void Fail(APIStatus status, string message)
         {
-            APIError apiError = new APIError(status, message);
+            APIError apiError = new APIError(status, message, null);
             Fail(apiError);
         }
 
