@@ -284,11 +284,11 @@ KPI
 		}
 
 		public void SetPlayerRegion () {
-			// Player1 always goes to the side that moves first. This must run after
+			// BLACK always goes to the side that moves first. This must run after
 			// HasPlayerInitiative is set and after both decks are assigned, because PlayersRegion
 			// and OpponentsRegion read their regions from the decks.
-			PlayersDeck.SetRegion (!HasPlayerInitiative ? Region.Player2 : Region.Player1);
-			OpponentsDeck.SetRegion (!HasPlayerInitiative ? Region.Player1 : Region.Player2);
+			PlayersDeck.SetRegion (!HasPlayerInitiative ? Region.WHITE : Region.BLACK);
+			OpponentsDeck.SetRegion (!HasPlayerInitiative ? Region.BLACK : Region.WHITE);
 		}
 
 		public bool CheckEndOfGame () {
