@@ -5,6 +5,7 @@ namespace BraleZo.ReversiD
 	using Assets;
 	using Common;
 	using Models;
+	using Battles.Models;
 	using Presentations;
 	using Skills;
 	using Skills.Effects;

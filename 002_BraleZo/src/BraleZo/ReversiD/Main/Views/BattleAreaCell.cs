@@ -9,7 +9,6 @@ using BraleZo.ReversiD.Views;
 using pumpkin.display;
 using pumpkin.events;
 using pumpkin.geom;
-using pumpkin.util;
 using System;
 using UnityEngine;
 

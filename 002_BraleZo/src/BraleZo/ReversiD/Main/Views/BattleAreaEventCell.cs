@@ -4,7 +4,6 @@ using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Utils;
 using pumpkin.display;
-using pumpkin.util;
 using System;
 using UnityEngine;
 

@@ -5,7 +5,6 @@ using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Views;
 using pumpkin.display;
 using pumpkin.text;
-using pumpkin.util;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -10,6 +10,7 @@ namespace BraleZo.ReversiD.Main.Views
     using BraleZo.ReversiD.UIControls;
     using BraleZo.ReversiD.Utils;
     using BraleZo.ReversiD.Views;
+    using UnityEngine;
     using System.Collections.Generic;
 
     /// <summary>

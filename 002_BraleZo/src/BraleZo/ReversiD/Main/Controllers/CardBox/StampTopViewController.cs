@@ -51,7 +51,7 @@ namespace BraleZo.ReversiD.Main.Controllers.CardBox
 
         public StampTopViewController(DisplayObjectContainer container) : base(container)
         {
-            Content = Main.Contents.STAMP_TOP;
+            Content = Content.STAMP_TOP;
             Title = "スタンプ設定";
 
             mContentRect = LayoutUtils.RECT_EXCLUDE_TAB_NAV_BAR;
@@ -61,7 +61,7 @@ namespace BraleZo.ReversiD.Main.Controllers.CardBox
 
         #region my methods
 
-        public override void Appear(bool animated, Main.Contents destinationContent = Main.Contents.UNKNOWN, INavigationOptions navigationOptions = null)
+        public override void Appear(bool animated, Content destinationContent = Content.UNKNOWN, INavigationOptions navigationOptions = null)
         {
             base.Appear(animated, destinationContent, navigationOptions);
 

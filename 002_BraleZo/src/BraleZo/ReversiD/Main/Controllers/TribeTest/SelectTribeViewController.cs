@@ -45,7 +45,7 @@ namespace BraleZo.ReversiD.Main.Controllers.TribeTest
 			mCompleteCallback = callback;
 		}
 		
-		public override void Appear(bool animated, Main.Contents destinationContent = Main.Contents.UNKNOWN, INavigationOptions navigationOptions = null)
+		public override void Appear(bool animated, Content destinationContent = Content.UNKNOWN, INavigationOptions navigationOptions = null)
 		{
 			base.Appear(animated, destinationContent, navigationOptions);
 
