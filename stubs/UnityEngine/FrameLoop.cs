@@ -18,6 +18,7 @@ namespace UnityEngine
         private static readonly List<InvokeEntry> sInvokes = new List<InvokeEntry>();
         private static readonly List<KeyValuePair<Object, float>> sDestroys = new List<KeyValuePair<Object, float>>();
         private static readonly Stopwatch sClock = Stopwatch.StartNew();
+        private static readonly List<Func<bool>> sPolls = new List<Func<bool>>();
 
         private sealed class InvokeEntry
         {
@@ -59,6 +60,13 @@ namespace UnityEngine
                 {
                     b.mStarted = true;
                     b.CallMessage("Start");
+                }
+            }
+            foreach (var poll in sPolls.ToArray())
+            {
+                if (poll())
+                {
+                    sPolls.Remove(poll);
                 }
             }
             Call("FixedUpdate");
@@ -142,6 +150,7 @@ namespace UnityEngine
             sCoroutines.Clear();
             sInvokes.Clear();
             sDestroys.Clear();
+            sPolls.Clear();
             SceneContent.Clear();
             QuitRequested = false;
             Time.Reset();
@@ -259,6 +268,12 @@ namespace UnityEngine
                     e.Owner.CallMessage(e.Method);
                 }
             }
+        }
+
+        // Work that finishes on the frame loop (web requests): called once a frame until it returns true.
+        internal static void AddPoll(Func<bool> poll)
+        {
+            sPolls.Add(poll);
         }
 
         internal static void ScheduleDestroy(Object obj, float delay)

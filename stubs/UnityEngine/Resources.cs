@@ -93,7 +93,7 @@ namespace UnityEngine
         }
 
         // A blank stand-in for art that can't be had: an empty prefab, or an empty asset of the type.
-        private static Object Placeholder(string path, Type type)
+        internal static Object Placeholder(string path, Type type)
         {
             if (type == typeof(Object) || type == typeof(TextAsset) || type.IsAbstract)
             {

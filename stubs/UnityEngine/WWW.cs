@@ -1,0 +1,603 @@
+// Stands in for Unity (WWW, WWWForm, AssetBundle, Caching, Hash128): the engine can't be had here.
+// WWW sends real HTTP by handing on to System.Net.Http (file:// and plain paths are read from disk).
+// An asset bundle holds the bytes it was loaded from; its assets are blank placeholders of the type
+// asked for, as Unity's bundle format can't be read here.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+    public class WWW : CustomYieldInstruction, IDisposable
+    {
+        internal static readonly HttpClient sHttp = new HttpClient();
+        private readonly Task mTask;
+        private volatile bool mDone;
+        private byte[] mBytes = new byte[0];
+        private string mError;
+        private Dictionary<string, string> mHeaders = new Dictionary<string, string>();
+        private Texture2D mTexture;
+        private AssetBundle mBundle;
+        private readonly string mCacheKey;
+
+        public WWW(string url) : this(url, null, null, null)
+        {
+        }
+
+        public WWW(string url, WWWForm form) : this(url, form.data, form.headers, null)
+        {
+        }
+
+        public WWW(string url, byte[] postData) : this(url, postData, null, null)
+        {
+        }
+
+        public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, postData, headers, null)
+        {
+        }
+
+        private WWW(string url, byte[] postData, Dictionary<string, string> headers, string cacheKey)
+        {
+            this.url = url;
+            mCacheKey = cacheKey;
+            mTask = Task.Run(() => Fetch(url, postData, headers));
+        }
+
+        private async Task Fetch(string url, byte[] postData, Dictionary<string, string> headers)
+        {
+            try
+            {
+                if (IsFile(url, out string path))
+                {
+                    mBytes = File.ReadAllBytes(path);
+                }
+                else
+                {
+                    var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
+                    if (postData != null)
+                    {
+                        request.Content = new ByteArrayContent(postData);
+                    }
+                    if (headers != null)
+                    {
+                        foreach (var h in headers)
+                        {
+                            if (!request.Headers.TryAddWithoutValidation(h.Key, h.Value) && request.Content != null)
+                            {
+                                request.Content.Headers.Remove(h.Key);
+                                request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
+                            }
+                        }
+                    }
+                    if (postData != null && (headers == null || !headers.Keys.Any(k => k.Equals("Content-Type", StringComparison.OrdinalIgnoreCase))))
+                    {
+                        request.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
+                    }
+                    using (var response = await sHttp.SendAsync(request))
+                    {
+                        mBytes = await response.Content.ReadAsByteArrayAsync();
+                        var h = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                        h["STATUS"] = "HTTP/" + response.Version + " " + (int)response.StatusCode + " " + response.ReasonPhrase;
+                        foreach (var pair in response.Headers.Concat(response.Content.Headers))
+                        {
+                            h[pair.Key.ToUpperInvariant()] = string.Join(", ", pair.Value);
+                        }
+                        mHeaders = h;
+                        if (!response.IsSuccessStatusCode)
+                        {
+                            mError = (int)response.StatusCode + " " + response.ReasonPhrase;
+                        }
+                    }
+                }
+                if (mError == null && mCacheKey != null)
+                {
+                    Caching.Add(mCacheKey);
+                }
+            }
+            catch (Exception e)
+            {
+                mError = e.InnerException?.Message ?? e.Message;
+            }
+            finally
+            {
+                mDone = true;
+            }
+        }
+
+        internal static bool IsFile(string url, out string path)
+        {
+            path = null;
+            if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+            {
+                path = Uri.UnescapeDataString(url.Substring("file://".Length));
+                return true;
+            }
+            if (!url.Contains("://"))
+            {
+                path = url;
+                return true;
+            }
+            return false;
+        }
+
+        public static WWW LoadFromCacheOrDownload(string url, int version)
+        {
+            return new WWW(url, null, null, url + "|" + version);
+        }
+
+        public static WWW LoadFromCacheOrDownload(string url, int version, uint crc)
+        {
+            return LoadFromCacheOrDownload(url, version);
+        }
+
+        public static WWW LoadFromCacheOrDownload(string url, Hash128 hash, uint crc = 0)
+        {
+            return new WWW(url, null, null, url + "|" + hash);
+        }
+
+        public static string EscapeURL(string s)
+        {
+            return Uri.EscapeDataString(s);
+        }
+
+        public static string UnEscapeURL(string s)
+        {
+            return Uri.UnescapeDataString(s.Replace('+', ' '));
+        }
+
+        public override bool keepWaiting
+        {
+            get { return !mDone; }
+        }
+
+        public string url { get; private set; }
+
+        public bool isDone
+        {
+            get { return mDone; }
+        }
+
+        public float progress
+        {
+            get { return mDone ? 1f : 0f; }
+        }
+
+        public float uploadProgress
+        {
+            get { return mDone ? 1f : 0f; }
+        }
+
+        public int bytesDownloaded
+        {
+            get { return mDone ? mBytes.Length : 0; }
+        }
+
+        public string error
+        {
+            get { return mDone ? mError : null; }
+        }
+
+        public byte[] bytes
+        {
+            get { return Wait() ? mBytes : new byte[0]; }
+        }
+
+        public int size
+        {
+            get { return bytes.Length; }
+        }
+
+        public string text
+        {
+            get { return Wait() ? Encoding.UTF8.GetString(mBytes) : ""; }
+        }
+
+        public Dictionary<string, string> responseHeaders
+        {
+            get { return Wait() ? mHeaders : new Dictionary<string, string>(); }
+        }
+
+        public Texture2D texture
+        {
+            get
+            {
+                if (mTexture == null && Wait())
+                {
+                    mTexture = new Texture2D(2, 2);
+                    mTexture.LoadImage(mBytes);
+                }
+                return mTexture;
+            }
+        }
+
+        public Texture2D textureNonReadable
+        {
+            get { return texture; }
+        }
+
+        public AssetBundle assetBundle
+        {
+            get
+            {
+                if (mBundle == null && Wait() && mError == null)
+                {
+                    mBundle = AssetBundle.LoadFromMemory(mBytes);
+                }
+                return mBundle;
+            }
+        }
+
+        public void LoadImageIntoTexture(Texture2D tex)
+        {
+            if (Wait())
+            {
+                tex.LoadImage(mBytes);
+            }
+        }
+
+        // Unity blocks when a result is read before the download is done.
+        private bool Wait()
+        {
+            if (!mDone)
+            {
+                try
+                {
+                    mTask.Wait();
+                }
+                catch (AggregateException)
+                {
+                }
+            }
+            return true;
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    public sealed class WWWForm
+    {
+        private readonly List<KeyValuePair<string, byte[]>> mFields = new List<KeyValuePair<string, byte[]>>();
+
+        public Dictionary<string, string> headers
+        {
+            get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; }
+        }
+
+        public byte[] data
+        {
+            get
+            {
+                var parts = mFields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(Encoding.UTF8.GetString(f.Value)));
+                return Encoding.UTF8.GetBytes(string.Join("&", parts));
+            }
+        }
+
+        public void AddField(string fieldName, string value)
+        {
+            mFields.Add(new KeyValuePair<string, byte[]>(fieldName, Encoding.UTF8.GetBytes(value ?? "")));
+        }
+
+        public void AddField(string fieldName, int i)
+        {
+            AddField(fieldName, i.ToString());
+        }
+    }
+
+    public struct Hash128 : IEquatable<Hash128>
+    {
+        private readonly string m_Hex;
+
+        private Hash128(string hex)
+        {
+            m_Hex = hex;
+        }
+
+        public bool isValid
+        {
+            get { return !string.IsNullOrEmpty(m_Hex) && m_Hex.Any(c => c != '0'); }
+        }
+
+        // 32 hexadecimal digits; shorter text is padded with zeros, as Unity does.
+        public static Hash128 Parse(string hashString)
+        {
+            var hex = new string((hashString ?? "").Where(Uri.IsHexDigit).Take(32).ToArray()).ToLowerInvariant();
+            return new Hash128(hex.PadRight(32, '0'));
+        }
+
+        public override string ToString()
+        {
+            return m_Hex ?? new string('0', 32);
+        }
+
+        public bool Equals(Hash128 other)
+        {
+            return ToString() == other.ToString();
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is Hash128 h && Equals(h);
+        }
+
+        public override int GetHashCode()
+        {
+            return ToString().GetHashCode();
+        }
+
+        public static bool operator ==(Hash128 a, Hash128 b)
+        {
+            return a.Equals(b);
+        }
+
+        public static bool operator !=(Hash128 a, Hash128 b)
+        {
+            return !a.Equals(b);
+        }
+    }
+
+    // Unity's download cache: which bundle (url and version) has been downloaded in this run.
+    public static class Caching
+    {
+        private static readonly HashSet<string> sCached = new HashSet<string>();
+
+        public static bool ready
+        {
+            get { return true; }
+        }
+
+        public static bool enabled { get; set; } = true;
+        public static long maximumAvailableDiskSpace { get; set; } = long.MaxValue;
+        public static int expirationDelay { get; set; } = 12960000;
+
+        internal static void Add(string key)
+        {
+            lock (sCached)
+            {
+                sCached.Add(key);
+            }
+        }
+
+        public static bool IsVersionCached(string url, int version)
+        {
+            lock (sCached)
+            {
+                return sCached.Contains(url + "|" + version);
+            }
+        }
+
+        public static bool IsVersionCached(string url, Hash128 hash)
+        {
+            lock (sCached)
+            {
+                return sCached.Contains(url + "|" + hash);
+            }
+        }
+
+        public static bool CleanCache()
+        {
+            lock (sCached)
+            {
+                sCached.Clear();
+            }
+            return true;
+        }
+    }
+
+    public class AssetBundle : Object
+    {
+        private static readonly List<AssetBundle> sLoaded = new List<AssetBundle>();
+        private readonly Dictionary<string, Object> mAssets = new Dictionary<string, Object>();
+
+        private AssetBundle()
+        {
+        }
+
+        public byte[] bytes { get; private set; }
+
+        public Object mainAsset
+        {
+            get { return null; }
+        }
+
+        public static AssetBundle LoadFromMemory(byte[] binary)
+        {
+            var bundle = new AssetBundle { bytes = binary, name = "" };
+            sLoaded.Add(bundle);
+            return bundle;
+        }
+
+        public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary)
+        {
+            var request = new AssetBundleCreateRequest { assetBundle = LoadFromMemory(binary) };
+            request.Complete();
+            return request;
+        }
+
+        public static AssetBundle LoadFromFile(string path)
+        {
+            if (!File.Exists(path))
+            {
+                Debug.LogError("Unable to open archive file: " + path);
+                return null;
+            }
+            var bundle = LoadFromMemory(File.ReadAllBytes(path));
+            bundle.name = Path.GetFileName(path);
+            return bundle;
+        }
+
+        public static AssetBundleCreateRequest LoadFromFileAsync(string path)
+        {
+            var request = new AssetBundleCreateRequest { assetBundle = LoadFromFile(path) };
+            request.Complete();
+            return request;
+        }
+
+        public static AssetBundle[] GetAllLoadedAssetBundles()
+        {
+            sLoaded.RemoveAll(b => b.mDestroyed);
+            return sLoaded.ToArray();
+        }
+
+        public bool Contains(string name)
+        {
+            return false;
+        }
+
+        public string[] GetAllAssetNames()
+        {
+            return new string[0];
+        }
+
+        public Object LoadAsset(string name)
+        {
+            return LoadAsset(name, typeof(Object));
+        }
+
+        public T LoadAsset<T>(string name) where T : Object
+        {
+            return LoadAsset(name, typeof(T)) as T;
+        }
+
+        public Object LoadAsset(string name, Type type)
+        {
+            if (type == typeof(Object))
+            {
+                return null;
+            }
+            string key = name + "|" + type.FullName;
+            if (!mAssets.TryGetValue(key, out var asset))
+            {
+                asset = type == typeof(AssetBundleManifest) ? new AssetBundleManifest() : Resources.Placeholder(name, type);
+                if (asset != null)
+                {
+                    asset.name = Path.GetFileNameWithoutExtension(name);
+                }
+                mAssets[key] = asset;
+            }
+            return asset;
+        }
+
+        public AssetBundleRequest LoadAssetAsync(string name)
+        {
+            return LoadAssetAsync(name, typeof(Object));
+        }
+
+        public AssetBundleRequest LoadAssetAsync<T>(string name)
+        {
+            return LoadAssetAsync(name, typeof(T));
+        }
+
+        public AssetBundleRequest LoadAssetAsync(string name, Type type)
+        {
+            var asset = LoadAsset(name, type);
+            var request = new AssetBundleRequest { asset = asset, allAssets = asset == null ? new Object[0] : new[] { asset } };
+            request.Complete();
+            return request;
+        }
+
+        public AssetBundleRequest LoadAssetWithSubAssetsAsync(string name, Type type)
+        {
+            return LoadAssetAsync(name, type);
+        }
+
+        public Object[] LoadAllAssets()
+        {
+            return new Object[0];
+        }
+
+        public Object[] LoadAllAssets(Type type)
+        {
+            return new Object[0];
+        }
+
+        public AssetBundleRequest LoadAllAssetsAsync()
+        {
+            var request = new AssetBundleRequest { allAssets = new Object[0] };
+            request.Complete();
+            return request;
+        }
+
+        public AssetBundleRequest LoadAllAssetsAsync(Type type)
+        {
+            return LoadAllAssetsAsync();
+        }
+
+        public void Unload(bool unloadAllLoadedObjects)
+        {
+            if (unloadAllLoadedObjects)
+            {
+                foreach (var asset in mAssets.Values)
+                {
+                    if (IsAlive(asset))
+                    {
+                        asset.DestroyNow();
+                    }
+                }
+            }
+            mAssets.Clear();
+            sLoaded.Remove(this);
+            mDestroyed = true;
+        }
+
+        public static void UnloadAllAssetBundles(bool unloadAllObjects)
+        {
+            foreach (var b in sLoaded.ToArray())
+            {
+                b.Unload(unloadAllObjects);
+            }
+        }
+    }
+
+    public class AssetBundleRequest : AsyncOperation
+    {
+        public Object asset { get; internal set; }
+        public Object[] allAssets { get; internal set; }
+    }
+
+    public class AssetBundleCreateRequest : AsyncOperation
+    {
+        public AssetBundle assetBundle { get; internal set; }
+    }
+
+    public class ResourceRequest : AsyncOperation
+    {
+        public Object asset { get; internal set; }
+    }
+
+    // The bundles and their hashes, as a bundle build writes them. A bundle read here lists none.
+    public class AssetBundleManifest : Object
+    {
+        private readonly Dictionary<string, Hash128> mHashes = new Dictionary<string, Hash128>();
+
+        public string[] GetAllAssetBundles()
+        {
+            return mHashes.Keys.ToArray();
+        }
+
+        public string[] GetAllAssetBundlesWithVariant()
+        {
+            return new string[0];
+        }
+
+        public Hash128 GetAssetBundleHash(string assetBundleName)
+        {
+            return mHashes.TryGetValue(assetBundleName, out var h) ? h : default(Hash128);
+        }
+
+        public string[] GetAllDependencies(string assetBundleName)
+        {
+            return new string[0];
+        }
+
+        public string[] GetDirectDependencies(string assetBundleName)
+        {
+            return new string[0];
+        }
+    }
+}
