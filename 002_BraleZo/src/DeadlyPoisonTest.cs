@@ -2,7 +2,6 @@ using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Presentations;
 using System.Collections;
 using pumpkin.display;
-using pumpkin.tween;
 using UnityEngine;
 using BraleZo.ReversiD.Dev;
 

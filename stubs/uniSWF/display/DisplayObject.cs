@@ -18,6 +18,7 @@ namespace pumpkin.display
 		public float alpha = 1;
 		public bool visible = true;
 		public bool mouseEnabled = true;
+		public bool mouseChildrenEnabled = true;
 		public Color colorTransform = Color.white;
 		public Rect clipRect;
 		/// <summary>Whether clipRect applies.</summary>
@@ -30,6 +31,7 @@ namespace pumpkin.display
 		public DisplayObjectContainer parent
 		{
 			get { return mParent; }
+			set { mParent = value; }
 		}
 
 		internal override EventDispatcher eventParent
@@ -161,6 +163,11 @@ namespace pumpkin.display
 
 		/// <summary>A plain object has no children; containers look them up.</summary>
 		public virtual T getChildByName<T>(string name) where T : DisplayObject
+		{
+			return null;
+		}
+
+		public virtual DisplayObject getChildAt(int index)
 		{
 			return null;
 		}

@@ -15,12 +15,15 @@ namespace pumpkin.display
 		/// <summary>Set on a clip made from a symbol and on the blank children made for it.</summary>
 		internal bool mFromArt;
 
-		public bool mouseChildrenEnabled = true;
-
-		/// <summary>The width of the content before this object's own scale.</summary>
+		/// <summary>The size of the content before this object's own scale.</summary>
 		public float srcWidth
 		{
 			get { return BoundsIn(Affine.Identity).width; }
+		}
+
+		public float srcHeight
+		{
+			get { return BoundsIn(Affine.Identity).height; }
 		}
 
 		public int numChildren
@@ -85,7 +88,7 @@ namespace pumpkin.display
 			}
 		}
 
-		public DisplayObject getChildAt(int index)
+		public override DisplayObject getChildAt(int index)
 		{
 			return index >= 0 && index < mChildren.Count ? mChildren[index] : null;
 		}

@@ -6,5 +6,7 @@ namespace pumpkin.swf
 {
 	public class UnityTTFBitmapTextField : BitmapTextField
 	{
+		/// <summary>Whether the glyphs a frame needs are asked of the font each frame; kept only.</summary>
+		public static bool enableRequestCharactersInTexturePerFrame = true;
 	}
 }

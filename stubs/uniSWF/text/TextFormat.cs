@@ -13,6 +13,8 @@ namespace pumpkin.text
 		public float letterSpacing;
 		public bool wordWrap;
 		public bool italic;
+		/// <summary>Whether glyphs are clipped to the field's box.</summary>
+		public bool charClip = true;
 		/// <summary>Line height as a multiple of the size.</summary>
 		public float swfTTFLineMultiplier = 1;
 

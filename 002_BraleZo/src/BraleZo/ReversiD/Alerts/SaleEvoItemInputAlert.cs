@@ -3,7 +3,6 @@ using System;
 using pumpkin.swf;
 using pumpkin.display;
 using pumpkin.text;
-using pumpkin.tween;
 
 using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Common;

@@ -7,7 +7,6 @@ using UniRx;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using BraleZo.ReversiD.Masters.Data;
-using pumpkin.tl;
 using pumpkin.swf;
 
 namespace BraleZo.ReversiD.AssetBundles

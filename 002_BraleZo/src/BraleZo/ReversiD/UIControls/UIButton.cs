@@ -1,6 +1,5 @@
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Main.Views;
-using pumpkin.behaviours;
 using pumpkin.display;
 using pumpkin.events;
 using System;

@@ -6,8 +6,6 @@ using pumpkin.display;
 using pumpkin.events;
 using pumpkin.geom;
 using pumpkin.text;
-using pumpkin.display.TextField;
-using pumpkin.external;
 
 using System.Collections;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 namespace BraleZo.ReversiD.Battles.Views
 {
   using pumpkin.display;
-  using pumpkin.swf.unity;
   using pumpkin.text;
   using pumpkin.events;
   using System;

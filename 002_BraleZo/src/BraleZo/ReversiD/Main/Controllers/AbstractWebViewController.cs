@@ -12,7 +12,6 @@ using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
 using pumpkin.display;
-using pumpkin.display.enums;
 
 namespace BraleZo.ReversiD.Main.Controllers
 {

@@ -14,7 +14,6 @@ using pumpkin;
 using pumpkin.display;
 using pumpkin.events;
 using pumpkin.geom;
-using pumpkin.system;
 
 namespace BraleZo.ReversiD.Main.Controllers
 {

@@ -2,7 +2,6 @@ namespace BraleZo.ReversiD.Main.Controllers
 {
 	using System;
 	using UnityEngine;
-	using pumpkin.tweens;
 	using pumpkin.display;
 	using BraleZo.ReversiD.Alerts;
 	using BraleZo.ReversiD.Assets;

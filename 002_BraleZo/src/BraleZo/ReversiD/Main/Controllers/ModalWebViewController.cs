@@ -9,11 +9,8 @@ using UnityEngine;
 using pumpkin;
 using pumpkin.display;
 using pumpkin.events;
-using pumpkin.net;
 using pumpkin.text;
 using pumpkin.tweener;
-using pumpkin.tweener.easing;
-using pumpkin.ui;
 using pumpkin.utils;
 using BraleZo.ReversiD.Main.Models;
 

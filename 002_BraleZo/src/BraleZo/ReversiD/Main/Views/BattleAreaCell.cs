@@ -13,7 +13,6 @@ using BraleZo.ReversiD.Views.Layout;
 using pumpkin.display;
 using pumpkin.events;
 using pumpkin.geom;
-using pumpkin.util;
 using System;
 using UnityEngine;
 

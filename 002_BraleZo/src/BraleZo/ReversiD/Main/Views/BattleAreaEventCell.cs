@@ -7,7 +7,6 @@ using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views.Animations;
 using BraleZo.ReversiD.Views.Layout;
 using pumpkin.display;
-using pumpkin.util;
 using System;
 using UnityEngine;
 

@@ -6,7 +6,6 @@ using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views.Layout;
 using pumpkin.display;
-using pumpkin.util;
 using System;
 using UnityEngine;
 

@@ -7,7 +7,6 @@ using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Views.Animations;
 using pumpkin.display;
 using pumpkin.text;
-using pumpkin.util;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -3,7 +3,6 @@ using pumpkin.display;
 using pumpkin.events;
 using pumpkin.swf;
 using pumpkin.tweener;
-using pumpkin.tweener.patterns;
 using UnityEngine;
 using BraleZo.ReversiD.Views;
 

@@ -5,8 +5,6 @@ using UnityEngine;
 using pumpkin.display;
 using pumpkin.geom;
 using pumpkin.events;
-using pumpkin.filters;
-using pumpkin.display.swf;
 using pumpkin.swf;
 using pumpkin.text;
 using BraleZo.ReversiD.Common;

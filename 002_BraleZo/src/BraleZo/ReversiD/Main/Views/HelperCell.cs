@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using pumpkin.display.swf;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;

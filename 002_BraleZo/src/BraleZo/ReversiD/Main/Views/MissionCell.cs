@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using pumpkin.common;
 using pumpkin.display;
 using pumpkin.events;
 using pumpkin.text;

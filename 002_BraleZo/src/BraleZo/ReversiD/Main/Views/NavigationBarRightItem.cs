@@ -9,7 +9,6 @@ using System;
 using UnityEngine;
 
 using pumpkin.swf;
-using pumpkin.ILoader;
 using pumpkin.display;
 
 namespace BraleZo.ReversiD.Main.Views {

@@ -5,7 +5,6 @@ using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Utils;
 using pumpkin.display;
-using pumpkin.external;
 using UnityEngine;
 using pumpkin.text;
 using BraleZo.ReversiD.Common;

@@ -9,7 +9,6 @@ using System;
 using UnityEngine;
 using pumpkin.events;
 using pumpkin.display;
-using pumpkin.ui.controls;
 using pumpkin.text;
 
 namespace BraleZo.ReversiD.Main.Views

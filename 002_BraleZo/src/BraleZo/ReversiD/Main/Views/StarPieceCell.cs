@@ -8,7 +8,6 @@ using BraleZo.ReversiD.Views;
 using pumpkin.display;
 using pumpkin.events;
 using pumpkin.text;
-using pumpkin.ui.controls;
 using System;
 using UnityEngine;
 

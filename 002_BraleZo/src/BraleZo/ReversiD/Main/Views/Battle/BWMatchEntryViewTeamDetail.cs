@@ -11,7 +11,6 @@ using pumpkin.geom;
 using pumpkin.swf;
 using pumpkin.text;
 using pumpkin.tweener;
-using pumpkin.ui;
 
 namespace BraleZo.ReversiD.Main.Views.Battle
 {

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using pumpkin.display;
-using pumpkin.lang;
 using pumpkin.text;
 using pumpkin.tweener;
 using BraleZo.ReversiD.Assets;
