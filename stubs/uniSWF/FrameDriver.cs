@@ -67,6 +67,15 @@ namespace pumpkin
 			}
 		}
 
+		internal static void Clear()
+		{
+			sStages.Clear();
+			sPlaying.Clear();
+			sEnterFrame.Clear();
+			sDragged = null;
+			Tweener.Clear();
+		}
+
 		internal static void Tick()
 		{
 			var clips = new List<MovieClip>();
@@ -127,6 +136,12 @@ namespace pumpkin
 		void Update()
 		{
 			FrameDriver.Tick();
+		}
+
+		/// <summary>The player goes with its object (FrameLoop.Reset destroys every object).</summary>
+		void OnDestroy()
+		{
+			FrameDriver.Clear();
 		}
 	}
 }

@@ -23,6 +23,11 @@ namespace pumpkin.tweener
 			sTweens.RemoveAll(t => t.target == target);
 		}
 
+		internal static void Clear()
+		{
+			sTweens.Clear();
+		}
+
 		internal static void Update(float dt)
 		{
 			foreach (var t in sTweens.ToArray()) {

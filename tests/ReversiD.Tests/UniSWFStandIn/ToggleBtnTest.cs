@@ -1,0 +1,35 @@
+using BraleZo.ReversiD.Views;
+using pumpkin.display;
+using pumpkin.events;
+using UnityEngine;
+using Xunit;
+
+namespace ReversiD.Tests.UniSWFStandIn
+{
+    // The battle menu's ON/OFF button, built on the stage from blank art, toggled through mouse events.
+    public class ToggleBtnTest
+    {
+        [Fact]
+        public void MouseDownOnTheArtTogglesTheButton()
+        {
+            FrameLoop.Reset();
+            var stage = new GameObject("2D Camera").AddComponent<MovieClipOverlayCameraBehaviour>().stage;
+            var menu = new MovieClip("swf/battle/battleUI.swf:battleMenu");
+            var button = new ToggleBtn(menu.getChildByName<MovieClip>("btn0"));
+            button.Initialize();
+            stage.addChild(button);
+            var art = button.getChildAt<MovieClip>(0);
+
+            art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_DOWN));
+            Assert.True(button.Value);
+            Assert.Equal(2, art.currentFrame);
+
+            art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_DOWN));
+            Assert.False(button.Value);
+
+            button.Reset();
+            art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_DOWN));
+            Assert.False(button.Value);
+        }
+    }
+}
