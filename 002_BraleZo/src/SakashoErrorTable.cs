@@ -1,5 +1,4 @@
 using System.Linq;
-using SakashoError = global::Sakasho.Errors.Error;
 
 /**
  * Sakasho のエラーをハンドリングします。

@@ -1,4 +1,3 @@
-using DG.Tweening;
 using BraleZo.ReversiD.Utils;
 using UnityEngine;
 

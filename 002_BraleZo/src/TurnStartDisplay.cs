@@ -1,4 +1,3 @@
-using DG.Tweening;
 using pumpkin.display;
 using System.Collections;
 using System.Collections.Generic;

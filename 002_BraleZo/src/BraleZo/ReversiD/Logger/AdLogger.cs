@@ -15,7 +15,6 @@ using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Text;
 using BraleZo.ReversiD.Utils;
 using UnityEngine;
-using DG.Tweening;
 using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Main.Models;
 

@@ -10,7 +10,6 @@ using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Skills;
 using BraleZo.ReversiD.Utils;
 using UnityEngine;
-using DG.Tweening;
 
 namespace BraleZo.ReversiD.Battles.Presentations {
     public static class SkillDisplayPresentation {

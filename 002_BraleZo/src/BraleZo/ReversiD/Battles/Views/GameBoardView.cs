@@ -1,4 +1,3 @@
-using Sakasho;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using UnityEngine;
 using pumpkin.display;
 using pumpkin.events;
 
-using DG.Tweening;
 
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Main.Components;

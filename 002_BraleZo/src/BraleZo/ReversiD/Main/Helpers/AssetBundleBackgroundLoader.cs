@@ -1,5 +1,4 @@
 using SimpleJSON;
-using Sakasho;
 using TouchScript;
 using BraleZo.ReversiD;
 using BraleZo.ReversiD.AssetBundles;

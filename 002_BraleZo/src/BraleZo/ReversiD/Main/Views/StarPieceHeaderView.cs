@@ -1,5 +1,4 @@
 using System;
-using DG.Tweening;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main;
