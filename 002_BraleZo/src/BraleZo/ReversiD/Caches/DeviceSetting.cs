@@ -3,7 +3,6 @@ using System; // for Exception
 using UnityEngine; // for Debug
 
 
-using AppConst = BraleZo.ReversiD.Common.AppConst;
 using AppModel = BraleZo.ReversiD.Models.AppModel;
 using UserManager = BraleZo.ReversiD.Main.Models.UserManager;
 

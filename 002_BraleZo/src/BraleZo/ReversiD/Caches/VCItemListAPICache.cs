@@ -1,6 +1,7 @@
 using UnityEngine;
 using BraleZo.ReversiD.Caches;
 using BraleZo.ReversiD.Main.Models;
+using BraleZo.ReversiD.Models;
 
 namespace BraleZo.ReversiD.Caches
 {

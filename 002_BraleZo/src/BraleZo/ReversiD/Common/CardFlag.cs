@@ -8,6 +8,11 @@ namespace BraleZo.ReversiD.Common {
 		/// </summary>
 		UNKNOWN,
 		NEW,
-		PROTECTED
+		PROTECTED,
+		// The card models and screens set the flag under these names too: NORMAL and UNPROTECT
+		// for a card with no flag, PROTECT for a protected one.
+		NORMAL = UNKNOWN,
+		UNPROTECT = UNKNOWN,
+		PROTECT = PROTECTED
 	}
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using EvdeMex;
 using BraleZo.ReversiD.Views;
 
 using pumpkin.events;

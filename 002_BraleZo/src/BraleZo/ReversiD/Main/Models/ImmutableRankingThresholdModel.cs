@@ -1,5 +1,6 @@
 using SimpleJSON;
 using BraleZo.ReversiD.Models;
+using BraleZo.ReversiD.Common;
 
 namespace BraleZo.ReversiD.Main.Models
 {
