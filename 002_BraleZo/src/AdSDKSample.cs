@@ -105,13 +105,13 @@ public class AdSDKSample : TestUi {
 	void ShowAdIconListViewA()
 	{
 		if (iconListViewA == null) {
-			iconListViewA = new AdIconListView (FrameId.FRAME_A);
+			iconListViewA = new AdIconListView (FrameId.A);
 			
 			// Delegate登録
 			iconListViewA.OnReceiveAd += (_adui) => {
 				// Show is called from OnReceiveAd, so the list appears only after an ad has
 				// loaded.
-				iconListViewA.Show (AdIconListView.BannerPosition.POSITION_LEFT_TOP);
+				iconListViewA.Show (AdIconListView.BannerPosition.Top);
 			};
 			
 			iconListViewA.OnFailedToReceiveAd += (_adui, _error) => {
@@ -139,7 +139,7 @@ public class AdSDKSample : TestUi {
 	void ShowAdPopupDialogB()
 	{
 		if (popupDialogB == null) {
-            popupDialogB = new AdPopupDialog(FrameId.FRAME_B);
+            popupDialogB = new AdPopupDialog(FrameId.B);
 
             // Delegate登録
             popupDialogB.OnReceiveAd += (_adui) =>
@@ -175,7 +175,7 @@ public class AdSDKSample : TestUi {
     {
         if (textDialogB == null)
         {
-            textDialogB = new AdTextDialog(FrameId.FRAME_B);
+            textDialogB = new AdTextDialog(FrameId.B);
 
             // Delegate登録
             textDialogB.OnReceiveAd += (_adui) =>
@@ -210,7 +210,7 @@ public class AdSDKSample : TestUi {
 	void ShowAdOfferwallC()
 	{
 		if (offerwallC == null) {
-			offerwallC = new AdOfferwall (FrameId.FRAME_C);
+			offerwallC = new AdOfferwall (FrameId.C);
 			offerwallC.OnLeaveApplication += (_adui) => {
 				string message = "ShowAdOfferwallC OnLeaveApplication";
 				showMessage (message);
@@ -232,7 +232,7 @@ public class AdSDKSample : TestUi {
 	void GetNumberOfOfferwall()
 	{
 		if (offerwallC == null) {
-			offerwallC = new AdOfferwall (FrameId.FRAME_C);
+			offerwallC = new AdOfferwall (FrameId.C);
 		}
 		offerwallC.GetNumberOfAds (
 			delegate(int count) {
@@ -248,7 +248,7 @@ public class AdSDKSample : TestUi {
 	void ShowAdWallC()
 	{
 		if (wallC == null) {
-			wallC = new AdWall (FrameId.FRAME_C);
+			wallC = new AdWall (FrameId.C);
 			wallC.OnLeaveApplication += (_adui) => {
 				string message = "ShowAdWallC OnLeaveApplication";
 				showMessage (message);
@@ -279,8 +279,8 @@ public class AdSDKSample : TestUi {
 		// OnGUI multiplies Index by the icon width, so StartIndex sets how far the first icon sits
 		// to the right of the screen centre.
 		loader.StartIndex = 1;
-		loader.AddFrame (FrameId.FRAME_A);
-		loader.AddFrame (FrameId.FRAME_B);
+		loader.AddFrame (FrameId.A);
+		loader.AddFrame (FrameId.B);
 		loader.OnReceiveAds += delegate(AdDataLoader _loader, List<AdData> dataList) {
 			foreach(AdData data in dataList) {
 				// Each icon downloads in its own coroutine, so icons may finish in any order and
@@ -424,15 +424,15 @@ public class AdSDKSample : TestUi {
 		if (Application.platform == RuntimePlatform.Android) {
 			billingProduct = new IABBillingProduct (
 				productId:"productId",
-                productPrice: 108M,	
-				priceCurrencyCode:"JPY",
-				price:"￥108");
+                price: 108M,	
+				priceLocale:"JPY",
+				formattedPrice:"￥108");
 		} else {
 			billingProduct = new IAPBillingProduct (
                 productId: "productId",
-				productPrice: 0.99M,
-				priceCurrencyCode:"USD",
-				price:"$0.99");
+				price: 0.99M,
+				priceLocale:"USD",
+				formattedPrice:"$0.99");
 		}
 		
 		AdEventReporter reporter = new AdEventReporter ();
@@ -449,7 +449,7 @@ public class AdSDKSample : TestUi {
 		
 		if (Application.platform == RuntimePlatform.Android) {
 			billingEvent = new IABBillingEvent (
-				transactionId:"TransactionId", 
+				orderId:"TransactionId", 
 				productId: "productId");
 		} else {
 			// Only the IAP event takes a quantity.

@@ -2,7 +2,6 @@ using System;
 using Ixdalor.Core.Base.Util;
 using Ixdalor.Core.Base.Common;
 using Ixdalor.Core.Base.Net;
-using Ixdalor.Core.Base.i18n;
 
 namespace Ixdalor.Ad
 {

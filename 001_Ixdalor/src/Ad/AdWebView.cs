@@ -6,7 +6,6 @@ using Ixdalor.Core.Base.Util;
 using Ixdalor.Core.Base.Common;
 using Ixdalor.Core.SDK;
 using Ixdalor.Core.Base.Net;
-using Ixdalor.Core.Base.i18n;
 using UnityEngine;
 
 namespace Ixdalor.Ad

@@ -4,7 +4,6 @@ using Ixdalor.Core.Base.Ui;
 using Ixdalor.Core.Base.Common;
 using Ixdalor.Core.Base.Util;
 using Ixdalor.Core.SDK;
-using Ixdalor.Core.Base.i18n;
 using UnityEngine;
 
 namespace Ixdalor.Ad

@@ -35,6 +35,29 @@ namespace Ixdalor.Core.SDK
 				SetURLJP(serverType);
 				break;
 			}
+			// A setting points every endpoint at one server on this machine instead, such as the
+			// ad server stand-in (stubs/AdServer): IXDALOR_AD_SERVER=http://127.0.0.1:8780/
+			string localServer = Environment.GetEnvironmentVariable(LOCAL_SERVER_SETTING);
+			if (!String.IsNullOrEmpty(localServer)) {
+				SetURLLocal(new Uri(localServer));
+			}
+		}
+
+		internal const string LOCAL_SERVER_SETTING = "IXDALOR_AD_SERVER";
+
+		/// <summary>
+		/// Keeps each endpoint's path: the JSON-RPC API under /social/api/jsonrpc/v2.03, the
+		/// analytics events at the root.
+		/// </summary>
+		private static void SetURLLocal(Uri server)
+		{
+			string baseUrl = server.GetLeftPart(UriPartial.Authority) + "/";
+			URLConfig.SP_WEB_BASE_DOMAIN = server.Host;
+			URLConfig.SP_WEB_BASE_URL = baseUrl;
+			URLConfig.SP_WEB_BASE_SSL_URL = baseUrl;
+			URLConfig.PF_API_DOMAIN = server.Authority;
+			URLConfig.PF_API_DOMAIN_SSL_URL_v203 = baseUrl + "social/api/jsonrpc/v2.03";
+			URLConfig.ANALYTICS_URL = baseUrl;
 		}
 		
 		

@@ -1,5 +1,4 @@
 using Ixdalor.Core.Base.Bridge;
-using Ixdalor.Core.UnitySystem;
 using UnityEngine;
 
 namespace Ixdalor.Core.Base.Bridge

@@ -2,7 +2,6 @@ using Ixdalor.Core.Base.Bridge;
 using Ixdalor.Core.Base.Common;
 using Ixdalor.Core.Base.Bridge.Handler;
 using Ixdalor.Core.Base.Util;
-using Ixdalor.Core.UnitySystem;
 using UnityEngine;
 using System;
 

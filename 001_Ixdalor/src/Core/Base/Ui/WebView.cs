@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Ixdalor.Core.Base.Bridge;
 using Ixdalor.Core.Base.Common;
-using Ixdalor.Core.Base.OsAction;
 using Ixdalor.Core.Base.Util;
 using UnityEngine;
 

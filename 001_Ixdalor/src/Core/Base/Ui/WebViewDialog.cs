@@ -1,6 +1,5 @@
 using Ixdalor.Core.Base.Bridge;
 using Ixdalor.Core.Base.Common;
-using Ixdalor.Core.Base.OsAction;
 using Ixdalor.Core.Base.Util;
 using UnityEngine;
 
