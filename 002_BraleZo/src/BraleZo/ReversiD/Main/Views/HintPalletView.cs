@@ -1,7 +1,6 @@
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Mvc;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
 using pumpkin.display;
