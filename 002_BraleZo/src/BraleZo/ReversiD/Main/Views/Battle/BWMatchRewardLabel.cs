@@ -10,7 +10,6 @@ using pumpkin.display;
 using pumpkin.events;
 using pumpkin.swf;
 using pumpkin.text;
-using SakashoAPI.Core;
 using UnityEngine;
 
 namespace BraleZo.ReversiD.Main.Views.Battle

@@ -6,7 +6,6 @@ using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Views;
 using pumpkin.display;
 using pumpkin.swf;
-using SakashoAPI.Core;
 using System;
 using UnityEngine;
 

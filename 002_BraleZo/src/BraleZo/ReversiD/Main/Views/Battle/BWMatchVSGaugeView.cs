@@ -6,7 +6,6 @@ using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
 using pumpkin.display;
 using pumpkin.swf;
-using SakashoAPI.Core;
 using System;
 using UnityEngine;
 using System.Collections;
