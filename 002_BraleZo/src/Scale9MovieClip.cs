@@ -1,6 +1,7 @@
 using UnityEngine;
 using pumpkin.display;
 using pumpkin.events;
+using Sprite = pumpkin.display.Sprite;
 
 /// <summary>
 /// Splits the first child sprite into nine tiles that are laid out again whenever the scale

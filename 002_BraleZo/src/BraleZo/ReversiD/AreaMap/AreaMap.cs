@@ -4,6 +4,7 @@ using BraleZo.ReversiD.Assets;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Sprite = UnityEngine.Sprite;
 
 namespace BraleZo.ReversiD.AreaMap
 {

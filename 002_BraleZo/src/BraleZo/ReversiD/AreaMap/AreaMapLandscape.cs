@@ -4,6 +4,7 @@ using System.Collections;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Assets;
 using pumpkin.display;
+using Sprite = UnityEngine.Sprite;
 
 namespace BraleZo.ReversiD.AreaMap
 {

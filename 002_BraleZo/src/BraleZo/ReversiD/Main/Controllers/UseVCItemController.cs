@@ -7,6 +7,7 @@ using BraleZo.ReversiD.Utils;
 using System;
 using System.Collections;
 using UnityEngine;
+using BraleZo.ReversiD.Models;
 
 namespace BraleZo.ReversiD.Main.Controllers
 {

@@ -5,6 +5,7 @@ using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
+using Sprite = pumpkin.display.Sprite;
 
 namespace BraleZo.ReversiD.Main.Views
 {

@@ -8,6 +8,7 @@ using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Utils;
 using pumpkin.text;
 using BraleZo.ReversiD.Assets;
+using BraleZo.ReversiD.Models;
 
 namespace BraleZo.ReversiD.Main.Views
 {
