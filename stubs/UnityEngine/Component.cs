@@ -41,6 +41,17 @@ namespace UnityEngine
             }
         }
 
+        // Unity 4's shortcuts to a sibling component.
+        public Renderer renderer
+        {
+            get { return GetComponent<Renderer>(); }
+        }
+
+        public ParticleSystem particleSystem
+        {
+            get { return GetComponent<ParticleSystem>(); }
+        }
+
         public string tag
         {
             get { return mGameObject.tag; }

@@ -75,6 +75,12 @@ namespace UnityEngine
             get { return mTransform; }
         }
 
+        // Unity 4's shortcut to the renderer.
+        public Renderer renderer
+        {
+            get { return GetComponent<Renderer>(); }
+        }
+
         public int layer { get; set; }
 
         public bool isStatic { get; set; }

@@ -156,6 +156,8 @@ namespace UnityEngine
 
         public string url { get; private set; }
 
+        public ThreadPriority threadPriority { get; set; } = ThreadPriority.Normal;
+
         public bool isDone
         {
             get { return mDone; }
@@ -481,6 +483,16 @@ namespace UnityEngine
                 mAssets[key] = asset;
             }
             return asset;
+        }
+
+        public Object Load(string name)
+        {
+            return LoadAsset(name);
+        }
+
+        public Object Load(string name, Type type)
+        {
+            return LoadAsset(name, type);
         }
 
         public AssetBundleRequest LoadAssetAsync(string name)

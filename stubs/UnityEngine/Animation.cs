@@ -1,0 +1,318 @@
+// Stands in for Unity's animation (AnimationCurve, Animator, Animation): the engine can't be had here.
+// A curve is evaluated for real (Hermite between keys, as Unity does); animators and animations keep
+// their parameters and states and move nothing.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
+
+    [Serializable]
+    public struct Keyframe
+    {
+        public Keyframe(float time, float value) : this(time, value, 0f, 0f)
+        {
+        }
+
+        public Keyframe(float time, float value, float inTangent, float outTangent)
+        {
+            this.time = time;
+            this.value = value;
+            this.inTangent = inTangent;
+            this.outTangent = outTangent;
+        }
+
+        public float time { get; set; }
+        public float value { get; set; }
+        public float inTangent { get; set; }
+        public float outTangent { get; set; }
+    }
+
+    [Serializable]
+    public class AnimationCurve
+    {
+        [SerializeField] private List<Keyframe> m_Keys = new List<Keyframe>();
+
+        public AnimationCurve()
+        {
+        }
+
+        public AnimationCurve(params Keyframe[] keys)
+        {
+            m_Keys.AddRange(keys);
+            m_Keys.Sort((a, b) => a.time.CompareTo(b.time));
+        }
+
+        public WrapMode preWrapMode { get; set; } = WrapMode.ClampForever;
+        public WrapMode postWrapMode { get; set; } = WrapMode.ClampForever;
+
+        public Keyframe[] keys
+        {
+            get { return m_Keys.ToArray(); }
+            set
+            {
+                m_Keys = new List<Keyframe>(value);
+                m_Keys.Sort((a, b) => a.time.CompareTo(b.time));
+            }
+        }
+
+        public int length
+        {
+            get { return m_Keys.Count; }
+        }
+
+        public Keyframe this[int index]
+        {
+            get { return m_Keys[index]; }
+        }
+
+        public int AddKey(float time, float value)
+        {
+            return AddKey(new Keyframe(time, value));
+        }
+
+        public int AddKey(Keyframe key)
+        {
+            int i = 0;
+            while (i < m_Keys.Count && m_Keys[i].time < key.time)
+            {
+                i++;
+            }
+            if (i < m_Keys.Count && m_Keys[i].time == key.time)
+            {
+                return -1;
+            }
+            m_Keys.Insert(i, key);
+            return i;
+        }
+
+        public float Evaluate(float time)
+        {
+            int n = m_Keys.Count;
+            if (n == 0)
+            {
+                return 0f;
+            }
+            if (n == 1)
+            {
+                return m_Keys[0].value;
+            }
+            float start = m_Keys[0].time, end = m_Keys[n - 1].time, span = end - start;
+            if (span > 0f && (time < start && (preWrapMode == WrapMode.Loop || preWrapMode == WrapMode.PingPong)
+                || time > end && (postWrapMode == WrapMode.Loop || postWrapMode == WrapMode.PingPong)))
+            {
+                var mode = time < start ? preWrapMode : postWrapMode;
+                time = mode == WrapMode.Loop ? start + Mathf.Repeat(time - start, span) : start + Mathf.PingPong(time - start, span);
+            }
+            if (time <= start)
+            {
+                return m_Keys[0].value;
+            }
+            if (time >= end)
+            {
+                return m_Keys[n - 1].value;
+            }
+            int i = 1;
+            while (m_Keys[i].time < time)
+            {
+                i++;
+            }
+            var k0 = m_Keys[i - 1];
+            var k1 = m_Keys[i];
+            float dt = k1.time - k0.time;
+            float t = (time - k0.time) / dt;
+            float m0 = k0.outTangent * dt, m1 = k1.inTangent * dt;
+            if (float.IsInfinity(m0) || float.IsInfinity(m1))
+            {
+                return k0.value;
+            }
+            float t2 = t * t, t3 = t2 * t;
+            return (2f * t3 - 3f * t2 + 1f) * k0.value + (t3 - 2f * t2 + t) * m0 + (-2f * t3 + 3f * t2) * k1.value + (t3 - t2) * m1;
+        }
+
+        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+        {
+            float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
+            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
+        }
+
+        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
+        {
+            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
+        }
+    }
+
+    public class RuntimeAnimatorController : Object
+    {
+    }
+
+    public struct AnimatorStateInfo
+    {
+        internal int m_FullPath;
+        internal float m_NormalizedTime;
+        internal float m_Length;
+
+        public int fullPathHash
+        {
+            get { return m_FullPath; }
+        }
+
+        public int shortNameHash
+        {
+            get { return m_FullPath; }
+        }
+
+        public float normalizedTime
+        {
+            get { return m_NormalizedTime; }
+        }
+
+        public float length
+        {
+            get { return m_Length; }
+        }
+
+        public bool IsName(string name)
+        {
+            return Animator.StringToHash(name) == m_FullPath;
+        }
+    }
+
+    public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
+
+    public class Animator : Behaviour
+    {
+        private readonly Dictionary<int, object> mParameters = new Dictionary<int, object>();
+        private int mState;
+
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        public float speed { get; set; } = 1f;
+        public AnimatorUpdateMode updateMode { get; set; }
+
+        public static int StringToHash(string name)
+        {
+            unchecked
+            {
+                int h = (int)2166136261;
+                foreach (char c in name ?? "")
+                {
+                    h = (h ^ c) * 16777619;
+                }
+                return h;
+            }
+        }
+
+        public void SetTrigger(string name) { mParameters[StringToHash(name)] = true; }
+        public void ResetTrigger(string name) { mParameters.Remove(StringToHash(name)); }
+        public void SetBool(string name, bool value) { mParameters[StringToHash(name)] = value; }
+        public bool GetBool(string name) { return mParameters.TryGetValue(StringToHash(name), out var v) && v is bool b && b; }
+        public void SetFloat(string name, float value) { mParameters[StringToHash(name)] = value; }
+        public float GetFloat(string name) { return mParameters.TryGetValue(StringToHash(name), out var v) && v is float f ? f : 0f; }
+        public void SetInteger(string name, int value) { mParameters[StringToHash(name)] = value; }
+        public int GetInteger(string name) { return mParameters.TryGetValue(StringToHash(name), out var v) && v is int i ? i : 0; }
+
+        public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
+        {
+            mState = StringToHash(stateName);
+        }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            return new AnimatorStateInfo { m_FullPath = mState, m_NormalizedTime = 0f, m_Length = 0f };
+        }
+    }
+
+    public abstract class StateMachineBehaviour : ScriptableObject
+    {
+        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+        }
+
+        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+        }
+
+        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+        }
+    }
+
+    public sealed class AnimationClip : Object
+    {
+        public float length { get; set; }
+        public WrapMode wrapMode { get; set; }
+    }
+
+    public sealed class AnimationState
+    {
+        public string name { get; internal set; }
+        public AnimationClip clip { get; internal set; }
+        public float time { get; set; }
+        public float speed { get; set; } = 1f;
+        public bool enabled { get; set; }
+        public WrapMode wrapMode { get; set; }
+
+        public float length
+        {
+            get { return clip != null ? clip.length : 0f; }
+        }
+
+        public float normalizedTime
+        {
+            get { return length > 0f ? time / length : 0f; }
+            set { time = value * length; }
+        }
+    }
+
+    // The legacy Animation component: plays nothing; a clip it plays is over at once.
+    public sealed class Animation : Behaviour
+    {
+        private readonly Dictionary<string, AnimationState> mStates = new Dictionary<string, AnimationState>();
+
+        public AnimationClip clip { get; set; }
+        public bool playAutomatically { get; set; } = true;
+        public WrapMode wrapMode { get; set; }
+
+        public bool isPlaying
+        {
+            get { return false; }
+        }
+
+        public AnimationState this[string name]
+        {
+            get
+            {
+                if (!mStates.TryGetValue(name, out var state))
+                {
+                    state = new AnimationState { name = name, clip = new AnimationClip { name = name } };
+                    mStates[name] = state;
+                }
+                return state;
+            }
+        }
+
+        public bool Play()
+        {
+            return clip != null;
+        }
+
+        public bool Play(string animation)
+        {
+            return this[animation] != null;
+        }
+
+        public void Stop()
+        {
+        }
+
+        public void Stop(string name)
+        {
+        }
+
+        public bool IsPlaying(string name)
+        {
+            return false;
+        }
+    }
+}

@@ -1,0 +1,160 @@
+// Stands in for Unity's input (Input, Touch, TouchScreenKeyboard, LocationService): the engine and a
+// device can't be had here. There is no touch, key or button down; the mouse rests at (0, 0); location
+// services are off; a keyboard opened on screen keeps its text.
+namespace UnityEngine
+{
+    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+
+    public enum KeyCode { None = 0, Escape = 27, Home = 278, Menu = 319 }
+
+    public enum IMECompositionMode { Auto = 0, On = 1, Off = 2 }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public TouchPhase phase { get; set; }
+        public int tapCount { get; set; }
+    }
+
+    public static class Input
+    {
+        public static Vector3 mousePosition
+        {
+            get { return Vector3.zero; }
+        }
+
+        public static int touchCount
+        {
+            get { return 0; }
+        }
+
+        public static Touch[] touches
+        {
+            get { return new Touch[0]; }
+        }
+
+        public static bool multiTouchEnabled { get; set; } = true;
+
+        public static IMECompositionMode imeCompositionMode { get; set; }
+
+        public static LocationService location { get; } = new LocationService();
+
+        public static Touch GetTouch(int index)
+        {
+            throw new UnityException("Index out of bounds.");
+        }
+
+        public static bool GetKey(KeyCode key)
+        {
+            return false;
+        }
+
+        public static bool GetKeyDown(KeyCode key)
+        {
+            return false;
+        }
+
+        public static bool GetKeyUp(KeyCode key)
+        {
+            return false;
+        }
+
+        public static bool GetButtonDown(string buttonName)
+        {
+            return false;
+        }
+
+        public static bool GetMouseButton(int button)
+        {
+            return false;
+        }
+
+        public static bool GetMouseButtonDown(int button)
+        {
+            return false;
+        }
+
+        public static bool GetMouseButtonUp(int button)
+        {
+            return false;
+        }
+    }
+
+    public enum LocationServiceStatus { Stopped = 0, Initializing = 1, Running = 2, Failed = 3 }
+
+    public struct LocationInfo
+    {
+        public float latitude { get; set; }
+        public float longitude { get; set; }
+        public float altitude { get; set; }
+        public double timestamp { get; set; }
+    }
+
+    public class LocationService
+    {
+        public bool isEnabledByUser
+        {
+            get { return false; }
+        }
+
+        public LocationServiceStatus status { get; private set; }
+
+        public LocationInfo lastData
+        {
+            get { return default(LocationInfo); }
+        }
+
+        // With no device to ask, starting fails at once.
+        public void Start()
+        {
+            status = LocationServiceStatus.Failed;
+        }
+
+        public void Start(float desiredAccuracyInMeters, float updateDistanceInMeters = 10f)
+        {
+            Start();
+        }
+
+        public void Stop()
+        {
+            status = LocationServiceStatus.Stopped;
+        }
+    }
+
+    public enum TouchScreenKeyboardType
+    {
+        Default = 0, ASCIICapable = 1, NumbersAndPunctuation = 2, URL = 3, NumberPad = 4, PhonePad = 5,
+        NamePhonePad = 6, EmailAddress = 7
+    }
+
+    public class TouchScreenKeyboard
+    {
+        private TouchScreenKeyboard(string text, TouchScreenKeyboardType type)
+        {
+            this.text = text;
+            this.type = type;
+            active = true;
+        }
+
+        public static bool isSupported
+        {
+            get { return false; }
+        }
+
+        public static bool hideInput { get; set; }
+
+        public string text { get; set; }
+        public TouchScreenKeyboardType type { get; private set; }
+        public bool active { get; set; }
+        public bool done { get; internal set; }
+        public bool wasCanceled { get; internal set; }
+
+        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default,
+            bool autocorrection = true, bool multiline = false, bool secure = false, bool alert = false, string textPlaceholder = "")
+        {
+            return new TouchScreenKeyboard(text, keyboardType);
+        }
+    }
+}

@@ -1,0 +1,267 @@
+// Stands in for Unity's UI (UnityEngine.UI) controls: the engine can't be had here. Controls keep their
+// values and fire their events when code changes them or invokes them.
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    [Serializable]
+    public struct ColorBlock
+    {
+        public Color normalColor { get; set; }
+        public Color highlightedColor { get; set; }
+        public Color pressedColor { get; set; }
+        public Color disabledColor { get; set; }
+        public float colorMultiplier { get; set; }
+        public float fadeDuration { get; set; }
+
+        public static ColorBlock defaultColorBlock
+        {
+            get
+            {
+                return new ColorBlock
+                {
+                    normalColor = Color.white,
+                    highlightedColor = new Color(0.96f, 0.96f, 0.96f, 1f),
+                    pressedColor = new Color(0.78f, 0.78f, 0.78f, 1f),
+                    disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f),
+                    colorMultiplier = 1f,
+                    fadeDuration = 0.1f
+                };
+            }
+        }
+    }
+
+    [Serializable]
+    public struct Navigation
+    {
+        [Flags]
+        public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
+
+        public Mode mode { get; set; }
+        public Selectable selectOnUp { get; set; }
+        public Selectable selectOnDown { get; set; }
+        public Selectable selectOnLeft { get; set; }
+        public Selectable selectOnRight { get; set; }
+
+        public static Navigation defaultNavigation
+        {
+            get { return new Navigation { mode = Mode.Automatic }; }
+        }
+    }
+
+    [Serializable]
+    public struct SpriteState
+    {
+        public Sprite highlightedSprite { get; set; }
+        public Sprite pressedSprite { get; set; }
+        public Sprite disabledSprite { get; set; }
+    }
+
+    public class Selectable : UIBehaviour
+    {
+        public enum Transition { None = 0, ColorTint = 1, SpriteSwap = 2, Animation = 3 }
+
+        [SerializeField] private bool m_Interactable = true;
+
+        public bool interactable
+        {
+            get { return m_Interactable; }
+            set { m_Interactable = value; }
+        }
+
+        public Transition transition { get; set; } = Transition.ColorTint;
+        public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
+        public Navigation navigation { get; set; } = Navigation.defaultNavigation;
+        public SpriteState spriteState { get; set; }
+        public Graphic targetGraphic { get; set; }
+
+        public Image image
+        {
+            get { return targetGraphic as Image; }
+            set { targetGraphic = value; }
+        }
+
+        public virtual bool IsInteractable()
+        {
+            return m_Interactable;
+        }
+
+        public virtual void Select()
+        {
+            EventSystem.current?.SetSelectedGameObject(gameObject);
+        }
+    }
+
+    public class Button : Selectable, IPointerClickHandler
+    {
+        [Serializable]
+        public class ButtonClickedEvent : UnityEvent
+        {
+        }
+
+        [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+        public ButtonClickedEvent onClick
+        {
+            get { return m_OnClick; }
+            set { m_OnClick = value; }
+        }
+
+        // A click reaches the listeners only while the button is active and interactable, as in Unity.
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (IsActive() && IsInteractable())
+            {
+                m_OnClick.Invoke();
+            }
+        }
+    }
+
+    public class Toggle : Selectable, IPointerClickHandler
+    {
+        [Serializable]
+        public class ToggleEvent : UnityEvent<bool>
+        {
+        }
+
+        [SerializeField] private bool m_IsOn;
+        public ToggleEvent onValueChanged = new ToggleEvent();
+
+        public bool isOn
+        {
+            get { return m_IsOn; }
+            set
+            {
+                if (m_IsOn == value)
+                {
+                    return;
+                }
+                m_IsOn = value;
+                onValueChanged.Invoke(value);
+            }
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (IsActive() && IsInteractable())
+            {
+                isOn = !isOn;
+            }
+        }
+    }
+
+    public class Slider : Selectable
+    {
+        [Serializable]
+        public class SliderEvent : UnityEvent<float>
+        {
+        }
+
+        private float mValue;
+        public float minValue { get; set; }
+        public float maxValue { get; set; } = 1f;
+        public bool wholeNumbers { get; set; }
+        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+
+        public virtual float value
+        {
+            get { return mValue; }
+            set
+            {
+                float v = Mathf.Clamp(value, minValue, maxValue);
+                if (wholeNumbers)
+                {
+                    v = Mathf.Round(v);
+                }
+                if (v == mValue)
+                {
+                    return;
+                }
+                mValue = v;
+                onValueChanged.Invoke(v);
+            }
+        }
+
+        public float normalizedValue
+        {
+            get { return Mathf.Approximately(minValue, maxValue) ? 0f : Mathf.InverseLerp(minValue, maxValue, value); }
+            set { this.value = Mathf.Lerp(minValue, maxValue, value); }
+        }
+    }
+
+    public class InputField : Selectable
+    {
+        public enum ContentType { Standard = 0, Autocorrected = 1, IntegerNumber = 2, DecimalNumber = 3, Alphanumeric = 4, Name = 5, EmailAddress = 6, Password = 7, Pin = 8, Custom = 9 }
+
+        public enum LineType { SingleLine = 0, MultiLineSubmit = 1, MultiLineNewline = 2 }
+
+        public enum InputType { Standard = 0, AutoCorrect = 1, Password = 2 }
+
+        [Serializable]
+        public class SubmitEvent : UnityEvent<string>
+        {
+        }
+
+        [Serializable]
+        public class OnChangeEvent : UnityEvent<string>
+        {
+        }
+
+        [SerializeField] protected string m_Text = "";
+
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+        public Text textComponent { get; set; }
+        public Graphic placeholder { get; set; }
+        public int characterLimit { get; set; }
+        public ContentType contentType { get; set; }
+        public LineType lineType { get; set; }
+        public InputType inputType { get; set; }
+        public TouchScreenKeyboardType keyboardType { get; set; }
+        public bool shouldHideMobileInput { get; set; }
+        public bool readOnly { get; set; }
+        public float caretBlinkRate { get; set; } = 0.85f;
+        public Color selectionColor { get; set; } = new Color(0.66f, 0.8f, 1f, 0.75f);
+        public bool isFocused { get; private set; }
+
+        public string text
+        {
+            get { return m_Text; }
+            set
+            {
+                var v = value ?? "";
+                if (characterLimit > 0 && v.Length > characterLimit)
+                {
+                    v = v.Substring(0, characterLimit);
+                }
+                if (v == m_Text)
+                {
+                    return;
+                }
+                m_Text = v;
+                if (textComponent != null)
+                {
+                    textComponent.text = v;
+                }
+                onValueChanged.Invoke(v);
+            }
+        }
+
+        public void ActivateInputField()
+        {
+            isFocused = true;
+        }
+
+        // Leaving the field ends the edit, as in Unity.
+        public void DeactivateInputField()
+        {
+            if (isFocused)
+            {
+                isFocused = false;
+                onEndEdit.Invoke(m_Text);
+            }
+        }
+    }
+}
