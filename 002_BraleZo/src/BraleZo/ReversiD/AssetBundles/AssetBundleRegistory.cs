@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using BraleZo.ReversiD.Utils;
-using UniRx;
 using UnityEngine;
 using Object = UnityEngine.Object;
-using BraleZo.ReversiD.Masters.Data;
 using pumpkin.tl;
 using pumpkin.swf;
 

@@ -2,14 +2,13 @@ using pumpkin;
 using pumpkin.display;
 using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Assets;
-using BraleZo.ReversiD.Components;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Views.Friend;
-using BraleZo.ReversiD.Resources;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
 using UnityEngine;
+using BraleZo.ReversiD.Main.Models;
 
 namespace BraleZo.ReversiD.Main.Controllers.Friend
 {

@@ -11,7 +11,6 @@ using pumpkin.events;
 
 using BraleZo.ReversiD.Main.Events;
 using BraleZo.ReversiD.Main.Helpers;
-using BraleZo.ReversiD.Main.Modals;
 using BraleZo.ReversiD.Main.Views.Gacha;
 using BraleZo.ReversiD.Caches;
 using BraleZo.ReversiD.Utils;
@@ -28,7 +27,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Gacha
 		private MutableGachaListModel mGachaList;
 		private GachaTopView mTopView_mc;
 		
-		public GachaTopViewController (Views.AppDisplayObjectContainer container) : base (container)
+		public GachaTopViewController (AppDisplayObjectContainer container) : base (container)
 		{
 			Content = Content.GACHA_TOP;
 			Title = "ガチャ";
