@@ -5,13 +5,10 @@ using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Main.Models;
 using BattleEvents;
-using LibUniSWFPlayerFultter;
 using System;
 using SimpleJSON;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.PvPs;
-using BraleZo.ReversiD.Main.Views.PvPBattles;
-using BraleZo.ReversiD.Main.Views.Misc;
 
 namespace BraleZo.ReversiD.Bridge
 {

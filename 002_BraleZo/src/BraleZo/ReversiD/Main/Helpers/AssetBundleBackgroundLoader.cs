@@ -1,5 +1,4 @@
 using SimpleJSON;
-using LibUniSWF;
 using Sakasho;
 using TouchScript;
 using BraleZo.ReversiD;
@@ -12,7 +11,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using BraleZo.ReversiD.Exceptions;
 
 namespace BraleZo.ReversiD.Main.Helpers
 {

@@ -5,7 +5,6 @@ using pumpkin.display;
 using pumpkin.swf;
 using pumpkin.geom;
 using pumpkin.text;
-using BraleZo.ReversiD.Api.ServerAPI;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Views;

@@ -1,5 +1,4 @@
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Repositories;
 using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
@@ -7,7 +6,6 @@ using pumpkin.display;
 using pumpkin.events;
 using pumpkin.swf;
 using pumpkin.text;
-using SakashoAPI.Core;
 
 namespace BraleZo.ReversiD.Main.Views.Battle
 {
