@@ -1,5 +1,6 @@
 using UnityEngine;
 using pumpkin.display;
+using Sprite = pumpkin.display.Sprite;
 using pumpkin.events;
 
 /// <summary>

@@ -1,4 +1,5 @@
 using pumpkin.display;
+using Sprite = pumpkin.display.Sprite;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Assets;
 using UnityEngine;

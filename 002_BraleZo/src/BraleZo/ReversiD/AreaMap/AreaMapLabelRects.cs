@@ -5,6 +5,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using BraleZo.ReversiD.Assets;
 using pumpkin.display;
+using Sprite = pumpkin.display.Sprite;
 
 namespace BraleZo.ReversiD.AreaMap
 {

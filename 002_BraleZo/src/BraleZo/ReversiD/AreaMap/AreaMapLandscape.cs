@@ -4,6 +4,7 @@ using System.Collections;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Assets;
 using pumpkin.display;
+using Sprite = pumpkin.display.Sprite;
 
 namespace BraleZo.ReversiD.AreaMap
 {

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 
 using pumpkin.display;
+using Sprite = pumpkin.display.Sprite;
 using pumpkin.geom;
 using pumpkin.text;
 

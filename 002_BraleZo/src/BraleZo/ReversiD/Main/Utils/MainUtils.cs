@@ -3,6 +3,7 @@ using BraleZo.ReversiD.AssetBundles;
 using BraleZo.ReversiD.Audio;
 using BraleZo.ReversiD.Utils;
 using pumpkin.display;
+using Sprite = pumpkin.display.Sprite;
 using UnityEngine;
 using BraleZo.ReversiD.Main.Helpers;
 

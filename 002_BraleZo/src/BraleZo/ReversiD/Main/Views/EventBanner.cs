@@ -1,6 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using pumpkin.display;
+using Sprite = pumpkin.display.Sprite;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Utils;

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using pumpkin.display;
+using Sprite = pumpkin.display.Sprite;
 using pumpkin.events;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;

@@ -6,6 +6,7 @@ using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
 using pumpkin.display;
+using Sprite = pumpkin.display.Sprite;
 using pumpkin.geom;
 using System.Collections;
 using System.Collections.Generic;
