@@ -2,7 +2,6 @@ using UnityEngine;
 using pumpkin.display;
 using Sprite = pumpkin.display.Sprite;
 using pumpkin.events;
-using Sprite = pumpkin.display.Sprite;
 
 /// <summary>
 /// Splits the first child sprite into nine tiles that are laid out again whenever the scale

@@ -1,5 +1,4 @@
 using pumpkin.display;
-using Sprite = pumpkin.display.Sprite;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Assets;
 using UnityEngine;

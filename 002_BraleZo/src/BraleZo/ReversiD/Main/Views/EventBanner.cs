@@ -6,7 +6,6 @@ using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
-using Sprite = pumpkin.display.Sprite;
 
 namespace BraleZo.ReversiD.Main.Views
 {

@@ -9,7 +9,6 @@ using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.UIControls;
-using Sprite = pumpkin.display.Sprite;
 
 namespace BraleZo.ReversiD.Main.Views
 {

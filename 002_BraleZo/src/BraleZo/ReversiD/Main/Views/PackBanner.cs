@@ -11,7 +11,6 @@ using pumpkin.geom;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Sprite = pumpkin.display.Sprite;
 
 namespace BraleZo.ReversiD.Main.Views
 {
