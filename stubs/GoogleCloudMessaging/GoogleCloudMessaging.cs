@@ -1,0 +1,36 @@
+// Stand-in for Prime31's Google Cloud Messaging plug-in (push notifications on Android). Google's push
+// service can't be had here: registration fails, and no notification ever arrives.
+using System;
+using System.Collections.Generic;
+
+public static class GoogleCloudMessagingManager
+{
+	public static event Action<string> registrationSucceededEvent;
+	public static event Action<string> registrationFailedEvent;
+	public static event Action<Dictionary<string, object>> notificationReceivedEvent;
+
+	internal static void RegistrationFailed(string error)
+	{
+		if (registrationFailedEvent != null) registrationFailedEvent(error);
+	}
+}
+
+public static class GoogleCloudMessaging
+{
+	public static void checkForNotifications()
+	{
+	}
+
+	public static void register(string senderId)
+	{
+		GoogleCloudMessagingManager.RegistrationFailed("Google Cloud Messaging is not available");
+	}
+
+	public static void unRegister()
+	{
+	}
+
+	public static void cancelAll()
+	{
+	}
+}
