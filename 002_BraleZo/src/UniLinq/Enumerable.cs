@@ -47,6 +47,11 @@ namespace UniLinq
 			return System.Linq.Enumerable.Aggregate (source, func);
 		}
 
+		public static IEnumerable<TSource> Distinct<TSource> (this IEnumerable<TSource> source)
+		{
+			return System.Linq.Enumerable.Distinct (source);
+		}
+
 		public static IEnumerable<TSource> Distinct<TSource> (this IEnumerable<TSource> source, IEqualityComparer<TSource> comparer)
 		{
 			return System.Linq.Enumerable.Distinct (source, comparer);
