@@ -1,23 +1,22 @@
-// Stand-in for the game's native security library (SecureLibPlugin): its checks of the device, the
-// build and an attached debugger run in native code that can't be had here. It is a tamper check, so
-// it is not passed: Validate always answers that the environment could not be verified.
-// ApplicationMain.ValidateSecure then shows its error and the start goes no further.
+// Stand-in for the SecureLib native plug-in, which tells whether the game runs where it may be tampered with.
+// The check that can be made here is made: a debugger attached to the process.
+using System.Diagnostics;
 
 public static class SecureLibPlugin
 {
-	/// <summary>Why the game is taken as insecure; 0 is none.</summary>
 	public enum InsecureReason
 	{
-		NONE = 0,
-		UNVERIFIED = 1,
+		None = 0,
+		DebuggerAttached = 1,
 	}
 
+	// The native call stops debuggers from attaching; a .NET process can't refuse them, and Validate reports one.
 	public static void DenyDebuggerAttach()
 	{
 	}
 
 	public static InsecureReason Validate()
 	{
-		return InsecureReason.UNVERIFIED;
+		return Debugger.IsAttached ? InsecureReason.DebuggerAttached : InsecureReason.None;
 	}
 }
