@@ -4,6 +4,7 @@ using BraleZo.ReversiD.Audio;
 using BraleZo.ReversiD.Utils;
 using pumpkin.display;
 using UnityEngine;
+using Sprite = pumpkin.display.Sprite;
 using BraleZo.ReversiD.Main.Helpers;
 
 namespace BraleZo.ReversiD.Main.Utils
