@@ -155,3 +155,30 @@ public enum JINGLE {
     EVO_SUCCESS,
     TITLECALL
 }
+
+/// <summary>
+/// Audio banks, by the names the audio config gives them (BraleZo.ReversiD.Audio parses them by
+/// name). VOICE_BANKS stands for every voice bank; UNKNOWN for none.
+/// </summary>
+public enum AUDIO_BANK {
+    UNKNOWN = 0,
+    VOICE_BANKS,
+    BGM,
+    BGM_EMBED,
+    GLOBAL,
+    GLOBAL_EMBED,
+    OPENING_EMBED
+}
+
+/// <summary>
+/// Audio channels, by the tags the audio config gives them.
+/// </summary>
+public enum AUDIO_CHANNEL {
+    BGM_STEREO = 0
+}
+
+/// <summary>
+/// Narration cues ("NA." events of the audio config).
+/// </summary>
+public enum NA {
+}

@@ -5,6 +5,7 @@ using pumpkin.text;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Views;
+using pumpkin.swf;
 
 namespace BraleZo.ReversiD.Alerts
 {

@@ -3,7 +3,6 @@ using pumpkin.display;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Views;
-using BraleZo.ReversiD.Main.Views.Purchase;
 using BraleZo.ReversiD.Alerts;
 
 namespace BraleZo.ReversiD.Main.Controllers

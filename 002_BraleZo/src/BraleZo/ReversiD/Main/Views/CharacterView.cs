@@ -3,6 +3,7 @@ using pumpkin.display;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
+using pumpkin.tweener;
 
 namespace BraleZo.ReversiD.Main.Views
 {

@@ -5,6 +5,7 @@ using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Views;
+using pumpkin.swf;
 
 namespace BraleZo.ReversiD.Main.Views
 {

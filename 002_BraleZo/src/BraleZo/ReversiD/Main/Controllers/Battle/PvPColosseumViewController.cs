@@ -48,7 +48,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Battle
 		// Public methods:
 		//============================================================
 		
-		public override void Appear(bool animated, global::Content destinationContent = global::Content.UNKNOWN)
+		public override void Appear(bool animated, global::Content destinationContent = global::Content.UNKNOWN, INavigationOptions navigationOptions = null)
         {
             // Views are rebuilt on every appearance and removed on every disappearance.
             base.Appear(animated, destinationContent);

@@ -113,7 +113,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Battle
         ///     AndroidBackButton でこの画面をPopできるか
         /// </summary>
         /// <returns></returns>
-        public override bool PopableByAndroidBackButton()
+        public override bool BackableByAndroidBackButton()
         {
             // While a stage screen is open, Back closes that screen instead of popping this one.
             return mStageViewController == null;

@@ -35,7 +35,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Battle
 			mMaxContentRect = LayoutUtils.RECT_EXCLUDE_TAB_NAV_BAR;
 		}
 		
-		public override void Appear(bool animated, Content destinationContent = Content.UNKNOWN)
+		public override void Appear(bool animated, Content destinationContent = Content.UNKNOWN, INavigationOptions navigationOptions = null)
 		{
 			base.Appear(animated, destinationContent);
 			

@@ -6,6 +6,7 @@ using BraleZo.ReversiD.Services;
 using BraleZo.ReversiD.Main.Views;
 using io = System.IO;
 using pumpkin.display;
+using BraleZo.ReversiD.Main.Models;
 
 namespace BraleZo.ReversiD.Main.Controllers.Menu {
   /// <summary>
@@ -28,7 +29,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Menu {
     /* ---------------------------
      * override function
      * ***************************/
-    public override void Appear(bool animated, Content destinationContent = Content.UNKNOWN) {
+    public override void Appear(bool animated, Content destinationContent = Content.UNKNOWN, INavigationOptions navigationOptions = null) {
       base.Appear(animated, destinationContent);
 
       LoadAchievements();

@@ -17,7 +17,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Menu {
       Title = "戦歴";
     }
 
-    public override void Appear(bool animated, Content destinationContent = Content.UNKNOWN) {
+    public override void Appear(bool animated, Content destinationContent = Content.UNKNOWN, INavigationOptions navigationOptions = null) {
       base.Appear(animated, destinationContent);
 
       // A cached list is reused when the screen appears again, so the server is only asked the

@@ -25,7 +25,7 @@ namespace BraleZo.ReversiD.Main.Controllers.PvPBattle {
       mMaxContentRect = LayoutUtils.CalculateContentRect(LayoutUtils.NAV_BAR_H, LayoutUtils.PVP_READY_FOOTER_H);
     }
 
-    public override void Appear(bool animated, Content destinationContent = Content.UNKNOWN) {
+    public override void Appear(bool animated, Content destinationContent = Content.UNKNOWN, INavigationOptions navigationOptions = null) {
       base.Appear(animated, destinationContent);
     }
 

@@ -59,7 +59,7 @@ namespace BraleZo.ReversiD.Main.Controllers.PvPBattle
         /// </summary>
         /// <param name="animated">アニメーション.</param>
         /// <param name="destinationContent">このコントローラが登場した際の、遷移元のコンテンツID</param>
-        public override void Appear(bool animated, Content destinationContent = Content.UNKNOWN)
+        public override void Appear(bool animated, Content destinationContent = Content.UNKNOWN, INavigationOptions navigationOptions = null)
         {
             base.Appear(animated, destinationContent);
 

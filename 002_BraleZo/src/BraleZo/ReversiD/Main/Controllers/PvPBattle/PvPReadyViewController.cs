@@ -114,7 +114,7 @@ namespace BraleZo.ReversiD.Main.Controllers.PvPBattle
         /// </summary>
         /// <param name="animated">アニメーション.</param>
         /// <param name="destinationContent">このコントローラが登場した際の、遷移元のコンテンツID</param>
-        public override void Appear(bool animated, Content destinationContent = Content.UNKNOWN)
+        public override void Appear(bool animated, Content destinationContent = Content.UNKNOWN, INavigationOptions navigationOptions = null)
         {
             // Guards re-entry: Search, failures and connecting all call Appear, and the open event
             // must be raised only once per open.

@@ -13,7 +13,7 @@ namespace BraleZo.ReversiD.Main.Views.CardBox
     /// <summary>
     /// EXP bar and "to next level" value, or the max label when the card is at max level.
     /// </summary>
-    internal class CardDetailViewLevelProgress : AppDisplayObjectContainer
+    public class CardDetailViewLevelProgress : AppDisplayObjectContainer
     {
         private ImmutableCardModel mCard;
         private NextLevelProgressBar mBar_mc;

@@ -9,7 +9,7 @@ namespace BraleZo.ReversiD.Main.Views.CardBox
     /// <summary>
     /// Overlays "+N" values showing how much level, stats and skill levels rose after a power-up.
     /// </summary>
-    internal class CardDetailViewPowerUpDisplay : AppDisplayObjectContainer
+    public class CardDetailViewPowerUpDisplay : AppDisplayObjectContainer
     {
         public CardDetailViewPowerUpDisplay()
         {

@@ -14,7 +14,7 @@ namespace BraleZo.ReversiD.Main.Views.CardBox
     /// <summary>
     /// Skill title and description block; shows a fixed Japanese message when the skill is absent.
     /// </summary>
-    internal class CardDetailViewSkill : AppDisplayObjectContainer
+    public class CardDetailViewSkill : AppDisplayObjectContainer
     {
         private ISkillDef mSkill;
         private SkillTitleView mTitle_mc;

@@ -33,7 +33,7 @@ namespace BraleZo.ReversiD.Main.Views.CardBox
 			base.Destroy();
 		}
 		
-		public void InitCardStatusBoard (Models.ImmutableCardModel card, Action selectPowerUpCardCallback)
+		public void InitCardStatusBoard (BraleZo.ReversiD.Models.ImmutableCardModel card, Action selectPowerUpCardCallback)
 		{
 			// The card has to be set before InitBoard, since the base frame, EXP text and
 			// thumbnail all read it.
