@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using BraleZo.ReversiD;
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.Battles.Actions;
 using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Battles.Presentations;
 using BraleZo.ReversiD.Common;

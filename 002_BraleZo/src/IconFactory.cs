@@ -3,7 +3,6 @@ using System;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.Common.Extensions;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Views;
 using BraleZo.ReversiD.Views;

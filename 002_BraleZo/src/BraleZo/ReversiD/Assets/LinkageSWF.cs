@@ -66,9 +66,14 @@ namespace BraleZo.ReversiD.Assets {
         public static readonly string[] TAB_BAR = { "main", "tab_navigation_bar_1_16_0" };        // Tabバー
         public static readonly string[] MENU = { "main", "menu" };                                // メニュー画面(MAIN_START時に添付)
         public static readonly string[] MAIN_ASSETS = { "main", "main_assets_b" };                // メインアセット(MAIN_START時に添付)
+        public static readonly string[] QUEST = { "main", "quest_b" };                           // クエスト
+        public static readonly string[] QUEST_AREAS = { "main", "quest_areas" };                  // クエストエリア
+        public static readonly string[] BATTLE_TOP = { "main", "battle_top" };                    // バトルトップ
+        public static readonly string[] PANEL_SORT_FILTER = { "main", "panel_sort_filter" };      // 並び替え・絞り込みパネル
         public static readonly string[] CUP = { "main", "cup" };                                  // カップ獲得演出用(MAIN, 獲得演出開始時に添付)
         public static readonly string[] BWMATCH = { "main", "bwmatch" };                          // ブラックホワイトマッチ(MAIN)
         public static readonly string[] PURCHASE = { "main", "purchase_b" };                      // 決済発動後の演出(MAIN, PURCHASE)
+        public static readonly string[] BEGINNER_PACK = { "main", "beginner_pack" };              // 初心者応援パック
         public static readonly string[] GACHA = { "main", "gacha_b" };                            // ガチャ画面
         public static readonly string[] GACHA_BINGO = { "main", "gacha_bingo" };                  // ガチャビンゴ演出用
         public static readonly string[] SHOP = { "main", "shop_1_16_0" };                          // ショップ画面
@@ -101,6 +106,7 @@ namespace BraleZo.ReversiD.Assets {
         public static readonly string[] BATTLE_CLEAR = { "battle", "battleClear" };               // バトルクリア演出
         public static readonly string[] BATTLE_CHAT = { "battle", "chat" };                       // バトルチャットSWF
         public static readonly string[] BATTLE_CHAT_UI = { "battle", "chatUI" };                  // バトルチャットUI
+        public static readonly string[] BATTLE_MENU = { "battle", "battleMenu" };                 // バトルメニュー
 
         // 特定依存SWF
         // スキル名画像SWF格納方法： Resources/skillname/[skillId].swf

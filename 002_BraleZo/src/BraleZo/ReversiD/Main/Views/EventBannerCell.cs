@@ -69,7 +69,7 @@ namespace BraleZo.ReversiD.Main.Views
 		
 		private void AddChildren()
 		{
-			AddAsset(LinkageSWF.Quest("EventCell"));
+			AddAsset(LinkageSWF.CreateMovieClip(LinkageSWF.QUEST, "EventCell"));
 			mBase_mc = AsMovieClip(mAsset_mc, "base_mc");
 			AddEventBanner();
 			AddMessage(Color.white);
@@ -89,7 +89,7 @@ namespace BraleZo.ReversiD.Main.Views
 			if (mVsIcon_mc != null)
 				mAsset_mc.removeChild(mVsIcon_mc);
 			
-			mVsIcon_mc = LinkageSWF.Quest(EventArea.IsPvPEvent ? "IconVsPlayer" : "IconVsCPU");
+			mVsIcon_mc = LinkageSWF.CreateMovieClip(LinkageSWF.QUEST, EventArea.IsPvPEvent ? "IconVsPlayer" : "IconVsCPU");
 			mAsset_mc.addChild(mVsIcon_mc);			
 			// Placed 20 to the right edge's left and 10 from the top, measured against the asset
 			// width that includes the icon just added.

@@ -40,7 +40,7 @@ namespace BraleZo.ReversiD.Main.Views
 
 				private void AddChildren()
 				{
-						AddAsset( LinkageSWF.CardEvolve( "RequiredCount" ) );
+						AddAsset( LinkageSWF.CreateMovieClip(LinkageSWF.CARD_EVOLVE, "RequiredCount" ) );
 
 						mSlash_mc = AsMovieClip( mAsset_mc, "slash_mc" );
 

@@ -57,7 +57,7 @@ namespace BraleZo.ReversiD.Main.Views
 		
 		protected virtual MovieClip CreateAsset()
 		{
-			return LinkageSWF.Menu("GooglePlayAchievementCell");
+			return LinkageSWF.CreateMovieClip(LinkageSWF.MENU, "GooglePlayAchievementCell");
 		}
 
 		/// <summary>

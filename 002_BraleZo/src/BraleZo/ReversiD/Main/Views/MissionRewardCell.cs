@@ -111,7 +111,7 @@ namespace BraleZo.ReversiD.Main.Views
 		
 		private void AddChildren()
 		{
-			AddAsset(LinkageSWF.Mission("RewardCell"));
+			AddAsset(LinkageSWF.CreateMovieClip(LinkageSWF.MISSION, "RewardCell"));
 			mBase_mc = AsMovieClip(mAsset_mc, "base_mc");
 			AddThumb();
 			AddName();

@@ -87,7 +87,7 @@ namespace BraleZo.ReversiD.Main.Views
 			// Order matters: the asset must exist before the icon and text are added to it.
 			AddAsset();
 
-			AddIcon( LinkageSWF.EmbedAssets("NavigationBarCard") , 0.75f );
+			AddIcon( LinkageSWF.CreateMovieClip(LinkageSWF.EMBED_ASSETS, "NavigationBarCard") , 0.75f );
 			AddTextField( BitmapTextType.BROWN_3 );
 		}
 
@@ -108,7 +108,7 @@ namespace BraleZo.ReversiD.Main.Views
 
 			AddAsset();
 
-			AddIcon( LinkageSWF.EmbedAssets("NavigationBarFriend")  );
+			AddIcon( LinkageSWF.CreateMovieClip(LinkageSWF.EMBED_ASSETS, "NavigationBarFriend")  );
 			AddTextField( BitmapTextType.SILVER );
 		}
 
@@ -123,7 +123,7 @@ namespace BraleZo.ReversiD.Main.Views
 
 			AddAsset();
 
-			AddIcon( LinkageSWF.EmbedAssets("NavigationBarGold") );
+			AddIcon( LinkageSWF.CreateMovieClip(LinkageSWF.EMBED_ASSETS, "NavigationBarGold") );
 			AddTextField( BitmapTextType.GOLD );
 
 		}

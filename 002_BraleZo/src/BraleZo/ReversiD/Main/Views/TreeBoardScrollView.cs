@@ -111,7 +111,7 @@ namespace BraleZo.ReversiD.Main.Views
 
 				private void AddChildren( DisplayObjectContainer item_mc, float contentWidth, float contentHeight )
 				{
-						AddAsset( LinkageSWF.MainAssets( "TreeBoardScrollView" ) );
+						AddAsset( LinkageSWF.CreateMovieClip(LinkageSWF.MAIN_ASSETS, "TreeBoardScrollView" ) );
 						mHeader_mc = AsMovieClip( mAsset_mc, "header_mc" );
 						mFooter_mc = AsMovieClip( mAsset_mc, "footer_mc" );
 						AddTableView( item_mc, contentWidth, contentHeight );
@@ -171,7 +171,7 @@ namespace BraleZo.ReversiD.Main.Views
 
 				private MovieClip CreateTreePaper( int index )
 				{
-						MovieClip mc = LinkageSWF.MainAssets( "TreeBoardRepeatView" );
+						MovieClip mc = LinkageSWF.CreateMovieClip(LinkageSWF.MAIN_ASSETS, "TreeBoardRepeatView" );
 						Scale( mc, ScalePerPaper );
 						return mc;
 				}

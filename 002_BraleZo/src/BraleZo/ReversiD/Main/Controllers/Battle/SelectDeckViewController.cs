@@ -69,7 +69,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Battle
 			RemoveDeckListView();
 			if (mDiposeSWFOnDestroy)
 			{
-				LinkageSWF.Dispose("swf/main/deck.swf", true);
+				LinkageSWF.UnloadSwf(LinkageSWF.DECK, true);
 			}
 			mDeckList = null;
 			
@@ -232,8 +232,8 @@ namespace BraleZo.ReversiD.Main.Controllers.Battle
 		{
 			float vScale = mDeckList_mc.DeckView.scaleX;
 			
-			mLeftArrow_mc = LinkageSWF.MainAssets("ArrowLeft");
-			mRightArrow_mc = LinkageSWF.MainAssets("ArrowRight");
+			mLeftArrow_mc = LinkageSWF.CreateMovieClip(LinkageSWF.MAIN_ASSETS, "ArrowLeft");
+			mRightArrow_mc = LinkageSWF.CreateMovieClip(LinkageSWF.MAIN_ASSETS, "ArrowRight");
 			// Arrows use the deck view's scale so they match its size on any screen.
 			mLeftArrow_mc.scaleX = mLeftArrow_mc.scaleY = mRightArrow_mc.scaleX = mRightArrow_mc.scaleY = vScale;
 			

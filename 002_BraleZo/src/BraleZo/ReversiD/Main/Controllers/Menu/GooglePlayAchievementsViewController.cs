@@ -43,7 +43,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Menu {
     public override void Destroy() {
       RemoveAchievementListView();
 
-      LinkageSWF.Dispose("swf/main/friend.swf", true);
+      LinkageSWF.UnloadSwf(LinkageSWF.FRIEND, true);
 
       base.Destroy();
     }

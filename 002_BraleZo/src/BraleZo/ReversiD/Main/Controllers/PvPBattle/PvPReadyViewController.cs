@@ -154,7 +154,7 @@ namespace BraleZo.ReversiD.Main.Controllers.PvPBattle
             Screen.sleepTimeout = SleepTimeout.SystemSetting;
 
             // リソースを開放
-            LinkageSWF.Dispose("swf/main/pvpready.swf", true);
+            LinkageSWF.UnloadSwf(LinkageSWF.PVP_READY, true);
 
             // Raised before the battle area and reserved deck are cleared below.
             PvPReadyEvent(this, new PvPReadyEventArgs(false));

@@ -62,7 +62,7 @@ namespace BraleZo.ReversiD.Main.Views.Battle
 
 		void AddChildren()
 		{
-			AddAsset(LinkageSWF.BattleTop("GWBannerFrame"));
+			AddAsset(LinkageSWF.CreateMovieClip(LinkageSWF.BATTLE_TOP, "GWBannerFrame"));
 
 			AddBanner();
 		}

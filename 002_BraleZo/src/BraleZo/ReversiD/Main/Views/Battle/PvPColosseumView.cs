@@ -70,7 +70,7 @@ namespace BraleZo.ReversiD.Main.Views.Battle
 		{
 			AddAsset();
 
-			MovieClip rewardThumbnail_mc = LinkageSWF.Mission("RewardTitle");
+			MovieClip rewardThumbnail_mc = LinkageSWF.CreateMovieClip(LinkageSWF.MISSION, "RewardTitle");
 			mAsset_mc.addChild(rewardThumbnail_mc);
 
 			// バトル開始フッター

@@ -64,7 +64,7 @@ namespace BraleZo.ReversiD.Main.Views.Deck
 
 				private void AddChildren()
 				{
-						AddAsset( LinkageSWF.Deck( "DeckChangeLeaderView" ));
+						AddAsset( LinkageSWF.CreateMovieClip(LinkageSWF.DECK, "DeckChangeLeaderView" ));
 
 						AddDeck();
 						mText_mc = AsMovieClip( mAsset_mc, "text_mc" );

@@ -47,7 +47,7 @@ namespace BraleZo.ReversiD.Main.Views.Menu
 		{
 			// The asset comes from the menu library rather than AddAsset, so the scroll view
 			// builds on that clip.
-			mAsset_mc	= LinkageSWF.Menu("HistoryView");
+			mAsset_mc	= LinkageSWF.CreateMovieClip(LinkageSWF.MENU, "HistoryView");
 			AddTreeBoard(mAsset_mc);
 		}
 
