@@ -332,7 +332,7 @@ namespace BraleZo.ReversiD
         public void ShowLoading()
         {
             EnableUniSWFCamera(true);
-            ApplicationUtils.LockStage(mStage, lockInput: true, lockFunction: true, isDisplayContactId: false);
+            ApplicationUtils.LockStage(mStage, true, true, false);
         }
 
         public void HideLoading()
@@ -634,8 +634,8 @@ namespace BraleZo.ReversiD
 
             if (initializeError == CacheErrorType.NORMAL)
             {
-                AlertsFactory.CreateAssetBundleError(mStage, assetBundleUnauthAccessRetryCount: 0, lastProgress: ApplicationUtils.LastProgress,
-                    okCommand: (IAlert alert, int index) =>
+                AlertsFactory.CreateAssetBundleError(mStage, retryLevel: 0, progress: ApplicationUtils.LastProgress,
+                    callback: (IAlert alert, int index) =>
                     {
                         StartCoroutine(SetupAssetBundles());
                     }
@@ -643,8 +643,8 @@ namespace BraleZo.ReversiD
             }
             else
             {
-                AlertsFactory.CreateAssetBundleError(mStage, assetBundleUnauthAccessRetryCount: assetBundleUnauthAccessRetryCount + 1, lastProgress: ApplicationUtils.LastProgress,
-                    okCommand: (IAlert alert, int index) =>
+                AlertsFactory.CreateAssetBundleError(mStage, retryLevel: assetBundleUnauthAccessRetryCount + 1, progress: ApplicationUtils.LastProgress,
+                    callback: (IAlert alert, int index) =>
                     {
                         OnRetryInitialCacheSetupPushed(alert.IsSelectPositive);
                     }
@@ -832,8 +832,8 @@ namespace BraleZo.ReversiD
 
             if (hasNetworkError)
             {
-                AlertsFactory.CreateAssetBundleError(mStage, assetBundleUnauthAccessRetryCount: 0, lastProgress: ApplicationUtils.LastProgress,
-                    okCommand: (IAlert alert, int index) =>
+                AlertsFactory.CreateAssetBundleError(mStage, retryLevel: 0, progress: ApplicationUtils.LastProgress,
+                    callback: (IAlert alert, int index) =>
                     {
                         StartCoroutine(SetupAudio());
                     }
@@ -1277,8 +1277,8 @@ namespace BraleZo.ReversiD
 
         private void LockStage()
         {
-            ApplicationUtils.LockStage(mStage, lockInput: true, lockFunction: true,
-                    isDisplayContactId: mIsDisplayContactId);
+            ApplicationUtils.LockStage(mStage, true, true,
+                    mIsDisplayContactId);
         }
 
         private void UnlockStage()

@@ -1,3 +1,4 @@
+using BraleZo.ReversiD.Battles.Models;
 namespace BraleZo.ReversiD
 {
 	using System.Collections;

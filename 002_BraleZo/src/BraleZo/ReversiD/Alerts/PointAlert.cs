@@ -5,6 +5,7 @@ using System;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Assets;
+using pumpkin.text;
 
 namespace BraleZo.ReversiD.Alerts
 {

@@ -3,6 +3,7 @@ using pumpkin.swf;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
+using pumpkin.text;
 
 namespace BraleZo.ReversiD.Alerts
 {

@@ -4,6 +4,7 @@ using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Assets;
+using pumpkin.text;
 
 namespace BraleZo.ReversiD.Alerts
 {

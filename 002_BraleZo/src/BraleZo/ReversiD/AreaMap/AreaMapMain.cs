@@ -10,6 +10,7 @@ using pumpkin.display;
 using Sprite = UnityEngine.Sprite;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Main.Models;
+using BraleZo.ReversiD.AssetBundles;
 
 namespace BraleZo.ReversiD.AreaMap
 {

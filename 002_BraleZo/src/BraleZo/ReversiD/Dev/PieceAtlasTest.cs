@@ -9,6 +9,7 @@ using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.AssetBundles;
 using BraleZo.ReversiD.Models;
+using BraleZo.ReversiD.Battles.Models;
 
 namespace BraleZo.ReversiD.Dev {
 	/// <summary>

@@ -12,6 +12,7 @@ using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Presentations;
+using BraleZo.ReversiD.Battles.Views;
 
 namespace BraleZo.ReversiD.Dev
 {

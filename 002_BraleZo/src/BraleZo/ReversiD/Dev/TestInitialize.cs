@@ -11,6 +11,7 @@ using System;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;
+using BraleZo.ReversiD.AssetBundles;
 
 namespace BraleZo.ReversiD.Dev
 {

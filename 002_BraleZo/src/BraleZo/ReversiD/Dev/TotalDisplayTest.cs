@@ -6,6 +6,7 @@ using BraleZo.ReversiD.AssetBundles;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Views;
+using BraleZo.ReversiD.Battles.Views;
 
 namespace BraleZo.ReversiD.Dev
 {

@@ -1,3 +1,4 @@
+using BraleZo.ReversiD.AssetBundles;
 namespace BraleZo.ReversiD.UGUI
 {
 	using BraleZo.ReversiD.Assets;

@@ -3,6 +3,7 @@ using System;
 using BraleZo.ReversiD.Assets;
 
 using UnityEngine;
+using BraleZo.ReversiD.AssetBundles;
 
 namespace BraleZo.ReversiD.UGUI {
     /// <summary>

@@ -8,6 +8,7 @@ using BraleZo.ReversiD.Main.Views;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Utils;
 using UnityEngine;
+using BraleZo.ReversiD.AssetBundles;
 
 using FPSManager = BraleZo.ReversiD.Presentations.FPSManager;
 using FPS = BraleZo.ReversiD.Presentations.FPS;

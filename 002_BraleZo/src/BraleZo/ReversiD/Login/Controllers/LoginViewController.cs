@@ -215,9 +215,9 @@ namespace BraleZo.ReversiD.Login.Controllers
 			controller =
 				new PurchaseRecoveryCheckController (
 					mContainer_mc.stage,
-					isSilent:true,
-					isMessage:true,
-					callback:delegate(bool isRecoveryed) {
+					retrieveSessionRequired:true,
+					resultAlertRequired:true,
+					resultCallback:delegate(bool isRecoveryed) {
 					controller.Destroy();
 					controller = null;
 				});
@@ -412,7 +412,7 @@ namespace BraleZo.ReversiD.Login.Controllers
 
 		void LockStage ()
 		{
-			ApplicationUtils.LockStage (mContainer_mc.stage, lockStage:true, blockInput:true, isSilent:false);
+			ApplicationUtils.LockStage (mContainer_mc.stage, true, true, false);
 		}
 		
 		void UnlockStage ()

@@ -11,6 +11,7 @@ using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
 using pumpkin.display;
+using BraleZo.ReversiD.Main.Helpers;
 
 namespace BraleZo.ReversiD.Main.Controllers
 {
@@ -189,7 +190,7 @@ namespace BraleZo.ReversiD.Main.Controllers
       var footer = LinkageSWF.CreateMovieClip(LinkageSWF.EMBED_ASSETS, "WebViewFooter");
       this.mView_mc.addChild(footer);
 
-      footer.FitToStageWidth();
+      LayoutUtils.FitToStageWidth(footer);
       footer.y = LayoutUtils.STAGE_H - footer.height;
 
       var closeBtn = footer.AsMovieClip("close_btn");

@@ -14,6 +14,7 @@ using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Views;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Prefs;
+using BraleZo.ReversiD.AssetBundles;
 
 namespace BraleZo.ReversiD.Main.Controllers
 {

@@ -7,6 +7,7 @@ using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Views;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Views;
+using BraleZo.ReversiD.Utils;
 
 
 namespace BraleZo.ReversiD.Main.Controllers

@@ -12,6 +12,7 @@ using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Services;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Utils;
+using BraleZo.ReversiD.AssetBundles;
 
 namespace BraleZo.ReversiD.Main.Controllers
 {

@@ -8,6 +8,7 @@ using BraleZo.ReversiD.Main.Views.CardBox;
 using BraleZo.ReversiD.Utils;
 
 using pumpkin.display;
+using BraleZo.ReversiD.AssetBundles;
 
 namespace BraleZo.ReversiD.Main.Controllers
 {

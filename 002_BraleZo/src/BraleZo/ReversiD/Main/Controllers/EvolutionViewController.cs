@@ -12,6 +12,7 @@ using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Utils;
 using pumpkin.display;
 using UnityEngine;
+using BraleZo.ReversiD.AssetBundles;
 
 namespace BraleZo.ReversiD.Main.Controllers
 {

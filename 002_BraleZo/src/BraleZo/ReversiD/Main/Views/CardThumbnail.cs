@@ -1,3 +1,4 @@
+using BraleZo.ReversiD.AssetBundles;
 namespace BraleZo.ReversiD.Main.Views
 {
     using System.Collections;

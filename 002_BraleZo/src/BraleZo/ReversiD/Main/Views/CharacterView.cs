@@ -4,6 +4,7 @@ using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
 using pumpkin.tweener;
+using BraleZo.ReversiD.AssetBundles;
 
 namespace BraleZo.ReversiD.Main.Views
 {

@@ -6,6 +6,7 @@ using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
+using BraleZo.ReversiD.AssetBundles;
 
 namespace BraleZo.ReversiD.Main.Views
 {

@@ -4,6 +4,7 @@ using UnityEngine;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Views;
+using BraleZo.ReversiD.Assets;
 
 namespace BraleZo.ReversiD.Main.Views
 {

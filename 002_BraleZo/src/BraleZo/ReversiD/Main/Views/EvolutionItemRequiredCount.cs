@@ -2,6 +2,7 @@ using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Common;
 using pumpkin.display;
 using pumpkin.events;
+using BraleZo.ReversiD.Assets;
 
 namespace BraleZo.ReversiD.Main.Views
 {

@@ -4,6 +4,7 @@ using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
 using UnityEngine;
+using BraleZo.ReversiD.AssetBundles;
 
 namespace BraleZo.ReversiD.Main.Views
 {

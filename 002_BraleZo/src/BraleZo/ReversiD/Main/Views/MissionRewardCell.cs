@@ -10,6 +10,7 @@ using BraleZo.ReversiD.Audio;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Views;
+using BraleZo.ReversiD.Assets;
 
 namespace BraleZo.ReversiD.Main.Views
 {

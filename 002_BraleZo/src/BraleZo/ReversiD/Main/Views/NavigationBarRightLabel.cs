@@ -4,6 +4,7 @@ using pumpkin.text;
 
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
+using BraleZo.ReversiD.Assets;
 
 namespace BraleZo.ReversiD.Main.Views
 {

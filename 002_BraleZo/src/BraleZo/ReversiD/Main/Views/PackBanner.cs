@@ -11,6 +11,7 @@ using pumpkin.geom;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using BraleZo.ReversiD.AssetBundles;
 
 namespace BraleZo.ReversiD.Main.Views
 {

@@ -7,6 +7,7 @@ using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Utils;
 using UnityEngine;
 using BraleZo.ReversiD.Views;
+using BraleZo.ReversiD.Assets;
 
 namespace BraleZo.ReversiD.Main.Views
 {

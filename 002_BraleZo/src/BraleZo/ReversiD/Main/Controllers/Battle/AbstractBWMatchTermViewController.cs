@@ -7,6 +7,7 @@ using BraleZo.ReversiD.Main.Views.Battle;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Main.Views;
+using BraleZo.ReversiD.Main.Controllers;
 
 namespace BraleZo.ReversiD.Main.Controllers.Battle
 {

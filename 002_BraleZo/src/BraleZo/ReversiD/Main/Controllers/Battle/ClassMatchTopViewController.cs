@@ -11,6 +11,7 @@ using BraleZo.ReversiD.Utils;
 using pumpkin.display;
 using pumpkin.events;
 using UnityEngine;
+using BraleZo.ReversiD.Common;
 
 namespace BraleZo.ReversiD.Main.Controllers.Battle
 {

@@ -8,6 +8,7 @@ using BraleZo.ReversiD.Services;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
 using pumpkin.display;
+using BraleZo.ReversiD.Main.Helpers;
 
 namespace BraleZo.ReversiD.Main.Controllers.Battle
 {

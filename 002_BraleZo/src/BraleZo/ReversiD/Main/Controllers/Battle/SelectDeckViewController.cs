@@ -9,6 +9,8 @@ using BraleZo.ReversiD.Main.Views.Deck;
 using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Utils;
+using BraleZo.ReversiD.Assets;
+using BraleZo.ReversiD.Models;
 
 namespace BraleZo.ReversiD.Main.Controllers.Battle
 {

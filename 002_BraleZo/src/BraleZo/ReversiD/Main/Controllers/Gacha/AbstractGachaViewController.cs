@@ -12,6 +12,7 @@ using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Utils;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using BraleZo.ReversiD.AssetBundles;
 
 namespace BraleZo.ReversiD.Main.Controllers.Gacha
 {

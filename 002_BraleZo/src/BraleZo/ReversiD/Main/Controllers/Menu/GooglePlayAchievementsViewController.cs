@@ -7,6 +7,7 @@ using BraleZo.ReversiD.Main.Views;
 using io = System.IO;
 using pumpkin.display;
 using BraleZo.ReversiD.Main.Models;
+using BraleZo.ReversiD.Assets;
 
 namespace BraleZo.ReversiD.Main.Controllers.Menu {
   /// <summary>

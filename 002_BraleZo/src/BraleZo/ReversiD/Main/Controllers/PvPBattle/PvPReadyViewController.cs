@@ -9,6 +9,7 @@ using LitJson;
 using pumpkin.display;
 using System;
 using UnityEngine;
+using BraleZo.ReversiD.Assets;
 
 namespace BraleZo.ReversiD.Main.Controllers.PvPBattle
 {

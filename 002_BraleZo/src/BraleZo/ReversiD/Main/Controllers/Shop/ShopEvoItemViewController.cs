@@ -7,6 +7,7 @@ using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Views;
 using BraleZo.ReversiD.Utils;
 using pumpkin.display;
+using BraleZo.ReversiD.AssetBundles;
 using common = BraleZo.ReversiD.Common;
 
 namespace BraleZo.ReversiD.Main.Controllers.Shop

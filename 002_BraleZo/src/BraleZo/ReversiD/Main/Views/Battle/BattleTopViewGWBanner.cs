@@ -5,6 +5,7 @@ using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Services;
 using BraleZo.ReversiD.UIControls;
 using UnityEngine;
+using BraleZo.ReversiD.Assets;
 
 namespace BraleZo.ReversiD.Main.Views.Battle
 {

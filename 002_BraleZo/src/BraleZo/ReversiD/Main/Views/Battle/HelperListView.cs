@@ -8,6 +8,7 @@ using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
+using BraleZo.ReversiD.Models;
 
 namespace BraleZo.ReversiD.Main.Views.Battle
 {

@@ -12,6 +12,7 @@ using UnityEngine;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Common;
+using BraleZo.ReversiD.Assets;
 
 namespace BraleZo.ReversiD.Main.Views.Battle
 {

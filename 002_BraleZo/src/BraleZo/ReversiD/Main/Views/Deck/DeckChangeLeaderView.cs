@@ -5,6 +5,7 @@ using pumpkin.display;
 using pumpkin.geom;
 using pumpkin.events;
 using UnityEngine;
+using BraleZo.ReversiD.Assets;
 
 namespace BraleZo.ReversiD.Main.Views.Deck
 {

@@ -4,6 +4,7 @@ using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Views;
 using pumpkin.display;
 using pumpkin.tweener;
+using BraleZo.ReversiD.Utils;
 
 namespace BraleZo.ReversiD.Main.Views.LiliaNav
 {

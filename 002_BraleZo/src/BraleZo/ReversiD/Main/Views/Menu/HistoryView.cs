@@ -10,6 +10,7 @@ using BraleZo.ReversiD.Services;
 using BraleZo.ReversiD.Main.Views;
 using BraleZo.ReversiD.Main.Controllers;
 using BraleZo.ReversiD.Main.Models;
+using BraleZo.ReversiD.Assets;
 
 namespace BraleZo.ReversiD.Main.Views.Menu
 {

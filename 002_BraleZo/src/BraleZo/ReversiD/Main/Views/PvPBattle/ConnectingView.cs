@@ -6,6 +6,7 @@ using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.UIControls;
+using BraleZo.ReversiD.AssetBundles;
 
 namespace BraleZo.ReversiD.Main.Views.PvPBattle
 {
