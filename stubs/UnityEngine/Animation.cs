@@ -1,13 +1,11 @@
 // Stands in for Unity's animation (AnimationCurve, Animator, Animation): the engine can't be had here.
-// A curve is evaluated for real (Hermite between keys, as Unity does); animators and animations keep
+// A curve is evaluated for real (Hermite between keys, held at the ends, as Unity does); animators and animations keep
 // their parameters and states and move nothing.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
-
     [Serializable]
     public struct Keyframe
     {
@@ -44,9 +42,6 @@ namespace UnityEngine
             m_Keys.Sort((a, b) => a.time.CompareTo(b.time));
         }
 
-        public WrapMode preWrapMode { get; set; } = WrapMode.ClampForever;
-        public WrapMode postWrapMode { get; set; } = WrapMode.ClampForever;
-
         public Keyframe[] keys
         {
             get { return m_Keys.ToArray(); }
@@ -67,26 +62,6 @@ namespace UnityEngine
             get { return m_Keys[index]; }
         }
 
-        public int AddKey(float time, float value)
-        {
-            return AddKey(new Keyframe(time, value));
-        }
-
-        public int AddKey(Keyframe key)
-        {
-            int i = 0;
-            while (i < m_Keys.Count && m_Keys[i].time < key.time)
-            {
-                i++;
-            }
-            if (i < m_Keys.Count && m_Keys[i].time == key.time)
-            {
-                return -1;
-            }
-            m_Keys.Insert(i, key);
-            return i;
-        }
-
         public float Evaluate(float time)
         {
             int n = m_Keys.Count;
@@ -98,13 +73,7 @@ namespace UnityEngine
             {
                 return m_Keys[0].value;
             }
-            float start = m_Keys[0].time, end = m_Keys[n - 1].time, span = end - start;
-            if (span > 0f && (time < start && (preWrapMode == WrapMode.Loop || preWrapMode == WrapMode.PingPong)
-                || time > end && (postWrapMode == WrapMode.Loop || postWrapMode == WrapMode.PingPong)))
-            {
-                var mode = time < start ? preWrapMode : postWrapMode;
-                time = mode == WrapMode.Loop ? start + Mathf.Repeat(time - start, span) : start + Mathf.PingPong(time - start, span);
-            }
+            float start = m_Keys[0].time, end = m_Keys[n - 1].time;
             if (time <= start)
             {
                 return m_Keys[0].value;
@@ -137,10 +106,6 @@ namespace UnityEngine
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
         }
 
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
     }
 
     public class RuntimeAnimatorController : Object
@@ -158,11 +123,6 @@ namespace UnityEngine
             get { return m_FullPath; }
         }
 
-        public int shortNameHash
-        {
-            get { return m_FullPath; }
-        }
-
         public float normalizedTime
         {
             get { return m_NormalizedTime; }
@@ -173,10 +133,6 @@ namespace UnityEngine
             get { return m_Length; }
         }
 
-        public bool IsName(string name)
-        {
-            return Animator.StringToHash(name) == m_FullPath;
-        }
     }
 
     public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
@@ -204,13 +160,9 @@ namespace UnityEngine
         }
 
         public void SetTrigger(string name) { mParameters[StringToHash(name)] = true; }
-        public void ResetTrigger(string name) { mParameters.Remove(StringToHash(name)); }
-        public void SetBool(string name, bool value) { mParameters[StringToHash(name)] = value; }
         public bool GetBool(string name) { return mParameters.TryGetValue(StringToHash(name), out var v) && v is bool b && b; }
         public void SetFloat(string name, float value) { mParameters[StringToHash(name)] = value; }
         public float GetFloat(string name) { return mParameters.TryGetValue(StringToHash(name), out var v) && v is float f ? f : 0f; }
-        public void SetInteger(string name, int value) { mParameters[StringToHash(name)] = value; }
-        public int GetInteger(string name) { return mParameters.TryGetValue(StringToHash(name), out var v) && v is int i ? i : 0; }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
         {
@@ -229,19 +181,11 @@ namespace UnityEngine
         {
         }
 
-        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
-        {
-        }
-
-        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
-        {
-        }
     }
 
     public sealed class AnimationClip : Object
     {
         public float length { get; set; }
-        public WrapMode wrapMode { get; set; }
     }
 
     public sealed class AnimationState
@@ -251,7 +195,6 @@ namespace UnityEngine
         public float time { get; set; }
         public float speed { get; set; } = 1f;
         public bool enabled { get; set; }
-        public WrapMode wrapMode { get; set; }
 
         public float length
         {
@@ -272,7 +215,6 @@ namespace UnityEngine
 
         public AnimationClip clip { get; set; }
         public bool playAutomatically { get; set; } = true;
-        public WrapMode wrapMode { get; set; }
 
         public bool isPlaying
         {

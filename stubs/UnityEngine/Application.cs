@@ -24,8 +24,8 @@ namespace UnityEngine
 
         public static event LogCallback logMessageReceived;
 
-        public static string companyName { get; set; } = "BraleZo";
-        public static string productName { get; set; } = "ReversiD";
+        private const string companyName = "BraleZo";
+        private const string productName = "ReversiD";
 
         public static RuntimePlatform platform
         {
@@ -44,11 +44,6 @@ namespace UnityEngine
         public static bool isPlaying
         {
             get { return true; }
-        }
-
-        public static bool isMobilePlatform
-        {
-            get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; }
         }
 
         public static int targetFrameRate { get; set; } = -1;
@@ -70,11 +65,6 @@ namespace UnityEngine
         public static string streamingAssetsPath
         {
             get { return Setting("UNITY_STREAMING_ASSETS_PATH", Path.Combine(AppContext.BaseDirectory, "StreamingAssets")); }
-        }
-
-        public static string dataPath
-        {
-            get { return Setting("UNITY_DATA_PATH", AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)); }
         }
 
         private static string Setting(string variable, string fallback)

@@ -110,7 +110,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class CreateAssetMenuAttribute : Attribute
     {
-        public string menuName { get; set; }
         public string fileName { get; set; }
         public int order { get; set; }
     }

@@ -153,21 +153,6 @@ namespace UnityEngine
             mGameObject.SendMessage(methodName, options);
         }
 
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            mGameObject.SendMessageUpwards(methodName, value, options);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            mGameObject.BroadcastMessage(methodName, parameter, options);
-        }
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options)
-        {
-            mGameObject.BroadcastMessage(methodName, options);
-        }
-
         internal override void DestroyNow()
         {
             if (mGameObject != null && !(this is Transform))

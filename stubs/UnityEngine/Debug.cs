@@ -16,8 +16,6 @@ namespace UnityEngine
             get { return true; }
         }
 
-        public static bool developerConsoleVisible { get; set; }
-
         public static void Log(object message)
         {
             Write(LogType.Log, message, null);
@@ -90,10 +88,6 @@ namespace UnityEngine
         }
 
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f, bool depthTest = true)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f, bool depthTest = true)
         {
         }
 

@@ -115,6 +115,7 @@ namespace UnityEngine
         public static void Box(Rect position, string text) { }
         public static bool Button(Rect position, string text) { return false; }
         public static bool Button(Rect position, string text, GUIStyle style) { return false; }
+        public static bool Button(Rect position, Texture image) { return false; }
         public static bool Toggle(Rect position, bool value, string text, GUIStyle style) { return value; }
         public static string TextField(Rect position, string text, int maxLength) { return text; }
         public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount, GUIStyle style) { return selected; }
@@ -133,7 +134,7 @@ namespace UnityEngine
         public static GUILayoutOption MaxWidth(float maxWidth) { return new GUILayoutOption(); }
         public static GUILayoutOption MaxHeight(float maxHeight) { return new GUILayoutOption(); }
         public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return false; }
-        public static void Box(string text, params GUILayoutOption[] options) { }
+        public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { }
         public static string TextField(string text, params GUILayoutOption[] options) { return text; }
         public static string TextArea(string text, int maxLength, params GUILayoutOption[] options) { return text; }
     }
@@ -148,7 +149,6 @@ namespace UnityEngine
         }
 
         public EventType type { get; set; }
-        public KeyCode keyCode { get; set; }
 
         public void Use()
         {

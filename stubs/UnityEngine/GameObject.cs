@@ -83,8 +83,6 @@ namespace UnityEngine
 
         public int layer { get; set; }
 
-        public bool isStatic { get; set; }
-
         public string tag
         {
             get { return mTag; }
@@ -423,33 +421,6 @@ namespace UnityEngine
             SendMessage(methodName, null, options);
         }
 
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool any = false;
-            for (var t = mTransform; t != null; t = t.parent)
-            {
-                any |= MonoBehaviour.Message(t.gameObject, methodName, value);
-            }
-            if (!any && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-            }
-        }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool any = Broadcast(methodName, parameter);
-            if (!any && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-            }
-        }
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options)
-        {
-            BroadcastMessage(methodName, null, options);
-        }
-
         private bool Broadcast(string methodName, object parameter)
         {
             if (!activeInHierarchy)
@@ -522,11 +493,6 @@ namespace UnityEngine
             return FrameLoop.SceneObjects().FirstOrDefault(go => go.name == name && go.activeInHierarchy);
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
         public static GameObject FindGameObjectWithTag(string tag)
         {
             return FindGameObjectsWithTag(tag).FirstOrDefault();
@@ -537,15 +503,6 @@ namespace UnityEngine
             return FrameLoop.SceneObjects().Where(go => go.mTag == tag && go.activeInHierarchy).ToArray();
         }
 
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            return new GameObject(type.ToString());
-        }
-    }
-
-    public enum PrimitiveType
-    {
-        Sphere, Capsule, Cylinder, Cube, Plane, Quad
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

@@ -11,11 +11,8 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     public static class Input
@@ -51,11 +48,6 @@ namespace UnityEngine
             return false;
         }
 
-        public static bool GetKeyDown(KeyCode key)
-        {
-            return false;
-        }
-
         public static bool GetKeyUp(KeyCode key)
         {
             return false;
@@ -66,20 +58,6 @@ namespace UnityEngine
             return false;
         }
 
-        public static bool GetMouseButton(int button)
-        {
-            return false;
-        }
-
-        public static bool GetMouseButtonDown(int button)
-        {
-            return false;
-        }
-
-        public static bool GetMouseButtonUp(int button)
-        {
-            return false;
-        }
     }
 
     public enum LocationServiceStatus { Stopped = 0, Initializing = 1, Running = 2, Failed = 3 }
@@ -88,7 +66,6 @@ namespace UnityEngine
     {
         public float latitude { get; set; }
         public float longitude { get; set; }
-        public float altitude { get; set; }
         public double timestamp { get; set; }
     }
 
@@ -138,18 +115,10 @@ namespace UnityEngine
             active = true;
         }
 
-        public static bool isSupported
-        {
-            get { return false; }
-        }
-
-        public static bool hideInput { get; set; }
-
         public string text { get; set; }
         public TouchScreenKeyboardType type { get; private set; }
         public bool active { get; set; }
         public bool done { get; internal set; }
-        public bool wasCanceled { get; internal set; }
 
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default,
             bool autocorrection = true, bool multiline = false, bool secure = false, bool alert = false, string textPlaceholder = "")

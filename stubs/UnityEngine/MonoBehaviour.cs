@@ -14,8 +14,6 @@ namespace UnityEngine
         internal bool mOnEnableCalled;
         internal bool mStarted;
 
-        public bool useGUILayout { get; set; }
-
         public static void print(object message)
         {
             Debug.Log(message);
@@ -203,11 +201,6 @@ namespace UnityEngine
             return StartCoroutine(routine, methodName);
         }
 
-        public Coroutine StartCoroutine_Auto(IEnumerator routine)
-        {
-            return StartCoroutine(routine);
-        }
-
         public void StopCoroutine(IEnumerator routine)
         {
             if (routine != null)
@@ -239,29 +232,5 @@ namespace UnityEngine
             FrameLoop.AddInvoke(this, methodName, time, -1f);
         }
 
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            FrameLoop.AddInvoke(this, methodName, time, repeatRate);
-        }
-
-        public void CancelInvoke()
-        {
-            FrameLoop.CancelInvokes(this, null);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            FrameLoop.CancelInvokes(this, methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return FrameLoop.IsInvoking(this, null);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return FrameLoop.IsInvoking(this, methodName);
-        }
     }
 }

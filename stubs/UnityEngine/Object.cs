@@ -7,12 +7,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum HideFlags
-    {
-        None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8,
-        DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61
-    }
-
     public class Object
     {
         private static int sNextId;
@@ -24,13 +18,6 @@ namespace UnityEngine
         {
             get { return mName; }
             set { mName = value; }
-        }
-
-        public HideFlags hideFlags { get; set; }
-
-        public int GetInstanceID()
-        {
-            return mInstanceId;
         }
 
         public override int GetHashCode()

@@ -41,20 +41,10 @@ namespace UnityEngine
             get { return mPlaying; }
         }
 
-        public bool isStopped
-        {
-            get { return !mPlaying; }
-        }
-
         public float time
         {
             get { return mTime; }
             set { mTime = value; }
-        }
-
-        public int particleCount
-        {
-            get { return 0; }
         }
 
         public EmissionModule emission
@@ -142,7 +132,6 @@ namespace UnityEngine
             public Vector3 position { get; set; }
             public Vector3 velocity { get; set; }
             public float startLifetime { get; set; }
-            public float remainingLifetime { get; set; }
             public float startSize { get; set; }
             public float rotation { get; set; }
             public Color32 startColor { get; set; }
@@ -184,11 +173,6 @@ namespace UnityEngine
                 set { m_System.mEmissionEnabled = value; }
             }
 
-            public MinMaxCurve rateOverTime
-            {
-                get { return new MinMaxCurve(m_System.mEmissionRate); }
-                set { m_System.mEmissionRate = value.constant; }
-            }
         }
 
         public struct ShapeModule

@@ -25,10 +25,6 @@ namespace UnityEngine
             set { m_Direction = value.normalized; }
         }
 
-        public Vector3 GetPoint(float distance)
-        {
-            return m_Origin + m_Direction * distance;
-        }
     }
 
     public struct RaycastHit
@@ -62,7 +58,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
     }
 
     public class BoxCollider : Collider

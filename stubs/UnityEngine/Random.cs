@@ -39,32 +39,6 @@ namespace UnityEngine
             return max <= min ? min : sRandom.Next(min, max);
         }
 
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                double angle = sRandom.NextDouble() * Math.PI * 2;
-                double r = Math.Sqrt(sRandom.NextDouble());
-                return new Vector2((float)(Math.Cos(angle) * r), (float)(Math.Sin(angle) * r));
-            }
-        }
-
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                double z = sRandom.NextDouble() * 2 - 1;
-                double angle = sRandom.NextDouble() * Math.PI * 2;
-                double r = Math.Sqrt(1 - z * z);
-                return new Vector3((float)(Math.Cos(angle) * r), (float)(Math.Sin(angle) * r), (float)z);
-            }
-        }
-
-        public static Vector3 insideUnitSphere
-        {
-            get { return onUnitSphere * (float)Math.Pow(sRandom.NextDouble(), 1.0 / 3.0); }
-        }
-
         public static Quaternion rotation
         {
             get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); }

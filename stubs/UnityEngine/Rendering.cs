@@ -6,10 +6,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
-
     public enum TextureFormat
     {
         Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12,
@@ -34,15 +30,7 @@ namespace UnityEngine
             set { mHeight = value; }
         }
 
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; } = 1;
-        public float mipMapBias { get; set; }
 
-        public Vector2 texelSize
-        {
-            get { return new Vector2(mWidth == 0 ? 0f : 1f / mWidth, mHeight == 0 ? 0f : 1f / mHeight); }
-        }
     }
 
     public sealed class Texture2D : Texture
@@ -70,21 +58,6 @@ namespace UnityEngine
         }
 
         public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
-
-        public int mipmapCount
-        {
-            get { return 1; }
-        }
-
-        public static Texture2D whiteTexture
-        {
-            get { return new Texture2D(4, 4); }
-        }
-
-        public static Texture2D blackTexture
-        {
-            get { return new Texture2D(4, 4); }
-        }
 
         private Color32[] Pixels
         {
@@ -150,10 +123,6 @@ namespace UnityEngine
             return false;
         }
 
-        public void LoadRawTextureData(byte[] data)
-        {
-        }
-
         public void Apply()
         {
         }
@@ -181,11 +150,6 @@ namespace UnityEngine
             return Pixels[Index(x, y)];
         }
 
-        public Color GetPixelBilinear(float u, float v)
-        {
-            return GetPixel((int)(u * mWidth), (int)(v * mHeight));
-        }
-
         public void SetPixel(int x, int y, Color color)
         {
             Pixels[Index(x, y)] = color;
@@ -208,23 +172,6 @@ namespace UnityEngine
             Array.Copy(colors, Pixels, Math.Min(colors.Length, Pixels.Length));
         }
 
-        public Color[] GetPixels()
-        {
-            return Array.ConvertAll(Pixels, c => (Color)c);
-        }
-
-        public void SetPixels(Color[] colors)
-        {
-            SetPixels32(Array.ConvertAll(colors, c => (Color32)c));
-        }
-
-        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
-        {
-        }
-
-        public void Compress(bool highQuality)
-        {
-        }
     }
 
     public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, Default = 7, RGB565 = 4, ARGB4444 = 5 }
@@ -256,14 +203,6 @@ namespace UnityEngine
         {
         }
 
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0)
-        {
-            return new RenderTexture(width, height, depthBuffer);
-        }
-
-        public static void ReleaseTemporary(RenderTexture temp)
-        {
-        }
     }
 
     public sealed class Shader : Object
@@ -278,21 +217,6 @@ namespace UnityEngine
         public static Shader Find(string name)
         {
             return new Shader { name = name };
-        }
-
-        public static int PropertyToID(string name)
-        {
-            if (!sIds.TryGetValue(name, out int id))
-            {
-                id = sIds.Count + 1;
-                sIds[name] = id;
-            }
-            return id;
-        }
-
-        public bool isSupported
-        {
-            get { return true; }
         }
 
         public int renderQueue { get; set; } = 2000;
@@ -328,7 +252,6 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
         public int renderQueue { get; set; } = -1;
-        public string[] shaderKeywords { get; set; } = new string[0];
 
         public Color color
         {
@@ -346,12 +269,6 @@ namespace UnityEngine
         {
             get { return GetTextureOffset("_MainTex"); }
             set { SetTextureOffset("_MainTex", value); }
-        }
-
-        public Vector2 mainTextureScale
-        {
-            get { return GetTextureScale("_MainTex"); }
-            set { SetTextureScale("_MainTex", value); }
         }
 
         private T Get<T>(string key, T fallback)
@@ -380,25 +297,13 @@ namespace UnityEngine
         public void SetInt(string name, int value) { mValues[name] = (float)value; }
         public int GetInt(string name) { return (int)Get(name, 0f); }
         public void SetVector(string name, Vector4 value) { mValues[name] = value; }
-        public Vector4 GetVector(string name) { return Get(name, Vector4.zero); }
         public void SetTexture(string name, Texture value) { mValues[name] = value; }
         public Texture GetTexture(string name) { return Get<Texture>(name, null); }
         public void SetTexture(int nameID, Texture value) { mValues[Key(nameID)] = value; }
         public Texture GetTexture(int nameID) { return Get<Texture>(Key(nameID), null); }
         public void SetTextureOffset(string name, Vector2 value) { mValues[name + "_ST_Offset"] = value; }
         public Vector2 GetTextureOffset(string name) { return Get(name + "_ST_Offset", Vector2.zero); }
-        public void SetTextureScale(string name, Vector2 value) { mValues[name + "_ST_Scale"] = value; }
-        public Vector2 GetTextureScale(string name) { return Get(name + "_ST_Scale", Vector2.one); }
-        public void EnableKeyword(string keyword) { }
-        public void DisableKeyword(string keyword) { }
 
-        public void CopyPropertiesFromMaterial(Material mat)
-        {
-            foreach (var pair in mat.mValues)
-            {
-                mValues[pair.Key] = pair.Value;
-            }
-        }
     }
 
     public enum SpriteMeshType { FullRect = 0, Tight = 1 }
@@ -411,10 +316,6 @@ namespace UnityEngine
 
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Rect textureRect
-        {
-            get { return rect; }
-        }
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
         public Vector4 border { get; private set; }
@@ -448,11 +349,6 @@ namespace UnityEngine
         public Color32[] colors32 { get; set; } = new Color32[0];
         public int[] triangles { get; set; } = new int[0];
 
-        public int vertexCount
-        {
-            get { return vertices.Length; }
-        }
-
         public void Clear()
         {
             vertices = new Vector3[0];
@@ -464,17 +360,6 @@ namespace UnityEngine
             triangles = new int[0];
         }
 
-        public void RecalculateBounds()
-        {
-        }
-
-        public void RecalculateNormals()
-        {
-        }
-
-        public void MarkDynamic()
-        {
-        }
     }
 
     public sealed class MeshFilter : Component
@@ -524,21 +409,11 @@ namespace UnityEngine
 
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public int sortingLayerID { get; set; }
-        public bool receiveShadows { get; set; }
-        public Rendering.ShadowCastingMode shadowCastingMode { get; set; }
-        public bool castShadows { get; set; }
 
         public Material sharedMaterial
         {
             get { return mSharedMaterials.Length > 0 ? mSharedMaterials[0] : null; }
             set { mSharedMaterials = new[] { value }; mInstanced = false; }
-        }
-
-        public Material[] sharedMaterials
-        {
-            get { return mSharedMaterials; }
-            set { mSharedMaterials = value ?? new Material[0]; mInstanced = false; }
         }
 
         // Unity gives the renderer its own copies of its materials on first use.
@@ -566,21 +441,6 @@ namespace UnityEngine
             set { mSharedMaterials = value ?? new Material[0]; mInstanced = true; }
         }
 
-        public void SetPropertyBlock(MaterialPropertyBlock properties)
-        {
-        }
-
-        public void GetPropertyBlock(MaterialPropertyBlock dest)
-        {
-        }
-    }
-
-    public sealed class MaterialPropertyBlock
-    {
-        public void SetFloat(string name, float value) { }
-        public void SetColor(string name, Color value) { }
-        public void SetTexture(string name, Texture value) { }
-        public void Clear() { }
     }
 
     public class MeshRenderer : Renderer
@@ -596,8 +456,6 @@ namespace UnityEngine
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
     }
 
     public sealed class TrailRenderer : Renderer
@@ -605,7 +463,6 @@ namespace UnityEngine
         public float time { get; set; } = 5f;
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
-        public bool autodestruct { get; set; }
 
         public void Clear()
         {
@@ -616,22 +473,14 @@ namespace UnityEngine
     {
         private Vector3[] mPositions = new Vector3[2];
 
-        public bool useWorldSpace { get; set; } = true;
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
         public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
 
         public int positionCount
         {
             get { return mPositions.Length; }
             set { Array.Resize(ref mPositions, value); }
-        }
-
-        public int numPositions
-        {
-            get { return positionCount; }
-            set { positionCount = value; }
         }
 
         public void SetVertexCount(int count)
@@ -649,25 +498,13 @@ namespace UnityEngine
             return mPositions[index];
         }
 
-        public void SetPositions(Vector3[] positions)
-        {
-            mPositions = (Vector3[])positions.Clone();
-        }
-
         public void SetWidth(float start, float end)
         {
             startWidth = start;
             endWidth = end;
         }
 
-        public void SetColors(Color start, Color end)
-        {
-            startColor = start;
-            endColor = end;
-        }
     }
-
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     public sealed class Camera : Behaviour
     {
@@ -693,33 +530,14 @@ namespace UnityEngine
             get { return main; }
         }
 
-        public static Camera[] allCameras
-        {
-            get
-            {
-                sCameras.RemoveAll(c => c.mDestroyed);
-                return sCameras.FindAll(c => c.isActiveAndEnabled).ToArray();
-            }
-        }
-
-        public static int allCamerasCount
-        {
-            get { return allCameras.Length; }
-        }
-
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
         public RenderTexture targetTexture { get; set; }
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-        public bool useOcclusionCulling { get; set; } = true;
-        public DepthTextureMode depthTextureMode { get; set; }
 
         public Rect pixelRect
         {
@@ -795,22 +613,7 @@ namespace UnityEngine
             return new Ray(origin, dir);
         }
 
-        public Ray ViewportPointToRay(Vector3 position)
-        {
-            return ScreenPointToRay(ViewportToScreenPoint(position));
-        }
-
-        public void Render()
-        {
-        }
-
-        public void ResetAspect()
-        {
-        }
     }
-
-    [Flags]
-    public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2 }
 
     public enum LightType { Spot = 0, Directional = 1, Point = 2 }
 
@@ -852,19 +655,6 @@ namespace UnityEngine
             get { return true; }
         }
 
-        public static Font CreateDynamicFontFromOSFont(string fontname, int size)
-        {
-            return new Font(fontname) { fontSize = size };
-        }
-
-        public bool HasCharacter(char c)
-        {
-            return true;
-        }
-
-        public void RequestCharactersInTexture(string characters, int size = 0, FontStyle style = FontStyle.Normal)
-        {
-        }
     }
 
     public sealed class TextMesh : Component
@@ -873,39 +663,23 @@ namespace UnityEngine
         public Font font { get; set; }
         public int fontSize { get; set; }
         public FontStyle fontStyle { get; set; }
-        public float characterSize { get; set; } = 1f;
         public float lineSpacing { get; set; } = 1f;
         public TextAnchor anchor { get; set; }
         public TextAlignment alignment { get; set; }
         public Color color { get; set; } = Color.white;
         public bool richText { get; set; } = true;
-        public float offsetZ { get; set; }
-        public float tabSize { get; set; } = 4f;
     }
 
     public static class QualitySettings
     {
         public static int vSyncCount { get; set; } = 1;
         public static int antiAliasing { get; set; }
-        public static int masterTextureLimit { get; set; }
-        public static int pixelLightCount { get; set; }
 
-        public static int GetQualityLevel()
-        {
-            return 0;
-        }
-
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true)
-        {
-        }
     }
 }
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
-
     public enum BlendMode { Zero = 0, One = 1, DstColor = 2, SrcColor = 3, OneMinusDstColor = 4, SrcAlpha = 5, OneMinusSrcColor = 6, DstAlpha = 7, OneMinusDstAlpha = 8, SrcAlphaSaturate = 9, OneMinusSrcAlpha = 10 }
 
-    public enum CompareFunction { Disabled = 0, Never = 1, Less = 2, Equal = 3, LessEqual = 4, Greater = 5, NotEqual = 6, GreaterEqual = 7, Always = 8 }
 }

@@ -20,7 +20,6 @@ namespace UnityEngine
     {
         public int width { get; set; }
         public int height { get; set; }
-        public int refreshRate { get; set; }
     }
 
     public static class Screen
@@ -51,15 +50,6 @@ namespace UnityEngine
 
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 
-        public static bool autorotateToPortrait { get; set; }
-        public static bool autorotateToPortraitUpsideDown { get; set; }
-        public static bool autorotateToLandscapeLeft { get; set; } = true;
-        public static bool autorotateToLandscapeRight { get; set; } = true;
-
-        public static Resolution currentResolution
-        {
-            get { return new Resolution { width = sWidth, height = sHeight, refreshRate = 60 }; }
-        }
 
         public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate = 0)
         {

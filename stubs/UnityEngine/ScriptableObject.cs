@@ -47,9 +47,6 @@ namespace UnityEngine
             return null;
         }
 
-        public void SetDirty()
-        {
-        }
     }
 
     public class TextAsset : Object

@@ -11,21 +11,7 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float timeSinceLevelLoad
-        {
-            get { return time - sLevelLoadTime; }
-        }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime
-        {
-            get { return time; }
-        }
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
-        public static float smoothDeltaTime
-        {
-            get { return deltaTime; }
-        }
-        public static int captureFramerate { get; set; }
 
         public static float realtimeSinceStartup
         {

@@ -143,30 +143,9 @@ namespace UnityEngine
             return rotation * direction;
         }
 
-        public Vector3 InverseTransformDirection(Vector3 direction)
-        {
-            return Quaternion.Inverse(rotation) * direction;
-        }
-
-        public Vector3 TransformVector(Vector3 vector)
-        {
-            return TransformPoint(vector) - TransformPoint(Vector3.zero);
-        }
-
-        public Vector3 InverseTransformVector(Vector3 vector)
-        {
-            return InverseTransformPoint(vector) - InverseTransformPoint(Vector3.zero);
-        }
-
         private static Vector3 Divide(Vector3 v, Vector3 s)
         {
             return new Vector3(s.x == 0f ? 0f : v.x / s.x, s.y == 0f ? 0f : v.y / s.y, s.z == 0f ? 0f : v.z / s.z);
-        }
-
-        public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
-        {
-            this.position = position;
-            this.rotation = rotation;
         }
 
         public void Translate(Vector3 translation, Space relativeTo = Space.Self)
@@ -205,13 +184,6 @@ namespace UnityEngine
         public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
         {
             var q = Quaternion.AngleAxis(angle, relativeTo == Space.Self ? TransformDirection(axis) : axis);
-            rotation = q * rotation;
-        }
-
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            var q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
             rotation = q * rotation;
         }
 
@@ -365,23 +337,6 @@ namespace UnityEngine
             return Find(name);
         }
 
-        public bool IsChildOf(Transform parent)
-        {
-            for (var t = this; t != null; t = t.mParent)
-            {
-                if (t == parent)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
-        public int GetSiblingIndex()
-        {
-            return mParent == null ? 0 : mParent.mChildren.IndexOf(this);
-        }
-
         public void SetSiblingIndex(int index)
         {
             if (mParent == null)
@@ -391,24 +346,6 @@ namespace UnityEngine
             var list = mParent.mChildren;
             list.Remove(this);
             list.Insert(Mathf.Clamp(index, 0, list.Count), this);
-        }
-
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
-        public void SetAsLastSibling()
-        {
-            SetSiblingIndex(int.MaxValue);
-        }
-
-        public void DetachChildren()
-        {
-            foreach (var child in mChildren.ToArray())
-            {
-                child.SetParent(null, true);
-            }
         }
 
         public IEnumerator GetEnumerator()
@@ -527,33 +464,6 @@ namespace UnityEngine
                 mRectSizeDelta += d;
                 anchoredPosition += Vector2.Scale(d, mRectPivot);
             }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            var s = mRectSizeDelta;
-            var pr = ParentRect.size;
-            s[(int)axis] = size - pr[(int)axis] * (mRectAnchorMax[(int)axis] - mRectAnchorMin[(int)axis]);
-            mRectSizeDelta = s;
-        }
-
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            int axis = edge == Edge.Top || edge == Edge.Bottom ? 1 : 0;
-            bool end = edge == Edge.Top || edge == Edge.Right;
-            float anchor = end ? 1f : 0f;
-            var min = mRectAnchorMin;
-            var max = mRectAnchorMax;
-            min[axis] = anchor;
-            max[axis] = anchor;
-            mRectAnchorMin = min;
-            mRectAnchorMax = max;
-            var s = mRectSizeDelta;
-            s[axis] = size;
-            mRectSizeDelta = s;
-            var a = anchoredPosition;
-            a[axis] = end ? -inset - size * (1f - mRectPivot[axis]) : inset + size * mRectPivot[axis];
-            anchoredPosition = a;
         }
 
         public void GetLocalCorners(Vector3[] fourCornersArray)

@@ -139,16 +139,6 @@ namespace UnityEngine
             return new WWW(url, null, null, url + "|" + hash);
         }
 
-        public static string EscapeURL(string s)
-        {
-            return Uri.EscapeDataString(s);
-        }
-
-        public static string UnEscapeURL(string s)
-        {
-            return Uri.UnescapeDataString(s.Replace('+', ' '));
-        }
-
         public override bool keepWaiting
         {
             get { return !mDone; }
@@ -166,16 +156,6 @@ namespace UnityEngine
         public float progress
         {
             get { return mDone ? 1f : 0f; }
-        }
-
-        public float uploadProgress
-        {
-            get { return mDone ? 1f : 0f; }
-        }
-
-        public int bytesDownloaded
-        {
-            get { return mDone ? mBytes.Length : 0; }
         }
 
         public string error
@@ -198,11 +178,6 @@ namespace UnityEngine
             get { return Wait() ? Encoding.UTF8.GetString(mBytes) : ""; }
         }
 
-        public Dictionary<string, string> responseHeaders
-        {
-            get { return Wait() ? mHeaders : new Dictionary<string, string>(); }
-        }
-
         public Texture2D texture
         {
             get
@@ -214,11 +189,6 @@ namespace UnityEngine
                 }
                 return mTexture;
             }
-        }
-
-        public Texture2D textureNonReadable
-        {
-            get { return texture; }
         }
 
         public AssetBundle assetBundle
@@ -354,8 +324,6 @@ namespace UnityEngine
         }
 
         public static bool enabled { get; set; } = true;
-        public static long maximumAvailableDiskSpace { get; set; } = long.MaxValue;
-        public static int expirationDelay { get; set; } = 12960000;
 
         internal static void Add(string key)
         {
@@ -414,13 +382,6 @@ namespace UnityEngine
             return bundle;
         }
 
-        public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary)
-        {
-            var request = new AssetBundleCreateRequest { assetBundle = LoadFromMemory(binary) };
-            request.Complete();
-            return request;
-        }
-
         public static AssetBundle LoadFromFile(string path)
         {
             if (!File.Exists(path))
@@ -433,27 +394,9 @@ namespace UnityEngine
             return bundle;
         }
 
-        public static AssetBundleCreateRequest LoadFromFileAsync(string path)
-        {
-            var request = new AssetBundleCreateRequest { assetBundle = LoadFromFile(path) };
-            request.Complete();
-            return request;
-        }
-
-        public static AssetBundle[] GetAllLoadedAssetBundles()
-        {
-            sLoaded.RemoveAll(b => b.mDestroyed);
-            return sLoaded.ToArray();
-        }
-
         public bool Contains(string name)
         {
             return false;
-        }
-
-        public string[] GetAllAssetNames()
-        {
-            return new string[0];
         }
 
         public Object LoadAsset(string name)
@@ -518,16 +461,6 @@ namespace UnityEngine
             return LoadAssetAsync(name, type);
         }
 
-        public Object[] LoadAllAssets()
-        {
-            return new Object[0];
-        }
-
-        public Object[] LoadAllAssets(Type type)
-        {
-            return new Object[0];
-        }
-
         public AssetBundleRequest LoadAllAssetsAsync()
         {
             var request = new AssetBundleRequest { allAssets = new Object[0] };
@@ -557,13 +490,6 @@ namespace UnityEngine
             mDestroyed = true;
         }
 
-        public static void UnloadAllAssetBundles(bool unloadAllObjects)
-        {
-            foreach (var b in sLoaded.ToArray())
-            {
-                b.Unload(unloadAllObjects);
-            }
-        }
     }
 
     public class AssetBundleRequest : AsyncOperation
@@ -602,14 +528,5 @@ namespace UnityEngine
             return mHashes.TryGetValue(assetBundleName, out var h) ? h : default(Hash128);
         }
 
-        public string[] GetAllDependencies(string assetBundleName)
-        {
-            return new string[0];
-        }
-
-        public string[] GetDirectDependencies(string assetBundleName)
-        {
-            return new string[0];
-        }
     }
 }

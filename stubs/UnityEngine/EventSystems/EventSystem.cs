@@ -51,11 +51,6 @@ namespace UnityEngine.EventSystems
         void OnPointerUp(PointerEventData eventData);
     }
 
-    public interface IPointerClickHandler : IEventSystemHandler
-    {
-        void OnPointerClick(PointerEventData eventData);
-    }
-
     public interface IBeginDragHandler : IEventSystemHandler
     {
         void OnBeginDrag(PointerEventData eventData);
@@ -100,19 +95,10 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        public int pointerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public int clickCount { get; set; }
-        public float clickTime { get; set; }
         public bool dragging { get; set; }
         public InputButton button { get; set; }
-        public GameObject pointerPress { get; set; }
-        public GameObject pointerDrag { get; set; }
-        public GameObject pointerEnter { get; set; }
-        public Camera pressEventCamera { get; set; }
-        public Camera enterEventCamera { get; set; }
     }
 
     public static class ExecuteEvents
@@ -186,11 +172,6 @@ namespace UnityEngine.EventSystems
             get { return GetComponent<BaseInputModule>(); }
         }
 
-        public GameObject currentSelectedGameObject
-        {
-            get { return mSelected; }
-        }
-
         public GameObject firstSelectedGameObject { get; set; }
         public int pixelDragThreshold { get; set; } = 5;
         public bool sendNavigationEvents { get; set; } = true;
@@ -200,15 +181,6 @@ namespace UnityEngine.EventSystems
             mSelected = selected;
         }
 
-        public bool IsPointerOverGameObject()
-        {
-            return false;
-        }
-
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            return false;
-        }
     }
 
     public abstract class BaseInputModule : UIBehaviour

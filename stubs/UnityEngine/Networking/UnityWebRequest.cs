@@ -48,16 +48,6 @@ namespace UnityEngine.Networking
             get { return mError != null; }
         }
 
-        public bool isNetworkError
-        {
-            get { return mError != null && responseCode == 0; }
-        }
-
-        public bool isHttpError
-        {
-            get { return responseCode >= 400; }
-        }
-
         public string error
         {
             get { return mError; }
@@ -78,11 +68,6 @@ namespace UnityEngine.Networking
         public void SetRequestHeader(string name, string value)
         {
             mHeaders[name] = value;
-        }
-
-        public string GetResponseHeader(string name)
-        {
-            return mResponseHeaders.TryGetValue(name, out var v) ? v : null;
         }
 
         public UnityWebRequestAsyncOperation Send()

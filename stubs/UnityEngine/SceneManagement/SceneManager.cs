@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
 {
@@ -41,21 +40,6 @@ namespace UnityEngine.SceneManagement
         public string path
         {
             get { return Data == null ? null : "Assets/Scenes/" + Data.Name + ".unity"; }
-        }
-
-        public int buildIndex
-        {
-            get { return Data == null ? -1 : SceneManager.BuildIndex(Data.Name); }
-        }
-
-        public bool isLoaded
-        {
-            get { return Data != null && Data.Loaded; }
-        }
-
-        public int rootCount
-        {
-            get { return GetRootGameObjects().Length; }
         }
 
         public bool IsValid()
@@ -96,7 +80,6 @@ namespace UnityEngine.SceneManagement
         {
             public int Handle;
             public string Name;
-            public bool Loaded;
         }
 
         private sealed class PendingLoad
@@ -112,10 +95,6 @@ namespace UnityEngine.SceneManagement
         private static int sNextHandle;
         private static Scene sActive;
         private static Scene sDontDestroy;
-
-        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityAction<Scene> sceneUnloaded;
-        public static event UnityAction<Scene, Scene> activeSceneChanged;
 
         static SceneManager()
         {
@@ -138,7 +117,7 @@ namespace UnityEngine.SceneManagement
 
         private static Tuple<Scene, SceneData> Create(string name)
         {
-            var data = new SceneData { Handle = ++sNextHandle, Name = name, Loaded = true };
+            var data = new SceneData { Handle = ++sNextHandle, Name = name };
             sScenes.Add(data);
             return Tuple.Create(new Scene(data.Handle), data);
         }
@@ -163,31 +142,9 @@ namespace UnityEngine.SceneManagement
             get { return sScenes.Count(s => s.Handle != sDontDestroy.m_Handle); }
         }
 
-        public static int sceneCountInBuildSettings
-        {
-            get { return sBuildScenes.Count; }
-        }
-
         public static Scene GetActiveScene()
         {
             return sActive;
-        }
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded)
-            {
-                return false;
-            }
-            var old = sActive;
-            sActive = scene;
-            activeSceneChanged?.Invoke(old, scene);
-            return true;
-        }
-
-        public static Scene GetSceneAt(int index)
-        {
-            return new Scene(sScenes.Where(s => s.Handle != sDontDestroy.m_Handle).ElementAt(index).Handle);
         }
 
         public static Scene GetSceneByName(string name)
@@ -262,7 +219,6 @@ namespace UnityEngine.SceneManagement
             }
             var created = Create(name);
             var scene = created.Item1;
-            var previous = sActive;
             if (mode == LoadSceneMode.Single)
             {
                 sActive = scene;
@@ -283,11 +239,6 @@ namespace UnityEngine.SceneManagement
             }
             if (mode == LoadSceneMode.Single)
             {
-                activeSceneChanged?.Invoke(previous, scene);
-            }
-            sceneLoaded?.Invoke(scene, mode);
-            if (mode == LoadSceneMode.Single)
-            {
                 FrameLoop.CallAll("OnLevelWasLoaded", BuildIndex(name));
             }
         }
@@ -299,9 +250,7 @@ namespace UnityEngine.SceneManagement
             {
                 go.DestroyNow();
             }
-            data.Loaded = false;
             sScenes.Remove(data);
-            sceneUnloaded?.Invoke(scene);
         }
 
         public static bool UnloadScene(string sceneName)
@@ -329,33 +278,5 @@ namespace UnityEngine.SceneManagement
             return true;
         }
 
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            return UnloadSceneAsync(GetSceneByName(sceneName));
-        }
-
-        public static AsyncOperation UnloadSceneAsync(Scene scene)
-        {
-            var op = new AsyncOperation();
-            if (!UnloadScene(scene))
-            {
-                return null;
-            }
-            op.Complete();
-            return op;
-        }
-
-        public static Scene CreateScene(string sceneName)
-        {
-            return Create(sceneName).Item1;
-        }
-
-        public static void MoveGameObjectToScene(GameObject go, Scene scene)
-        {
-            if (go.transform.parent == null)
-            {
-                go.MoveToScene(scene);
-            }
-        }
     }
 }

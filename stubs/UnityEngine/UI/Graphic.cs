@@ -14,8 +14,6 @@ namespace UnityEngine
         public float planeDistance { get; set; } = 100f;
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public int sortingLayerID { get; set; }
-        public bool overrideSorting { get; set; }
         public bool pixelPerfect { get; set; }
         public float scaleFactor { get; set; } = 1f;
         public float referencePixelsPerUnit { get; set; } = 100f;
@@ -25,31 +23,6 @@ namespace UnityEngine
             get { return sortingOrder; }
         }
 
-        public bool isRootCanvas
-        {
-            get { return transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null; }
-        }
-
-        public Canvas rootCanvas
-        {
-            get
-            {
-                var root = this;
-                for (var t = transform.parent; t != null; t = t.parent)
-                {
-                    var c = t.GetComponent<Canvas>();
-                    if (c != null)
-                    {
-                        root = c;
-                    }
-                }
-                return root;
-            }
-        }
-
-        public static void ForceUpdateCanvases()
-        {
-        }
     }
 
     public sealed class CanvasRenderer : Component
@@ -71,11 +44,6 @@ namespace UnityEngine
             mColor.a = alpha;
         }
 
-        public float GetAlpha()
-        {
-            return mColor.a;
-        }
-
         public void Clear()
         {
         }
@@ -85,8 +53,6 @@ namespace UnityEngine
     {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
     }
 }
 
@@ -110,17 +76,10 @@ namespace UnityEngine.UI
             set { m_Material = value; }
         }
 
-        public virtual Material materialForRendering
-        {
-            get { return material; }
-        }
-
         public virtual Texture mainTexture
         {
             get { return null; }
         }
-
-        public bool raycastTarget { get; set; } = true;
 
         public RectTransform rectTransform
         {
@@ -132,46 +91,10 @@ namespace UnityEngine.UI
             get { return GetComponentInParent<Canvas>(); }
         }
 
-        public CanvasRenderer canvasRenderer
-        {
-            get { return GetComponent<CanvasRenderer>(); }
-        }
-
-        public virtual void SetAllDirty()
-        {
-        }
-
-        public virtual void SetVerticesDirty()
-        {
-        }
-
-        public virtual void SetMaterialDirty()
-        {
-        }
-
-        public virtual void SetLayoutDirty()
-        {
-        }
-
-        public virtual void SetNativeSize()
-        {
-        }
-
-        // There is no drawing to fade over time: the end color or alpha is set at once.
-        public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
-        {
-            canvasRenderer?.SetColor(targetColor);
-        }
-
-        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
-        {
-            canvasRenderer?.SetAlpha(alpha);
-        }
     }
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
     }
 
     public class Image : MaskableGraphic
@@ -191,31 +114,13 @@ namespace UnityEngine.UI
 
         public Sprite overrideSprite { get; set; }
         public Type type { get; set; }
-        public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
-        public int fillOrigin { get; set; }
-        public bool fillClockwise { get; set; } = true;
         public bool fillCenter { get; set; } = true;
-        public bool preserveAspect { get; set; }
-
-        public float fillAmount
-        {
-            get { return mFillAmount; }
-            set { mFillAmount = Mathf.Clamp01(value); }
-        }
 
         public override Texture mainTexture
         {
             get { return (overrideSprite ?? m_Sprite)?.texture; }
         }
 
-        public override void SetNativeSize()
-        {
-            var s = overrideSprite ?? m_Sprite;
-            if (s != null && rectTransform != null)
-            {
-                rectTransform.sizeDelta = new Vector2(s.rect.width, s.rect.height);
-            }
-        }
     }
 
     public class RawImage : MaskableGraphic
@@ -235,13 +140,6 @@ namespace UnityEngine.UI
             get { return m_Texture; }
         }
 
-        public override void SetNativeSize()
-        {
-            if (m_Texture != null && rectTransform != null)
-            {
-                rectTransform.sizeDelta = new Vector2(m_Texture.width * uvRect.width, m_Texture.height * uvRect.height);
-            }
-        }
     }
 
     public enum HorizontalWrapMode { Wrap = 0, Overflow = 1 }
@@ -264,30 +162,8 @@ namespace UnityEngine.UI
         public TextAnchor alignment { get; set; }
         public float lineSpacing { get; set; } = 1f;
         public bool supportRichText { get; set; } = true;
-        public bool resizeTextForBestFit { get; set; }
-        public int resizeTextMinSize { get; set; } = 10;
-        public int resizeTextMaxSize { get; set; } = 40;
         public HorizontalWrapMode horizontalOverflow { get; set; }
         public VerticalWrapMode verticalOverflow { get; set; }
-        public bool alignByGeometry { get; set; }
 
-        // With no font to measure, a character is taken as fontSize wide and a line as fontSize high.
-        public virtual float preferredWidth
-        {
-            get
-            {
-                int longest = 0;
-                foreach (var line in m_Text.Split('\n'))
-                {
-                    longest = Math.Max(longest, line.Length);
-                }
-                return longest * fontSize;
-            }
-        }
-
-        public virtual float preferredHeight
-        {
-            get { return m_Text.Split('\n').Length * fontSize * lineSpacing; }
-        }
     }
 }

@@ -8,8 +8,6 @@ namespace UnityEngine.UI
 {
     public class ScrollRect : UIBehaviour
     {
-        public enum MovementType { Unrestricted = 0, Elastic = 1, Clamped = 2 }
-
         [Serializable]
         public class ScrollRectEvent : UnityEvent<Vector2>
         {
@@ -21,11 +19,6 @@ namespace UnityEngine.UI
         public RectTransform viewport { get; set; }
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
-        public MovementType movementType { get; set; } = MovementType.Elastic;
-        public bool inertia { get; set; } = true;
-        public float decelerationRate { get; set; } = 0.135f;
-        public float scrollSensitivity { get; set; } = 1f;
-        public float elasticity { get; set; } = 0.1f;
         public Vector2 velocity { get; set; }
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 
@@ -49,29 +42,16 @@ namespace UnityEngine.UI
             set { normalizedPosition = new Vector2(value, mNormalizedPosition.y); }
         }
 
-        public float verticalNormalizedPosition
-        {
-            get { return mNormalizedPosition.y; }
-            set { normalizedPosition = new Vector2(mNormalizedPosition.x, value); }
-        }
-
-        public void StopMovement()
-        {
-            velocity = Vector2.zero;
-        }
     }
 
     public abstract class LayoutGroup : UIBehaviour
     {
         public RectOffset padding { get; set; } = new RectOffset();
-        public TextAnchor childAlignment { get; set; }
     }
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
         public float spacing { get; set; }
-        public bool childForceExpandWidth { get; set; } = true;
-        public bool childForceExpandHeight { get; set; } = true;
     }
 
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
@@ -86,14 +66,9 @@ namespace UnityEngine.UI
     {
         public enum ScaleMode { ConstantPixelSize = 0, ScaleWithScreenSize = 1, ConstantPhysicalSize = 2 }
 
-        public enum ScreenMatchMode { MatchWidthOrHeight = 0, Expand = 1, Shrink = 2 }
-
         public ScaleMode uiScaleMode { get; set; }
         public float scaleFactor { get; set; } = 1f;
         public float referencePixelsPerUnit { get; set; } = 100f;
-        public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
-        public ScreenMatchMode screenMatchMode { get; set; }
-        public float matchWidthOrHeight { get; set; }
     }
 
     public class GraphicRaycaster : BaseRaycaster

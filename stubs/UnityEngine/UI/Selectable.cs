@@ -40,23 +40,11 @@ namespace UnityEngine.UI
         public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
 
         public Mode mode { get; set; }
-        public Selectable selectOnUp { get; set; }
-        public Selectable selectOnDown { get; set; }
-        public Selectable selectOnLeft { get; set; }
-        public Selectable selectOnRight { get; set; }
 
         public static Navigation defaultNavigation
         {
             get { return new Navigation { mode = Mode.Automatic }; }
         }
-    }
-
-    [Serializable]
-    public struct SpriteState
-    {
-        public Sprite highlightedSprite { get; set; }
-        public Sprite pressedSprite { get; set; }
-        public Sprite disabledSprite { get; set; }
     }
 
     public class Selectable : UIBehaviour
@@ -74,7 +62,6 @@ namespace UnityEngine.UI
         public Transition transition { get; set; } = Transition.ColorTint;
         public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
         public Navigation navigation { get; set; } = Navigation.defaultNavigation;
-        public SpriteState spriteState { get; set; }
         public Graphic targetGraphic { get; set; }
 
         public Image image
@@ -83,18 +70,13 @@ namespace UnityEngine.UI
             set { targetGraphic = value; }
         }
 
-        public virtual bool IsInteractable()
-        {
-            return m_Interactable;
-        }
-
         public virtual void Select()
         {
             EventSystem.current?.SetSelectedGameObject(gameObject);
         }
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent
@@ -109,47 +91,6 @@ namespace UnityEngine.UI
             set { m_OnClick = value; }
         }
 
-        // A click reaches the listeners only while the button is active and interactable, as in Unity.
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (IsActive() && IsInteractable())
-            {
-                m_OnClick.Invoke();
-            }
-        }
-    }
-
-    public class Toggle : Selectable, IPointerClickHandler
-    {
-        [Serializable]
-        public class ToggleEvent : UnityEvent<bool>
-        {
-        }
-
-        [SerializeField] private bool m_IsOn;
-        public ToggleEvent onValueChanged = new ToggleEvent();
-
-        public bool isOn
-        {
-            get { return m_IsOn; }
-            set
-            {
-                if (m_IsOn == value)
-                {
-                    return;
-                }
-                m_IsOn = value;
-                onValueChanged.Invoke(value);
-            }
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (IsActive() && IsInteractable())
-            {
-                isOn = !isOn;
-            }
-        }
     }
 
     public class Slider : Selectable
@@ -184,11 +125,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public float normalizedValue
-        {
-            get { return Mathf.Approximately(minValue, maxValue) ? 0f : Mathf.InverseLerp(minValue, maxValue, value); }
-            set { this.value = Mathf.Lerp(minValue, maxValue, value); }
-        }
     }
 
     public class InputField : Selectable
@@ -196,8 +132,6 @@ namespace UnityEngine.UI
         public enum ContentType { Standard = 0, Autocorrected = 1, IntegerNumber = 2, DecimalNumber = 3, Alphanumeric = 4, Name = 5, EmailAddress = 6, Password = 7, Pin = 8, Custom = 9 }
 
         public enum LineType { SingleLine = 0, MultiLineSubmit = 1, MultiLineNewline = 2 }
-
-        public enum InputType { Standard = 0, AutoCorrect = 1, Password = 2 }
 
         [Serializable]
         public class SubmitEvent : UnityEvent<string>
@@ -211,20 +145,15 @@ namespace UnityEngine.UI
 
         [SerializeField] protected string m_Text = "";
 
-        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public Text textComponent { get; set; }
         public Graphic placeholder { get; set; }
         public int characterLimit { get; set; }
         public ContentType contentType { get; set; }
         public LineType lineType { get; set; }
-        public InputType inputType { get; set; }
-        public TouchScreenKeyboardType keyboardType { get; set; }
         public bool shouldHideMobileInput { get; set; }
-        public bool readOnly { get; set; }
         public float caretBlinkRate { get; set; } = 0.85f;
         public Color selectionColor { get; set; } = new Color(0.66f, 0.8f, 1f, 0.75f);
-        public bool isFocused { get; private set; }
 
         public string text
         {
@@ -249,19 +178,5 @@ namespace UnityEngine.UI
             }
         }
 
-        public void ActivateInputField()
-        {
-            isFocused = true;
-        }
-
-        // Leaving the field ends the edit, as in Unity.
-        public void DeactivateInputField()
-        {
-            if (isFocused)
-            {
-                isFocused = false;
-                onEndEdit.Invoke(m_Text);
-            }
-        }
     }
 }
