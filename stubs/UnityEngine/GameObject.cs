@@ -62,7 +62,19 @@ namespace UnityEngine
         {
             var go = new GameObject(name, true, typeof(Transform));
             go.mScene = default(Scene);
+            go.mPlaceholder = true;
             return go;
+        }
+
+        // A blank stand-in for art that can't be had (and its copies and children): a child or a
+        // component looked up on it is made blank on the spot, so code built on the art runs.
+        internal bool mPlaceholder;
+
+        internal GameObject BlankChild(string name)
+        {
+            var child = new GameObject(name, true, typeof(Transform)) { mPlaceholder = true };
+            child.transform.AttachTo(transform);
+            return child;
         }
 
         public GameObject gameObject
@@ -303,6 +315,10 @@ namespace UnityEngine
                     return c;
                 }
             }
+            if (mPlaceholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !mDestroyed)
+            {
+                return typeof(Transform).IsAssignableFrom(type) ? AddComponent(type) : AttachComponent(type, mScene.IsValid());
+            }
             return null;
         }
 
@@ -341,7 +357,7 @@ namespace UnityEngine
 
         public Component GetComponentInChildren(Type type, bool includeInactive = false)
         {
-            return GetComponentsInChildren(type, includeInactive).FirstOrDefault();
+            return GetComponentsInChildren(type, includeInactive).FirstOrDefault() ?? (mPlaceholder ? GetComponent(type) : null);
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)

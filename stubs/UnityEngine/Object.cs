@@ -256,7 +256,7 @@ namespace UnityEngine
 
         private static GameObject Shell(GameObject src, Dictionary<object, object> map, List<KeyValuePair<Component, Component>> pairs)
         {
-            var dst = new GameObject(src.name, src.mActiveSelf, src.transform.GetType());
+            var dst = new GameObject(src.name, src.mActiveSelf, src.transform.GetType()) { mPlaceholder = src.mPlaceholder };
             map[src] = dst;
             dst.layer = src.layer;
             dst.tag = src.tag;

@@ -3,6 +3,7 @@
 // "Resources" beside the program. A path names a file without its extension. A text file loads as a
 // TextAsset. Art that isn't there (a prefab, texture, shader, settings asset...) asked for by its
 // type is a blank placeholder; a TextAsset that isn't there, or an asset asked for untyped, is null.
+// A placeholder prefab hands out a blank child or component for each one that code looks up on it.
 using System;
 using System.Collections.Generic;
 using System.IO;

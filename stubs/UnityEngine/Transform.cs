@@ -323,6 +323,10 @@ namespace UnityEngine
                         }
                     }
                 }
+                if (next == null && part != ".." && t.gameObject.mPlaceholder)
+                {
+                    next = t.gameObject.BlankChild(part).transform;
+                }
                 if (next == null)
                 {
                     return null;

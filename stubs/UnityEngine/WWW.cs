@@ -461,6 +461,12 @@ namespace UnityEngine
             return LoadAssetAsync(name, type);
         }
 
+        // Unity 4's name for LoadAllAssets: a bundle read here lists no assets.
+        public Object[] LoadAll()
+        {
+            return new Object[0];
+        }
+
         public AssetBundleRequest LoadAllAssetsAsync()
         {
             var request = new AssetBundleRequest { allAssets = new Object[0] };
