@@ -9,8 +9,21 @@ namespace UnityEngine
         Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4
     }
 
+    public interface ILogger
+    {
+        bool logEnabled { get; set; }
+    }
+
+    internal sealed class DebugLogger : ILogger
+    {
+        public bool logEnabled { get; set; } = true;
+    }
+
     public static class Debug
     {
+        // Logging on or off for the whole game (logger.logEnabled), as in Unity.
+        public static ILogger logger { get; } = new DebugLogger();
+
         public static bool isDebugBuild
         {
             get { return true; }
@@ -97,6 +110,10 @@ namespace UnityEngine
 
         private static void Write(LogType type, object message, string stackTrace)
         {
+            if (!logger.logEnabled)
+            {
+                return;
+            }
             string text = message == null ? "Null" : message.ToString();
             if (type == LogType.Log)
             {
