@@ -64,7 +64,17 @@ namespace UnityEngine
             }
             foreach (var poll in sPolls.ToArray())
             {
-                if (poll())
+                bool done;
+                try
+                {
+                    done = poll();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                    done = true;
+                }
+                if (done)
                 {
                     sPolls.Remove(poll);
                 }
@@ -135,7 +145,8 @@ namespace UnityEngine
 
         // For tests: destroys every object, clears the scenes, coroutines, time and PlayerPrefs in memory
         // (the PlayerPrefs file is not read again), and the quit flag. buildScenes names the scenes in
-        // build order (SceneManager.LoadScene(int)); the first is loaded.
+        // build order (SceneManager.LoadScene(int)); the first is loaded. Without them the game starts in an
+        // untitled scene and each scene takes the next build index when it first loads.
         public static void Reset(params string[] buildScenes)
         {
             foreach (var go in sObjects.ToArray())

@@ -107,12 +107,9 @@ namespace UnityEngine.SceneManagement
             sPending.Clear();
             sBuildScenes.Clear();
             sBuildScenes.AddRange(buildScenes);
-            if (sBuildScenes.Count == 0)
-            {
-                sBuildScenes.Add("Main");
-            }
             sDontDestroy = Create("DontDestroyOnLoad").Item1;
-            sActive = Create(sBuildScenes[0]).Item1;
+            // With no build list the game starts in an untitled scene, and the scenes join the list as they load.
+            sActive = Create(sBuildScenes.Count > 0 ? sBuildScenes[0] : "").Item1;
         }
 
         private static Tuple<Scene, SceneData> Create(string name)
