@@ -5,9 +5,6 @@ using pumpkin.events;
 
 
 using BraleZo.ReversiD.Assets;
-using BraleZo.ReversiD.Main.Components;
-using BraleZo.ReversiD.Main.Data;
-using BraleZo.ReversiD.PvP.Models;
 using BraleZo.ReversiD.Main.Models;
 
 namespace BraleZo.ReversiD.Main.Controllers
