@@ -1,5 +1,6 @@
 using pumpkin.display;
 using pumpkin.swf;
+using pumpkin.text;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;

@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using pumpkin.display;
 using pumpkin.text;
+using pumpkin.swf;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Views;

@@ -1,5 +1,6 @@
 using System.Collections;
 using pumpkin.display;
+using pumpkin.tweener;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;

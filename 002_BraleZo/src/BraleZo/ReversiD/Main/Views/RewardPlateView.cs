@@ -1,5 +1,6 @@
 using pumpkin.display;
 using pumpkin.text;
+using pumpkin.swf;
 
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
