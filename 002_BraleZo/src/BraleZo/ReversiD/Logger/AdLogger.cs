@@ -6,13 +6,10 @@ using Ixdalor.Ad;
 
 
 using BraleZo.ReversiD.Assets;
-using BraleZo.ReversiD.Atoms.Commands;
-using BraleZo.ReversiD.Battles.Effects;
 using BraleZo.ReversiD.Caches;
 using BraleZo.ReversiD.Cache;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Presentations;
-using BraleZo.ReversiD.Text;
 using BraleZo.ReversiD.Utils;
 using UnityEngine;
 using BraleZo.ReversiD.Battles.Models;

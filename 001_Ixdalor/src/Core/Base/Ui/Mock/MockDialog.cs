@@ -4,8 +4,8 @@ using UnityEngine;
 namespace Ixdalor.Core.Base.Ui.Mock
 {
     /// <summary>
-    /// The editor's stand-in for a native dialog: a box with a message and up to two buttons,
-    /// drawn in OnGUI. Pressing a button closes it and passes the button's label on.
+    /// The editor's stand-in for a native dialog: a box with a message in the given colour and up to two
+    /// buttons, drawn in OnGUI. Pressing a button closes it and passes the button's label on.
     /// </summary>
     public class MockDialog : MonoBehaviour
     {
@@ -16,6 +16,7 @@ namespace Ixdalor.Core.Base.Ui.Mock
         private Action<string> onClose;
         private string okLabel;
         private string cancelLabel;
+        private GUIStyle style;
 
         /// <summary>
         /// A null or empty label leaves that button out.
@@ -35,9 +36,13 @@ namespace Ixdalor.Core.Base.Ui.Mock
         void OnGUI()
         {
             Rect rect = new Rect((Screen.width - width) / 2, (Screen.height - height) / 2, width, height);
-            GUI.color = color;
-            GUI.Box(rect, message);
-            GUI.color = Color.white;
+            if (style == null)
+            {
+                style = new GUIStyle(GUI.skin.label);
+                style.normal.textColor = color;
+            }
+            GUI.Box(rect, string.Empty);
+            GUI.Label(new Rect(rect.x + 10, rect.y + 10, width - 20, height - 70), message, style);
             float buttonWidth = (width - 30) / 2;
             Rect okRect = new Rect(rect.x + 10, rect.y + height - 50, buttonWidth, 40);
             Rect cancelRect = new Rect(rect.x + 20 + buttonWidth, rect.y + height - 50, buttonWidth, 40);
