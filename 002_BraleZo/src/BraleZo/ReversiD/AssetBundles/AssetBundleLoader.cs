@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using BraleZo.ReversiD.Constants;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Models;
 using UniLinq;

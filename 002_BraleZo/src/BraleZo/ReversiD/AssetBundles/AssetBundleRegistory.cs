@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using BraleZo.ReversiD.Utils;
 using UnityEngine;
 using Object = UnityEngine.Object;
-using BraleZo.ReversiD.Masters.Data;
 using pumpkin.tl;
 using pumpkin.swf;
 

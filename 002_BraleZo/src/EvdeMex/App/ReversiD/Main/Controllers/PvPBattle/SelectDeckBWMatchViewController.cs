@@ -1,9 +1,10 @@
 using pumpkin.display;
 
-using EvdeMex.App.ReversiD.Common;
+using BraleZo.ReversiD.Common;
 using UnityEngine;
+using BraleZo.ReversiD.Main.Models;
 
-namespace EvdeMex.App.ReversiD.Main.Controllers.PvPBattle
+namespace BraleZo.ReversiD.Main.Controllers.PvPBattle
 {
 	/// <summary>
 	/// Deck selection for BW matches. It uses the NORMAL deck type, and Next opens the BW search.
