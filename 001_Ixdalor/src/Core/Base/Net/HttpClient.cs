@@ -27,7 +27,7 @@ namespace Ixdalor.Core.Base.Net
         /// <summary>
         /// Status given to OnError when no reply came (no connection, timeout).
         /// </summary>
-        public const int NETWORK_ERROR_CODE = -9000;
+        private const int NETWORK_ERROR_CODE = -9000;
 
         private static readonly System.Net.Http.HttpClient transport = new System.Net.Http.HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 

@@ -15,10 +15,5 @@ namespace Ixdalor.Core.Base.Net
         public int Code { get; private set; }
 
         public string Description { get; private set; }
-
-        public override string ToString()
-        {
-            return "Code=" + this.Code + ",Description=" + this.Description;
-        }
     }
 }
