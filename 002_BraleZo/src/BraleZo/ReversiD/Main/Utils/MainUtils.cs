@@ -5,6 +5,7 @@ using BraleZo.ReversiD.Utils;
 using pumpkin.display;
 using Sprite = pumpkin.display.Sprite;
 using UnityEngine;
+using Sprite = pumpkin.display.Sprite;
 using BraleZo.ReversiD.Main.Helpers;
 
 namespace BraleZo.ReversiD.Main.Utils
