@@ -1,10 +1,10 @@
 using pumpkin.display;
-using Sprite = pumpkin.display.Sprite;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Assets;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Sprite = UnityEngine.Sprite;
 
 namespace BraleZo.ReversiD.AreaMap
 {
