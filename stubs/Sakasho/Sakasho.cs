@@ -34,6 +34,7 @@ public static class SakashoSystemCallback
 public static class SakashoUserToken
 {
 	internal const string PlayerIdKey = "Sakasho.PlayerId";
+	const string LastPlayerIdKey = "Sakasho.LastPlayerId";
 
 	internal static string PlayerId
 	{
@@ -55,10 +56,13 @@ public static class SakashoUserToken
 		PlayerPrefs.Save();
 	}
 
-	// Makes a new player for this device.
+	// Makes a new player for this device. Players are numbered from 1, as the service hands out ids; the last
+	// id given stays when the device's login is cleared.
 	public static void CreatePlayer(SakashoSystemCallback.OnSuccess onSuccess, SakashoSystemCallback.OnError onError)
 	{
-		PlayerId = new System.Random().Next(1, int.MaxValue).ToString(CultureInfo.InvariantCulture);
+		int id = PlayerPrefs.GetInt(LastPlayerIdKey, 0) + 1;
+		PlayerPrefs.SetInt(LastPlayerIdKey, id);
+		PlayerId = id.ToString(CultureInfo.InvariantCulture);
 		onSuccess(PlayerJSON(PlayerId));
 	}
 
