@@ -1,5 +1,5 @@
 using pumpkin.display;
-using Sprite = pumpkin.display.Sprite;
+using Sprite = UnityEngine.Sprite;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Assets;
 using UnityEngine;

@@ -4,7 +4,7 @@ using System.Collections;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Assets;
 using pumpkin.display;
-using Sprite = pumpkin.display.Sprite;
+using Sprite = UnityEngine.Sprite;
 
 namespace BraleZo.ReversiD.AreaMap
 {

@@ -7,7 +7,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using pumpkin.display;
-using Sprite = pumpkin.display.Sprite;
+using Sprite = UnityEngine.Sprite;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Main.Models;
 
