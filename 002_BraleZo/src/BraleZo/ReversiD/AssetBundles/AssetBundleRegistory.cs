@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using BraleZo.ReversiD.Utils;
 using UnityEngine;
 using Object = UnityEngine.Object;
-using pumpkin.tl;
 using pumpkin.swf;
 
 namespace BraleZo.ReversiD.AssetBundles
