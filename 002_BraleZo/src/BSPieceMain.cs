@@ -6,6 +6,7 @@ using UnityEngine;
 using BraleZo.ReversiD.AssetBundles;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Views;
+using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Dev;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Presentations;
-using BraleZo.ReversiD.Battles.Presentations.BackstagePresentation;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Battles.Views;
 using SimpleJSON;

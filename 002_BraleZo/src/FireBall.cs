@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using BraleZo.ReversiD.Battles.Presentations;
 using BraleZo.ReversiD.Utils;
 using System.Linq;
-using BraleZo.ReversiD.Battles.Scripts.Particle;
 using BraleZo.ReversiD.Battles.Views;
 
 public class FireBall : MonoBehaviour {

@@ -8,10 +8,7 @@ using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Services;
-using BraleZo.ReversiD.Services.Models;
 using BraleZo.ReversiD.Views;
-using BraleZo.ReversiD.Views.Common;
-using BraleZo.ReversiD.Views.Pvp.Models;
 using UnityEngine;
 using SimpleJSON;
 

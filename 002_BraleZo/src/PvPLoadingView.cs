@@ -10,7 +10,6 @@ using BraleZo.ReversiD.Views;
 using pumpkin.display;
 using pumpkin.swf;
 using UnityEngine;
-using UnityUtils = BraleZo.ReversiD.Utils.UnityUtils;
 
 /// <summary>
 /// Full-screen PvP loading overlay kept as a lazily created singleton; Destroy clears the instance

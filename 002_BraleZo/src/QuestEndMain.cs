@@ -1,18 +1,14 @@
 using UnityEngine;
 using System;
 
-using ModelsEnv = BraleZo.ReversiD.Models.Env;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.Presentation;
-using BraleZo.ReversiD.Themes;
 using BraleZo.ReversiD.PvPs;
 using BraleZo.ReversiD.AssetBundles;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Main.Models;
-using LayerType = BraleZo.ReversiD.Models.Env.LayerType;
 
 /// <summary>
 /// First dev scene for the quest result. One button press loads static data and the battle-end

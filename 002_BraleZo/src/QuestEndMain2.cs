@@ -2,26 +2,20 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using ModelsEnv = BraleZo.ReversiD.Models.Env;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.Presentation;
-using BraleZo.ReversiD.Themes;
 using BraleZo.ReversiD.PvPs;
 using BraleZo.ReversiD.Stages;
 using BraleZo.ReversiD.AssetBundles;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Meta;
-using BraleZo.ReversiD.IO.SWF;
 using BraleZo.ReversiD.Skills;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Bridge;
-using BraleZo.ReversiD.Main.Controls;
 using SimpleJSON;
 using pumpkin.events;
-using LayerType = BraleZo.ReversiD.Models.Env.LayerType;
 
 /// <summary>
 /// Shows the quest clear view from fixed sample data. Any tap on it reloads QuestEnd, so the two

@@ -5,12 +5,9 @@ using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Common.Battle;
 using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Skills;
-using BraleZo.ReversiD.RemoteData;
-using BraleZo.ReversiD.CustomObject;
 
 /// <summary>
 /// Starts the rotation once the camera rises above y = 20, then disables itself so the trigger

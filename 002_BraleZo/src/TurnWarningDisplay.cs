@@ -5,7 +5,6 @@ using pumpkin.display;
 
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Extensions;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Utils;
 
@@ -169,7 +168,7 @@ public class TurnWarningDisplay : TurnStartDisplay {
         );
     }
 
-    protected override IEnumerator ExtraAnimation(List<DisplayObject> children) {
+    protected IEnumerator ExtraAnimation(List<DisplayObject> children) {
         return Routine2.Serial(
             Blink(children),
             Routine2.Wait(0.2f),

@@ -1,6 +1,7 @@
 using UnityEngine;
 using pumpkin.display;
 using pumpkin.events;
+using Sprite = pumpkin.display.Sprite;
 
 public class UVImage
 {

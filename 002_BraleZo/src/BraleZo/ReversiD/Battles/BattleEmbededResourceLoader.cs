@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UniLinq;
 using BraleZo.ReversiD.Common;
+using BraleZo.ReversiD.Battles.Views;
 
 namespace BraleZo.ReversiD.Battles
 {

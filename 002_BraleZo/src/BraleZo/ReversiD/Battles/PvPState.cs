@@ -1,10 +1,8 @@
 using System;
 using System.Collections;
 
-using BraleZo.ReversiD.API;
 using BraleZo.ReversiD.Bridge;
 using BraleZo.ReversiD.Chat;
-using BraleZo.ReversiD.Facilities;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.PvPs;
 using BraleZo.ReversiD.Services;

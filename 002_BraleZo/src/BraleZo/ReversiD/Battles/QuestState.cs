@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Linq;
 
-using BraleZo.ReversiD.API;
 using BraleZo.ReversiD.Battles.Presentations;
 using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Bridge;
@@ -12,9 +11,6 @@ using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.PvPs;
-using BraleZo.ReversiD.Quests;
-using BraleZo.ReversiD.Quests.Models;
-using BraleZo.ReversiD.Quests.Presenters;
 using BraleZo.ReversiD.Utils;
 
 using StateType = System.Int32;

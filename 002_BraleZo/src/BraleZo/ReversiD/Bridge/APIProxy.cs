@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Main.Models;
-using BattleEvents;
 using System;
 using SimpleJSON;
 using BraleZo.ReversiD.Common;

@@ -21,11 +21,9 @@ using BraleZo.ReversiD.PvPs;
 using BraleZo.ReversiD.Services;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
-using BraleZo.ReversiD.Tips;
 using pumpkin.display;
 using SimpleJSON;
 using UnityEngine;
-using Overlay2DCamera = BraleZo.ReversiD.Presentations.Overlay2DCamera;
 using Stage = pumpkin.display.Stage;
 
 namespace BraleZo.ReversiD.Bridge

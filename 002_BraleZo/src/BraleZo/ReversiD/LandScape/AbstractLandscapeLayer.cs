@@ -5,11 +5,8 @@ using System.Collections;
 using System.Collections.Generic;
 
 using BraleZo.ReversiD;
-using BraleZo.ReversiD.Sound;
-using BraleZo.ReversiD.Debuging;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.AssetBundles;
-using BraleZo.ReversiD.AppStates.Modules;
 
 namespace BraleZo.ReversiD.LandScape
 {

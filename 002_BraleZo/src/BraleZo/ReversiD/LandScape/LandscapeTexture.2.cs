@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections;
 using System.Linq;
 using BraleZo.ReversiD.AssetBundles;
-using BraleZo.ReversiD.Constants;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Utils;
 

@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using pumpkin.display;
-using BraleZo.ReversiD.Constants;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.LandScape;
 

@@ -1,4 +1,3 @@
-using BraleZo.ReversiD.Constants;
 using pumpkin.display;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.LandScape;

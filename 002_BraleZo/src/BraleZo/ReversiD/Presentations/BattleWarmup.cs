@@ -6,7 +6,6 @@ using System.Linq;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Battles.Presentations;
-using BraleZo.ReversiD.Battles.Presentations.BattleObjectPool;
 using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Bridge;
 using BraleZo.ReversiD.Views;

@@ -3,11 +3,8 @@ using System.Collections;
 using UnityEngine;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Battles;
-using BraleZo.ReversiD.CellTypes;
-using BraleZo.ReversiD.Commands;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Battles.Models;
-using BraleZo.ReversiD.ImageProcessors;
 
 namespace BraleZo.ReversiD.PvPs
 {

@@ -1,5 +1,6 @@
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Views;
+using BraleZo.ReversiD.Main.Views;
 
 namespace BraleZo.ReversiD.Views
 {

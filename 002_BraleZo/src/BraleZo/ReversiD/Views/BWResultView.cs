@@ -14,9 +14,7 @@ using BraleZo.ReversiD.Battles.Event;
 using BraleZo.ReversiD.PvPs;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Presentations;
-using BraleZo.ReversiD.Warehouses;
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.Factories;
 
 namespace BraleZo.ReversiD.Views {
 	public class BWResultView : ResultView, IColleague {

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Storage;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.UIControls;

@@ -15,7 +15,6 @@ namespace BraleZo.ReversiD.Views {
     using BraleZo.ReversiD.Assets;
     using BraleZo.ReversiD.Common;
     using BraleZo.ReversiD.Controllers;
-    using BraleZo.ReversiD.Events;
     using BraleZo.ReversiD.Models;
     using BraleZo.ReversiD.Utils;
     using BraleZo.ReversiD.Views;

@@ -2,7 +2,6 @@ using System.Collections;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Bridge;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.MultiBattle;
 using BraleZo.ReversiD.PvPs;
 using BraleZo.ReversiD.Utils;
 using pumpkin.display;

@@ -13,15 +13,7 @@ using System.Collections.Generic;
 using BraleZo.ReversiD.Bridge;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.UIControls;
-using BraleZo.ReversiD.Models.Battle.Obj;
-using BraleZo.ReversiD.Models.Battle.Proxy;
-using BraleZo.ReversiD.Models.Battle.Proxy.Log;
-using BraleZo.ReversiD.Models.Player;
-using BraleZo.ReversiD.Models.PvP;
-using BraleZo.ReversiD.Views.Battle.Popups;
-using BraleZo.ReversiD.Models.Battle.Bridge;
 using BraleZo.ReversiD.Utils;
-using BraleZo.ReversiD.Common.Highlighter;
 using BraleZo.ReversiD.PvPs;
 using BraleZo.ReversiD.Assets;
 

@@ -6,7 +6,6 @@ using BraleZo.ReversiD.Assets;
 using System.Collections.Generic;
 using BraleZo.ReversiD.Utils;
 using System.Linq;
-using BraleZo.ReversiD.Extentions;
 using pumpkin.display;
 using pumpkin.events;
 

@@ -1,4 +1,3 @@
-using BraleZo.ReversiD.Extentions;
 using pumpkin.display;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System.Collections;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Bridge;
-using BraleZo.ReversiD.Extentions;
 using BraleZo.ReversiD.Utils;
 using UnityEngine;
 using pumpkin.display;

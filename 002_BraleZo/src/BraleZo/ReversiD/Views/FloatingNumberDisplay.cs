@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Utils;
+using BraleZo.ReversiD.Battles.Views;
 
 namespace BraleZo.ReversiD.Views
 {

@@ -1,12 +1,6 @@
 using UnityEngine;
 using pumpkin.display;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Data;
-using BraleZo.ReversiD.Domains;
-using BraleZo.ReversiD.IllustrationLists;
-using BraleZo.ReversiD.Ranking;
-using BraleZo.ReversiD.Sound;
-using BraleZo.ReversiD.Storage;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.UIControls;

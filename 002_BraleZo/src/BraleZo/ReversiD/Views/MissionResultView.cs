@@ -4,7 +4,6 @@ using System.Collections;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Utils;
-using BraleZo.ReversiD.Extentions;
 using pumpkin.display;
 using pumpkin.events;
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Linq;
 using BraleZo.ReversiD.Utils;
+using BraleZo.ReversiD.Battles.Views;
 using SimpleJSON;
 using UnityEngine;
 using Debug = UnityEngine.Debug;

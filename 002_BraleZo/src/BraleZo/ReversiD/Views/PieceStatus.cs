@@ -3,6 +3,7 @@ using System.Collections;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Utils;
+using BraleZo.ReversiD.Battles.Views;
 using pumpkin.display;
 
 namespace BraleZo.ReversiD.Views

@@ -4,14 +4,8 @@ using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Utils;
 using UnityEngine;
 using BraleZo.ReversiD.Bridge;
-using BraleZo.ReversiD.Sound;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Assets;
-using BraleZo.ReversiD.Models.IxdalorAPI.Item;
-using BraleZo.ReversiD.Models.IxdalorAPI;
-using BraleZo.ReversiD.Models.IxdalorAPI.Friend;
-using BraleZo.ReversiD.Network.PvPBattle;
-using DialogAuthIconType = BraleZo.ReversiD.Bridge.IxdalorApiBridge.DialogAuthIconType;
 
 namespace BraleZo.ReversiD.Views
 {

@@ -7,8 +7,6 @@ using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Battles.Event;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Presentations;
-using BraleZo.ReversiD.Warehouses;
-using BraleZo.ReversiD.Factories;
 
 namespace BraleZo.ReversiD.Views {
 	public class RankingBonusResultStageEffect : ClassMatchBonusResultStageEffect {

@@ -4,7 +4,6 @@ using pumpkin.display;
 
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Common.Extensions;
 
 namespace BraleZo.ReversiD.Views {
 	public class RankingTabView : TabView {

@@ -2,7 +2,6 @@ using pumpkin.display;
 using pumpkin.events;
 
 using UnityEngine;
-using BraleZo.ReversiD.Common.Extensions;
 
 namespace BraleZo.ReversiD.Views {
 	public class ScrollContainerView : AppDisplayObjectContainer {

@@ -9,7 +9,6 @@ using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Net;
 
 namespace BraleZo.ReversiD.Views
 {

@@ -1,5 +1,4 @@
 using System;
-using BraleZo.ReversiD.Config;
 using BraleZo.ReversiD.Utils;
 using UnityEngine;
 

@@ -3,7 +3,6 @@ using System.Collections;
 using BraleZo.ReversiD.Utils;
 using UnityEngine;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Sound;
 using BraleZo.ReversiD.Assets;
 
 namespace BraleZo.ReversiD.Views

@@ -1,8 +1,6 @@
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Datas;
-using BraleZo.ReversiD.MultiBattle;
 using BraleZo.ReversiD.Presentations;
 using pumpkin.display;
 using UnityEngine;

@@ -7,7 +7,6 @@ using BraleZo.ReversiD.Battles.Presentations.Pieces;
 using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Bridge;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Extensions;
 using BraleZo.ReversiD.Logger;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Tutorial;

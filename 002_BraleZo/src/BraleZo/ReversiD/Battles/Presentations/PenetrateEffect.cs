@@ -4,9 +4,6 @@ using System.Collections;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Utils;
-using BraleZo.ReversiD.Cutins;
-using BraleZo.ReversiD.Battles.Mediators;
-using BraleZo.ReversiD.DataStores;
 using Routine2 = BraleZo.ReversiD.Utils.Routine2;
 
 namespace BraleZo.ReversiD.Battles.Presentations

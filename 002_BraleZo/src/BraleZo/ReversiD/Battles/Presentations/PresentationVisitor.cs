@@ -9,10 +9,8 @@ using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Skills;
-using BraleZo.ReversiD.Unibillclone;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
-using BraleZo.ReversiD.Views.Commands;
 using UnityEngine;
 
 namespace BraleZo.ReversiD.Battles.Presentations

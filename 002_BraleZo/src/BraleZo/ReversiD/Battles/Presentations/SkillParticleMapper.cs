@@ -1,7 +1,6 @@
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Skills.Effects;
-using BraleZo.ReversiD.Skills.Effects.Trap;
 using BraleZo.ReversiD.Utils;
 using SimpleJSON;
 using System;

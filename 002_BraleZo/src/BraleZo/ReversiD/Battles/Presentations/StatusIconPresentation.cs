@@ -6,8 +6,6 @@ using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Skills;
 using BraleZo.ReversiD.Skills.Effects;
-using BraleZo.ReversiD.Skills.Trap;
-using BraleZo.ReversiD.Skills.Watchers;
 using BraleZo.ReversiD.Utils;
 using UnityEngine;
 

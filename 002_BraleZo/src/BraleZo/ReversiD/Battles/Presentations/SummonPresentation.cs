@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using BraleZo.ReversiD.Assets;
-using BraleZo.ReversiD.Battles.Action;
 using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Presentations;
@@ -9,10 +8,8 @@ using BraleZo.ReversiD.Skills;
 using BraleZo.ReversiD.Utils;
 using System.Collections.Generic;
 using System;
-using BraleZo.ReversiD.Battles.Models.Action;
 using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Services;
-using BraleZo.ReversiD.Utils.AssetBundle;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Models;
 

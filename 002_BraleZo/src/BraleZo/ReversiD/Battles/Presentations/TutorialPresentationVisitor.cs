@@ -6,7 +6,6 @@ using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Bridge;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.UI.MAIN_BATTLE.BT_ScreenBattle;
 using BraleZo.ReversiD.Utils;
 
 namespace BraleZo.ReversiD.Battles.Presentations

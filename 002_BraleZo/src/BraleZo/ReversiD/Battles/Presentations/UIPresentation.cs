@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Battles.Views;
-using BraleZo.ReversiD.Battles.Sequences;
 using BraleZo.ReversiD.Bridge;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Common;
@@ -11,9 +10,6 @@ using BraleZo.ReversiD.Battles.Models;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using TMPro;
-using BraleZo.ReversiD.Battles.Models.Action.Initialize;
-using BraleZo.ReversiD.UI.MAIN_BATTLE.BT_ScreenBattle;
-using BraleZo.ReversiD.Utils.Extensions.TMPro;
 
 namespace BraleZo.ReversiD.Battles.Presentations
 {

@@ -11,7 +11,6 @@ using pumpkin.geom;
 using pumpkin.swf;
 using pumpkin.text;
 using UnityEngine;
-using BackgroundStyle = BraleZo.ReversiD.Views.BackgroundView.Style;
 using Text = pumpkin.text.TextField;
 
 namespace BraleZo.ReversiD.Battles.Views

@@ -5,7 +5,6 @@ using System.Linq;
 using pumpkin.display;
 using UnityEngine;
 using BraleZo.ReversiD.Assets;
-using BraleZo.ReversiD.Common.Highlighter;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Presentations;

@@ -6,8 +6,6 @@ using BraleZo.ReversiD.Utils;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using BraleZo.ReversiD.Control.Skills;
-using BraleZo.ReversiD.Common.Data;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Battles.Presentations;
 using BraleZo.ReversiD.Presentations;

@@ -6,10 +6,7 @@ using System.Collections.Generic;
 using pumpkin.events;
 using BraleZo.ReversiD.Battles.Presentations;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Common.Data;
-using BraleZo.ReversiD.Control.Skills;
 using BraleZo.ReversiD.Utils;
-using BraleZo.ReversiD.Common.Events;
 
 namespace BraleZo.ReversiD.Battles.Views
 {

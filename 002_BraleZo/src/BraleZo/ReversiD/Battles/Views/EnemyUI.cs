@@ -10,7 +10,6 @@ using System.Linq;
 using pumpkin.events;
 using BraleZo.ReversiD.Battles.Presentations;
 using TouchScript.Gestures;
-using BraleZo.ReversiD.Common.Events;
 using pumpkin.text;
 using System;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Debugs;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Utils;

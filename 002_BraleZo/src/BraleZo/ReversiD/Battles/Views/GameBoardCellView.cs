@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Utils;
-using BraleZo.ReversiD.Utils.Extension;
 using BraleZo.ReversiD.Battles.Presentations;
 
 namespace BraleZo.ReversiD.Battles.Views

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.RPC;
 using BraleZo.ReversiD.Battles.Presentations;
 using SkillType = BraleZo.ReversiD.Common.SkillType;
 using Region = BraleZo.ReversiD.Common.Region;

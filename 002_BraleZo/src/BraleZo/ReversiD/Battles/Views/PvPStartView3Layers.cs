@@ -5,14 +5,9 @@ namespace BraleZo.ReversiD.Battles.Views
   using pumpkin.events;
   using System;
   using System.Collections;
-  using BraleZo.ReversiD.Assets.View;
-  using BraleZo.ReversiD.Battles.Packets;
-  using BraleZo.ReversiD.Battles.Types;
   using BraleZo.ReversiD.Bridge;
   using BraleZo.ReversiD.Common;
-  using BraleZo.ReversiD.Core;
   using BraleZo.ReversiD.Main.Utils;
-  using BraleZo.ReversiD.Modules;
   using BraleZo.ReversiD.Utils;
   using BraleZo.ReversiD.Views;
   using UnityEngine;
@@ -20,12 +15,7 @@ namespace BraleZo.ReversiD.Battles.Views
   using BraleZo.ReversiD.Assets;
   using pumpkin.swf;
   using Object = UnityEngine.Object;
-  using BraleZo.ReversiD.Assets.View;
-  using BraleZo.ReversiD.Results.Views;
-  using BraleZo.ReversiD.Features.Player;
   using BraleZo.ReversiD.Utils;
-  using BraleZo.ReversiD.Utils.Vfx;
-  using BraleZo.ReversiD.Core;
   using BraleZo.ReversiD.Common;
   using BraleZo.ReversiD.Bridge;
   

@@ -2,6 +2,7 @@ using BraleZo.ReversiD.Main.Events;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Views;
+using BraleZo.ReversiD.Main.Views;
 
 namespace BraleZo.ReversiD.Views.Cards {
 	/// <summary>

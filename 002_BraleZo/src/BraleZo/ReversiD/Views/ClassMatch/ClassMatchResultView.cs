@@ -13,11 +13,10 @@ using BraleZo.ReversiD.Audio;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.Models.Events;
-using BraleZo.ReversiD.Network;
 using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Battles.Models.ClassMatch;
 using BraleZo.ReversiD.Views.ClassMatch.Mediator;
+using BraleZo.ReversiD.Main.Views.PvPBattle;
 
 namespace BraleZo.ReversiD.Views.ClassMatch
 {

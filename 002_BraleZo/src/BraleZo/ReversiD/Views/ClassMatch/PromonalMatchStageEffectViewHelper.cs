@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Battles.Models.ClassMatch;
 using BraleZo.ReversiD.Presentations;
-using BraleZo.ReversiD.UI;
 using BraleZo.ReversiD.Utils;
 using pumpkin.display;
 using pumpkin.swf;

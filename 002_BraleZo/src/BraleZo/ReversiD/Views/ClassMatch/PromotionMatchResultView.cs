@@ -11,9 +11,8 @@ using pumpkin.display;
 using pumpkin.events;
 using BraleZo.ReversiD.Battles.Models.ClassMatch;
 using BraleZo.ReversiD.PvPs;
-using BraleZo.ReversiD.Views.ClassMatch.DTO;
-using BraleZo.ReversiD.Views.ClassMatch.CommandFactory;
 using UnityEngine;
+using BraleZo.ReversiD.Main.Views.PvPBattle;
 
 namespace BraleZo.ReversiD.Views.ClassMatch
 {

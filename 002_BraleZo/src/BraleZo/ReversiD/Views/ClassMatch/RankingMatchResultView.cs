@@ -9,11 +9,8 @@ using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Bridge;
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.ModelAccessObjects;
-using BraleZo.ReversiD.ModelAccessObjects.ClassMatch;
 using BraleZo.ReversiD.PvPs;
 using BraleZo.ReversiD.Views.ClassMatch.Mediator;
-using BraleZo.ReversiD.Views.PvP;
 
 namespace BraleZo.ReversiD.Views.ClassMatch
 {

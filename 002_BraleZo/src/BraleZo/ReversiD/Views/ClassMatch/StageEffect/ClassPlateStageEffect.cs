@@ -5,8 +5,6 @@ using UniLinq;
 using BraleZo.ReversiD.Battles.Models.ClassMatch;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Utils;
-using BraleZo.ReversiD.Models.Battles;
-using BraleZo.ReversiD.Models.Stages;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Views.ClassMatch.Mediator;
