@@ -9,14 +9,25 @@ namespace UnityEngine
         Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4
     }
 
+    public interface ILogger
+    {
+        bool logEnabled { get; set; }
+    }
+
+    internal sealed class DebugLogger : ILogger
+    {
+        public bool logEnabled { get; set; } = true;
+    }
+
     public static class Debug
     {
+        // Logging on or off for the whole game (logger.logEnabled), as in Unity.
+        public static ILogger logger { get; } = new DebugLogger();
+
         public static bool isDebugBuild
         {
             get { return true; }
         }
-
-        public static bool developerConsoleVisible { get; set; }
 
         public static void Log(object message)
         {
@@ -93,16 +104,16 @@ namespace UnityEngine
         {
         }
 
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f, bool depthTest = true)
-        {
-        }
-
         public static void Break()
         {
         }
 
         private static void Write(LogType type, object message, string stackTrace)
         {
+            if (!logger.logEnabled)
+            {
+                return;
+            }
             string text = message == null ? "Null" : message.ToString();
             if (type == LogType.Log)
             {
