@@ -3,7 +3,6 @@ using BraleZo.ReversiD.AssetBundles;
 using BraleZo.ReversiD.Audio;
 using BraleZo.ReversiD.Utils;
 using pumpkin.display;
-using Sprite = pumpkin.display.Sprite;
 using UnityEngine;
 using Sprite = pumpkin.display.Sprite;
 using BraleZo.ReversiD.Main.Helpers;
