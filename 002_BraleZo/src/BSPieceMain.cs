@@ -11,6 +11,7 @@ using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Dev;
 
 using SimpleJSON;
+using BraleZo.ReversiD.Battles.Presentations;
 
 using Utils = BraleZo.ReversiD.Utils;
 

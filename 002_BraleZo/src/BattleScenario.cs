@@ -4,6 +4,7 @@ using System.Linq;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Presentations;
+using static BraleZo.ReversiD.Battles.Presentations.BackstagePresentation;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Battles.Views;
 using SimpleJSON;

@@ -15,6 +15,7 @@ using BraleZo.ReversiD.Bridge;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Audio;
 using BraleZo.ReversiD.AssetBundles;
+using BraleZo.ReversiD.Battles.Models;
 
 /// <summary>
 /// Developer scene with on-screen buttons to start a battle from test data, load the empty scene,

@@ -1,4 +1,5 @@
 using BraleZo.ReversiD.Views;
+using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Presentations;
 using System.Collections;
 using pumpkin.display;

@@ -7,6 +7,8 @@ using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
 using UnityEngine;
+using BraleZo.ReversiD.AssetBundles;
+using BraleZo.ReversiD.Battles.Views;
 
 
 /// <summary>

@@ -12,6 +12,8 @@ using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Dev;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Presentations;
+using BraleZo.ReversiD.Battles.Presentations;
+using BraleZo.ReversiD.Battles.Views;
 
 
 /// <summary>

@@ -15,6 +15,8 @@ using UniLinq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using BraleZo.ReversiD.Battles.Models;
+using BraleZo.ReversiD.Battles.Presentations;
 
 public class SummonTestMain : MonoBehaviour
 {

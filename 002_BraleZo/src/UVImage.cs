@@ -2,7 +2,6 @@ using UnityEngine;
 using pumpkin.display;
 using Sprite = pumpkin.display.Sprite;
 using pumpkin.events;
-using Sprite = pumpkin.display.Sprite;
 
 public class UVImage
 {

@@ -150,6 +150,14 @@ namespace BraleZo.ReversiD.Battles
                 case BattleEmbededResource.PieceStar:
                 case BattleEmbededResource.Smoke:
                 case BattleEmbededResource.Win:
+                case BattleEmbededResource.BonusTribeGod:
+                case BattleEmbededResource.BonusTribeDemon:
+                case BattleEmbededResource.BonusTribeDragon:
+                case BattleEmbededResource.BonusTribeOthers:
+                case BattleEmbededResource.CellHeal:
+                case BattleEmbededResource.CellDamageA:
+                case BattleEmbededResource.CellDamageB:
+                case BattleEmbededResource.CellSavoid:
                     return PREFAB_DIRECTORY;
 
                 case BattleEmbededResource.TribeGod: 

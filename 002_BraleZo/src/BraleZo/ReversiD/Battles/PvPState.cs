@@ -294,7 +294,7 @@ namespace BraleZo.ReversiD.Battles
 			var battle = _main.GameMaster;
 			
 			//自分のターンが先かどうか
-			State firstTurn = battle.HasPlayerInitiative ? State.PLAYERS_TURN : State.OPPONENTS_TURN;
+			State firstTurn = battle.HasPlayerInitiative ? State.PLAYERS_TURN : State.OPPONENT_TURN;
 			
 			PvP.SavePvPHistory(firstTurn, battle, _snapshoot);
 			

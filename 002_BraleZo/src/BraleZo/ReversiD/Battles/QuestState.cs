@@ -73,7 +73,7 @@ namespace BraleZo.ReversiD.Battles
 				return !ApplicationSettings.IsGameModePvP &&
 					_snapshoot != null &&
 					(_snapshoot.RecoveryState == RecoveryState.RETRY_RECOVERING || 
-					_snapshoot.RecoveryState == RecoveryState.NORMAL ||
+					_snapshoot.RecoveryState == RecoveryState.NORMAL_RECOVERING ||
 					_snapshoot.RecoveryState == RecoveryState.NEXT_BATTLE_RECOVERING);
 			}
 		}

@@ -24,6 +24,7 @@ using BraleZo.ReversiD.Views;
 using pumpkin.display;
 using SimpleJSON;
 using UnityEngine;
+using BraleZo.ReversiD.AssetBundles;
 using Stage = pumpkin.display.Stage;
 
 namespace BraleZo.ReversiD.Bridge
@@ -209,7 +210,7 @@ namespace BraleZo.ReversiD.Bridge
             // PvP uses a single wave per side, so both decks are registered as slot 1 after
             // clearing the registry.
             DeckRegistry.Instance.Destroy();
-            DeckRegistry.Instance.RegisterPlayersDecks(1, PvP.Instance.PlayersDeck, true);
+            DeckRegistry.Instance.RegisterPlayersDecks(1, PvP.Instance.PlayersDeck, true, null);
             DeckRegistry.Instance.RegisterEnemyDecks(PvP.Instance.OpponentsDeck, true);
 
             // 後で使用するので保存しておく
@@ -258,7 +259,7 @@ namespace BraleZo.ReversiD.Bridge
                 string.Empty, 1, 1, null);
 
             // ステージ1-1のデッキ
-            DeckRegistry.Instance.RegisterPlayersDecks(1, BattleScenario.BuildFirstPlayDeck(), false);
+            DeckRegistry.Instance.RegisterPlayersDecks(1, BattleScenario.BuildFirstPlayDeck(), false, null);
             DeckRegistry.Instance.RegisterEnemyDecks(BattleScenario.BuildEnemyDeck(), false);
 
             Temp_BattleEnv.RegisterBossSerif(BattleScenario.OPENING_SERIF, BattleScenario.ENDING_SERIF, null);
@@ -314,7 +315,7 @@ namespace BraleZo.ReversiD.Bridge
                 // The registry is cleared only after the API has answered, so the previous decks
                 // stay in place while the request is pending.
                 DeckRegistry.Instance.Destroy();
-                DeckRegistry.Instance.RegisterPlayersDecks(2, ModelConvertor.ConvertDeckModel(deck), false);
+                DeckRegistry.Instance.RegisterPlayersDecks(2, ModelConvertor.ConvertDeckModel(deck), false, null);
 
                 if (callback != null) callback();
             }, (sender, error) => { Debug.Log(error); });

@@ -4,6 +4,7 @@ using UnityEngine;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Skills;
 using BraleZo.ReversiD.Views;
+using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.AssetBundles;

@@ -11,6 +11,7 @@ using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
+using BraleZo.ReversiD.Battles.Views;
 
 
 namespace BraleZo.ReversiD.Dev

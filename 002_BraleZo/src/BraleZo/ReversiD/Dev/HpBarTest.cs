@@ -17,8 +17,8 @@ namespace BraleZo.ReversiD.Dev
     /// </summary>
     public class HpBarTest : TestSceneBase
     {
-        private Views.DamageDisplay dmgDisp;
-        private Views.DamageDisplay dmgDisp2;
+        private Battles.Views.DamageDisplay dmgDisp;
+        private Battles.Views.DamageDisplay dmgDisp2;
         private bool showUI = true;
         public int Offset;
         public float Delay;

@@ -6,7 +6,7 @@ using System;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.Presentation;
+using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.PvPs;
 using BraleZo.ReversiD.Stages;
 using BraleZo.ReversiD.AssetBundles;

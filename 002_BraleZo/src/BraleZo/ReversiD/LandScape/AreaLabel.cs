@@ -20,7 +20,6 @@ using BraleZo.ReversiD.Utils;
 
 using Rect = UnityEngine.Rect;
 using Color = UnityEngine.Color;
-using Sprite = pumpkin.display.Sprite;
 using Routine = BraleZo.ReversiD.Utils.Routine;
 
 namespace BraleZo.ReversiD.LandScape {

@@ -6,6 +6,7 @@ using System.Linq;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Battles.Presentations;
+using static BraleZo.ReversiD.Battles.Presentations.BattleObjectPool;
 using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Bridge;
 using BraleZo.ReversiD.Views;
@@ -13,6 +14,8 @@ using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.PvPs;
+using BraleZo.ReversiD.AssetBundles;
+using BraleZo.ReversiD.Battles;
 
 namespace BraleZo.ReversiD.Presentations {
     public static class BattleWarmup {
@@ -358,7 +361,7 @@ namespace BraleZo.ReversiD.Presentations {
             if (card.IsSummoned) {
                 // Summoned cards take a separate path. No chara, detail view or skill particle is
                 // prepared here, and no pool entry is added by this method.
-                return SummonPresentation.CreateSummoned(piece, card, onSkillComplete: null, battleId:battleId, speakMessage:null,cutInMessage:null);
+                return SummonPresentation.CreateSummoned(piece, card, null, battleId, null, null);
             }
 
             if (reqDetailVeiw) BattlePresentation.CreateCharaDetail(piece, card, card.UqId);
@@ -367,16 +370,16 @@ namespace BraleZo.ReversiD.Presentations {
             var skill = card.Skill_Secondary;
 
             return Routine2.Serial(
-                piece.RegisterChara(_Cardid: card.Id,
-                                      _CardUqid: card.UqId,
-                                      isPlayers: isPlayersCard,
+                piece.RegisterChara(charaID: card.Id,
+                                      cardUqId: card.UqId,
+                                      isPlayersPiece: isPlayersCard,
                                       tribe: card.Tribe,
-                                      secondSkillID: (!isPreventedCharaComboSkill) ? skill.Id : "AVOID",
-                                      SkillLv: skill.Level,
-                                      richVoice: card.HasRichVoice,
-                                      characterVoice: card.CharacterVoice),
+                                      skillID: (!isPreventedCharaComboSkill) ? skill.Id : "AVOID",
+                                      skillLv: skill.Level,
+                                      hasRichVoice: card.HasRichVoice,
+                                      voiceId: card.CharacterVoice),
 
-                chara.SetTex(_Cardid:card.Id),
+                chara.SetTex(charaID:card.Id),
 
                 Routine2.Func(() => {
                     var battle = GetContainer(battleId);

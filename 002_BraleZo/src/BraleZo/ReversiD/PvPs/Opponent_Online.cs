@@ -118,7 +118,7 @@ namespace BraleZo.ReversiD.PvPs
 							success();
 					}
 				}
-				, error);
+				, error, null);
 		}
 		
 		public override IEnumerator PreparingMessage(PvPPlayConnection playServer, JSONClass message, Action callback)

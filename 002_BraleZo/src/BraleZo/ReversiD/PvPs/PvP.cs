@@ -278,7 +278,7 @@ namespace BraleZo.ReversiD.PvPs
 					this.PvPType = PvPType.CUP;
 					break;
                 case PvPReadyType.BW:
-                    this.PvPType = PvPType.BATTLE_WAR;
+                    this.PvPType = PvPType.BW;
                     break;
 				default:
 					this.PvPType = PvPType.UNKNOWN;
@@ -453,7 +453,7 @@ namespace BraleZo.ReversiD.PvPs
                 DeckRegistry.Instance.Replace(PlayerType.OPPONENT, 1, opponentsDeck);
 
 				// The guest's recovery snapshot state depends on who moves first.
-				State battleState = gameMaster.HasPlayerInitiative ? State.PVP_ENTRANCE : State.PVP_INITIALIZED;
+				State battleState = gameMaster.HasPlayerInitiative ? State.PLAYERS_TURN : State.OPPONENT_TURN;
 				SavePvPHistory(battleState, gameMaster, snapshoot);
 			}
 		}

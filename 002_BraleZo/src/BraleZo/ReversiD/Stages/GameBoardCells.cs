@@ -6,6 +6,7 @@ using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Utils;
 using SimpleJSON;
 using UnityEngine;
+using BraleZo.ReversiD.Battles;
 
 namespace BraleZo.ReversiD.Stages
 {

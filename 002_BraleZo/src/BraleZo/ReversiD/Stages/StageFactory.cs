@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Battles.Views;
 using UnityEngine;
+using BraleZo.ReversiD.AssetBundles;
 
 namespace BraleZo.ReversiD.Stages
 {

@@ -1,5 +1,6 @@
 using BraleZo.ReversiD.Battles.Views;
 using UnityEngine;
+using BraleZo.ReversiD.Battles;
 
 namespace BraleZo.ReversiD.Stages
 {

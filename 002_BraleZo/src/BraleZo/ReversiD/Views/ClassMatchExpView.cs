@@ -9,6 +9,7 @@ using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Utils;
 using UnityEngine;
+using BraleZo.ReversiD.AssetBundles;
 
 namespace BraleZo.ReversiD.Views
 {

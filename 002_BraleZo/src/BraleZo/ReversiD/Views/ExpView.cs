@@ -7,6 +7,7 @@ using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Meta;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Utils;
+using BraleZo.ReversiD.AssetBundles;
 
 namespace BraleZo.ReversiD.Views
 {

@@ -12,6 +12,7 @@ using BraleZo.ReversiD.Meta;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Utils;
 using UnityEngine;
+using BraleZo.ReversiD.AssetBundles;
 using Linage = BraleZo.ReversiD.Assets.LinkageSWF;
 
 namespace BraleZo.ReversiD.Views

@@ -7,5 +7,9 @@ namespace BraleZo.ReversiD.Battles.Presentations {
 		ATLAS_1,
 		ATLAS_2,
 		ATLAS_3,
+		CHARA = ATLAS_1,
+		EFFECT_BASE = ATLAS_2,
+		LIVES_COST = ATLAS_3,
+		MESSAGE,
 	}
 }

@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using BraleZo.ReversiD.AssetBundles;
 using Object = UnityEngine.Object;
 
 namespace BraleZo.ReversiD.Battles.Presentations

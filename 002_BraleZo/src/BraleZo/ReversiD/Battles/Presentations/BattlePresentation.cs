@@ -15,6 +15,7 @@ using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Skills;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
+using BraleZo.ReversiD.AssetBundles;
 
 namespace BraleZo.ReversiD.Battles.Presentations
 {

@@ -8,6 +8,7 @@ using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Skills;
 using System.Linq;
 using BraleZo.ReversiD.Common;
+using BraleZo.ReversiD.Models;
 
 namespace BraleZo.ReversiD.Battles.Presentations
 {

@@ -7,6 +7,7 @@ using System;
 using System.Collections;
 using System.Linq;
 using UnityEngine;
+using BraleZo.ReversiD.AssetBundles;
 
 
 namespace BraleZo.ReversiD.Battles.Presentations {
@@ -89,7 +90,7 @@ namespace BraleZo.ReversiD.Battles.Presentations {
               AudioManager.PlayAudioEvent("sfx_btl045");
             }
           })),
-        (!mVisitor.IsPlayersTurn && hasConfused) ? Routine2.Wait(duration: 2) : Routine2.Empty());
+        (!mVisitor.IsPlayersTurn && hasConfused) ? Routine2.Wait(2) : Routine2.Empty());
     }
 
     public static IEnumerator HideConfusionEffect() {

@@ -27,7 +27,7 @@ namespace BraleZo.ReversiD.Battles.Presentations {
         Routine2.Then(
           CurseDisplay.SHOW_DAMAGE_DELAY + 0.3f,
           battleUI.Hpbar.ShowCurseFX(mVisitor.TurnCount, mVisitor.Curse.GetTotalCurseDmg())
-        ).EndTime(duration: 2.5f));
+        ).EndTime(2.5f));
       });
     }
 

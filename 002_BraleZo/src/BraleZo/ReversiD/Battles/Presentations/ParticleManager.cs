@@ -11,6 +11,7 @@ using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Presentations;
 using Newtonsoft.Json;
 using BraleZo.ReversiD.Utils;
+using BraleZo.ReversiD.AssetBundles;
 using Routine2 = BraleZo.ReversiD.Utils.Routine2;
 using Object = UnityEngine.Object;
 

@@ -4,6 +4,7 @@ using System.Collections;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Utils;
+using BraleZo.ReversiD.AssetBundles;
 using Routine2 = BraleZo.ReversiD.Utils.Routine2;
 
 namespace BraleZo.ReversiD.Battles.Presentations

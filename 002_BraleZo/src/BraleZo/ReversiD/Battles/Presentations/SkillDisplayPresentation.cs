@@ -278,12 +278,12 @@ namespace BraleZo.ReversiD.Battles.Presentations {
             var basePoint = default(float);
             var dest = GetDest(skill);
 
-            // This local range shadows the static screenRange field. It starts below the board's
+            // This local range shadows the static screenRange field. It starts below the enemy UI's
             // GuideRange.y and runs to the bottom of the screen, so these displays stay inside
             // that band and not the full-screen rect made in Initialize.
             var screenRange = new Rect(
-                0, GameBoardView.Instance.GuideRange.y,
-                Screen.width, Screen.height - GameBoardView.Instance.GuideRange.y
+                0, EnemyUI.Instance.GuideRange.y,
+                Screen.width, Screen.height - EnemyUI.Instance.GuideRange.y
             );
 
             if (dispType == SkillDisplayType.COUNTER_ATK) {

@@ -10,6 +10,7 @@ using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Utils;
 using UnityEngine;
+using BraleZo.ReversiD.AssetBundles;
 
 namespace BraleZo.ReversiD.Battles.Presentations
 {

@@ -12,6 +12,7 @@ using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Services;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Models;
+using BraleZo.ReversiD.AssetBundles;
 
 namespace BraleZo.ReversiD.Battles.Presentations
 {
@@ -170,7 +171,7 @@ namespace BraleZo.ReversiD.Battles.Presentations
             var key = card.Id;
 
             return Routine2.Serial(
-                piece.RegisterChara(key, uqId, card.Tribe, card.Skill_Secondary.Id, 1),
+                piece.RegisterChara(key, uqId, card.Tribe, card.Skill_Secondary.Id, 1, card.HasRichVoice, card.CharacterVoice),
                 Routine2.Func(() =>
                 {
                     // Trap status is only set when both a primary skill and a visitor exist;
@@ -265,11 +266,11 @@ namespace BraleZo.ReversiD.Battles.Presentations
                     mVisitor.PlayersRegion,
                     mVisitor.IsPlayersTurn,
                     skill: skill,
-                    fxId: fxId,
-                    adjustPos: Vector3.zero,
-                    adjustScale: Vector3.one,
-                    adjustRotation: Quaternion.identity,
-                    isMobManaBuff: skill.IsKeep && !skill.IsTrap
+                    fxID: fxId,
+                    localPos: Vector3.zero,
+                    localScale: Vector3.one,
+                    localRot: Quaternion.identity,
+                    isClock: skill.IsKeep && !skill.IsTrap
                 ),
                 StatusIconPresentation.AddStatusIcon(skill, mVisitor.PlayersRegion)
             );

@@ -10,6 +10,7 @@ namespace BraleZo.ReversiD.Battles.Views
     using System;
     using System.Collections;
     using UnityEngine;
+    using BraleZo.ReversiD.AssetBundles;
 
     /// <summary>
     /// 表示する駒のモデル（ビュー含む）.

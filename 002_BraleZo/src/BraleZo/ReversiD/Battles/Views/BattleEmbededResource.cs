@@ -79,5 +79,18 @@ namespace BraleZo.ReversiD.Battles.Views {
 		PieceStar,
 		Smoke,
 		Win,
+		BonusTribeGod,
+		BonusTribeDemon,
+		BonusTribeDragon,
+		BonusTribeOthers,
+		CellHeal,
+		CellDamageA,
+		CellDamageB,
+		CellSavoid,
+		BATTLE_AURA = Aura,
+		BATTLE_AURA_MINI = Aura_mini,
+		EFFECT_DECREASE = effect_decrease,
+		EFFECT_INCREASE = effect_increase,
+		Dummy = NONE,
 	}
 }

@@ -88,7 +88,7 @@ namespace BraleZo.ReversiD.Battles.Views
 			if (skillType1 == SkillType.SUMMON || skillType2 == SkillType.SUMMON)
 			{
 				// 召喚キャラのuqidを取得
-				var summoned = SummonsRegistory.GetSummonedBySummonerUqId(uqid) as Models.ImmutableCardModel;
+				var summoned = SummonsRegistory.GetSummonedBySummonerUqId(uqid) as ReversiD.Models.ImmutableCardModel;
 				// A summoner whose summoned card is not a registered ImmutableCardModel still has
 				// its own panel cached.
 				if (summoned == null) return;

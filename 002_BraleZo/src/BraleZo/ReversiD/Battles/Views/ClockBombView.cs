@@ -9,6 +9,7 @@ using System;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Battles.Presentations;
 using BraleZo.ReversiD.Presentations;
+using BraleZo.ReversiD.AssetBundles;
 
 namespace BraleZo.ReversiD.Battles.Views
 {

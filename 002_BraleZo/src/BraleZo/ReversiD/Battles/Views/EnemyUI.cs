@@ -12,6 +12,7 @@ using BraleZo.ReversiD.Battles.Presentations;
 using TouchScript.Gestures;
 using pumpkin.text;
 using System;
+using BraleZo.ReversiD.AssetBundles;
 
 namespace BraleZo.ReversiD.Battles.Views
 {
@@ -35,7 +36,7 @@ namespace BraleZo.ReversiD.Battles.Views
 		/// material id loaded, in order. DestroyBoss unloads every entry and then clears the list.
 		/// </summary>
 		private static List<string> _bossId = new List<string>();
-		public static IBattleUI Instance { get; private set;}
+		public static EnemyUI Instance { get; private set;}
 		private List<IBackStagePiece> backStagePieces;
 		private readonly MovieClip asset;
 		/// <summary>

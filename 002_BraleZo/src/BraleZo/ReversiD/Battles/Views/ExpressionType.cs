@@ -6,5 +6,6 @@ namespace BraleZo.ReversiD.Battles.Views {
 		BONUS,
 		PENALTY,
 		ANY,
+		OVERRIDE,
 	}
 }

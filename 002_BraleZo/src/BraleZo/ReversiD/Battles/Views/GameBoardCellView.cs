@@ -268,7 +268,7 @@ namespace BraleZo.ReversiD.Battles.Views
         public void AddClockView(ClockViewType clockType, int turn, SkillType skillType, ProtectionType protectionType,
             PenetrateType penetrateType)
         {
-            if (clockType == ClockViewType.INVALID)
+            if (clockType == ClockViewType.UNKNOWN)
             {
                 Debug.LogError("invalid clock type.");
                 return;

@@ -7,6 +7,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UniLinq;
 using UnityEngine;
+using BraleZo.ReversiD.AssetBundles;
 
 namespace BraleZo.ReversiD.Battles.Views
 {

@@ -8,6 +8,7 @@ using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Battles.Presentations.Pieces;
 using BraleZo.ReversiD.Common;
 using pumpkin.display;
+using BraleZo.ReversiD.AssetBundles;
 
 namespace BraleZo.ReversiD.Battles.Views
 {

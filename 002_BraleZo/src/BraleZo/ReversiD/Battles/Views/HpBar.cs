@@ -10,6 +10,7 @@ using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Battles.Presentations;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Presentations;
+using BraleZo.ReversiD.AssetBundles;
 
 namespace BraleZo.ReversiD.Battles.Views
 {
@@ -858,7 +859,7 @@ namespace BraleZo.ReversiD.Battles.Views
 		void ShowActualDmg(DisplayObject dmgDisp, int dmg)
 		{
 			var pos = dmgDisp != null? new Vector2(dmgDisp.x, dmgDisp.y) : this.ProtectionDestination;
-			var foo = ActualDNGDisplay.Create(pos, this, dmg, this.Type);
+			ActualDNGDisplay.Create(pos, this, dmg, this.Type);
 		}
 
 		// The following stuff is only to scroll out the Total Damage

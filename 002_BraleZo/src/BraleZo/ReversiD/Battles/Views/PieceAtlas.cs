@@ -7,6 +7,7 @@ using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Battles.Presentations;
+using BraleZo.ReversiD.AssetBundles;
 
 namespace BraleZo.ReversiD.Battles.Views
 {

@@ -45,7 +45,7 @@ namespace BraleZo.ReversiD.Battles.Views
 		/// </summary>
 		public SkillIcon_Status Icon_status { get; private set; }
 
-        public static IBattleUI Instance { get; private set; }
+        public static PlayerUI Instance { get; private set; }
 
 		Dictionary<DisplayObject, Vector2> defaultPos = new Dictionary<DisplayObject, Vector2>();
 

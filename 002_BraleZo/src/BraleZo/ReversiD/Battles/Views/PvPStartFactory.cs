@@ -34,7 +34,7 @@ namespace BraleZo.ReversiD.Battles.Views
             {
                 return
                     Linq.Enumerable.Any(
-                        Models.StaticData.Instance.PvPCutin3Layer.SystemInfoModelList,
+                        ReversiD.Models.StaticData.Instance.PvPCutin3Layer.SystemInfoModelList,
                         x => SystemInfo.deviceModel.ToLower().Replace("-", string.Empty).IndexOf(x.DeviceModel.ToLower()) >= 0
                     );
             }

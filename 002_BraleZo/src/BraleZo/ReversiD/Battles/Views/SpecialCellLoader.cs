@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using BraleZo.ReversiD.Assets;
+using BraleZo.ReversiD.AssetBundles;
 
 namespace BraleZo.ReversiD.Battles.Views
 {
@@ -20,11 +21,16 @@ namespace BraleZo.ReversiD.Battles.Views
             // the cache is complete only once the routine ends.
             foreach (BattleExternalResource id in System.Enum.GetValues(typeof(BattleExternalResource)))
             {
-                if (id == BattleExternalResource.None) continue;
+                if (id == BattleExternalResource.NONE) continue;
                 var ao = AssetBundleUtils.LoadSpecialCell(id.ToString());
                 yield return ao;
                 externalCache[id] = ao.GetAsset<Object>();
             }
+        }
+
+        public static T Instantiate<T>(BattleExternalResource id) where T : Object
+        {
+            return id == BattleExternalResource.NONE ? null : (T)Object.Instantiate(externalCache[id]);
         }
 
         public static void ClearAll()

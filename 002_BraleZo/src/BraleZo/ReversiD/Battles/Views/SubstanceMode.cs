@@ -8,5 +8,6 @@ namespace BraleZo.ReversiD.Battles.Views {
 		/// </summary>
 		WITHOUT_CAMERAZOOM,
 		CAMERAZOOM,
+		BOARD = WITHOUT_CAMERAZOOM,
 	}
 }

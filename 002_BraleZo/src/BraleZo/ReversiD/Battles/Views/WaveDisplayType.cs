@@ -10,5 +10,10 @@ namespace BraleZo.ReversiD.Battles.Views {
 		STAGE_CLEAR,
 		FINAL_BATTLE,
 		EXTRA_BATTLE,
+		NONE = UNKNOWN,
+		WIN = YOU_WIN,
+		LOSE = GAME_OVER,
+		LOSEPVP = YOU_LOSE,
+		CLEAR = STAGE_CLEAR,
 	}
 }

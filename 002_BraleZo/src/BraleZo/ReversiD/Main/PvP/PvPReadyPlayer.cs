@@ -376,7 +376,7 @@ namespace BraleZo.ReversiD.Main.PvP {
 		}
 
 
-		public IEnumerator WaitOpponentDeckNo(int timeoutSeconds)
+		public IEnumerator WaitOpponentDeckNo(int timeoutSeconds = int.MaxValue)
 		{
 			return Routine.Serial(
 				RetrieveOpponentDeckNo(timeoutSeconds)
@@ -510,7 +510,7 @@ namespace BraleZo.ReversiD.Main.PvP {
 		{
 			Play.ListenOneShoot(CommandType.DECK_NO, (data) => {
 				OpponentDeckNo = (string) data["deck_no"];
-				OpponentTrialDeckId = AppModel.ParseJSONValue<string>(data, "trial_deck_id");
+				OpponentTrialDeckId = AppModel.ParseJSONValue<string>(data, "trial_deck_id", null);
 			}, timeoutSeconds, () => {
 				// タイムアウトが発生
 				OnActionError(PvPReadyStatus.ERRORS_PVP_TIMEOUT, "対戦相手のデッキ通知の待機にタイムアウトしました。");

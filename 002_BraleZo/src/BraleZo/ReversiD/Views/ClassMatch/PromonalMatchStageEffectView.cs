@@ -11,6 +11,7 @@ using BraleZo.ReversiD.Utils;
 using pumpkin.display;
 using pumpkin.swf;
 using UnityEngine;
+using BraleZo.ReversiD.Battles;
 
 namespace BraleZo.ReversiD.Views.ClassMatch
 {

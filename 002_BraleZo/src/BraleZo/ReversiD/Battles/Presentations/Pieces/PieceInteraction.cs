@@ -178,7 +178,7 @@ namespace BraleZo.ReversiD.Battles.Presentations.Pieces
 			if (!CanSelectPiece)
 				return true;
 			
-			BackStageFigure bbs = BackstagePresentation.PlayerBS;
+			BackstagePresentation bbs = BackstagePresentation.PlayerBS;
 			ReversiD.Models.ICard card = bbs.SelectGameFigure (uqid);
 			//<tag:ComboCell COLOR>
 			if (card == null) return false;
