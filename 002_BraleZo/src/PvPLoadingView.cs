@@ -57,7 +57,6 @@ public class PvPLoadingView : MovieClip, IDisplay
 
 		UniSWFUtils.AddToDisplayList(
 			sprite,
-			isAddChild: true,
 			layer: Layer.CONTENT);
 
 		return sprite;
@@ -199,7 +198,7 @@ public class PvPLoadingView : MovieClip, IDisplay
 		if (target == null) return;
 		// Re-adding the view and the message puts them back on the display list, because
 		// StopMessageTask removes the message and the loop runs only while message.stage is set.
-		UniSWFUtils.AddToDisplayList(this, isAddChild: true, layer: Layer.CONTENT);
+		UniSWFUtils.AddToDisplayList(this, layer: Layer.CONTENT);
 		addChild(message);
 		var localpos = new Vector2(0, nav.height);
 		var globalpos = localToGlobal(localpos);

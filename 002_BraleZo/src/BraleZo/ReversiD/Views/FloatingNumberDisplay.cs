@@ -23,7 +23,7 @@ namespace BraleZo.ReversiD.Views
 		public static FloatingNumberDisplay Create(NumberStyle style, Align align = Align.LEFT, float letterSpace = 1f)
 		{
 			var obj = new FloatingNumberDisplay(style, align, letterSpace);
-			UniSWFUtils.AddToDisplayList(obj, display: true, layer: Layer.CONTENT);
+			UniSWFUtils.AddToDisplayList(obj, layer: Layer.CONTENT);
 			return obj;
 		}
 		public Vector2 Location

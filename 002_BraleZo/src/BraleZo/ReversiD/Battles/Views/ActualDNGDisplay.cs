@@ -50,7 +50,7 @@ namespace BraleZo.ReversiD.Battles.Views
 			childrenDisplays.ForEach(disp =>
 			{
 				UniSWFUtils.RemoveFromDisplayList(disp);
-				UniSWFUtils.AddToDisplayList(disp, topmost: true, layer: Layer.OVERLAY); //上の方に持ってくる
+				UniSWFUtils.AddToDisplayList(disp, layer: Layer.OVERLAY); //上の方に持ってくる
             });
 
 			UniSWFUtils.ForceInStageRect(actualDisp);
