@@ -58,6 +58,24 @@ namespace BraleZo.ReversiD.Assets
         }
 
         /// <summary>
+        /// The loaded asset, or null while the load has not finished or when it is no T.
+        /// </summary>
+        public T GetAsset<T>() where T : UnityEngine.Object
+        {
+            if (m_Request == null || !m_Request.isDone)
+            {
+                return null;
+            }
+
+            var asset = m_Request.asset as T;
+
+            if (m_AutoUnload)
+                AssetBundleManager.UnloadAssetBundle(m_AssetBundleName, false);
+
+            return asset;
+        }
+
+        /// <summary>
         /// Returns null if the load has not started or has not finished, and an empty array when
         /// nothing matched.
         /// </summary>

@@ -28,6 +28,12 @@ namespace BraleZo.ReversiD.Common {
 		DI_3,
 		DI_2,
 		DI_1,
-		DI_0
+		DI_0,
+
+		// Named by the class match screens and models: the master class above DI_0, the highest
+		// class of a player who has just reached diamond, and no class (no restriction).
+		MASTER_01,
+		DIAMOND_INIT,
+		NONE = UNKNOWN
 	}
 }

@@ -25,19 +25,19 @@ namespace BraleZo.ReversiD.Models
         /// Converts the value's string form with Convert.ChangeType. Text that cannot be converted
         /// throws instead of returning the default.
         /// </summary>
-        public static T ParseJSONValue<T>(JSONNode jsonNode, string key, T defaultValue)
+        public static T ParseJSONValue<T>(JSONNode node, string key, T defaultValue = default(T))
         {
-            if (ValidateJSONValue(jsonNode, key) == false)
+            if (ValidateJSONValue(node, key) == false)
             {
                 return defaultValue;
             }
 
-            return (T)Convert.ChangeType(jsonNode[key].Value, typeof(T));
+            return (T)Convert.ChangeType(node[key].Value, typeof(T));
         }
 
-        public static T ParseEnum<T>(JSONNode jsonNode, string key, T defaultValue)
+        public static T ParseEnum<T>(JSONNode node, string key, T defaultValue)
         {
-            var value = ParseJSONValue<string>(jsonNode, key, defaultValue.ToString());
+            var value = ParseJSONValue<string>(node, key, defaultValue.ToString());
 
             return ParseEnum<T>(value, defaultValue);
         }

@@ -7,7 +7,7 @@ namespace BraleZo.ReversiD.Utils
 {
   public class ParallelRoutine : Routine
   {
-    internal ParallelRoutine() { list = new List<System.Collections.IEnumerator>(); }
+    internal ParallelRoutine() { _children = new List<System.Collections.IEnumerator>(); }
 
     /// <summary>
     /// The enumerable is kept lazy and only materialised on the first MoveNext, so Add before then
@@ -20,7 +20,7 @@ namespace BraleZo.ReversiD.Utils
 
     internal ParallelRoutine(List<System.Collections.IEnumerator> routines)
     {
-      list = routines;
+      _children = routines;
     }
 
     public override void Add(System.Collections.IEnumerator e)
@@ -29,9 +29,9 @@ namespace BraleZo.ReversiD.Utils
       {
         _tasks = _tasks.Concat(new[] { e });
       }
-      else if (list != null)
+      else if (_children != null)
       {
-        list.Add(e);
+        _children.Add(e);
       }
       else
       {
@@ -45,7 +45,7 @@ namespace BraleZo.ReversiD.Utils
     /// </summary>
     public override void UnShift(System.Collections.IEnumerator e)
     {
-      list.Insert(0, e);
+      _children.Insert(0, e);
     }
 
     public override string ToString()
@@ -58,9 +58,9 @@ namespace BraleZo.ReversiD.Utils
     /// </summary>
     public override bool MoveNext()
     {
-      if (list == null && _tasks != null)
+      if (_children == null && _tasks != null)
       {
-        list = _tasks.ToList();
+        _children = _tasks.ToList();
         _tasks = null;
       }
 
@@ -68,7 +68,7 @@ namespace BraleZo.ReversiD.Utils
 
       bool isReady = false;
       List<System.Collections.IEnumerator> removes = new List<System.Collections.IEnumerator>();
-      foreach (var enumerator in list)
+      foreach (var enumerator in _children)
       {
         try
         {
@@ -105,7 +105,7 @@ namespace BraleZo.ReversiD.Utils
       {
         foreach (var remove in removes)
         {
-          list.Remove(remove);
+          _children.Remove(remove);
         }
       }
 

@@ -776,7 +776,7 @@ namespace BraleZo.ReversiD.Main.Models
         }
         else
         {
-          Utils.Timer.SetTimeout(
+          BraleZo.ReversiD.Utils.Timer.SetTimeout(
             5000F, // 5秒後に再試行
             () => this.UpdateSakashowPlayerToken(api),
             "UpdateSakashowPlayerToken");
