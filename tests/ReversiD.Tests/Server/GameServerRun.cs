@@ -34,6 +34,7 @@ namespace ReversiD.Tests.Server
 
             ApplicationSettings.AppMode = AppMode.DEVELOPMENT;
             ApplicationSettings.GameServer = Server.Url;
+            ApplicationSettings.LocalAssetServer = Server.Url + "/";
             ApplicationSettings.UpdateAPIModeInstance();
         }
 
