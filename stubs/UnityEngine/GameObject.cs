@@ -62,7 +62,19 @@ namespace UnityEngine
         {
             var go = new GameObject(name, true, typeof(Transform));
             go.mScene = default(Scene);
+            go.mPlaceholder = true;
             return go;
+        }
+
+        // A blank stand-in for art that can't be had (and its copies and children): a child or a
+        // component looked up on it is made blank on the spot, so code built on the art runs.
+        internal bool mPlaceholder;
+
+        internal GameObject BlankChild(string name)
+        {
+            var child = new GameObject(name, true, typeof(Transform)) { mPlaceholder = true };
+            child.transform.AttachTo(transform);
+            return child;
         }
 
         public GameObject gameObject
@@ -82,8 +94,6 @@ namespace UnityEngine
         }
 
         public int layer { get; set; }
-
-        public bool isStatic { get; set; }
 
         public string tag
         {
@@ -305,6 +315,10 @@ namespace UnityEngine
                     return c;
                 }
             }
+            if (mPlaceholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !mDestroyed)
+            {
+                return typeof(Transform).IsAssignableFrom(type) ? AddComponent(type) : AttachComponent(type, mScene.IsValid());
+            }
             return null;
         }
 
@@ -343,7 +357,7 @@ namespace UnityEngine
 
         public Component GetComponentInChildren(Type type, bool includeInactive = false)
         {
-            return GetComponentsInChildren(type, includeInactive).FirstOrDefault();
+            return GetComponentsInChildren(type, includeInactive).FirstOrDefault() ?? (mPlaceholder ? GetComponent(type) : null);
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -423,33 +437,6 @@ namespace UnityEngine
             SendMessage(methodName, null, options);
         }
 
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool any = false;
-            for (var t = mTransform; t != null; t = t.parent)
-            {
-                any |= MonoBehaviour.Message(t.gameObject, methodName, value);
-            }
-            if (!any && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-            }
-        }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool any = Broadcast(methodName, parameter);
-            if (!any && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-            }
-        }
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options)
-        {
-            BroadcastMessage(methodName, null, options);
-        }
-
         private bool Broadcast(string methodName, object parameter)
         {
             if (!activeInHierarchy)
@@ -522,11 +509,6 @@ namespace UnityEngine
             return FrameLoop.SceneObjects().FirstOrDefault(go => go.name == name && go.activeInHierarchy);
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
         public static GameObject FindGameObjectWithTag(string tag)
         {
             return FindGameObjectsWithTag(tag).FirstOrDefault();
@@ -537,15 +519,6 @@ namespace UnityEngine
             return FrameLoop.SceneObjects().Where(go => go.mTag == tag && go.activeInHierarchy).ToArray();
         }
 
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            return new GameObject(type.ToString());
-        }
-    }
-
-    public enum PrimitiveType
-    {
-        Sphere, Capsule, Cylinder, Cube, Plane, Quad
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
