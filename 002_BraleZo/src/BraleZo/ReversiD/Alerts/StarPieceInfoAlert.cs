@@ -6,6 +6,7 @@ using pumpkin.swf;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Views;
+using pumpkin.swf;
 
 namespace BraleZo.ReversiD.Alerts
 {
