@@ -6,10 +6,12 @@ using UnityEngine;
 using BraleZo.ReversiD.AssetBundles;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Views;
+using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Dev;
 
 using SimpleJSON;
+using BraleZo.ReversiD.Battles.Presentations;
 
 using Utils = BraleZo.ReversiD.Utils;
 

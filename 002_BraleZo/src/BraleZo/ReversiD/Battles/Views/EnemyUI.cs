@@ -10,9 +10,9 @@ using System.Linq;
 using pumpkin.events;
 using BraleZo.ReversiD.Battles.Presentations;
 using TouchScript.Gestures;
-using BraleZo.ReversiD.Common.Events;
 using pumpkin.text;
 using System;
+using BraleZo.ReversiD.AssetBundles;
 
 namespace BraleZo.ReversiD.Battles.Views
 {
@@ -36,7 +36,7 @@ namespace BraleZo.ReversiD.Battles.Views
 		/// material id loaded, in order. DestroyBoss unloads every entry and then clears the list.
 		/// </summary>
 		private static List<string> _bossId = new List<string>();
-		public static IBattleUI Instance { get; private set;}
+		public static EnemyUI Instance { get; private set;}
 		private List<IBackStagePiece> backStagePieces;
 		private readonly MovieClip asset;
 		/// <summary>
