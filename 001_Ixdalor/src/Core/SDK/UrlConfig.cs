@@ -43,7 +43,7 @@ namespace Ixdalor.Core.SDK
 			}
 		}
 
-		internal const string LOCAL_SERVER_SETTING = "IXDALOR_AD_SERVER";
+		private const string LOCAL_SERVER_SETTING = "IXDALOR_AD_SERVER";
 
 		/// <summary>
 		/// Keeps each endpoint's path: the JSON-RPC API under /social/api/jsonrpc/v2.03, the
