@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UniLinq;
 using BraleZo.ReversiD.Common;
+using BraleZo.ReversiD.Battles.Views;
 
 namespace BraleZo.ReversiD.Battles
 {
@@ -149,6 +150,14 @@ namespace BraleZo.ReversiD.Battles
                 case BattleEmbededResource.PieceStar:
                 case BattleEmbededResource.Smoke:
                 case BattleEmbededResource.Win:
+                case BattleEmbededResource.BonusTribeGod:
+                case BattleEmbededResource.BonusTribeDemon:
+                case BattleEmbededResource.BonusTribeDragon:
+                case BattleEmbededResource.BonusTribeOthers:
+                case BattleEmbededResource.CellHeal:
+                case BattleEmbededResource.CellDamageA:
+                case BattleEmbededResource.CellDamageB:
+                case BattleEmbededResource.CellSavoid:
                     return PREFAB_DIRECTORY;
 
                 case BattleEmbededResource.TribeGod: 

@@ -1,10 +1,8 @@
 using System;
 using System.Collections;
 
-using BraleZo.ReversiD.API;
 using BraleZo.ReversiD.Bridge;
 using BraleZo.ReversiD.Chat;
-using BraleZo.ReversiD.Facilities;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.PvPs;
 using BraleZo.ReversiD.Services;
@@ -296,7 +294,7 @@ namespace BraleZo.ReversiD.Battles
 			var battle = _main.GameMaster;
 			
 			//自分のターンが先かどうか
-			State firstTurn = battle.HasPlayerInitiative ? State.PLAYERS_TURN : State.OPPONENTS_TURN;
+			State firstTurn = battle.HasPlayerInitiative ? State.PLAYERS_TURN : State.OPPONENT_TURN;
 			
 			PvP.SavePvPHistory(firstTurn, battle, _snapshoot);
 			

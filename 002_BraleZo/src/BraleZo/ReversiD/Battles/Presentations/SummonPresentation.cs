@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using BraleZo.ReversiD.Assets;
-using BraleZo.ReversiD.Battles.Action;
 using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Presentations;
@@ -9,12 +8,11 @@ using BraleZo.ReversiD.Skills;
 using BraleZo.ReversiD.Utils;
 using System.Collections.Generic;
 using System;
-using BraleZo.ReversiD.Battles.Models.Action;
 using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Services;
-using BraleZo.ReversiD.Utils.AssetBundle;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Models;
+using BraleZo.ReversiD.AssetBundles;
 
 namespace BraleZo.ReversiD.Battles.Presentations
 {
@@ -173,7 +171,7 @@ namespace BraleZo.ReversiD.Battles.Presentations
             var key = card.Id;
 
             return Routine2.Serial(
-                piece.RegisterChara(key, uqId, card.Tribe, card.Skill_Secondary.Id, 1),
+                piece.RegisterChara(key, uqId, card.Tribe, card.Skill_Secondary.Id, 1, card.HasRichVoice, card.CharacterVoice),
                 Routine2.Func(() =>
                 {
                     // Trap status is only set when both a primary skill and a visitor exist;
@@ -268,11 +266,11 @@ namespace BraleZo.ReversiD.Battles.Presentations
                     mVisitor.PlayersRegion,
                     mVisitor.IsPlayersTurn,
                     skill: skill,
-                    fxId: fxId,
-                    adjustPos: Vector3.zero,
-                    adjustScale: Vector3.one,
-                    adjustRotation: Quaternion.identity,
-                    isMobManaBuff: skill.IsKeep && !skill.IsTrap
+                    fxID: fxId,
+                    localPos: Vector3.zero,
+                    localScale: Vector3.one,
+                    localRot: Quaternion.identity,
+                    isClock: skill.IsKeep && !skill.IsTrap
                 ),
                 StatusIconPresentation.AddStatusIcon(skill, mVisitor.PlayersRegion)
             );

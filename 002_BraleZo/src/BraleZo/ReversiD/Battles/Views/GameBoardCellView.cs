@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Utils;
-using BraleZo.ReversiD.Utils.Extension;
 using BraleZo.ReversiD.Battles.Presentations;
 
 namespace BraleZo.ReversiD.Battles.Views
@@ -269,7 +268,7 @@ namespace BraleZo.ReversiD.Battles.Views
         public void AddClockView(ClockViewType clockType, int turn, SkillType skillType, ProtectionType protectionType,
             PenetrateType penetrateType)
         {
-            if (clockType == ClockViewType.INVALID)
+            if (clockType == ClockViewType.UNKNOWN)
             {
                 Debug.LogError("invalid clock type.");
                 return;
