@@ -1,4 +1,4 @@
-using BraleZo.ReversiD.Views;
+using BraleZo.ReversiD.Battles.Views;
 using pumpkin.display;
 using pumpkin.events;
 using UnityEngine;
