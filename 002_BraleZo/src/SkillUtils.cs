@@ -15,7 +15,7 @@ public static class SkillUtils
     /// Parses the node's text upper-cased, so enum names must be upper-case; an unknown name
     /// throws.
     /// </summary>
-    public static T ToEnum<T>(JSONNode param)
+    public static T ToEnum<T>(this JSONNode param)
     {
         return (T)System.Enum.Parse(typeof(T), param.Value.ToUpper());
     }

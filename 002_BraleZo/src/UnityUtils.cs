@@ -49,7 +49,7 @@ public static class UnityUtils
 	/// An instance of the particle prefab on the given layer; with a positive lifeTime it is
 	/// destroyed after that many seconds.
 	/// </summary>
-	public static GameObject CreateParticle (GameObject prefab, int layer = 16, float lifeTime = 0f) {
+	public static GameObject CreateParticle (this GameObject prefab, int layer = 16, float lifeTime = 0f) {
 		var particle = (GameObject)Object.Instantiate(prefab);
 		SetLayer(particle, layer);
 
@@ -59,12 +59,12 @@ public static class UnityUtils
 		return particle;
 	}
 
-	public static void SetLayer (GameObject target, int layer) {
+	public static void SetLayer (this GameObject target, int layer) {
 		SetLayer(target.transform, layer);
 	}
 
 	/// <summary>Sets the layer of the object and all its children.</summary>
-	public static void SetLayer (Transform target, int layer) {
+	public static void SetLayer (this Transform target, int layer) {
 		target.gameObject.layer = layer;
 
 		foreach (Transform child in target) {
@@ -73,14 +73,14 @@ public static class UnityUtils
 	}
 
 	/// <summary>A world position seen by the camera (the main camera when null), as a screen position.</summary>
-	public static Vector2 WorldToScreen (Vector3 position, Camera camera = null) {
+	public static Vector2 WorldToScreen (this Vector3 position, Camera camera = null) {
 		camera = camera ?? Camera.main;
 		var screen = camera.WorldToScreenPoint(position);
 		return new Vector2(screen.x, Screen.height - screen.y);
 	}
 
 	/// <summary>A screen position, as a world position on the plane z = 0 in front of the camera.</summary>
-	public static Vector3 ScreenToWorld (Vector2 position, Camera camera = null) {
+	public static Vector3 ScreenToWorld (this Vector2 position, Camera camera = null) {
 		camera = camera ?? Camera.main;
 		var distance = -camera.transform.position.z;
 		return camera.ScreenToWorldPoint(new Vector3(position.x, Screen.height - position.y, distance));

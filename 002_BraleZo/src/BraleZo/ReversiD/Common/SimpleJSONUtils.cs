@@ -10,7 +10,7 @@ namespace BraleZo.ReversiD.Common
 		/// Returns fallThrow for a null node or value, an enum name not defined in upper case, or a
 		/// value that fails conversion; only the conversion failure is logged.
 		/// </summary>
-		public static T ToValue<T>(JSONNode json, T fallThrow)
+		public static T ToValue<T>(this JSONNode json, T fallThrow)
 		{
 			if (json == null) return fallThrow;
 
