@@ -168,7 +168,7 @@ public class TurnWarningDisplay : TurnStartDisplay {
         );
     }
 
-    protected IEnumerator ExtraAnimation(List<DisplayObject> children) {
+    protected override IEnumerator ExtraAnimation(List<DisplayObject> children) {
         return Routine2.Serial(
             Blink(children),
             Routine2.Wait(0.2f),

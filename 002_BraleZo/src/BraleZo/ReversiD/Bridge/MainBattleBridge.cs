@@ -1086,7 +1086,7 @@ namespace BraleZo.ReversiD.Bridge
                 return Routine2.Empty();
 
             var campaignProxy = CampaignProxyFactory.Create(campaign);
-            return new[]
+            return new IEnumerator[]
             {
                 Routine.Serial(
                     campaignProxy.CampaignList.Select(child => PvPRewardDialog(child))

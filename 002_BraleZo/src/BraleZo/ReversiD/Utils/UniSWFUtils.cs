@@ -139,9 +139,12 @@ namespace BraleZo.ReversiD.Utils
 			}
 		}
 
-		public static IEnumerable<DisplayObject> IterateContainer(this DisplayObjectContainer container)
+		/// <summary>
+		/// The children that are containers themselves.
+		/// </summary>
+		public static IEnumerable<DisplayObjectContainer> IterateContainer(this DisplayObjectContainer container)
 		{
-			return container.getAllChildren<DisplayObject>();
+			return container.getAllChildren<DisplayObjectContainer>();
 		}
 
 		public static void DumpChildren(this DisplayObjectContainer container)

@@ -534,6 +534,13 @@ namespace BraleZo.ReversiD.Views {
             Label.removeAllChildren();
         }
 
+        /// <summary>
+        /// Draws every child with the blend mode (a pumpkin.display.BlendMode value).
+        /// </summary>
+        public void setBlendmodeChildren(int mode) {
+            getAllChildren<DisplayObject>().ForEach(d => d.blendMode = mode);
+        }
+
         public DisplayObject AddLabel(DisplayObject d) {
             d.x = 0;
 

@@ -177,7 +177,7 @@ namespace BraleZo.ReversiD.Views
             BitmapFontDisplay numberDisplay;
             // The total bonus uses a narrower number (0.8 width) and sits lower, at y=360, below
             // the other rows.
-            DisplayObjectContainer numberContainer = BuildRank(out numberDisplay, width:0.8f);
+            DisplayObjectContainer numberContainer = BuildRank(out numberDisplay, scale:0.8f);
             totalBonusContainer.addChild(numberContainer);
             numberContainer.x = 300;
             numberContainer.y = 360;

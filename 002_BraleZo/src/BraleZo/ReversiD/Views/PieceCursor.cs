@@ -1,7 +1,6 @@
 using System.Collections;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Presentations;
-using BraleZo.ReversiD.Battles.Presentations;
 using BraleZo.ReversiD.Utils;
 using pumpkin.display;
 using UnityEngine;

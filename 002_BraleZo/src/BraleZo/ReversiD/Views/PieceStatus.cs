@@ -3,7 +3,6 @@ using System.Collections;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Utils;
-using BraleZo.ReversiD.Battles.Views;
 using pumpkin.display;
 
 namespace BraleZo.ReversiD.Views

@@ -3,7 +3,6 @@ using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Utils;
-using BraleZo.ReversiD.Battles.Views;
 using pumpkin.display;
 using UnityEngine;
 using Random = System.Random;

@@ -297,7 +297,7 @@ namespace BraleZo.ReversiD.Views.ClassMatch
 
         private IEnumerator CheckTutorialFlags()
         {
-            return Routine2.Func(() => MainBattleBridge.CheckTutorialFlags((int)PvP.Instance.ClassMatchRegistProxy.ClassMatch.ClassMatchRegistAfter.ClassID));
+            return Routine2.Func(() => MainBattleBridge.CheckTutorialFlags(PvP.Instance.ClassMatchRegistProxy.ClassMatch.ClassMatchRegistAfter.ClassID));
         }
 
         private IEnumerator ClassMatchResult()

@@ -28,7 +28,7 @@ namespace BraleZo.ReversiD.Views.ClassMatch.StageEffect
 
         private BackgroundView _classDownPanelMask;
 
-        private IClassChangeLabelEffect _classChangeLabelEffect;
+        private AppDisplayObjectContainer _classChangeLabelEffect;
         private Stage _frontStage;
 
         private GameObject _classUpParticle;
@@ -174,7 +174,7 @@ namespace BraleZo.ReversiD.Views.ClassMatch.StageEffect
                         _classPanel.colorTransform = new Color(x, x, x);
                     }).ToRoutine(),
                     Routine2.Then(0.3f, Routine2.Func(() => {
-                        _classChangeLabelEffect.StartAnimation(()=>{});
+                        ((IClassChangeLabelEffect)_classChangeLabelEffect).StartAnimation(()=>{});
                     }))
                 ),
                 Routine2.Then(2.0f, Tween.Create(0.22f, 1f, 1, 0).OnUpdate(x => {
@@ -309,7 +309,7 @@ namespace BraleZo.ReversiD.Views.ClassMatch.StageEffect
         /// </summary>
         private void ShowClassUpParticle()
         {
-            _classUpParticle = ParticleFactory.CreateClassUp();
+            _classUpParticle = ParticleFactory.CreateClassUp(11);
         }
 
         /// <summary>
@@ -355,7 +355,7 @@ namespace BraleZo.ReversiD.Views.ClassMatch.StageEffect
                     AudioManager.PlayAudioEvent ("sfx_sys053_s");
                 }),
                 Routine2.Func(() => {
-                     _classChangeLabelEffect.StartAnimation(() => {});
+                     ((IClassChangeLabelEffect)_classChangeLabelEffect).StartAnimation(() => {});
                 }),
                 Routine2.Wait(0.2f),
                 Routine2.Parallel(
