@@ -7,4 +7,7 @@ public enum BWMatchTeam : int
 	UNKNOWN,
 	B,
 	W,
+	// The teams' full names.
+	WHITE = W,
+	BLACK = B,
 }

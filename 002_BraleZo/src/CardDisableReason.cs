@@ -21,4 +21,13 @@ public enum CardDisableReason : int
 	DECK_MASTER,
 	REINFORCE_CARDTYPE,
 	USELESS,
+	// The reasons the power-up and deck-assist checks give, and other names for OK (no reason).
+	MAX_SKILL_RATE,
+	MAX_COMBO_SKILL_RATE,
+	MAX_ALL_SKILL_RATE,
+	MISMATCH_SKILL,
+	TRIBE,
+	NONE = OK,
+	AVAILABLE = OK,
+	USABLE = OK,
 }

@@ -176,6 +176,12 @@ public enum PowerUpMaterialStatus
     ALREADY_OVERFLOW_ATK_PLUS,
     OVERFLOW_HP_PLUS,
     OVERFLOW_ATK_PLUS,
+    // No alert (OK, AVAILABLE), and the alerts of the power-up check for all skills and for a mismatched skill fairy.
+    OK,
+    AVAILABLE = OK,
+    ALERT_MAX_ALL_SKILL,
+    ALERT_MAX_ALL_SKILL_RATE,
+    ALERT_MISMATCH_SKILLFAIRY,
 }
 
 /// <summary>
@@ -201,6 +207,8 @@ public enum PurchaseDisableReason
     NOT_REGISTERED_AGE_ZONE,
     INVALID_AGE_ZONE,
     OVER_MONTHLY_LIMIT,
+    // The purchase check's name for the monthly limit of the age range.
+    AGE_AMOUNT_OVER = OVER_MONTHLY_LIMIT,
 }
 
 public enum PvPConnectionState

@@ -32,6 +32,8 @@ namespace BraleZo.ReversiD.Caches {
 		SELECT_MENU_TITLE,
 		COMMON,
 		STAMP_HOW_TO_GET,
-		GIFTBOX_CELL
+		GIFTBOX_CELL,
+		// No key.
+		NONE = UNKNOWN,
 	}
 }

@@ -12,5 +12,8 @@ namespace BraleZo.ReversiD.Common {
 		PVP_CUP,
 		PRACTICE_TOP,
 		PVP_BWMATCH,
+		// Where a battle returns to, as the battle helper names it: an event, the battle map.
+		EVENT = VS_CPU_EVENT,
+		BATTLE_MAP = QUEST,
 	}
 }

@@ -9,6 +9,8 @@ namespace BraleZo.ReversiD.Common {
 		CHARISMA,
 		VETERAN,
 		ROOKIE,
-		AMATEUR
+		AMATEUR,
+		// No title.
+		NONE = UNKNOWN,
 	}
 }

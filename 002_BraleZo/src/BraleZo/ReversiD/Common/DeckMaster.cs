@@ -7,6 +7,8 @@ namespace BraleZo.ReversiD.Common {
 		COMBINATION,
 		CONTROL,
 		BEATDOWN,
-		DECK	
+		DECK,
+		// No deck master, as the deck assist names it.
+		NONE = UNKNOWN,	
 	}
 }

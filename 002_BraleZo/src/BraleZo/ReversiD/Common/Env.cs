@@ -11,5 +11,11 @@ namespace BraleZo.ReversiD.Common
         HELL,
         TITAN,
         EVENT,
+        // Battle areas alternate between two environments by their number; NONE is no environment.
+        DAY,
+        NIGHT,
+        ENV_DNA = DAY,
+        ENV_RNA = NIGHT,
+        NONE = UNKNOWN,
     }
 }

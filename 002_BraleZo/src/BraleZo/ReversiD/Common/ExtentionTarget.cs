@@ -8,5 +8,8 @@ namespace BraleZo.ReversiD.Common
         UNKNOWN,
         SKILL,
         COMBO,
+        // Whom a skill extension works on: the player's own pieces or the enemy's (SkillExtend).
+        SELF,
+        ENEMY,
     }
 }

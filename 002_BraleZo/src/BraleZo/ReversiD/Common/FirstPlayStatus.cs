@@ -30,5 +30,9 @@ namespace BraleZo.ReversiD.Common
         // シバレでいうと初回に表示されるReversiDキャラ紹介を表示するタイミング（最初のマップ画面へ）
         /// <summary> 初回ログイン完了 </summary>
         COMPLETED,
+        // Names the battle and notification code give the status: none yet, and the first play done.
+        NONE = UNKNOWN,
+        OFF = COMPLETED,
+        NotFirstPlay = COMPLETED,
     }
 }

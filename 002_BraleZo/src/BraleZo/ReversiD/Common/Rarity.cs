@@ -36,5 +36,8 @@ namespace BraleZo.ReversiD.Common
         RATE_9_1 = 91,
         /// <summary> ここからクエストドロップ可 </summary>
         RATE_10  = 100,
+        // The lowest rarity of the C and B ranks, which the auto deck compares with.
+        C = RATE_1,
+        B = RATE_4,
     }
 }

@@ -22,5 +22,7 @@ namespace BraleZo.ReversiD.Common
         S,
         /// <summary> S [上位] </summary>
         S_plus,
+        // The A rank, as the power-up check names it.
+        A_RANK = A,
     }
 }

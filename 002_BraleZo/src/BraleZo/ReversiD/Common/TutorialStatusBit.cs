@@ -34,6 +34,8 @@ namespace BraleZo.ReversiD.Common
         NETCAFE_CAMPAIGN = 20,
         OTHELLONIAN_PVP_CAMPAIGN = 22,
         CHANGE_DEVICE_INCENTIVE = 23,
-        FAVORITE_NAVIGATION = 24
+        FAVORITE_NAVIGATION = 24,
+        // No bit.
+        NULL = UNKNOWN,
     }
 }

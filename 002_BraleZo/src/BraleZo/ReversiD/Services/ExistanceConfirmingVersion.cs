@@ -19,5 +19,7 @@ namespace BraleZo.ReversiD.Services
 		/// タップ後 一定の時間で相手の生存を確認し、生きていなければ自分から見た敗を処理する。
 		/// </summary>
 		OpponentLiveStatus = 2,
+		// The opponent's presence confirmed by the signal of the play connection.
+		BySIGNAL = 3,
 	}
 }

@@ -20,6 +20,8 @@ namespace BraleZo.ReversiD.Services
 		/// <summary>
 		/// キャンセル.
 		/// </summary>
-		CANCEL
+		CANCEL,
+		// The name SNSLinkHelper checks.
+		SUCCEEDED = SUCCESS,
 	}
 }

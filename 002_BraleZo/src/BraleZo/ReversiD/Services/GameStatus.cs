@@ -34,5 +34,7 @@ namespace BraleZo.ReversiD.Services
 		/// Game play online!
 		/// </summary>
 		PRESENTATION,
+		// No game yet.
+		NONE,
 	}
 }
