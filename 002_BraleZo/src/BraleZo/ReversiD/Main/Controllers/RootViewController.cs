@@ -166,7 +166,7 @@ namespace BraleZo.ReversiD.Main.Controllers
 
 			if(FirstPlayHelper.RequiredFirstGacha) {
 				toTab = TabContent.GACHA;
-			} else if (BattleNavigationHelper.ToMain != BattleToMain.NONE) {
+			} else if (BattleNavigationHelper.ToMain != BattleToMain.UNKNOWN) {
 
 				switch (BattleNavigationHelper.ToMain) {
 				case BattleToMain.CLASS_MATCH:

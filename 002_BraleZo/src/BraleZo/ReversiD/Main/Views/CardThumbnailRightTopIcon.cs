@@ -73,7 +73,7 @@ namespace BraleZo.ReversiD.Main.Views
             {
                 this.mCanEvolutionType = value;
                 // Any value other than NONE counts as enabled, including UNKNOWN.
-                UpdateEnabledAt(IconType.CAN_EVOLUTION_TYPE, (this.mCanEvolutionType != EvolutionType.NONE));
+                UpdateEnabledAt(IconType.CAN_EVOLUTION_TYPE, (this.mCanEvolutionType != EvolutionType.UNKNOWN));
             }
         }
 

@@ -43,7 +43,7 @@ namespace BraleZo.ReversiD.Main.Views
             }
 
             set {
-                if (value == NavigationBarStyle.NONE) {
+                if (value == NavigationBarStyle.UNKNOWN) {
                     return;
                 }
 

@@ -107,7 +107,7 @@ namespace BraleZo.ReversiD.Main.Views
 			if(Icon == newIcon) return;
 			Icon = newIcon;
 			RemoveIcon();
-			if(Icon == NavigationBarTitleIcon.NONE) return;
+			if(Icon == NavigationBarTitleIcon.UNKNOWN) return;
 			// If the icon clip cannot be created, the text stays at the no-icon offset that
 			// RemoveIcon set.
 			mIcon_mc = LinkageSWF.CreateMovieClip(LinkageSWF.COMMON_ICON, "Icon_NavigationBar");

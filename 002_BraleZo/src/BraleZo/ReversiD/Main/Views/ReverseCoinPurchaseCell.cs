@@ -7,7 +7,6 @@ using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.UIControls;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
-using BraleZo.ReversiD.Views.Cards;
 using pumpkin.display;
 using pumpkin.swf;
 using pumpkin.text;

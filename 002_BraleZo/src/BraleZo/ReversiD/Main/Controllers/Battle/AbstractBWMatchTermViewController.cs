@@ -47,7 +47,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Battle
 			AbstractBWMatchTermViewController viewController = null;
 			switch (currentSchedule.Term) {
 			case BattleScheduleTerm.BATTLE:
-				if (bwMatchInfo.BattleArea.Team == BWMatchTeam.NONE) {
+				if (bwMatchInfo.BattleArea.Team == BWMatchTeam.UNKNOWN) {
 					viewController = new BWMatchBattleTermEntryViewController (container, bwMatchInfo, bannerBWMatchArea);
 				} else {
 					viewController = new BWMatchBattleTermViewController (container, bwMatchInfo);

@@ -94,7 +94,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Battle
         private void ShowEntryAlert (BWMatchTeam team)
         {
             // NONE is not a team that can be joined, so it is logged and no alert is shown.
-            if (team == BWMatchTeam.NONE) {
+            if (team == BWMatchTeam.UNKNOWN) {
                 UnityEngine.Debug.LogError ("Invalid team = " + team);
                 return;
             }

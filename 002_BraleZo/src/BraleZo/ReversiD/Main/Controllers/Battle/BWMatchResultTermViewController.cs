@@ -107,7 +107,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Battle
       BWMatchTeam myTeam = mBWMatchInfo.BattleArea.Team;
 
       // 不正なチームは素通り
-      if (myTeam == BWMatchTeam.NONE) {
+      if (myTeam == BWMatchTeam.UNKNOWN) {
         yourResultView_mc.visible = false;
         return;
       }

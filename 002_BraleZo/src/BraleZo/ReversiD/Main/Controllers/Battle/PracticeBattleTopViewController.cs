@@ -171,7 +171,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Battle
                 this.AddViews();
                 // A ready type passed in through navigation opens that practice match right after
                 // the screen is built.
-                if (base.CurrentNavigationOptions.PvPReadyType != PvPReadyType.NONE)
+                if (base.CurrentNavigationOptions.PvPReadyType != PvPReadyType.UNKNOWN)
                 {
                     this.MoveToPvPReady(base.CurrentNavigationOptions.PvPReadyType);
                 }

@@ -310,7 +310,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Battle
 				return;
 			}
 			DeckType type = mCurrentDeckList.Type;
-			DeckType switchDeckType = ((type != DeckType.TRIAL_DECK) ? DeckType.TRIAL_DECK : DeckType.DEFAULT);
+			DeckType switchDeckType = ((type != DeckType.TRIAL_DECK) ? DeckType.TRIAL_DECK : DeckType.UNKNOWN);
 			string text = null;
 			switch (switchDeckType)
 			{

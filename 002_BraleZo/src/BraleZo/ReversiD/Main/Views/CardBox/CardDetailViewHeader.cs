@@ -75,7 +75,7 @@ namespace BraleZo.ReversiD.Main.Views.CardBox
             mBase_mc.gotoAndStop((int)mCard.Tribe);
             mRarityIcon_mc.gotoAndStop((int)mCard.RarityType);
             mEvolutionStateIcon_mc.Update(mCard.EvolutionState);
-            mEvolutionStateIcon_mc.visible = (mCard.EvolutionState != EvolutionType.NONE);
+            mEvolutionStateIcon_mc.visible = (mCard.EvolutionState != EvolutionType.UNKNOWN);
             // Both labels depend on the current API time, so the result can change between calls
             // for the same card.
             mCanEvolutionLabel_mc.visible = mCard.ExistEvolutionCardByType(APIClock.Instance.Now, EvolutionType.NORMAL);

@@ -153,7 +153,7 @@ namespace BraleZo.ReversiD.Main.Views.LiliaNav
             var bit = LiliaNavHelper.GetCurrentActiveBit();
             // NONE means no mission is active, so nothing is highlighted; any other bit must have
             // been registered above.
-            if (bit == LiliaStatusBit.NONE) return;
+            if (bit == LiliaStatusBit.UNKNOWN) return;
             var tMission = mMissions[bit];
             tMission.Highlight();
         }
