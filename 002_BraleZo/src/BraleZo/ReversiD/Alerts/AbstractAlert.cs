@@ -370,7 +370,7 @@ namespace BraleZo.ReversiD.Alerts
 			return this.mMessage_mc;
 		}
 
-		protected AlertButton AddCloseButton(AlertButtonStyle style, MovieClip asset = null, bool center = false, string label = CLOSE_LABEL)
+		protected AlertButton AddCloseButton(AlertButtonStyle style = AlertButtonStyle.LIGHT_BROWN_2, MovieClip asset = null, bool center = false, string label = CLOSE_LABEL)
 		{
 			// Passing null as the label falls back to the default close text.
 			AlertButton result = this.AddAlertButton (CLOSE_INDEX, label ?? CLOSE_LABEL, style, asset);

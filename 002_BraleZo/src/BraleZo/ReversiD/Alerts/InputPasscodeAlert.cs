@@ -81,7 +81,7 @@ namespace BraleZo.ReversiD.Alerts
 
         private void AddLabels()
         {
-            TextFormat labelTF = ReversidText.CreateFormat(ReversidText.FONT_GOTHIC, ReversidText.COLOR_BROWN_DARK, 42, TextFieldAlign.CENTER, wordWrap: false, lineMultiplier: 1.2f);
+            TextFormat labelTF = ReversidText.CreateFormat(ReversidText.FONT_GOTHIC, ReversidText.COLOR_BROWN_DARK, 42, TextFieldAlign.CENTER, wordWrap: false, lineHeight: 1.2f);
             UnityTTFBitmapTextField label = ReversidText.CreateField(labelTF);
             label.width = InnerWidth;
             label.x = InnerLeft;

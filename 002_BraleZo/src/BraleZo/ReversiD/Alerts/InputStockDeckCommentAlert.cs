@@ -103,7 +103,7 @@ namespace BraleZo.ReversiD.Alerts
 
         private void AddTextField(float toX, float toY, string message, MovieClip parent_mc)
         {
-            TextFormat textFormat = ReversidText.CreateFormat(ReversidText.FONT_GOTHIC, ReversidText.COLOR_BROWN_DARK, 42, TextFieldAlign.LEFT, wordWrap: true, lineMultiplier: 1.2f);
+            TextFormat textFormat = ReversidText.CreateFormat(ReversidText.FONT_GOTHIC, ReversidText.COLOR_BROWN_DARK, 42, TextFieldAlign.LEFT, wordWrap: true, lineHeight: 1.2f);
             UnityTTFBitmapTextField field = ReversidText.CreateField(textFormat);
             field.width = 500;
             field.text = message;

@@ -76,7 +76,7 @@ namespace BraleZo.ReversiD.Main.Controllers
 
         private MultiFilterViewController mFilterViewController;
 
-        public AbstractCardBoxViewController(DisplayObjectContainer container, DeckType targetDecKType, DeckValidator deckValidator)
+        public AbstractCardBoxViewController(DisplayObjectContainer container, DeckType targetDecKType, DeckValidator deckValidator = null)
             : base(container)
         {
             mDeckValidator = deckValidator;

@@ -647,7 +647,7 @@ namespace BraleZo.ReversiD.Main.Controllers
         /// <summary>
         /// 購入モーダルウィンドウを表示する。
         /// </summary>
-        protected void PresentModalPurchaseController(bool closeOnPurchased, bool connectLiveServerOnDestroy, ImmutablePurchaseSaleModel saleProduct, Content destinationContent = Content.UNKNOWN, Action<bool, Content> closeCallback = null)
+        protected void PresentModalPurchaseController(bool closeOnPurchased, bool connectLiveServerOnDestroy, ImmutablePurchaseSaleModel saleProduct = null, Content destinationContent = Content.UNKNOWN, Action<bool, Content> closeCallback = null)
         {
             PurchaseNavigationController controller = null;
             controller = new PurchaseNavigationController(CameraHelper.ModalLayer, closeOnPurchased, connectLiveServerOnDestroy, saleProduct, (purchased, toContent) =>

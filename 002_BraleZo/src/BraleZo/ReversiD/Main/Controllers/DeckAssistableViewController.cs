@@ -181,7 +181,7 @@ namespace BraleZo.ReversiD.Main.Controllers
 			DisplayObjectContainer layer = CameraHelper.AlertLayer;
 			switch (reason) {
 			case CardDisableReason.MAX_SELECTED:
-				AlertsFactory.CreateCantEditDeckReasonFull(layer); break;
+				AlertsFactory.CreateCantEditDeckReasonFull(layer, 16); break;
 			case CardDisableReason.BUSY:
 				AlertsFactory.CreateCantEditDeckReasonBusy(layer); break;
 			case CardDisableReason.SAME_CARD_LIMIT:

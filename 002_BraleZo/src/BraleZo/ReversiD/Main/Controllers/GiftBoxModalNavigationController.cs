@@ -24,7 +24,7 @@ namespace BraleZo.ReversiD.Main.Controllers
 			mDismissCallback = dismissCallback;
 		}
 
-		public static GiftBoxModalNavigationController Create (Action<int> dismissCallback)
+		public static GiftBoxModalNavigationController Create (Action<int> dismissCallback = null)
 		{
 			GiftBoxModalNavigationController controller = null;
 			// The callback captures the local variable, so it must be assigned before the callback

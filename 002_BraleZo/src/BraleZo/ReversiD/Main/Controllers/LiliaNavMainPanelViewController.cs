@@ -85,7 +85,7 @@ namespace BraleZo.ReversiD.Main.Controllers
 		{
 			// With no reward, no new status or a None bit, the panel closes without showing
 			// anything and without changing the user's status.
-			if (newReward == null || newReward.NewLiliaStatus == null || newReward.TargetBit == LiliaStatusBit.None){
+			if (newReward == null || newReward.NewLiliaStatus == null || newReward.TargetBit == LiliaStatusBit.UNKNOWN){
 				Close();
 				return;
 			}

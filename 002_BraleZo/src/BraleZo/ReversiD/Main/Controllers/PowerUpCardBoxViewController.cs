@@ -16,6 +16,9 @@ namespace BraleZo.ReversiD.Main.Controllers
 	/// </summary>
 	public class PowerUpCardBoxViewController : AbstractCardBoxViewController
     {
+        private PowerUpValidator mPowerUpValidator;
+        private MutableCardModel mSelectedCard;
+
         public PowerUpCardBoxViewController(DisplayObjectContainer container) : base(container, DeckType.NORMAL)
         {
             Content = Content.CARD_BOX_POWER_UP_TOP;

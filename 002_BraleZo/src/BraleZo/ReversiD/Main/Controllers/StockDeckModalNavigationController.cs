@@ -19,7 +19,7 @@ namespace BraleZo.ReversiD.Main.Controllers
 			mDismissCallback = dismissCallback;
 		}
 
-		public static StockDeckModalNavigationController Create(DeckValidator deckValidator, ICardDeck targetCardDeck, Action<StockDeckModel> dismissCallback)
+		public static StockDeckModalNavigationController Create(DeckValidator deckValidator = null, ICardDeck targetCardDeck = null, Action<StockDeckModel> dismissCallback = null)
 		{
 			StockDeckModalNavigationController controller = null;
 			// The lambda captures the variable, which is assigned before anything can call it; it

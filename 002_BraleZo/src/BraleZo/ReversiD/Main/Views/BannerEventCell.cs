@@ -16,7 +16,7 @@ namespace BraleZo.ReversiD.Main.Views
 {
     public class BannerEventCell : BannerBasicCell
     {
-        public BannerEventCell(Action<ITableCell> selectedCallback)
+        public BannerEventCell(Action<ITableCell> selectedCallback = null)
             : base(selectedCallback)
         {
             AddChildren();

@@ -63,7 +63,7 @@ namespace BraleZo.ReversiD.Main.Views
         /// left as it was. A reused tile is re-initialised with the new callback and flags. Either
         /// way the position is reset to the origin.
         /// </summary>
-        public static CardThumbnail Create(System.Action<CardThumbnail> selectedCallback, bool enabledFlag, bool enabledHole = false)
+        public static CardThumbnail Create(System.Action<CardThumbnail> selectedCallback = null, bool enabledFlag = true, bool enabledHole = false)
         {
             CardThumbnail thumbnail = null;
 

@@ -163,7 +163,7 @@ namespace BraleZo.ReversiD.Main.Views
             mName_txt.Text = mDeck.DeckName;
         }
 
-        public void CheckIncompleteDeck(List<IncompleteDeckReason> incompleteReasons, bool isDeckSelectMode)
+        public void CheckIncompleteDeck(List<IncompleteDeckReason> incompleteReasons, bool isDeckSelectMode = false)
         {
             // An EMPTY reason marks the deck incomplete only in deck-select mode. Anywhere else an
             // empty deck shows no reasons, and the sort button stays enabled.

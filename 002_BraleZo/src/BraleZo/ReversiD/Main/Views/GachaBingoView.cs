@@ -281,7 +281,7 @@ namespace BraleZo.ReversiD.Main.Views
       UnityUtils.StartCoroutine(BlinkReachLines(mViewSettings.gotBlinkAnim));
     }
 
-    public void EnableButtons(bool state)
+    public void EnableButtons(bool state = true)
     {
       mDetailButton.Visible = state;
       mCloseButton.Visible = state;

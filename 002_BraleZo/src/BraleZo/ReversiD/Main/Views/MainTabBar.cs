@@ -170,7 +170,7 @@ namespace BraleZo.ReversiD.Main.Views
             }
         }
 
-        public override void Lock(bool isLock)
+        public override void Lock(bool isLock = true)
         {
             foreach (TabContent tab in mTabContents)
             {

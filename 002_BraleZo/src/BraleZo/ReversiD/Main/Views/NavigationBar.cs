@@ -225,7 +225,7 @@ namespace BraleZo.ReversiD.Main.Views
 
         public virtual void UpdateUserData(ImmutableUserModel user) { }
 
-        public override void Lock(bool isLock) {
+        public override void Lock(bool isLock = true) {
             base.Lock(isLock);
             Locked = isLock;
         }

@@ -140,7 +140,7 @@ namespace BraleZo.ReversiD.Main
             Resources.UnloadUnusedAssets();
         }
 		// Destroy
-		public void BackToTitle(TabContent currentTabContent, bool resumeAfterDownload) {
+		public void BackToTitle(TabContent currentTabContent, bool resumeAfterDownload = false) {
 			// Fades out the view, restarts the app, then destroys this object, in that order;
 			// destroying first would stop the coroutine.
 			Lock(true);

@@ -89,7 +89,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Menu {
       }, delegate(Data.APIError apiError) {
         MainScene.Instance.Unlock();
         Alerts.AlertsFactory.CreateAPIError(Main.Helpers.CameraHelper.AlertLayer,
-          apiError, delegate(Alerts.IAlert alert, int index) {
+          apiError, delegate(IAlert alert, int index) {
           // Closing the API error alert starts the whole load again, including the cloud
           // achievement fetch.
           LoadAchievements();

@@ -53,7 +53,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Menu {
         mHistoryList = history;
         // An empty history shows an alert that leaves the screen instead of opening an empty view.
         if (mHistoryList.Count == 0) {
-          Alerts.AlertsFactory.CreateHistoryEmpty(Main.Helpers.CameraHelper.AlertLayer, delegate(Alerts.IAlert alert, int index) {
+          Alerts.AlertsFactory.CreateHistoryEmpty(Main.Helpers.CameraHelper.AlertLayer, delegate(IAlert alert, int index) {
             NavigationController.PopViewController();
           });
         } else {
@@ -61,7 +61,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Menu {
         }
       }, delegate(AppAPI sender, Data.APIError apiError) {
         MainScene.Instance.Unlock();
-        Alerts.AlertsFactory.CreateAPIError(Main.Helpers.CameraHelper.AlertLayer, apiError, delegate(Alerts.IAlert alert, int index) {
+        Alerts.AlertsFactory.CreateAPIError(Main.Helpers.CameraHelper.AlertLayer, apiError, delegate(IAlert alert, int index) {
         }, "閉じる");
       });
 

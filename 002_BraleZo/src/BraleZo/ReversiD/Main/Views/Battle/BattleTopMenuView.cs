@@ -154,7 +154,7 @@ namespace BraleZo.ReversiD.Main.Views.Battle {
         /// お気に入りチュートリアルの更新
         /// </summary>
         /// <param name="isActive">true: 有効 false: 無効</param>
-        public void UpdateFavoriteTutorial(bool isActive)
+        public void UpdateFavoriteTutorial(bool isActive = true)
         {
             if (mCharaDescriptionButton != null)
             {

@@ -12,7 +12,7 @@ namespace BraleZo.ReversiD.Main.Views.Battle
             set { this.m_GraphicRaycaster.enabled = value; }
         }
 
-        public void EnableCameras(bool state)
+        public void EnableCameras(bool state = true)
         {
             bool cameraState = state;
             // Both cameras are always switched on or off together.
