@@ -187,6 +187,12 @@ public enum Content : int
 	/// Plain web view with no fixed page.
 	/// </summary>
 	WEBVIEW,
+	EVENT_STAGE_LIST,				//イベントステージ一覧
+	PVP_MISSION,					//PvPミッション
+	GOOGLEPLAY_ACHIEVEMENT,			//Google Play 実績
+	HISTORY,						//履歴
+	PURCHASE_BEGINNER_PACK,			//初心者応援パック
+	SHOP_CARD,						//交換所カード
 	/// <summary>
 	/// MAX stays last, so its value equals the number of members before it.
 	/// </summary>
