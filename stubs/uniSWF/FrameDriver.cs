@@ -17,7 +17,6 @@ namespace pumpkin
 		static readonly List<EventDispatcher> sEnterFrame = new List<EventDispatcher>();
 		static FrameDriverBehaviour sBehaviour;
 		static DisplayObject sDragged;
-		static bool sDragCenter;
 		static Rect sDragBounds;
 		static Vector2 sDragOffset;
 
@@ -46,7 +45,6 @@ namespace pumpkin
 		internal static void Drag(DisplayObject target, bool lockCenter, Rect bounds)
 		{
 			sDragged = target;
-			sDragCenter = lockCenter;
 			sDragBounds = bounds;
 			if (target != null && target.parent != null) {
 				var b = target.getBounds(target.parent);
