@@ -125,9 +125,9 @@ public static class BossAction
 			return Routine2.Empty();
 		}
 
-		// Below 0.25 gives DAMAGELV3, below 0.5 gives DAMAGELV2, and otherwise NONE. For example,
-		// 0.3 blinks at LV2.
-		BattleUIAction action = ((!(per < 0.25f)) ? ((!(per < 0.5f)) ? BattleUIAction.NONE : BattleUIAction.DAMAGELV2) : BattleUIAction.DAMAGELV3);
+		// Below 0.25 gives HP25, below 0.5 gives HP50, and otherwise NONE. For example,
+		// 0.3 blinks at HP50.
+		BattleUIAction action = ((!(per < 0.25f)) ? ((!(per < 0.5f)) ? BattleUIAction.NONE : BattleUIAction.HP50) : BattleUIAction.HP25);
 
 		// Restarts the blink only when the level changes, so repeated hits in the same band keep
 		// the running blink.

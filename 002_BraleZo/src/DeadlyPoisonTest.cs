@@ -1,6 +1,7 @@
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Presentations;
+using BraleZo.ReversiD.Battles.Presentations;
 using System.Collections;
 using pumpkin.display;
 using UnityEngine;

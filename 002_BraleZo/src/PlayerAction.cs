@@ -113,7 +113,7 @@ public static class PlayerAction {
 	public static IEnumerator BlinkByHPPer(float per) {
 		if(playerUI == null) return Routine2.Empty();
 		// Red below 25% HP, yellow below 50%, and none at 50% or above.
-		var newStatus = per < .25f ? (BattleUIAction.BS_BLINK_RED) : (per < .5f ? BattleUIAction.BS_BLINK_YELLOW : BattleUIAction.NONE);
+		var newStatus = per < .25f ? (BattleUIAction.HP25) : (per < .5f ? BattleUIAction.HP50 : BattleUIAction.NONE);
 		// Blinking is restarted only when the band changes, so repeated calls in the same band do
 		// nothing.
 		if(newStatus == blinkStatus) return Routine.Empty();

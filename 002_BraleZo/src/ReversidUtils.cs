@@ -50,7 +50,7 @@ public static class ReversidUtils
     /// <param name="a"></param>
     /// <param name="b"></param>
     /// <returns></returns>
-    public static bool IsEqualsFloat(float a, float b)
+    public static bool IsEqualsFloat(this float a, float b)
     {
         return (Mathf.RoundToInt(a * 100) == Mathf.RoundToInt(b * 100));
     }

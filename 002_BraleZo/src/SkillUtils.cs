@@ -33,7 +33,7 @@ public static class SkillUtils
     /// AndCondGroup; returns default(T) for a null skill or no match. Only one level of grouping is
     /// searched.
     /// </summary>
-    public static T GetCondition<T>(ISkill skill)
+    public static T GetCondition<T>(this ISkill skill)
     {
         T t = default(T);
 
@@ -81,12 +81,25 @@ public static class SkillUtils
         return t;
     }
 
+    /// <summary>
+    /// Skill.GetSkillCondition and Skill.GetSkillCalcMethod, in the form the turn states call them.
+    /// </summary>
+    public static ISkillCondition GetSkillCondition<T>(this ISkill skill)
+    {
+        return Skill.GetSkillCondition<T>(skill);
+    }
+
+    public static ICalcMethod GetSkillCalcMethod<T>(this ISkill skill)
+    {
+        return Skill.GetSkillCalcMethod<T>(skill);
+    }
+
     public static bool IsDeadlyPoison(ISkillDef skillDef)
     {
         return skillDef != null && skillDef.Method != null && skillDef.Method.Contains("GrowingByTurn");
     }
 
-    public static bool IsPieceFlippedTrigger(ISkillDef skillDef)
+    public static bool IsPieceFlippedTrigger(this ISkillDef skillDef)
     {
         // A watcher wraps another definition, so the flipped-self check is made on the wrapped
         // OriginDef.
@@ -118,11 +131,11 @@ public static class SkillUtils
     {
         switch (skillDef.Method)
         {
-            case "ByPhysicalDamaged": return ProtectionType.PHYSICAL;
+            case "ByPhysicalDamaged": return ProtectionType.ATK;
             case "BySkillDamaged": return ProtectionType.SKILL;
             case "ByTotalDamaged": return ProtectionType.BOTH;
         }
-        return ProtectionType.NONE;
+        return ProtectionType.UNKNOWN;
     }
 
     public static PenetrateType GetPenetrateType(ISkillDef skillDef)
@@ -139,8 +152,8 @@ public static class SkillUtils
             return PenetrateType.UNKNOWN;
 
         // A "mlt" multiplier above 1 marks attack-based penetration; a missing or lower value
-        // falls back to MIN.
-        return penetrateParam["mlt"] != null && penetrateParam["mlt"].AsFloat > 1f ? PenetrateType.ATK : PenetrateType.MIN;
+        // falls back to NO_BUFF.
+        return penetrateParam["mlt"] != null && penetrateParam["mlt"].AsFloat > 1f ? PenetrateType.WITH_BUFF : PenetrateType.NO_BUFF;
     }
 
     /// <summary>
@@ -184,7 +197,7 @@ public static class SkillUtils
     /// <summary>
     /// Unknown verification types and non-matching skills both give false.
     /// </summary>
-    public static bool SkillVerification(ISkill skill, SkillVerificationType verificationType)
+    public static bool SkillVerification(this ISkill skill, SkillVerificationType verificationType)
     {
         switch (verificationType)
         {
@@ -232,14 +245,14 @@ public static class SkillUtils
 
     public static ClockViewType GetClockSkillType(ISkillDef def)
     {
-        return def is LifeTimeClockDef ? ClockViewType.Lifetime :
-            def is LifeTimeWatcherDef ? ClockViewType.Lifetime :
-            def is ClockBombDef ? ClockViewType.Bomb :
-            def is ClockBombWatcherDef ? ClockViewType.Bomb :
-            ClockViewType.None;
+        return def is LifeTimeClockDef ? ClockViewType.LIFETIME :
+            def is LifeTimeWatcherDef ? ClockViewType.LIFETIME :
+            def is ClockBombDef ? ClockViewType.CLOCK_BOMB :
+            def is ClockBombWatcherDef ? ClockViewType.CLOCK_BOMB :
+            ClockViewType.UNKNOWN;
     }
 
-    public static bool IsClockWatcher(ISkillDef def)
+    public static bool IsClockWatcher(this ISkillDef def)
     {
         return def is LifeTimeWatcherDef || def is ClockBombWatcherDef;
     }
@@ -293,7 +306,7 @@ public static class SkillUtils
         return startedSkill.SkillDef is ClockBombDef;
     }
 
-    public static bool IsLifeTimeClockSkill(ISkill startedSkill)
+    public static bool IsLifeTimeClockSkill(this ISkill startedSkill)
     {
         return startedSkill.SkillDef is LifeTimeClockDef;
     }

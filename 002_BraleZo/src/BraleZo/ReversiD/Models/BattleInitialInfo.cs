@@ -371,7 +371,7 @@ namespace BraleZo.ReversiD.Models
         public Env GetMapTYpe (int battleId)
         {
             var assetId = GetEnv (battleId).StageAssetId;
-            return assetId.Contains ("hvn") ? Env.HEAVEN : assetId.Contains ("hell") ? Env.HELL : Env.NONE;
+            return assetId.Contains ("hvn") ? Env.HEAVEN : assetId.Contains ("hell") ? Env.HELL : Env.UNKNOWN;
         }
 
         public void RegisterExtraInfo (JSONNode extraInfo)

@@ -62,7 +62,7 @@ namespace BraleZo.ReversiD.Models
 				return;
 			}
 			
-			this.RewardCards.ForEach (Debug.LogError);
+			this.RewardCards.ForEach (card => Debug.LogError (card));
 		}
 
 		public static RewardRegistry Create (List<Reward> rewards = null, List<MutableCardModel> cardRewards = null, List<Reward> fstTmRewards = null, RankUpInfo rankUpInfo = null)

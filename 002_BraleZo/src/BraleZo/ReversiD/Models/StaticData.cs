@@ -97,6 +97,7 @@ namespace BraleZo.ReversiD.Models
 			ClassMatchSeasonRemindSetting = node ["classmatch_season_remind_setting"];
 			// The float is cut toward zero by the cast, so 30.9 becomes 30.
 			ClassMatchingTimeoutSeconds = (int)node ["class_matching_timeout_seconds"].AsFloat;
+			ClassMatchStamina = node ["class_match_stamina"].AsInt;
 			this.QuickBattleMatchingTimeoutSeconds = (int)node ["quick_matching_timeout_seconds"].AsFloat;
 			// A missing or non-positive value falls back to the class match timeout, so
 			// ClassMatchingTimeoutSeconds must be assigned before this line.
@@ -482,6 +483,10 @@ namespace BraleZo.ReversiD.Models
 		}
 		public string ChangeDeviceAlertURL_NoBackButton
 		{
+			get;
+			private set;
+		}
+		public int ClassMatchStamina {
 			get;
 			private set;
 		}

@@ -28,8 +28,8 @@ namespace BraleZo.ReversiD.Skills {
 		public ByPiecesOnBoard (JSONNode param) {
 			_target = AbstractCalcMethod.ToEnum<SkillTarget>("target",param["var"]);
 			_tribe = AbstractCalcMethod.ToEnum<Tribe>("tribe",param["var"]);
-			// Count phase defaults to SNAPSHOT, meaning the current board, when not given.
-			_count_phase = param["var"] != null && param["var"]["count_phase"] != null ? AbstractCalcMethod.ToEnum<CountPhaseType>("count_phase",param["var"]) : CountPhaseType.SNAPSHOT;
+			// Count phase defaults to AFTER_FLIPPED, meaning the current board, when not given.
+			_count_phase = param["var"] != null && param["var"]["count_phase"] != null ? AbstractCalcMethod.ToEnum<CountPhaseType>("count_phase",param["var"]) : CountPhaseType.AFTER_FLIPPED;
 			_onlyCountChara = param["var"] != null && param["var"]["onlyCountChara"].AsBool;
 		}
 
@@ -46,8 +46,8 @@ namespace BraleZo.ReversiD.Skills {
 			Region invertRegion = BattleUtils.InvertRegion (turnOwnerRegion);
 			IEnumerable<ICell> cells = _count_phase == CountPhaseType.TURN_START ? turnModel.FilledCell_BeforePutPiece : turnModel.Board.AllCells;
 			// SELF counts the turn owner's cells; any other target counts the opposite region.
-			// onlyCountChara drops GALACTOSE cells.
-			var target = cells.Where (cell => ((_target == SkillTarget.SELF) ? cell.Region == turnOwnerRegion : cell.Region == invertRegion) && (!_onlyCountChara || cell.CardTribe != Tribe.GALACTOSE) && (_tribe == Tribe.ALL || cell.CardTribe == _tribe));
+			// onlyCountChara drops GIANT cells.
+			var target = cells.Where (cell => ((_target == SkillTarget.SELF) ? cell.Region == turnOwnerRegion : cell.Region == invertRegion) && (!_onlyCountChara || cell.CardTribe != Tribe.GIANT) && (_tribe == Tribe.ALL || cell.CardTribe == _tribe));
 			return target.Count ();
 		}
 

@@ -571,9 +571,8 @@ namespace BraleZo.ReversiD.Skills
                 _range = zz != null ? ToEnum<SkillRange>(zz) : SkillRange.BOARD;
 
                 var ww = vv["count_phase_cond"] != null ? vv["count_phase_cond"] : null;
-                // When var exists but has no count_phase_cond, the phase is IMMEDIATE. Without var
-                // at all it is AFTER_FLIPPED.
-                _count_phase_cond = ww != null ? ToEnum<CountPhaseType>(ww) : CountPhaseType.IMMEDIATE;
+                // Without count_phase_cond, with or without var, the phase is AFTER_FLIPPED.
+                _count_phase_cond = ww != null ? ToEnum<CountPhaseType>(ww) : CountPhaseType.AFTER_FLIPPED;
             }
             else
             {

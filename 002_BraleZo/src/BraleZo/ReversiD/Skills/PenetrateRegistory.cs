@@ -64,7 +64,7 @@ namespace BraleZo.ReversiD.Skills
 
             // Both NONE and ALL mean no tribe restriction; only a specific tribe must match the
             // placed card.
-            if (penetrateTribe == Tribe.NONE)
+            if (penetrateTribe == Tribe.UNKNOWN)
             {
                 return true;
             }

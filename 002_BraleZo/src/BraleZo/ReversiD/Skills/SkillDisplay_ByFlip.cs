@@ -4,6 +4,7 @@ using UnityEngine;
 using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Assets;
+using BraleZo.ReversiD.AssetBundles;
 using UniLinq;
 using Views = BraleZo.ReversiD.Views;
 

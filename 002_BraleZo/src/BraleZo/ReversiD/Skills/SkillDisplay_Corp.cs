@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using BraleZo.ReversiD.Assets;
+using BraleZo.ReversiD.AssetBundles;
 using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Utils;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using BraleZo.ReversiD.Assets;
+using BraleZo.ReversiD.AssetBundles;
 using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Common;

@@ -37,8 +37,8 @@ namespace BraleZo.ReversiD.Skills
             _skill = varObj["skill"] != null ? CommonDefinition.EffectStrToSkillType(varObj["skill"].Value) : SkillType.UNKNOWN;
             // A missing key means "don't care", while an explicit false means "must not be a
             // combo", so absent and false are not the same.
-            _isCombo = varObj["is_combo"] != null ? (varObj["is_combo"].AsBool ? ComboFilter.RequiredCombo : ComboFilter.NeverCombo) : ComboFilter.DontCareCombo;
-            _isAura = varObj["is_aura"] != null ? (varObj["is_aura"].AsBool ? AuraFilter.RequiredAura : AuraFilter.NeverAura) : AuraFilter.DontCareAura;
+            _isCombo = varObj["is_combo"] != null ? (varObj["is_combo"].AsBool ? ComboFilter.RequiredCombo : ComboFilter.NeverCombo) : ComboFilter.DoesntMatter;
+            _isAura = varObj["is_aura"] != null ? (varObj["is_aura"].AsBool ? AuraFilter.RequiredAura : AuraFilter.NeverAura) : AuraFilter.DoesntMatter;
             // Unlike combo and aura, a missing is_trap reads as false, so such a filter only
             // matches non-trap skills.
             _isTrap = varObj["is_trap"].AsBool;
@@ -150,7 +150,7 @@ namespace BraleZo.ReversiD.Skills
 
         private bool MatchAsAura(ISkill targetSkill)
         {
-            return _isAura == AuraFilter.DontCareAura
+            return _isAura == AuraFilter.DoesntMatter
                 || (_isAura == AuraFilter.RequiredAura && targetSkill.IsAura)
                 || (_isAura == AuraFilter.NeverAura && !targetSkill.IsAura);
         }
@@ -159,7 +159,7 @@ namespace BraleZo.ReversiD.Skills
         {
             // RequiredCombo asks for a non-primary skill whose combo the manager reports active;
             // NeverCombo accepts primary skills only.
-            return _isCombo == ComboFilter.DontCareCombo
+            return _isCombo == ComboFilter.DoesntMatter
                 || (_isCombo == ComboFilter.RequiredCombo && !targetSkill.IsPrimary && tcsm.IsComboActive(targetSkill))
                 || (_isCombo == ComboFilter.NeverCombo && targetSkill.IsPrimary);
         }

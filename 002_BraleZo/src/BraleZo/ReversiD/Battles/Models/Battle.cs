@@ -506,7 +506,7 @@ namespace BraleZo.ReversiD.Battles.Models
 		/// </summary>
 		private float CalcTribeCellBonus(Tribe tribe_card, Tribe tribe_cell)
 		{
-			if (tribe_card == Tribe.NONE)
+			if (tribe_card == Tribe.UNKNOWN)
 			{
 				return NO_BONUS;
 			}

@@ -12,6 +12,7 @@ using pumpkin.display;
 using pumpkin.events;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Assets;
+using BraleZo.ReversiD.AssetBundles;
 using BraleZo.ReversiD.Battles.Event;
 using BraleZo.ReversiD.Chat;
 using BraleZo.ReversiD.Battles.Presentations;
@@ -83,11 +84,11 @@ namespace BraleZo.ReversiD.Battles.Models
 				battleKPI.CountAquiredCorners(_gameMaster.Board, _gameMaster.PlayersRegion);
 
 			// 結果が決まっていないとき
-			if(_gameMaster.Battle.Result == BattleResult.NOUSE)
+			if(_gameMaster.Battle.Result == BattleResult.UNKNOWN)
 				_gameMaster.UpdateBattleResult();
 
 				// リカバリー情報を作成
-			if(_gameMaster.Battle.Result != BattleResult.NOUSE &&
+			if(_gameMaster.Battle.Result != BattleResult.UNKNOWN &&
 				_gameMaster.Battle.Result != BattleResult.NOGAME &&
 				IsRecovering == false)
 			{
@@ -302,7 +303,7 @@ namespace BraleZo.ReversiD.Battles.Models
 					),
 					// ボスセリフ
 					BossSerif(),
-					Func(() => MainBattleBridge.FadeInWhiteOverlay(0.7f)),
+					Func(() => MainBattleBridge.FadeInWhiteOverlay(0.7f, null)),
 					Wait(0.7f),
 					MainBattleBridge.CallFirstPlayLogAPI(FirstPlayLogId.INTRO_BATTLE_END, false),
 					Func(()=> {
@@ -316,7 +317,7 @@ namespace BraleZo.ReversiD.Battles.Models
 						AudioUtils.StopSE();
 					}),
 					Parallel(
-						Func(() => MainBattleBridge.FadeOutWhiteOverlay(0.7f)),
+						Func(() => MainBattleBridge.FadeOutWhiteOverlay(0.7f, null)),
 						Lazy(FirstPlayUIPresentation.OpeningBattleEnd)
 					),
 					Func(BackToMain)

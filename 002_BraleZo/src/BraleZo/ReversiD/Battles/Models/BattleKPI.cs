@@ -203,7 +203,7 @@ namespace BraleZo.ReversiD.Battles.Models
             // A visitor with no flip lines still adds an entry with 0 flips, so every turn passed
             // in gets an entry.
             var flipcount = mVisitor.FLines == null || mVisitor.FLines.Flips == null ? 0 : mVisitor.FLines.Flips.Count;
-            FlipCountVO flip = new FlipCountVO(mVisitor.TurnCount, flipcount, mVisitor.IsPlayersTurn ? PlayerType.LOCAL_PLAYER : PlayerType.REMOTE_PLAYER);
+            FlipCountVO flip = new FlipCountVO(mVisitor.TurnCount, flipcount, mVisitor.IsPlayersTurn ? PlayerType.PLAYER : PlayerType.OPPONENT);
             FlipCount.Add(flip);
         }
 
@@ -224,7 +224,7 @@ namespace BraleZo.ReversiD.Battles.Models
         {
             // The value wanted is the opponent's most recent flip count, so a player's turn looks
             // up the remote entries. It returns 0 when the opponent has no entry yet.
-            var targetType = isPlayerTurn ? PlayerType.REMOTE_PLAYER : PlayerType.LOCAL_PLAYER;
+            var targetType = isPlayerTurn ? PlayerType.OPPONENT : PlayerType.PLAYER;
             var vo = FlipCount.LastOrDefault(x => x.PlayerType == targetType);
             return vo == null ? 0 : vo.FlipCount;
         }

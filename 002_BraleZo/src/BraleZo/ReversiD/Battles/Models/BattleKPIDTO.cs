@@ -334,13 +334,13 @@ namespace BraleZo.ReversiD.Battles.Models
                 case SpecialCellType.QUESTION:
                     return PiecePlacedCellType.question;
                 case SpecialCellType.HEAL:
-                    return isBoth ? PiecePlacedCellType.heal_enemy : (isMine ? PiecePlacedCellType.heal_me : PiecePlacedCellType.unknown);
+                    return isBoth ? PiecePlacedCellType.heal_public : (isMine ? PiecePlacedCellType.heal_self : PiecePlacedCellType.unknown);
                 case SpecialCellType.DMG_A:
-                    return isBoth ? PiecePlacedCellType.skill_half_attack_enemy : (isMine ? PiecePlacedCellType.skill_half_attack_me : PiecePlacedCellType.unknown);
+                    return isBoth ? PiecePlacedCellType.dmga_public : (isMine ? PiecePlacedCellType.dmga_self : PiecePlacedCellType.unknown);
                 case SpecialCellType.DMG_B:
-                    return isBoth ? PiecePlacedCellType.skill_double_attack_enemy : (isMine ? PiecePlacedCellType.skill_double_attack_me : PiecePlacedCellType.unknown);
+                    return isBoth ? PiecePlacedCellType.dmgb_public : (isMine ? PiecePlacedCellType.dmgb_self : PiecePlacedCellType.unknown);
                 case SpecialCellType.SAVOID:
-                    return isBoth ? PiecePlacedCellType.skill_countered_enemy : (isMine ? PiecePlacedCellType.skill_countered_me : PiecePlacedCellType.unknown);
+                    return isBoth ? PiecePlacedCellType.savoid_public : (isMine ? PiecePlacedCellType.savoid_self : PiecePlacedCellType.unknown);
                 default:
                     // Cells that aren't one of the special types are classed by tribe bonus. ALL
                     // counts for any card, while GOD, DEMON and DRAGON count only when the card's
@@ -350,13 +350,13 @@ namespace BraleZo.ReversiD.Battles.Models
                     switch (cellTribe)
                     {
                         case Tribe.ALL:
-                            return isBoth ? PiecePlacedCellType.tribe_all_enemy : (isMine ? PiecePlacedCellType.tribe_all_me : PiecePlacedCellType.unknown);
+                            return isBoth ? PiecePlacedCellType.charabuff_public : (isMine ? PiecePlacedCellType.charabuff_self : PiecePlacedCellType.unknown);
                         case Tribe.GOD:
-                            return isTribe ? (isBoth ? PiecePlacedCellType.tribe_god_enemy : (isMine ? PiecePlacedCellType.tribe_god_me : PiecePlacedCellType.unknown)) : PiecePlacedCellType.unknown;
+                            return isTribe ? (isBoth ? PiecePlacedCellType.god_public : (isMine ? PiecePlacedCellType.god_self : PiecePlacedCellType.unknown)) : PiecePlacedCellType.unknown;
                         case Tribe.DEMON:
-                            return isTribe ? (isBoth ? PiecePlacedCellType.tribe_demon_enemy : (isMine ? PiecePlacedCellType.tribe_demon_me : PiecePlacedCellType.unknown)) : PiecePlacedCellType.unknown;
+                            return isTribe ? (isBoth ? PiecePlacedCellType.demon_public : (isMine ? PiecePlacedCellType.demon_self : PiecePlacedCellType.unknown)) : PiecePlacedCellType.unknown;
                         case Tribe.DRAGON:
-                            return isTribe ? (isBoth ? PiecePlacedCellType.tribe_dragon_enemy : (isMine ? PiecePlacedCellType.tribe_dragon_me : PiecePlacedCellType.unknown)) : PiecePlacedCellType.unknown;
+                            return isTribe ? (isBoth ? PiecePlacedCellType.dragon_public : (isMine ? PiecePlacedCellType.dragon_self : PiecePlacedCellType.unknown)) : PiecePlacedCellType.unknown;
                         default:
                             return PiecePlacedCellType.unknown;
                     }

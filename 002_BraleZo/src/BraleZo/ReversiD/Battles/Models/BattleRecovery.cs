@@ -11,6 +11,7 @@ using BraleZo.ReversiD.Battles.Presentations;
 using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Skills;
+using BraleZo.ReversiD.Skills.Effects;
 
 using GameBoardCellView = BraleZo.ReversiD.Battles.Views.GameBoardCellView;
 using BraleZo.ReversiD.Models;
@@ -309,8 +310,8 @@ namespace BraleZo.ReversiD.Battles.Models
             {
                 return Routine2.Serial
                 (
-                    difference.InitializeAtlasMap(PlayerType.PLAYER,   playersDeck.AllCards,  isFirstTime: false, isPvp: ApplicationSettings.IsGameModePvP).AtlasTask(),
-                    difference.InitializeAtlasMap(PlayerType.OPPONENT, enemysDeck.AllCards, isFirstTime: false, isPvp: ApplicationSettings.IsGameModePvP).AtlasTask(),
+                    BattleWarmup.AtlasTask(difference.InitializeAtlasMap(PlayerType.PLAYER,   playersDeck.AllCards,  firstPlay: false, isPvP: ApplicationSettings.IsGameModePvP)),
+                    BattleWarmup.AtlasTask(difference.InitializeAtlasMap(PlayerType.OPPONENT, enemysDeck.AllCards, firstPlay: false, isPvP: ApplicationSettings.IsGameModePvP)),
                     RevoveryView_BackstageWarmUp(battleId, entry_player, entry_opponent, region_player, region_opponent)
                 );
             }
@@ -321,9 +322,9 @@ namespace BraleZo.ReversiD.Battles.Models
                 // RecoveryBoardParticle skips any cell that has no character yet.
                 return Routine2.Serial
                 (
-                    BattleWarmup.WarmUp(onlyBattlePouch: true),
-                    difference.InitializeAtlasMap(PlayerType.PLAYER,   playersDeck.AllCards,  isFirstTime: false, isPvp: ApplicationSettings.IsGameModePvP).AtlasTask(),
-                    difference.InitializeAtlasMap(PlayerType.OPPONENT, enemysDeck.AllCards, isFirstTime: false, isPvp: ApplicationSettings.IsGameModePvP).AtlasTask(),
+                    BattleWarmup.WarmUp(alsoBasicParticles: false),
+                    BattleWarmup.AtlasTask(difference.InitializeAtlasMap(PlayerType.PLAYER,   playersDeck.AllCards,  firstPlay: false, isPvP: ApplicationSettings.IsGameModePvP)),
+                    BattleWarmup.AtlasTask(difference.InitializeAtlasMap(PlayerType.OPPONENT, enemysDeck.AllCards, firstPlay: false, isPvP: ApplicationSettings.IsGameModePvP)),
                     RevoveryView_BackstageWarmUp(battleId, entry_player, entry_opponent, region_player, region_opponent),
                     Routine2.Parallel
                     (
@@ -394,13 +395,13 @@ namespace BraleZo.ReversiD.Battles.Models
         private static IEnumerator RecoveryBackStage(int battleId, IEnumerable<ICard> entry, Region region, bool isPlayersCard)
         {
             return Routine2.Parallel(
-                        entry.Select(card => BattleWarmup.CreateCharaAssetPool(battleId, card, region, isPlayersCard, isBackstage: true, isOnlyCharaAssets: true, piece: null, isPreventedCharaComboSkill: false)));
+                        entry.Select(card => BattleWarmup.CreateCharaAssetPool(battleId, card, region, isPlayersCard, reqDetailVeiw: true, reqSkillParticle: false, gamepiece: null, isPreventedCharaComboSkill: false)));
         }
 
         private static IEnumerator RecoveryCharaOnBoard(int battleId, GamePiece piece, ICard card, ICell cell, IEnumerable<string> activeTraps, bool isPlayersCard, bool isPreventedCharaComboSkill)
         {
             return Routine2.Serial(
-                    BattleWarmup.CreateCharaAssetPool(battleId, card, piece.Region, isPlayersCard, isBackstage: true, isOnlyCharaAssets: true, piece: piece, isPreventedCharaComboSkill: isPreventedCharaComboSkill),
+                    BattleWarmup.CreateCharaAssetPool(battleId, card, piece.Region, isPlayersCard, reqDetailVeiw: true, reqSkillParticle: false, gamepiece: piece, isPreventedCharaComboSkill: isPreventedCharaComboSkill),
                     Routine2.Func(() =>
                     {
                         var pool = BattleWarmup.RetrieveCharaAssetPool(battleId, card.UqId);

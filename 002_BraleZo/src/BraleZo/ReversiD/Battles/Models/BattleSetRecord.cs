@@ -160,7 +160,7 @@ namespace BraleZo.ReversiD.Battles.Models
 				}
 				else
 				{
-					if (cell.SpecialCellType != SpecialCellType.NONE)
+					if (cell.SpecialCellType != SpecialCellType.UNKNOWN)
 					{
 						switch (cell.SpecialCellType)
 						{

@@ -3,7 +3,7 @@ namespace BraleZo.ReversiD.Battles.Models
     using UnityEngine;
     using AI;
     using Common;
-    using Models;
+    using BraleZo.ReversiD.Models;
     using Utils;
 
     /// <summary>

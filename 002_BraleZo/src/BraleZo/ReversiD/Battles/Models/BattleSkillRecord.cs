@@ -399,7 +399,7 @@ namespace BraleZo.ReversiD.Battles.Models
 			{
 				// Tribe takes precedence over special type. If both are NONE, To stays null and a
 				// suffix below turns it into "_self" or "_enemy".
-				if (info.tribe != Tribe.NONE)
+				if (info.tribe != Tribe.UNKNOWN)
 				{
 					if (info.tribe == Tribe.GOD)
 					{
@@ -433,7 +433,7 @@ namespace BraleZo.ReversiD.Battles.Models
 				}
 				else
 				{
-					if (info.special != SpecialCellType.NONE)
+					if (info.special != SpecialCellType.UNKNOWN)
 					{
 						switch (info.special)
 						{

@@ -144,7 +144,7 @@ namespace BraleZo.ReversiD.Battles.Models
                 if (IsDemon) return Tribe.DEMON;
                 if (IsDragon) return Tribe.DRAGON;
                 if (IsCharaBuff) return Tribe.ALL;
-                return Tribe.NONE;
+                return Tribe.UNKNOWN;
             }
         }
 
@@ -161,7 +161,7 @@ namespace BraleZo.ReversiD.Battles.Models
                 if (IsHeal) return SpecialCellType.HEAL;
                 if (IsSAvoid) return SpecialCellType.SAVOID;
                 if (IsQuestion) return SpecialCellType.QUESTION;
-                return SpecialCellType.NONE;
+                return SpecialCellType.UNKNOWN;
             }
         }
 

@@ -64,11 +64,11 @@ namespace BraleZo.ReversiD.Battles.Models
                 info.ForEach((mInfo) =>
                 {
                     var cell = board.GetCellByLocation(mInfo.cell.Location);
-                    if (mInfo.tribe != Tribe.NONE)
+                    if (mInfo.tribe != Tribe.UNKNOWN)
                     {
                         cell.ChangeTribeBonus(mInfo.tribe, mInfo.owner);
                     }
-                    else if (mInfo.special != SpecialCellType.NONE)
+                    else if (mInfo.special != SpecialCellType.UNKNOWN)
                     {
                         cell.ChangeSpecialCellType(mInfo.special, mInfo.owner);
                     }
@@ -139,8 +139,8 @@ namespace BraleZo.ReversiD.Battles.Models
                         return Routine2.Empty();
                     }
 
-                    return (mInfo.tribe != Tribe.NONE) ? ChangeCell(loc, mInfo.tribe, mInfo.owner) :
-                        (mInfo.special != SpecialCellType.NONE) ? ChangeCell(loc, mInfo.special, mInfo.owner) :
+                    return (mInfo.tribe != Tribe.UNKNOWN) ? ChangeCell(loc, mInfo.tribe, mInfo.owner) :
+                        (mInfo.special != SpecialCellType.UNKNOWN) ? ChangeCell(loc, mInfo.special, mInfo.owner) :
                         (mInfo.toEmpty) ? ChangeCell(loc) : Routine2.Empty();
                 })).EndTime(0.7f);
             }).Cast<IEnumerator>());

@@ -166,7 +166,7 @@ namespace BraleZo.ReversiD.Battles.Models
 				return;
 			}
 
-			UnityUtils.StartCoroutine(WatchAlertStatus);
+			UnityUtils.StartCoroutine(WatchAlertStatus());
 		}
 
 		#endregion

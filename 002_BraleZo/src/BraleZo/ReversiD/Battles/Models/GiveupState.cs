@@ -10,6 +10,7 @@ using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Bridge;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Meta;
+using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Services;
 using BraleZo.ReversiD.Utils;

@@ -139,7 +139,7 @@ namespace BraleZo.ReversiD.Battles.Models
 		{
 			// Once FixPenetrateFlag has run, the value stays frozen. Later changes to the registry
 			// no longer change how protection or counters are computed for this turn.
-			get { return this.penetrateFixingFlag ? this.fixedPenetrating : this.PenetrateRegistory.IsPenetrating(this.TurnRegion, this.Card != null ? this.Card.Tribe : Tribe.NOTHING); }
+			get { return this.penetrateFixingFlag ? this.fixedPenetrating : this.PenetrateRegistory.IsPenetrating(this.TurnRegion, this.Card != null ? this.Card.Tribe : Tribe.UNKNOWN); }
 		}
 
 		public bool IsSimulation { get; private set; }
@@ -542,6 +542,15 @@ namespace BraleZo.ReversiD.Battles.Models
 			this.EffectToValue[skill.UqId + skill.IsPrimary] = heal;
 		}
 
+		/// <summary>
+		/// Damage a skill deals to its own side counts with the sacrifice in the side's HP.
+		/// </summary>
+		public void AddDMGToSelf(ISkill skill, float dmg)
+		{
+			this.Sacrifice += Mathf.RoundToInt(dmg);
+			this.EffectToValue[skill.UqId + skill.IsPrimary] = dmg;
+		}
+
 		public void AddDMGToOpponent(ISkill skill, float dmg)
 		{
 			this.SkillDMG_ToOpponent += Mathf.RoundToInt(dmg);
@@ -729,7 +738,7 @@ namespace BraleZo.ReversiD.Battles.Models
 			_log.Add(log);
 		}
 
-		public void AddKPILog(ISkill skill, float damage)
+		public void AddKPILog(ISkill skill, float damage = 0)
 		{
 			// Simulation runs never reach the KPI.
 			if (IsSimulation)

@@ -191,11 +191,11 @@ namespace BraleZo.ReversiD.Battles.Models
                 TurnStartDisplay staging = TurnStartDisplay.Create(PlayerType.OPPONENT, _gameMaster.OpponentsRegion);
                 warmuper = Routine2.Serial
                 (
-                    staging.ShowIn(),
+                    staging.ShowIn(false),
                     WarmupTurn(),
                     Routine2.Parallel
                     (
-                        staging.ShowOut(),
+                        staging.ShowOut(false),
                         DrawTask()
                     )
                 );
@@ -214,7 +214,7 @@ namespace BraleZo.ReversiD.Battles.Models
                     (
                         PlayerType.OPPONENT,
                         _gameMaster.OpponentsRegion
-                    ).Show ();
+                    ).Show (false);
                 }
             );
         }
@@ -223,7 +223,7 @@ namespace BraleZo.ReversiD.Battles.Models
         {
             return Routine2.Serial
             (
-                Routine2.Lazy(() => _gameMaster.Draw(_gameMaster.OpponentsRegion)),
+                Routine2.Lazy(() => _gameMaster.Draw(_gameMaster.OpponentsRegion, BattleContext.NORMAL)),
                 Routine2.Func(() => isBattleEndAfterDraw = _gameMaster.UpdateBattleResult()),
                 ApplicationSettings.IsGameModePvP ? RegisterOpponentsBSPiece() : Routine2.Empty()
             );
@@ -309,7 +309,8 @@ namespace BraleZo.ReversiD.Battles.Models
                         (
                             _gameMaster.Battle.BattleID,
                             warmuppers,
-                            _gameMaster.OpponentsRegion
+                            _gameMaster.OpponentsRegion,
+                            false
                         ),
                         ApplicationSettings.IsGameModeFirstPlay
                             ? BattleWarmup.WarmUp_BasicPaticles()
@@ -423,7 +424,8 @@ namespace BraleZo.ReversiD.Battles.Models
                     _gameMaster.OpponentsRegion,
                     card,
                     placeCommand.Col,
-                    placeCommand.Row
+                    placeCommand.Row,
+                    BattleContext.NORMAL
                 );
 
                 BackstagePresentation.EnemyBS.BattleUI
@@ -555,7 +557,7 @@ namespace BraleZo.ReversiD.Battles.Models
                     (
                         Routine2.Serial
                         (
-                            _gameMaster.Pass(),
+                            _gameMaster.Pass(BattleContext.NORMAL),
                             Routine2.Func(NextState)
                         )
                     );

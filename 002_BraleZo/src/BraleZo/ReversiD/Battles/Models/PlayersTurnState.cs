@@ -243,12 +243,12 @@ namespace BraleZo.ReversiD.Battles.Models
 			{
 				TurnStartDisplay display = TurnStartDisplay.Create(PlayerType.PLAYER, _gameMaster.PlayersRegion);
 				return Routine2.Serial(
-					display.ShowIn(),
+					display.ShowIn(true),
 					TurnWarmUpTask(),
 					Routine2.Parallel(
 						DrawTask(),
 						Routine2.Then(0.8f,
-							display.ShowOut()
+							display.ShowOut(true)
 						)
 					)
 				);
@@ -305,7 +305,7 @@ namespace BraleZo.ReversiD.Battles.Models
 
 		IEnumerator ShowTurnStart()
 		{
-			return TurnStartDisplay.Create(PlayerType.PLAYER, _gameMaster.PlayersRegion).Show();
+			return TurnStartDisplay.Create(PlayerType.PLAYER, _gameMaster.PlayersRegion).Show(true);
 		}
 
 		// // // // // // // // // // // // // // // // 
@@ -584,11 +584,11 @@ namespace BraleZo.ReversiD.Battles.Models
 				// player's turn.
 				if (ApplicationSettings.IsGameModeQuest == true)
 				{
-					_snapshoot.RecordSnapshoot( State.OPPONENT_TURN, _gameMaster);
+					_snapshoot.RecordSnapshoot( State.OPPONENT_TURN, _gameMaster, RecoveryState.NORMAL_RECOVERING);
 				}
 				else
 				{
-					_snapshoot.RecordSnapshoot(State.PLAYERS_TURN, _gameMaster );
+					_snapshoot.RecordSnapshoot(State.PLAYERS_TURN, _gameMaster, RecoveryState.NORMAL_RECOVERING);
 				}
 
 				StartPresentation(
@@ -633,7 +633,7 @@ namespace BraleZo.ReversiD.Battles.Models
 			UnityUtils.StartCoroutine(
 				Routine2.Serial(
 					Routine2.Wait(delay),
-					ConfusePresentation.FixRoulette(location),
+					ConfusePresentation.FixRoulette(location, 10f, 2f),
 					Routine2.Wait(0.3f),
 					Routine2.Func(() => { SendTurn(location.Col, location.Row, uqid); })
 				)

@@ -117,7 +117,7 @@ namespace BraleZo.ReversiD.Battles.Models
       if (CheckDuplicate(_protectionCounters, key))
         return;
       var type = GetPCType(skill);
-      if (type == ProtectionType.NONE)
+      if (type == ProtectionType.UNKNOWN)
       {
         Debug.LogError("unknown type. 'method : ByTotalDamaged | BySkillDamaged | ByPhysicalDamaged'");
         return;
@@ -135,7 +135,7 @@ namespace BraleZo.ReversiD.Battles.Models
       if (CheckDuplicate(_protectionCounters, key))
         return;
       var type = GetPCType(skill);
-      if (type == ProtectionType.NONE)
+      if (type == ProtectionType.UNKNOWN)
       {
         Debug.LogError("unknown type. 'method : ByTotalDamaged | BySkillDamaged | ByPhysicalDamaged'");
         return;
@@ -154,7 +154,7 @@ namespace BraleZo.ReversiD.Battles.Models
           ? ProtectionType.SKILL
           : skill.Method is ByPhysicalDamaged
           ? ProtectionType.ATK
-          : ProtectionType.NONE;
+          : ProtectionType.UNKNOWN;
     }
 
     bool CheckDuplicate(List<PCDO> collection, string key)

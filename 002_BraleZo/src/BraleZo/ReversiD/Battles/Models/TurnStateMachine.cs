@@ -1,4 +1,5 @@
 using BraleZo.ReversiD.Battles.Presentations;
+using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Skills;
 using Newtonsoft.Json;

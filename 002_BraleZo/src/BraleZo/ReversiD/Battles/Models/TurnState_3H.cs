@@ -63,7 +63,7 @@ namespace BraleZo.ReversiD.Battles.Models
                 {
                     visitor.Invoke_3H_Reason = Reason.HAS_CELL_CHARA_BUFF;
                 }
-                else if (cell.TribeBonus != Tribe.NONE && cell.TribeBonus == mVisitor.Card.Tribe)
+                else if (cell.TribeBonus != Tribe.UNKNOWN && cell.TribeBonus == mVisitor.Card.Tribe)
                 {
                     visitor.Invoke_3H_Reason = Reason.HAS_CELL_TRIBE;
                 }

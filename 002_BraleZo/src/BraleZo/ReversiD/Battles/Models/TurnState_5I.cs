@@ -81,7 +81,7 @@ namespace BraleZo.ReversiD.Battles.Models
                                  if (skillDisplay == null) {
                                      return Routine2.Empty ();
                                  }
-                                 ((IUniSWF) skillDisplay).AddToDisplayList (true, Layer.OVERLAY);
+                                 ((pumpkin.display.DisplayObject) skillDisplay).AddToDisplayList (true, Layer.OVERLAY);
                                  return Routine2.Parallel (
                             Routine2.Serial (skillDisplay.Show(), Routine2.Wait (0.1f), skillDisplay.Hide(), Routine2.Func (skillDisplay.Destroy) )
                         );

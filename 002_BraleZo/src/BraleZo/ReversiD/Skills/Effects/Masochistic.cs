@@ -19,9 +19,9 @@ namespace BraleZo.ReversiD.Skills.Effects
     /// (DMG) the second is dealt to the owner and logged.
     /// </summary>
     override public void Invoke(ISkill skill, ModelVisitor turnModel, SkillValueContext context, TurnStateMachine stateMachine, ICalcMethod method) {
-      // The method must be a CalcMethodGroup holding at least two entries; any other type gives
+      // The method must be an IndependentCalcMethodGroup ("A,B") holding at least two entries; any other type gives
       // null here.
-      CalcMethodGroup cms = method as CalcMethodGroup;
+      IndependentCalcMethodGroup cms = method as IndependentCalcMethodGroup;
       float damage;
       switch (context)
       {
