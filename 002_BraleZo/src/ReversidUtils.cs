@@ -50,7 +50,7 @@ public static class ReversidUtils
     /// <param name="a"></param>
     /// <param name="b"></param>
     /// <returns></returns>
-    public static bool IsEqualsFloat(float a, float b)
+    public static bool IsEqualsFloat(this float a, float b)
     {
         return (Mathf.RoundToInt(a * 100) == Mathf.RoundToInt(b * 100));
     }
@@ -73,7 +73,7 @@ public static class ReversidUtils
     /// </summary>
     /// <param name="a">A.</param>
     /// <param name="b">B.</param>
-    public static bool IsEqualsDouble(double a, double b)
+    public static bool IsEqualsDouble(this double a, double b)
     {
         return IsEqualsFloat((float)a, (float)b);
     }

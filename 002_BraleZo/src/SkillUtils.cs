@@ -20,7 +20,7 @@ public static class SkillUtils
         return (T)System.Enum.Parse(typeof(T), param.Value.ToUpper());
     }
 
-    public static string ToSkillGroupID(string skillId)
+    public static string ToSkillGroupID(this string skillId)
     {
         // Keeps only the group prefix before the last numeric suffix, e.g. "X_SC12_3" becomes
         // "X_SC12"; an id with no trailing "_digits" comes back unchanged.
@@ -114,7 +114,7 @@ public static class SkillUtils
     /// <summary>
     /// Only an exact match on the method name counts; any other method, including null, gives NONE.
     /// </summary>
-    public static ProtectionType GetProtectionType(ISkillDef skillDef)
+    public static ProtectionType GetProtectionType(this ISkillDef skillDef)
     {
         switch (skillDef.Method)
         {

@@ -23,7 +23,7 @@ public static class UnityUtils
 		}
 	}
 
-	public static Coroutine StartCoroutine (IEnumerator routine) {
+	public static Coroutine StartCoroutine (this IEnumerator routine) {
 		return Runner.StartCoroutine(routine);
 	}
 
@@ -33,7 +33,7 @@ public static class UnityUtils
 		}
 	}
 
-	public static void StopCoroutine (IEnumerator routine) {
+	public static void StopCoroutine (this IEnumerator routine) {
 		if (routine != null && mRunner != null) {
 			mRunner.StopCoroutine(routine);
 		}
@@ -49,7 +49,7 @@ public static class UnityUtils
 	/// An instance of the particle prefab on the given layer; with a positive lifeTime it is
 	/// destroyed after that many seconds.
 	/// </summary>
-	public static GameObject CreateParticle (GameObject prefab, int layer = 16, float lifeTime = 0f) {
+	public static GameObject CreateParticle (this GameObject prefab, int layer = 16, float lifeTime = 0f) {
 		var particle = (GameObject)Object.Instantiate(prefab);
 		SetLayer(particle, layer);
 
@@ -59,7 +59,7 @@ public static class UnityUtils
 		return particle;
 	}
 
-	public static void SetLayer (GameObject target, int layer) {
+	public static void SetLayer (this GameObject target, int layer) {
 		SetLayer(target.transform, layer);
 	}
 
@@ -73,7 +73,7 @@ public static class UnityUtils
 	}
 
 	/// <summary>A world position seen by the camera (the main camera when null), as a screen position.</summary>
-	public static Vector2 WorldToScreen (Vector3 position, Camera camera = null) {
+	public static Vector2 WorldToScreen (this Vector3 position, Camera camera = null) {
 		camera = camera ?? Camera.main;
 		var screen = camera.WorldToScreenPoint(position);
 		return new Vector2(screen.x, Screen.height - screen.y);

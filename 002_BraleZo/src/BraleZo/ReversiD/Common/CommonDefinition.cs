@@ -99,7 +99,7 @@ public static class CommonDefinition
     /// <param name="type">スキルのタイプ</param>
     /// <param name="fontStyle">フォントの種類</param>
     /// <returns></returns>
-    public static NumberStyle SkillTypeToStyle(SkillType type, NumberFontStyle fontStyle)
+    public static NumberStyle SkillTypeToStyle(this SkillType type, NumberFontStyle fontStyle)
     {
         // Each font style has its own colour table, and they are not interchangeable: the plain
         // table uses ORANGE for buffs and BLUE for protection where the others use YELLOW and
@@ -233,7 +233,7 @@ public static class CommonDefinition
     /// </remarks>
     /// <param name="id">スキルID</param>
     /// <returns>対応するスキルの種類</returns>
-    public static SkillType SkillIdToSkillType(string id)
+    public static SkillType SkillIdToSkillType(this string id)
     {
         // "AVOID" is matched whole before splitting, because its first segment would not be found
         // among the effect codes.

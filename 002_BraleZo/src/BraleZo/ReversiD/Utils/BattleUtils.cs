@@ -16,7 +16,7 @@ namespace BraleZo.ReversiD.Utils
 		const string BLACK = "B";
 		const string WHITE = "W";
 
-		public static Region InvertRegion(Region region)
+		public static Region InvertRegion(this Region region)
 		{
 			switch (region)
 			{
@@ -31,7 +31,7 @@ namespace BraleZo.ReversiD.Utils
 			}
 		}
 
-		public static Region GetUndeadRegion(Region skillRegion, SkillTarget skillTarget)
+		public static Region GetUndeadRegion(this Region skillRegion, SkillTarget skillTarget)
 		{
 			switch (skillTarget)
 			{

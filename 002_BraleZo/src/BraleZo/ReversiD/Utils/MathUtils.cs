@@ -8,7 +8,7 @@ namespace BraleZo.ReversiD.Utils
     /// <summary>
     /// Random, geometry, spring, Bezier and easing helpers.
     /// </summary>
-    public class MathUtils
+    public static class MathUtils
     {
         /// <summary>
         /// 引数weightは0 ～ 1 の範囲で指定してください
@@ -87,7 +87,7 @@ namespace BraleZo.ReversiD.Utils
         /// <param name="from">from</param>
         /// <param name="to">to</param>
         /// <param name="t">time</param>
-        public static Vector3 Vector3Lerp(Vector3 from, Vector3 to, float t)
+        public static Vector3 Vector3Lerp(this Vector3 from, Vector3 to, float t)
         {
             Vector3 dist = to - from;
             // Not clamped, so t outside 0..1 extrapolates past the ends.
