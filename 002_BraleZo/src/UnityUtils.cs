@@ -64,7 +64,7 @@ public static class UnityUtils
 	}
 
 	/// <summary>Sets the layer of the object and all its children.</summary>
-	public static void SetLayer (Transform target, int layer) {
+	public static void SetLayer (this Transform target, int layer) {
 		target.gameObject.layer = layer;
 
 		foreach (Transform child in target) {
@@ -80,7 +80,7 @@ public static class UnityUtils
 	}
 
 	/// <summary>A screen position, as a world position on the plane z = 0 in front of the camera.</summary>
-	public static Vector3 ScreenToWorld (Vector2 position, Camera camera = null) {
+	public static Vector3 ScreenToWorld (this Vector2 position, Camera camera = null) {
 		camera = camera ?? Camera.main;
 		var distance = -camera.transform.position.z;
 		return camera.ScreenToWorldPoint(new Vector3(position.x, Screen.height - position.y, distance));
