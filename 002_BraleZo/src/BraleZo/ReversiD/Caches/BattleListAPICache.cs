@@ -16,7 +16,7 @@ namespace BraleZo.ReversiD.Caches
 
         public BattleListAPICache()
         {
-            mAPIKey = KEY;
+            mAPIKey = KEY.ToString();
             // Cached results are reused for 120 seconds (120 * 1000 ms = 120000 ms) before a new
             // request is made.
             mCacheInterval = 120L * 1000L;
@@ -30,7 +30,7 @@ namespace BraleZo.ReversiD.Caches
         {
             // Static so callers can force the next access to fetch again without holding an
             // instance.
-            APICacheTable.Unset(KEY);
+            APICacheTable.Unset(KEY.ToString());
         }
 
         // ===========================================================

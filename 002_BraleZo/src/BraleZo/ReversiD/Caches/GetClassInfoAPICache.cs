@@ -11,7 +11,7 @@ namespace BraleZo.ReversiD.Caches
         public GetClassInfoAPICache()
             : base()
         {
-            mAPIKey = APICacheKey.GET_CLASS_INFO;
+            mAPIKey = APICacheKey.GET_CLASS_INFO.ToString();
             // 5 * 60 * 1000 = 300000 ms, so class info is reused for five minutes.
             mCacheInterval = 5 * 60 * 1000;
         }

@@ -12,9 +12,9 @@ namespace BraleZo.ReversiD.Models
         /// <summary>
         /// True only when the node, the key and the key's value are all non-null.
         /// </summary>
-        public static bool ValidateJSONValue(JSONNode jsonNode, string key)
+        public static bool ValidateJSONValue(JSONNode node, string key)
         {
-            if (key == null || jsonNode == null || jsonNode[key] == null)
+            if (key == null || node == null || node[key] == null)
             {
                 return false;
             }
@@ -35,7 +35,7 @@ namespace BraleZo.ReversiD.Models
             return (T)Convert.ChangeType(node[key].Value, typeof(T));
         }
 
-        public static T ParseEnum<T>(JSONNode node, string key, T defaultValue)
+        public static T ParseEnum<T>(JSONNode node, string key, T defaultValue = default(T))
         {
             var value = ParseJSONValue<string>(node, key, defaultValue.ToString());
 

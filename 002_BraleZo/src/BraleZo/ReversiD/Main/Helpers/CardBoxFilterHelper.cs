@@ -174,7 +174,7 @@ namespace BraleZo.ReversiD.Main.Helpers
         static MutableCardBoxModel FilterByDeckNotUse(ImmutableCardBoxModel cardBox)
         {
             MutableCardBoxModel ret = new MutableCardBoxModel();
-            foreach (var card in cardBox)
+            foreach (ImmutableCardModel card in cardBox)
             {
                 // Keeps only cards that IsBusy marks as not in use.
                 if (!card.IsBusy)
@@ -192,7 +192,7 @@ namespace BraleZo.ReversiD.Main.Helpers
         static MutableCardBoxModel FilterByTribe(ImmutableCardBoxModel cardBox, Tribe tribe)
         {
             MutableCardBoxModel ret = new MutableCardBoxModel();
-            foreach (var card in cardBox)
+            foreach (ImmutableCardModel card in cardBox)
             {
                 if (card.Tribe == tribe)
                 {
@@ -209,7 +209,7 @@ namespace BraleZo.ReversiD.Main.Helpers
         static MutableCardBoxModel FilterByType(ImmutableCardBoxModel cardBox, int type)
         {
             MutableCardBoxModel ret = new MutableCardBoxModel();
-            foreach (var card in cardBox)
+            foreach (ImmutableCardModel card in cardBox)
             {
                 if (card.CardType == type)
                 {
@@ -226,7 +226,7 @@ namespace BraleZo.ReversiD.Main.Helpers
         static MutableCardBoxModel FilterBySkill(ImmutableCardBoxModel cardBox, SkillType type)
         {
             MutableCardBoxModel ret = new MutableCardBoxModel();
-            foreach (var card in cardBox)
+            foreach (ImmutableCardModel card in cardBox)
             {
                 // Cards with no primary skill are skipped instead of causing an exception.
                 if (card.Skill_Primary != null && card.Skill_Primary.Type == type)
@@ -241,7 +241,7 @@ namespace BraleZo.ReversiD.Main.Helpers
         static MutableCardBoxModel FilterByComboSkill(ImmutableCardBoxModel cardBox, SkillType type)
         {
             MutableCardBoxModel ret = new MutableCardBoxModel();
-            foreach (var card in cardBox)
+            foreach (ImmutableCardModel card in cardBox)
             {
                 // Checks the secondary skill only, and skips cards that have none.
                 if (card.Skill_Secondary != null && card.Skill_Secondary.Type == type)

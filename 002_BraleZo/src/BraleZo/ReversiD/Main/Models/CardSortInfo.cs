@@ -9,7 +9,7 @@ namespace BraleZo.ReversiD.Main.Models
     /// </summary>
     public class CardSortInfo : ICardSortInfo
     {
-        CardSort mCurrentCardSort = null;
+        CardSort mCurrentCardSort;
 
         public string PersistantKey { get; private set; }
 
