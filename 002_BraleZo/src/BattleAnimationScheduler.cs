@@ -186,7 +186,7 @@ public static class BattleAnimationScheduler
         }
 
         // A zero time means no forced end: the step runs unbounded instead of ending at once.
-        if (time.IsEqualsDouble(0.0d))
+        if (time.IsEqualsFloat(0f))
         {
             return Routine2.Parallel(Routine2.Func(() => BattleAnimationScheduler.CurrentAt = at),
                 routine);

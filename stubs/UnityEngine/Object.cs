@@ -65,8 +65,14 @@ namespace UnityEngine
             return !(a == b);
         }
 
-        // Destroy takes effect at the end of the frame (or after t seconds), as in Unity.
-        public static void Destroy(Object obj, float t = 0f)
+        // Destroy takes effect at the end of the frame (or after t seconds), as in Unity. Two overloads,
+        // as in Unity, so that Object.Destroy converts to an Action<T>.
+        public static void Destroy(Object obj)
+        {
+            Destroy(obj, 0f);
+        }
+
+        public static void Destroy(Object obj, float t)
         {
             if (!IsAlive(obj))
             {

@@ -93,6 +93,16 @@ namespace pumpkin.display
 			SetPlaying(false);
 		}
 
+		/// <summary>A frame given as a label (string) or a number (int, an enum value).</summary>
+		public void gotoAndStop(object frame)
+		{
+			if (frame is string) {
+				gotoAndStop((string)frame);
+			} else {
+				gotoAndStop(System.Convert.ToInt32(frame));
+			}
+		}
+
 		public void gotoAndPlay(int frame)
 		{
 			GoTo(frame);

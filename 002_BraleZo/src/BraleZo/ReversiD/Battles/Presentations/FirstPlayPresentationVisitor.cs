@@ -440,7 +440,7 @@ namespace BraleZo.ReversiD.Battles.Presentations
                                 // centered message are up, and shown again once they are removed.
                                 AuraDisplay.Visible = false;
                             }),
-                            FirstPlayUIPresentation.SetMaskByRect(),
+                            FirstPlayUIPresentation.SetMaskByRect(new Rect()),
                             FirstPlayUIPresentation.ShowMessage(ScreenCenter(), "2_5_end", true, new Vector2(0, 34))
                         ), 
                         FirstPlayUIPresentation.WaitStageTap(),
@@ -463,7 +463,7 @@ namespace BraleZo.ReversiD.Battles.Presentations
                             // PieceInteractionProxy have to use the same order.
                             visitor.Deck_Self.BackStage.AllEntries
                                 .Select((card, index) => new {card, index})
-                                .ForEach(obj =>
+                                .ToList().ForEach(obj =>
                                 {
                                     if (obj.card.Skill_Primary.IsAura)
                                     {
@@ -620,7 +620,7 @@ namespace BraleZo.ReversiD.Battles.Presentations
                     {
                         AuraDisplay.Visible = false;
                     }),
-                    FirstPlayUIPresentation.SetMaskByRect(),
+                    FirstPlayUIPresentation.SetMaskByRect(new Rect()),
                     FirstPlayUIPresentation.ShowMessage(ScreenCenter(), "2_3_7e", true, new Vector2(0, 34)), 
                     FirstPlayUIPresentation.WaitStageTap(),
                     FirstPlayUIPresentation.RemoveAllUI(),
@@ -650,7 +650,7 @@ namespace BraleZo.ReversiD.Battles.Presentations
                 FirstPlayUIPresentation.ShowMessage(new Vector2(arg.x, rect.y - 10), "clear1", true),
                 FirstPlayUIPresentation.WaitStageTap(false),
                 FirstPlayUIPresentation.RemoveAllUI(),
-                FirstPlayUIPresentation.SetMaskByRect(),
+                FirstPlayUIPresentation.SetMaskByRect(new Rect()),
                 FirstPlayUIPresentation.ShowMessage(ScreenCenter(), "clear2", true, new Vector2(0, 34)),
                 FirstPlayUIPresentation.WaitStageTap(false),
                 FirstPlayUIPresentation.RemoveAllUI()
@@ -885,7 +885,7 @@ namespace BraleZo.ReversiD.Battles.Presentations
             var ui = PlayerUI.Instance;
             var status = ui.StatusDisplays[pieceIndex];
             var icon = status.GetIconContainer(iconType);
-            return FirstPlayUIPresentation.ShowPointer(GetGlobalUIPosition(icon));
+            return FirstPlayUIPresentation.ShowPointer(GetGlobalUIPosition(icon), RingPointer.Type.NORMAL);
         }
 
         void CreateCursor()
@@ -915,7 +915,7 @@ namespace BraleZo.ReversiD.Battles.Presentations
                 // space.
                 if (!lockPiece.IsLock) return;
 
-                BackStageCursor.Create(piece.parent.localToGlobal(new Vector2(piece.x, -200)));
+                BackStageCursor.Create(piece.parent.localToGlobal(new Vector2(piece.x, -200)), 0, false);
             });
         }
 
