@@ -73,7 +73,7 @@ public static class ReversidUtils
     /// </summary>
     /// <param name="a">A.</param>
     /// <param name="b">B.</param>
-    public static bool IsEqualsDouble(double a, double b)
+    public static bool IsEqualsDouble(this double a, double b)
     {
         return IsEqualsFloat((float)a, (float)b);
     }
