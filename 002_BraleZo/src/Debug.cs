@@ -68,6 +68,18 @@ public static class Debug
 		if (DebugMode.IsEnable)
 			UnityEngine.Debug.LogError(message, context);
 	}
+	[Conditional("DEBUG_MODE")]
+	public static void LogWarningFormat (string format, params object[] args)
+	{
+		if (DebugMode.IsEnable)
+			UnityEngine.Debug.LogWarningFormat(format, args);
+	}
+	[Conditional("DEBUG_MODE")]
+	public static void LogErrorFormat (string format, params object[] args)
+	{
+		if (DebugMode.IsEnable)
+			UnityEngine.Debug.LogErrorFormat(format, args);
+	}
 	/* Debug */
 	[Conditional("DEBUG_MODE")]
 	public static void DrawLine (Vector3 v1, Vector3 v2)

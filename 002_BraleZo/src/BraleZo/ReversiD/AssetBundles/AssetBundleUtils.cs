@@ -341,7 +341,7 @@ namespace BraleZo.ReversiD.AssetBundles
 						return !cached;
 					})
 					.Select (assetInfo => AssetBundleLoader.DownloadAndCache(
-						assetInfo, true, bundle => compPreload++, null, Debug.LogError ))
+						assetInfo, true, bundle => compPreload++, null, error => Debug.LogError(error) ))
 			);
 		}
 
@@ -451,7 +451,7 @@ namespace BraleZo.ReversiD.AssetBundles
 				AssetBundleRegistory.HasBundle(assetInfo) ?
 					Routine.Func(() => callback(AssetBundleRegistory.GetBundle(assetInfo)))
 						:
-					AssetBundleLoader.DownloadAndCache(assetInfo, true, callback, null, Debug.LogError);
+					AssetBundleLoader.DownloadAndCache(assetInfo, true, callback, null, error => Debug.LogError(error));
 		}
 
 		/// <summary>
@@ -482,7 +482,7 @@ namespace BraleZo.ReversiD.AssetBundles
 					}
 					else
 					{
-						return AssetBundleLoader.DownloadAndCache (assetInfo, false, callback, null, Debug.LogError);
+						return AssetBundleLoader.DownloadAndCache (assetInfo, false, callback, null, error => Debug.LogError(error));
 					}
 				})
 			);
@@ -513,7 +513,7 @@ namespace BraleZo.ReversiD.AssetBundles
 				AssetBundleRegistory.HasBundle(assetInfo) ?
 					Routine.Func(() => callback(AssetBundleRegistory.GetBundle(assetInfo)))
 						:
-					AssetBundleLoader.DownloadAndCache(assetInfo, false, callback, null, Debug.LogError);
+					AssetBundleLoader.DownloadAndCache(assetInfo, false, callback, null, error => Debug.LogError(error));
 		}
 			
 		/// <summary>
@@ -526,7 +526,7 @@ namespace BraleZo.ReversiD.AssetBundles
 				AssetBundleRegistory.HasBundle(assetInfo) ?
 					Routine.Func(() => callback(AssetBundleRegistory.GetBundle(assetInfo)))
 						:
-					AssetBundleLoader.DownloadAndCache(assetInfo, false, callback, null, Debug.LogError);
+					AssetBundleLoader.DownloadAndCache(assetInfo, false, callback, null, error => Debug.LogError(error));
 		}
 		
 		#endregion
@@ -544,7 +544,7 @@ namespace BraleZo.ReversiD.AssetBundles
 				AssetBundleRegistory.HasBundle(assetInfo) ?
 					Routine.Func(() => callback(AssetBundleRegistory.GetBundle(assetInfo)))
 						:
-					AssetBundleLoader.DownloadAndCache(assetInfo, false, callback, null, Debug.LogError);
+					AssetBundleLoader.DownloadAndCache(assetInfo, false, callback, null, error => Debug.LogError(error));
 		}
 		
 		#endregion
@@ -605,7 +605,7 @@ namespace BraleZo.ReversiD.AssetBundles
 				AssetBundleRegistory.HasBundle(assetInfo) ?
 					Routine.Func(() => callback(AssetBundleRegistory.GetBundle(assetInfo)))
 						:
-					AssetBundleLoader.DownloadAndCache(assetInfo, autoUnload, callback, null, Debug.LogError);
+					AssetBundleLoader.DownloadAndCache(assetInfo, autoUnload, callback, null, error => Debug.LogError(error));
 		}
 
 		/// <summary>
@@ -817,7 +817,7 @@ namespace BraleZo.ReversiD.AssetBundles
 				AssetBundleRegistory.HasBundle(assetInfo) ?
 					Routine.Func(() => callback(AssetBundleRegistory.GetBundle(assetInfo)))
 						:
-					AssetBundleLoader.DownloadAndCache(assetInfo, false, callback, null, Debug.LogError);
+					AssetBundleLoader.DownloadAndCache(assetInfo, false, callback, null, error => Debug.LogError(error));
 		}
 		
 		/// <summary>
@@ -830,7 +830,7 @@ namespace BraleZo.ReversiD.AssetBundles
 				AssetBundleRegistory.HasBundle(assetInfo) ? 
 					Routine.Func(() => callback(AssetBundleRegistory.GetBundle(assetInfo)))
 						:
-					AssetBundleLoader.DownloadAndCache(assetInfo, false, callback, null, Debug.LogError);
+					AssetBundleLoader.DownloadAndCache(assetInfo, false, callback, null, error => Debug.LogError(error));
 		}
 		
 		/// <summary>
@@ -891,7 +891,7 @@ namespace BraleZo.ReversiD.AssetBundles
 				AssetBundleRegistory.HasBundle(assetInfo) ? 
 					Routine.Func(() => callback(AssetBundleRegistory.GetBundle(assetInfo)))
 						:
-					AssetBundleLoader.DownloadAndCache(assetInfo, false, callback, null, Debug.LogError);
+					AssetBundleLoader.DownloadAndCache(assetInfo, false, callback, null, error => Debug.LogError(error));
 		}
 
 		/// <summary>
@@ -1365,7 +1365,7 @@ namespace BraleZo.ReversiD.AssetBundles
 				AssetBundleRegistory.HasBundle(assetInfo) ?
 					Routine.Func(() => callback(AssetBundleRegistory.GetBundle(assetInfo)))
 						:
-				AssetBundleLoader.DownloadAndCache(assetInfo, false, callback, null, Debug.LogError);
+				AssetBundleLoader.DownloadAndCache(assetInfo, false, callback, null, error => Debug.LogError(error));
 		}
 	} // class
 } // namespace
