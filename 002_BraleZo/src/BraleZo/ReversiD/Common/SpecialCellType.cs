@@ -12,5 +12,7 @@ namespace BraleZo.ReversiD.Common
         SAVOID,
         QUESTION,
         TREASURE,
+        // No special cell, as the cell kinds name it.
+        NONE = UNKNOWN,
     }
 }

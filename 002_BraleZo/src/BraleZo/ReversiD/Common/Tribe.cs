@@ -10,6 +10,8 @@ namespace BraleZo.ReversiD.Common
         DEMON,
         DRAGON,
         GIANT,
-        ALL
+        ALL,
+        // No tribe, as the cell kinds name it.
+        NONE = UNKNOWN,
     }
 }

@@ -16,7 +16,7 @@ namespace BraleZo.ReversiD.Utils
 		const string BLACK = "B";
 		const string WHITE = "W";
 
-		public static Region InvertRegion(Region region)
+		public static Region InvertRegion(this Region region)
 		{
 			switch (region)
 			{
