@@ -57,5 +57,7 @@ namespace BraleZo.ReversiD.Common
         COMPOSISION,
         /// <summary> 常時ステータス上昇 </summary>
         STATUSUP,
+        /// <summary> 自傷（攻撃前に強化、自分にダメージ） </summary>
+        MASOCHISTIC,
     }
 }

@@ -188,19 +188,6 @@ namespace BraleZo.ReversiD.Models
         }
 
         /// <summary>
-        /// The form CompositeEffect builds its child skills with: groupId is the child's id, and
-        /// invokingTiming its comma-separated timings. The model keeps no parent, count or
-        /// exclusive/disposable flags.
-        /// </summary>
-        public ImmutableSkillModel(string uqId, string groupId, string parentId, string name, int level, int num,
-            bool isExclusive, bool isDisposable, string lifeTime_Begin, string lifeTime_End, string invokingTiming,
-            string method, string condition_Start, string condition, bool isPrimary, JSONNode param, JSONNode var, JSONNode summon)
-            : this(uqId, groupId, name, string.Empty, level, level, false, false, lifeTime_Begin, lifeTime_End, invokingTiming,
-                method, condition_Start, condition, isPrimary, param, var, summon)
-        {
-        }
-
-        /// <summary>
         /// JSON.NET entry point. Param is rebuilt from paramstr, because Param itself is not
         /// serialized. MaxLevelDescription is not restored here, and neither is the Summon setup.
         /// </summary>

@@ -70,23 +70,23 @@ namespace BraleZo.ReversiD.Skills.Effects
                     // parent definition.
                     var Id = effect.Type.ToString();
                     var childSkillModel = new ImmutableSkillModel(
-                        uqId: SkillUtils.AddCompositeSkillUqIDPostfix(_def.UqId, seq++),
-                        groupId: SkillUtils.SkillTypeToGroupId(effect.Type),
-                        parentId: skill.Id,
-                        name: string.Empty,
+                        uqid: SkillUtils.AddCompositeSkillUqIDPostfix(_def.UqId, seq++),
+                        id: SkillUtils.SkillTypeToGroupId(effect.Type),
+                        name: skill.Id,
+                        description: string.Empty,
                         level: 1,
-                        num: 1,
-                        isExclusive: false,
-                        isDisposable: false,
+                        maxLevel: 1,
+                        keep: false,
+                        icon: false,
                         lifeTime_Begin: _def.LifeTime_Begin,
                         lifeTime_End: SkillUtils.ExtractMetaParam('#', Id, _def.LifeTime_Begin),
-                        invokingTiming: SkillUtils.ExtractMetaParam('#', Id, invokingStr),
+                        exec: SkillUtils.ExtractMetaParam('#', Id, invokingStr),
                         method: SkillUtils.ExtractMetaParam('#', Id, _def.Method),
-                        condition_Start: _def.Condition_Start,
+                        condition_start: _def.Condition_Start,
                         condition: SkillUtils.ExtractMetaParam('#', Id, _def.Condition),
                         isPrimary: _def.IsPrimary,
-                        param: _def.Param["param"],
-                        var: _def.Param["var"],
+                        parameter: _def.Param["param"],
+                        variable: _def.Param["var"],
                         summon: _def.Param["summon"]
                         );
 

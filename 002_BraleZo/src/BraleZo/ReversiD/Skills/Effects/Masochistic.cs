@@ -26,7 +26,7 @@ namespace BraleZo.ReversiD.Skills.Effects
       switch (context)
       {
       case SkillValueContext.ATK: // 攻撃前効果
-          BuffRegistry.Register(turnModel.Card.UqId, skill, cms[0].Value(turnModel), skill.IsAura);
+          BuffRegistry.Register(turnModel.Card.UqId, skill, cms[0].Value(turnModel), skill.IsAura, turnModel.IsSimulation);
           break;
       case SkillValueContext.DMG:
           damage = cms[1].Value(turnModel);
