@@ -1,5 +1,6 @@
 // Stand-in for the SecureLib native plug-in, which tells whether the game runs where it may be tampered with.
-// The check that can be made here is made: a debugger attached to the process.
+// The device checks can't be made off a device, so the stand-in always refuses: it reports a debugger when one
+// is attached, and otherwise that the device can't be verified. The game's security check stays in force.
 using System.Diagnostics;
 
 public static class SecureLibPlugin
@@ -8,6 +9,7 @@ public static class SecureLibPlugin
 	{
 		None = 0,
 		DebuggerAttached = 1,
+		DeviceNotVerified = 2,
 	}
 
 	// The native call stops debuggers from attaching; a .NET process can't refuse them, and Validate reports one.
@@ -17,6 +19,6 @@ public static class SecureLibPlugin
 
 	public static InsecureReason Validate()
 	{
-		return Debugger.IsAttached ? InsecureReason.DebuggerAttached : InsecureReason.None;
+		return Debugger.IsAttached ? InsecureReason.DebuggerAttached : InsecureReason.DeviceNotVerified;
 	}
 }
