@@ -272,7 +272,7 @@ namespace BraleZo.ReversiD.Battles
         private void SetBattleToMain() {
             // A null environment counts as non-event, so the return target falls back to story
             // quests.
-            var to = PrevBattleEnv != null && PrevBattleEnv.IsEvent ? BattleToMain.BATTLE_EVENT : BattleToMain.BATTLE_STORYQUEST;
+            var to = PrevBattleEnv != null && PrevBattleEnv.IsEvent ? BattleToMain.EVENT : BattleToMain.BATTLE_MAP;
             MainBattleBridge.SetBattleToMain(to);
         }
 

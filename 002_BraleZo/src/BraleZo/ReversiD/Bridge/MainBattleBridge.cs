@@ -905,7 +905,7 @@ namespace BraleZo.ReversiD.Bridge
                         // エラーダイアログを表示する
                         Alert.Create(parent, null, errorMessage,
                             (alert, index) => { error = true; },
-                            "閉じる", SE.SYS005);
+                            "閉じる", SE.DIALOG);
                     }
                 });
 
@@ -1121,7 +1121,7 @@ namespace BraleZo.ReversiD.Bridge
             }
             else if (campaign.CampaignPoint == 0 && string.IsNullOrEmpty(campaign.CampaignSubText))
             {
-                Alert.Create(UniSWFUtils.StageRef, campaign.CampaignTitle, campaign.CampaignText, (a, i) => { waiting = false; }, "閉じる", SE.SYS005);
+                Alert.Create(UniSWFUtils.StageRef, campaign.CampaignTitle, campaign.CampaignText, (a, i) => { waiting = false; }, "閉じる", SE.DIALOG);
             }
             else if (campaign.IsLastData && !string.IsNullOrEmpty(campaign.CampaignSubText))
             {
@@ -1156,7 +1156,7 @@ namespace BraleZo.ReversiD.Bridge
 
             bool waiting = true;
             var dialog = new RewardAlert(title, item, (a, i) => { waiting = false; });
-            dialog.ShowAt(UniSWFUtils.StageRef, SE.SYS005);
+            dialog.ShowAt(UniSWFUtils.StageRef, SE.DIALOG);
 
             while (waiting)
                 yield return null;
@@ -1182,7 +1182,7 @@ namespace BraleZo.ReversiD.Bridge
             yield return null;
             bool waiting = true;
             var dialog = new RewardAlert("クラスマッチ報酬", card, (a, i) => { waiting = false; });
-            dialog.ShowAt(UniSWFUtils.StageRef, SE.SYS005);
+            dialog.ShowAt(UniSWFUtils.StageRef, SE.DIALOG);
 
             while (waiting)
                 yield return null;
@@ -1193,7 +1193,7 @@ namespace BraleZo.ReversiD.Bridge
             yield return null;
             bool waiting = true;
             var dialog = new RewardAlert("クラスマッチ報酬", item, (a, i) => { waiting = false; });
-            dialog.ShowAt(UniSWFUtils.StageRef, SE.SYS005);
+            dialog.ShowAt(UniSWFUtils.StageRef, SE.DIALOG);
 
             while (waiting)
                 yield return null;
@@ -1211,7 +1211,7 @@ namespace BraleZo.ReversiD.Bridge
                 PvP.Instance.BWNumber, PvP.Instance.BWDateNumber, model.TodayWinCountAfter);
             bool waiting = true;
             var dialog = new RewardAlert(title, model.Reward, (a, i) => { waiting = false; });
-            dialog.ShowAt(UniSWFUtils.StageRef, SE.SYS005);
+            dialog.ShowAt(UniSWFUtils.StageRef, SE.DIALOG);
 
             while (waiting)
                 yield return null;
@@ -1303,7 +1303,7 @@ namespace BraleZo.ReversiD.Bridge
                     }
                 });
 
-            confirm_mc.ShowAt(container, SE.SYS005);
+            confirm_mc.ShowAt(container, SE.DIALOG);
         }
 
         private static void ShowBecomeFriendDisplay(DisplayObjectContainer container, System.Action<bool> resultCallback)
@@ -1311,7 +1311,7 @@ namespace BraleZo.ReversiD.Bridge
             ApplicationUtils.UnlockStage(container.stage);
             Alert.Create(container, null,
                 AlertDefinition.EnumToMessage(AlertDefinition.Message.FRIEND_APPLY_SUCCESS),
-                (successAlert, index_2) => { resultCallback(true); }, "閉じる", SE.SYS005);
+                (successAlert, index_2) => { resultCallback(true); }, "閉じる", SE.DIALOG);
         }
 
         public static void UseContinueGameItem(DisplayObjectContainer container, System.Action<bool> resultCallback, System.Action progressCallback)
@@ -1332,7 +1332,7 @@ namespace BraleZo.ReversiD.Bridge
             var alert = Alert.CreateAuto(Overlay2DCamera.Stage, title, label, 3f, (a, b) =>
             {
                 if (callback != null) callback(a, b);
-            }, SE.SYS005);
+            }, SE.DIALOG);
         }
 
         /// <summary>
@@ -1345,7 +1345,7 @@ namespace BraleZo.ReversiD.Bridge
                 if (callback != null)
                     callback(a, b);
             }, closeButtonLabel);
-            alert.ShowAt(Overlay2DCamera.Stage, SE.SYS005);
+            alert.ShowAt(Overlay2DCamera.Stage, SE.DIALOG);
         }
 
         public static void CreateCommonDialog(string title, string label, string positiveLabel, string negativeLabel, Action<IAlert, int> callback = null)
@@ -1354,7 +1354,7 @@ namespace BraleZo.ReversiD.Bridge
             {
                 if (callback != null) callback(a, b);
             });
-            alert.ShowAt(Overlay2DCamera.Stage, SE.SYS005);
+            alert.ShowAt(Overlay2DCamera.Stage, SE.DIALOG);
         }
 
         /// <summary>
@@ -1369,7 +1369,7 @@ namespace BraleZo.ReversiD.Bridge
         public static DisplayObjectContainer CreateCommonBG(bool addToDisplayList = true)
         {
             var bg = new BackgroundView();
-            if (addToDisplayList) UniSWFUtils.AddToDisplayList(bg, isExclusive: false, layer: Layer.BACKGROUND);
+            if (addToDisplayList) UniSWFUtils.AddToDisplayList(bg, layer: Layer.BACKGROUND);
             return bg;
         }
 
@@ -1534,7 +1534,7 @@ namespace BraleZo.ReversiD.Bridge
         public static void ShowCardDetail(MutableCardModel card, Action closeCallback)
         {
             var container = new pumpkin.display.MovieClip();
-            UniSWFUtils.AddToDisplayList(container, isExclusive: false, layer: Layer.OVERLAY);
+            UniSWFUtils.AddToDisplayList(container, layer: Layer.OVERLAY);
 
             CardDetailViewController controller = null;
             // Declared before assignment so the close handler can dispose of the controller that
@@ -1875,7 +1875,7 @@ namespace BraleZo.ReversiD.Bridge
                 {
                     callback(a, b);
                     OverlayParticlesCamera.Enabled(true);
-                }, "閉じる", SE.SYS005);
+                }, "閉じる", SE.DIALOG);
         }
 
         /// <summary>
