@@ -140,11 +140,11 @@ public class PvPBattleStartAPI : AppAPI
 
             // bonusList / matchingBonusList の要素数の比較のため一度オブジェクトをリストする
             List<IBonus> totalList = new List<IBonus>();
-            foreach (var bonus in bonusList)
+            foreach (IBonus bonus in bonusList)
             {
                 totalList.Add(bonus);
             }
-            foreach (var bonus in matchingBonusList)
+            foreach (IBonus bonus in matchingBonusList)
             {
                 // Contains uses the bonus's equality to avoid adding a bonus twice when it is in
                 // both lists.

@@ -16,7 +16,6 @@ using BraleZo.ReversiD.Main.Views;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Prefs;
 using BraleZo.ReversiD.Utils;
-using Ixdalor.UI;
 
 namespace BraleZo.ReversiD.Cache {
     

@@ -17,5 +17,7 @@ namespace BraleZo.ReversiD.Common
         RODIN_WHITE_32,
         RODIN_WHITE_29,
         RODIN_WHITE_29_TINY_LINE,
+        // The small black text of a tiny skill description layout.
+        MODEMIN_BLACK_20,
     }
 }

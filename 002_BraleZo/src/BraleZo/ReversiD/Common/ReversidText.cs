@@ -274,6 +274,13 @@ namespace BraleZo.ReversiD.Common
                     fmt.letterSpacing = 2;
                     break;
 
+                case FMT.MODEMIN_BLACK_20:
+                    fmt.font    = FontFace.MODEMIN;
+                    fmt.size    = 20;
+                    fmt.color   = ColorUtils.HexToColor(ReversidColor.BLACK);
+                    fmt.letterSpacing = 1;
+                    break;
+
                 case FMT.MODEMIN_WHITE_44:
                     fmt.font    = FontFace.MODEMIN;
                     fmt.size    = 44;

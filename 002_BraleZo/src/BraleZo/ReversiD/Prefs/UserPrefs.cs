@@ -57,6 +57,11 @@ namespace BraleZo.ReversiD.Prefs {
 		    get { return  "_LAST_DECK_NO_"; }
 		}
 
+		/// <summary>Key of the serial code URLs.</summary>
+		public static string KEY_SERIAL_CODE_URLS {
+			get { return "_SERIAL_CODE_URLS_"; }
+		}
+
 		/// <summary>Key of "ユーザーごとにクエストの公開エリア全クリアを通知している時のエリア数".</summary>
 		public static string KEY_CLEARED_QUEST_ALL_AREAS_COUNT {
 			// Keyed by the live user id, so the count resets when a different user logs in on the
@@ -211,6 +216,25 @@ namespace BraleZo.ReversiD.Prefs {
 			set {
 				Debug.Log("PvPの対戦相手検索入力時のUserIdを永続化.\n" + KEY_INPUT_PVP_OPPENENT_USER_UQID);
 				PlayerPrefs.SetString(KEY_INPUT_PVP_OPPENENT_USER_UQID, value);
+				Save();
+			}
+		}
+
+		/// <summary>
+		/// 最終使用デッキ番号 (the one kept without a deck suffix).
+		/// </summary>
+		public static int LastUseDeckNo {
+			get { return GetLastUseDeckNo(string.Empty); }
+			set { SaveLastUseDeckNo(string.Empty, value); }
+		}
+
+		/// <summary>
+		/// The serial code deep-link URLs that SerialCodeHelper keeps, comma-joined.
+		/// </summary>
+		public static string SerialCodeURLs {
+			get { return PlayerPrefs.GetString(KEY_SERIAL_CODE_URLS, string.Empty); }
+			set {
+				PlayerPrefs.SetString(KEY_SERIAL_CODE_URLS, value);
 				Save();
 			}
 		}

@@ -111,7 +111,7 @@ namespace BraleZo.ReversiD.Main.Helpers
             // counted once.
             targetDeckList.ForEach(deck =>
             {
-                foreach (var card in deck)
+                foreach (ImmutableCardModel card in deck)
                 {
                     if (card != null && !targetCards.Contains(card))
                     {

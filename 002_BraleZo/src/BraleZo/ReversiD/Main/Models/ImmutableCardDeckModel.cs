@@ -130,6 +130,14 @@ namespace BraleZo.ReversiD.Main.Models
             return GetIncompleteReasons().Count == 0;     
         }
 
+        /// <summary>
+        /// Usable() as the deck history reads it.
+        /// </summary>
+        public bool UsableDeck
+        {
+            get { return Usable(); }
+        }
+
         public bool IsEmpty()
         {
             return (CardBox.Count == 0);

@@ -52,7 +52,7 @@ namespace BraleZo.ReversiD.Main.Models
         private void Parse(JSONNode node)
         {
             // 受け取った後のゴールド数があれば受け取っているとみなす
-            IsReceived = this.ValidateJSONValue(node, "gold_after");
+            IsReceived = ValidateJSONValue(node, "gold_after");
 
             // 商品リストを初期化
             Items = new List<ImmutableVCItemModel>();
@@ -72,7 +72,7 @@ namespace BraleZo.ReversiD.Main.Models
             GoldBefore = ParseJSONValue<int>(node, "gold_before", 0);
 
             // 商品があれば解析する
-            if (this.ValidateJSONValue(node, "item"))
+            if (ValidateJSONValue(node, "item"))
             {
                 var items = node["item"].AsArray;
 
