@@ -39,6 +39,62 @@ namespace BraleZo.ReversiD.AssetBundles
 		private static List<int> progresses;
 
 		/// <summary>
+		/// Whether a bundle name ("dir/dir/name", with ".variant" after it when bundles have
+		/// variants) lies under directories holding the required names in their order, and has
+		/// the variant (any when null). nameRemovedDirectory is the name without its directories.
+		/// </summary>
+		public static bool IsMatchingName(string assetBundleName, out string nameRemovedDirectory, string variant, string[] directoryRequirements)
+		{
+			nameRemovedDirectory = null;
+			var name = assetBundleName;
+			if (variant != null)
+			{
+				if (!name.EndsWith("." + variant))
+				{
+					return false;
+				}
+				name = name.Substring(0, name.Length - variant.Length - 1);
+			}
+
+			var parts = name.Split('/');
+			var next = 0;
+			foreach (var requirement in directoryRequirements)
+			{
+				var found = Array.IndexOf(parts, requirement, next, parts.Length - 1 - next);
+				if (found < 0)
+				{
+					return false;
+				}
+				next = found + 1;
+			}
+
+			nameRemovedDirectory = parts[parts.Length - 1];
+			return true;
+		}
+
+		/// <summary>
+		/// The names of the bundles of the variant that meet any of the directory requirements (see
+		/// IsMatchingName), with or without their directories.
+		/// </summary>
+		public static List<string> GetFilteredAssetBundleNames(bool removeDirectory, string variant, string[][] requirements)
+		{
+			var names = new List<string>();
+			foreach (var assetBundleName in BraleZo.ReversiD.Assets.AssetBundleManager.GetAllAssetBundleNames())
+			{
+				foreach (var requirement in requirements)
+				{
+					string nameRemovedDirectory;
+					if (IsMatchingName(assetBundleName, out nameRemovedDirectory, variant, requirement))
+					{
+						names.Add(removeDirectory ? nameRemovedDirectory : assetBundleName);
+						break;
+					}
+				}
+			}
+			return names;
+		}
+
+		/// <summary>
 		/// AssetsVersionsの初期化。
 		/// </summary>
 		public static IEnumerator Initialize()

@@ -1,3 +1,4 @@
+using BraleZo.ReversiD.AssetBundles;
 using BraleZo.ReversiD.Cache;
 using System;
 using System.Collections;
@@ -467,7 +468,7 @@ namespace BraleZo.ReversiD.Assets
         /// <summary>
         /// アセットをロードします。
         /// </summary>
-        public static AssetBundleLoadAssetOperation LoadAssetAsync(string assetBundleName, string assetName, Type type, LoadAssetType loadType, bool autoUnload, bool forceDownload = false)
+        public static AssetBundleLoadAssetOperation LoadAssetAsync(string assetBundleName, string assetName, Type type, LoadAssetType loadType = LoadAssetType.Asset, bool autoUnload = false, bool forceDownload = false)
         {
             // Names are lowercased before the variant lookup, since the maps and URLs use
             // lowercase keys.
@@ -482,7 +483,7 @@ namespace BraleZo.ReversiD.Assets
         /// <summary>
         /// アセットを検索する。
         /// </summary>
-        public static AssetBundleSearchAssetOperation SearchAssetAsync(string assetBundleName, string assetName, bool autoUnload, bool forceDownload = false)
+        public static AssetBundleSearchAssetOperation SearchAssetAsync(string assetBundleName, string assetName, bool autoUnload = false, bool forceDownload = false)
         {
             // Names are lowercased and remapped in the same way as LoadAssetAsync, so both build
             // the same key.

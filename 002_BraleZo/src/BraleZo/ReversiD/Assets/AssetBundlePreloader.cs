@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using BraleZo.ReversiD.AssetBundles;
 using BraleZo.ReversiD.Cache;
 using UnityEngine;
 using UnityEngine.Events;
@@ -152,6 +153,58 @@ namespace BraleZo.ReversiD.Assets
 
             // 全アセットのPreload処理
             return PreloadAll(progressCallback, failureCallback);
+        }
+
+        /// <summary>
+        /// 全アセットのPreload処理: the resident and preload-only global banks, and every bundle
+        /// of the active variant that meets one of m_PreloadBundleRequirements.
+        /// </summary>
+        private static IEnumerator PreloadAll
+        (
+            Action<float> progressCallback,
+            Action<string, CacheErrorType> failureCallback
+        )
+        {
+            preloading = true;
+
+            var audioBankPreloadSettings = new Dictionary<string, bool>();
+            foreach( var bankType in m_GlobalBanks ) {
+                audioBankPreloadSettings[bankType.ToString()] = false;
+            }
+            foreach( var bankType in m_PreloadBanks ) {
+                audioBankPreloadSettings[bankType.ToString()] = true;
+            }
+
+            var assetBundlePreloadSettings = new Dictionary<string, bool>();
+            var variant = AssetBundleManager.ActiveVariants.Length > 0 ? AssetBundleManager.ActiveVariants[0] : null;
+            foreach( var assetBundleName in AssetBundleUtils.GetFilteredAssetBundleNames(false, variant, m_PreloadBundleRequirements) ) {
+                assetBundlePreloadSettings[assetBundleName] = true;
+            }
+
+            var operation = new AssetBundlePreloadOperation(audioBankPreloadSettings, assetBundlePreloadSettings);
+            while( operation.keepWaiting ) {
+                yield return null;
+                if( progressCallback != null ) {
+                    progressCallback(operation.progress);
+                }
+            }
+
+            Resources.UnloadUnusedAssets();
+            preloading = false;
+
+            if( operation.errorBankName != null ) {
+                if( failureCallback != null ) {
+                    failureCallback(operation.errorBankName, CacheErrorType.AUDIOBANK_STATUS);
+                }
+            }
+            else if( operation.error != null ) {
+                if( failureCallback != null ) {
+                    failureCallback(operation.error, CacheErrorType.NONE);
+                }
+            }
+            else if( progressCallback != null ) {
+                progressCallback(1f);
+            }
         }
 
         /// <summary>

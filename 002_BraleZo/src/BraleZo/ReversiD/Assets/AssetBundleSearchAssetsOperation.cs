@@ -7,7 +7,7 @@ namespace BraleZo.ReversiD.Assets
 		private List<string> m_AssetBundleNames;
 		private bool         m_AutoUnload;
 
-		public AssetBundleSearchAssetsOperation(List<string> assetBundleNames, bool autoUnload)
+		public AssetBundleSearchAssetsOperation(List<string> assetBundleNames, bool autoUnload = false)
 			: base(4)
 		{
 			m_AssetBundleNames = assetBundleNames;

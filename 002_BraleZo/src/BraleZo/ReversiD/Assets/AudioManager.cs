@@ -5,6 +5,7 @@ using DnSystem.DeAL;
 using BraleZo.ReversiD.Common;
 using System.Collections.Generic;
 using System.Collections;
+using BraleZo.ReversiD.AssetBundles;
 using BraleZo.ReversiD.Utils;
 using System.IO;
 using BraleZo.ReversiD.Models;

@@ -6,6 +6,7 @@ using System.Threading;
 using UnityEngine;
 using UnityEngine.Networking;
 using System.Security.Cryptography;
+using BraleZo.ReversiD.AssetBundles;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Common;
 

@@ -170,7 +170,7 @@ namespace BraleZo.ReversiD.Services {
 			try
 			{
                 Send(data, 
-                    callback: () => { 
+                    success: () => { 
                         if(callback != null) {
                             callback();
                         } 

@@ -4,7 +4,8 @@ using System.Collections.Generic;
 using System;
 using UniLinq;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Views;
+using BraleZo.ReversiD.Battles;
+using BraleZo.ReversiD.Battles.Views;
 
 namespace BraleZo.ReversiD.Utils
 {
@@ -77,9 +78,9 @@ namespace BraleZo.ReversiD.Utils
 		{
 			// Tribe textures are lazily loaded once and shared by both bake methods.
 			if (TribeGodTexture == null) {
-				TribeGodTexture = ResourceLoader.Load<Texture2D>(BattleEmbededResource.TribeGod);
-				TribeEvilTexture = ResourceLoader.Load<Texture2D>(BattleEmbededResource.TribeEvil);
-				TribeDragonTexture = ResourceLoader.Load<Texture2D>(BattleEmbededResource.TribeDragon);
+				TribeGodTexture = BattleEmbededResourceLoader.Load<Texture2D>(BattleEmbededResource.TribeGod);
+				TribeEvilTexture = BattleEmbededResourceLoader.Load<Texture2D>(BattleEmbededResource.TribeEvil);
+				TribeDragonTexture = BattleEmbededResourceLoader.Load<Texture2D>(BattleEmbededResource.TribeDragon);
 			}
 
 			if (texture == null) {
@@ -188,9 +189,9 @@ namespace BraleZo.ReversiD.Utils
 		{
 			if (TribeGodTexture == null)
 			{
-				TribeGodTexture = ResourceLoader.Load<Texture2D>(BattleEmbededResource.TribeGod);
-				TribeEvilTexture = ResourceLoader.Load<Texture2D>(BattleEmbededResource.TribeEvil);
-				TribeDragonTexture = ResourceLoader.Load<Texture2D>(BattleEmbededResource.TribeDragon);
+				TribeGodTexture = BattleEmbededResourceLoader.Load<Texture2D>(BattleEmbededResource.TribeGod);
+				TribeEvilTexture = BattleEmbededResourceLoader.Load<Texture2D>(BattleEmbededResource.TribeEvil);
+				TribeDragonTexture = BattleEmbededResourceLoader.Load<Texture2D>(BattleEmbededResource.TribeDragon);
 			}
 
 			var charaTextureWidth = texture.width;

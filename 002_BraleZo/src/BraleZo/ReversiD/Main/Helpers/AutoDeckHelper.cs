@@ -103,7 +103,7 @@ namespace BraleZo.ReversiD.Main.Helpers
             Dictionary<string, int> checkList = new Dictionary<string, int>();
             // Counts start from the copies already in the deck, so the limit is shared between the
             // deck and the new picks.
-            foreach (var card in targetDeck)
+            foreach (ImmutableCardModel card in targetDeck)
             {
                 var rootCardId = card.RootCardId;
                 if (!checkList.ContainsKey(rootCardId))

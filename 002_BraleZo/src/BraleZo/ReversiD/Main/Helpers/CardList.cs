@@ -225,7 +225,7 @@ namespace BraleZo.ReversiD.Main.Helpers
   public class PairStrengthComparer : IComparer<PairData>
   {
     private bool isUp = true;
-    public PairStrengthComparer(bool isUp)
+    public PairStrengthComparer(bool isUp = true)
     {
       this.isUp = isUp;
     }
@@ -246,7 +246,7 @@ namespace BraleZo.ReversiD.Main.Helpers
     private Tribe targetTribe;
     private bool isUp = true;
 
-    public PairTribeCountComparer(Tribe targetTribe, bool isUp)
+    public PairTribeCountComparer(Tribe targetTribe, bool isUp = true)
     {
       this.targetTribe = targetTribe;
       this.isUp = isUp;

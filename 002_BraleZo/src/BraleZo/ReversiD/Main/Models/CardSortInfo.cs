@@ -80,7 +80,7 @@ namespace BraleZo.ReversiD.Main.Models
 
             string typeStr = CardSortCache.Get(this.PersistantKey);
             // A missing or unparseable saved string yields the default.
-            CardSort type = Models.AppModel.ParseEnum<CardSort>(typeStr, this.DefaultCardSort);
+            CardSort type = BraleZo.ReversiD.Models.AppModel.ParseEnum<CardSort>(typeStr, this.DefaultCardSort);
             this.CardSort = type;
         }
 

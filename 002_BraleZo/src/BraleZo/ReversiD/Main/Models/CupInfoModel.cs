@@ -84,7 +84,7 @@ namespace BraleZo.ReversiD.Main.Models
             //----------------------------------------
             //	デッキタイプ情報
             //----------------------------------------
-            this.DeckTypeInfo = new DeckTypeInfoModel(deckType: DeckType.CUP, node: node);
+            this.DeckTypeInfo = new DeckTypeInfoModel(type: DeckType.CUP, node: node);
 
             // BattleAreaModel が答えを持つべきだったと思い直す.
             this.BattleArea.DeckTypeInfo = this.DeckTypeInfo;

@@ -158,7 +158,7 @@ namespace BraleZo.ReversiD.Main.Models
             {
                 BattleAreaModel area = BattleAreaModel.Create(inner);
                 mAreas.Add(area);
-                if (area.Flag == Main.Models.BattleFlag.CLEARED)
+                if (area.Flag == BattleFlag.CLEARED)
                 {
                     // Counts cleared areas as they are parsed. This count is separate from
                     // MaxAreaCount, which comes from the server's "area_count".
