@@ -23,7 +23,7 @@ public static class UnityUtils
 		}
 	}
 
-	public static Coroutine StartCoroutine (IEnumerator routine) {
+	public static Coroutine StartCoroutine (this IEnumerator routine) {
 		return Runner.StartCoroutine(routine);
 	}
 
@@ -33,7 +33,7 @@ public static class UnityUtils
 		}
 	}
 
-	public static void StopCoroutine (IEnumerator routine) {
+	public static void StopCoroutine (this IEnumerator routine) {
 		if (routine != null && mRunner != null) {
 			mRunner.StopCoroutine(routine);
 		}

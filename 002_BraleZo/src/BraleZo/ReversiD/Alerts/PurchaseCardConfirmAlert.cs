@@ -4,6 +4,7 @@ using pumpkin.text;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Views;
+using pumpkin.text;
 
 namespace BraleZo.ReversiD.Alerts
 {

@@ -31,7 +31,7 @@ namespace BraleZo.ReversiD.Utils
 			}
 		}
 
-		public static Region GetUndeadRegion(Region skillRegion, SkillTarget skillTarget)
+		public static Region GetUndeadRegion(this Region skillRegion, SkillTarget skillTarget)
 		{
 			switch (skillTarget)
 			{

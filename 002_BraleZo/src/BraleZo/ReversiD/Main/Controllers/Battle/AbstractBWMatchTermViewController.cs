@@ -7,6 +7,7 @@ using BraleZo.ReversiD.Main.Views.Battle;
 using BraleZo.ReversiD.Views;
 using BraleZo.ReversiD.Utils;
 using BraleZo.ReversiD.Main.Views;
+using BraleZo.ReversiD.Main.Controllers;
 
 namespace BraleZo.ReversiD.Main.Controllers.Battle
 {
@@ -46,7 +47,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Battle
 			AbstractBWMatchTermViewController viewController = null;
 			switch (currentSchedule.Term) {
 			case BattleScheduleTerm.BATTLE:
-				if (bwMatchInfo.BattleArea.Team == BWMatchTeam.NONE) {
+				if (bwMatchInfo.BattleArea.Team == BWMatchTeam.UNKNOWN) {
 					viewController = new BWMatchBattleTermEntryViewController (container, bwMatchInfo, bannerBWMatchArea);
 				} else {
 					viewController = new BWMatchBattleTermViewController (container, bwMatchInfo);

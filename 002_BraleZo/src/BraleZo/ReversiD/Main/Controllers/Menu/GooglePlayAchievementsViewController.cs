@@ -7,6 +7,7 @@ using BraleZo.ReversiD.Main.Views;
 using io = System.IO;
 using pumpkin.display;
 using BraleZo.ReversiD.Main.Models;
+using BraleZo.ReversiD.Assets;
 
 namespace BraleZo.ReversiD.Main.Controllers.Menu {
   /// <summary>
@@ -88,7 +89,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Menu {
       }, delegate(Data.APIError apiError) {
         MainScene.Instance.Unlock();
         Alerts.AlertsFactory.CreateAPIError(Main.Helpers.CameraHelper.AlertLayer,
-          apiError, delegate(Alerts.IAlert alert, int index) {
+          apiError, delegate(IAlert alert, int index) {
           // Closing the API error alert starts the whole load again, including the cloud
           // achievement fetch.
           LoadAchievements();
