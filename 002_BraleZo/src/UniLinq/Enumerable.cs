@@ -122,6 +122,11 @@ namespace UniLinq
 			return System.Linq.Enumerable.LastOrDefault (source);
 		}
 
+		public static TSource LastOrDefault<TSource> (this IEnumerable<TSource> source, Func<TSource, bool> predicate)
+		{
+			return System.Linq.Enumerable.LastOrDefault (source, predicate);
+		}
+
 		public static TSource Single<TSource> (this IEnumerable<TSource> source)
 		{
 			return System.Linq.Enumerable.Single (source);

@@ -23,6 +23,14 @@ public enum AssetType {
 
 namespace BraleZo.ReversiD.AssetBundles
 {
+    /// <summary>
+    /// The sizes a character's texture comes in, as AssetBundleUtils.LoadChara takes them.
+    /// </summary>
+    public static class AssetBundleSize
+    {
+        public const string Size512 = "512";
+    }
+
     public enum AssetBundleOSType
     {
 		UNKNOWN = 0,

@@ -10,6 +10,7 @@ using pumpkin.swf;
 using pumpkin.display;
 
 using BraleZo.ReversiD.Utils;
+using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Audio;
 using System.Text.RegularExpressions;
 
@@ -1423,5 +1424,348 @@ namespace BraleZo.ReversiD.AssetBundles
 						:
 				AssetBundleLoader.DownloadAndCache(assetInfo, false, callback, null, error => Debug.LogError(error));
 		}
+
+		#region AssetBundleManager のバンドル
+
+		// The loaders below read bundles through AssetBundleManager. A bundle is named
+		// "<directory>/<name>" (lowercased by the manager) and holds the asset <name>, as
+		// AssetDisplayAlert loads "trialdeck/<name>". The directories are those the preloader names
+		// (AssetBundlePreloader: "chara/<type>/<id>", "battleparticle/battleparticle",
+		// "battlegameboard/atlases", and battletop, ugui, evitem, tips, gacha, stage) and
+		// TopBannerModel's "eventbanner/<name>". Where the code gives no name, the name follows
+		// that pattern and the comment says so.
+
+		/// <summary>
+		/// Starts loading the asset from its bundle through AssetBundleManager.
+		/// </summary>
+		private static AssetBundleLoadAssetOperation LoadAsset(string assetBundleName, string assetName, Type type, bool autoUnload = false, LoadAssetType loadType = LoadAssetType.Asset)
+		{
+			return AssetBundleManager.LoadAssetAsync(assetBundleName, assetName, type, loadType, autoUnload);
+		}
+
+		/// <summary>
+		/// Unloads every loaded bundle under the directory (for example "battleparticle").
+		/// </summary>
+		private static void UnloadDirectory(string directory, bool forced = false)
+		{
+			var prefix = directory.ToLower() + "/";
+			foreach (var name in AssetBundleManager.m_LoadedAssetBundles.Keys.Where(name => name.StartsWith(prefix)).ToList())
+			{
+				AssetBundleManager.UnloadAssetBundle(name, forced);
+			}
+		}
+
+		/// <summary>
+		/// Unloads a texture's material and then its bundle.
+		/// </summary>
+		private static void UnloadMaterial(string assetBundleName, string assetName)
+		{
+			MaterialManager.UnloadMaterial(assetBundleName, assetName);
+			AssetBundleManager.UnloadAssetBundle(assetBundleName.ToLower());
+		}
+
+		/// <summary>
+		/// The CRC-32 of a file, read through the buffer (AssetBundleCaching compares it with crc.json).
+		/// </summary>
+		public static uint CRC32(string path, ref byte[] buffer)
+		{
+			var crc = new System.IO.Hashing.Crc32();
+			using (var stream = System.IO.File.OpenRead(path))
+			{
+				int read;
+				while ((read = stream.Read(buffer, 0, buffer.Length)) > 0)
+				{
+					crc.Append(new ReadOnlySpan<byte>(buffer, 0, read));
+				}
+			}
+			return crc.GetCurrentHashAsUInt32();
+		}
+
+		/// <summary>
+		/// In the editor, bundles built for a device carry shaders the editor can't draw: each
+		/// renderer's materials take the editor's shader of the same name again.
+		/// </summary>
+		public static void ResetShaderInEditor(GameObject gameObject, bool includeInactive = false)
+		{
+			if (!Application.isEditor || gameObject == null)
+			{
+				return;
+			}
+			foreach (var renderer in gameObject.GetComponentsInChildren<Renderer>(includeInactive))
+			{
+				var material = renderer.sharedMaterial;
+				if (material != null && material.shader != null)
+				{
+					material.shader = Shader.Find(material.shader.name);
+				}
+			}
+		}
+
+		// 音: each sound file is the bundle "<directory>/<name>" holding the text asset
+		// "<name>.<extension>"; the resource settings are the bundle "audiosettings" (named as
+		// AssetBundleManager's "embedsettings" and "expirationsettings": the code gives no name).
+
+		public static AssetBundleLoadAssetOperation LoadAudioResourceSettings()
+		{
+			return LoadAsset("audiosettings", null, typeof(AudioResourceSetting), true, LoadAssetType.AllAssets);
+		}
+
+		/// <summary>
+		/// The version of a sound file's bundle: its hash in the manifest.
+		/// </summary>
+		public static string GetAudioVersion(string directory, string name)
+		{
+			Hash128 version;
+			AssetBundleManager.IsVersionCached((directory + "/" + name).ToLower(), out version);
+			return version.ToString();
+		}
+
+		public static AssetBundleLoadAssetOperation LoadAudioTextAsset(string directory, string name, string extension)
+		{
+			return LoadAsset(directory + "/" + name, name + "." + extension, typeof(TextAsset), true);
+		}
+
+		// キャラ: type is "Piece", "512", "Main" (1024) or "Boss", as AssetBundlePreloader names "chara/piece/<id>".
+
+		public static AssetBundleLoadAssetOperation LoadChara(string charaID, string type)
+		{
+			return LoadAsset("chara/" + type + "/" + charaID, charaID, typeof(Texture2D));
+		}
+
+		public static LoadMaterialOperation LoadCharaMaterial(string charaID, string type)
+		{
+			return MaterialManager.LoadMaterialAsync("chara/" + type.ToLower() + "/" + charaID, charaID);
+		}
+
+		public static void UnloadCharaMaterial(string charaID, string type)
+		{
+			UnloadMaterial("chara/" + type.ToLower() + "/" + charaID, charaID);
+		}
+
+		public static void UnloadCharas(IEnumerable<string> charaIDs, string type, bool forced)
+		{
+			foreach (var charaID in charaIDs)
+			{
+				AssetBundleManager.UnloadAssetBundle(("chara/" + type + "/" + charaID).ToLower(), forced);
+			}
+		}
+
+		/// <summary>
+		/// 声優の名前ボタン: the texture "<id>_actorBtn" (DrawVoiceActorTexture's name) in "chara/actorbtn/<id>" (the directory follows the pattern).
+		/// </summary>
+		public static LoadMaterialOperation LoadCharaActorButtonMaterial(string charaID)
+		{
+			return MaterialManager.LoadMaterialAsync("chara/actorbtn/" + charaID, charaID + "_actorBtn");
+		}
+
+		// バトル・パーティクル: the misc effects in "battleparticle/battleparticle"; a skill's
+		// effect ID names its own bundle (SkillPresentation: "バンドル特定"); the skill-to-effect map
+		// is "battleparticle/skillparticlemapper" (the name follows the pattern).
+
+		/// <summary>
+		/// One effect, or with no name every effect of the bundle (BattleWarmup loads them ahead of battle).
+		/// </summary>
+		public static AssetBundleLoadAssetOperation LoadBattleParticle(string particleName = null, bool autoUnload = false)
+		{
+			return LoadAsset("battleparticle/battleparticle", particleName, typeof(GameObject), autoUnload,
+				particleName == null ? LoadAssetType.AllAssets : LoadAssetType.Asset);
+		}
+
+		public static AssetBundleLoadAssetOperation LoadBattleSkillParticle(string fxID)
+		{
+			return LoadAsset("battleparticle/" + fxID, fxID, typeof(GameObject));
+		}
+
+		public static AssetBundleLoadAssetOperation LoadBattleParticleMapper()
+		{
+			return LoadAsset("battleparticle/skillparticlemapper", "SkillParticleMapper", typeof(TextAsset), true);
+		}
+
+		public static void UnloadBattleParticle()
+		{
+			UnloadDirectory("battleparticle", true);
+		}
+
+		// ゲームボード: the piece atlases in "battlegameboard/atlases"; the special cells'
+		// prefabs in "battlegameboard/specialcell" (the name follows the pattern).
+
+		public static AssetBundleLoadAssetOperation LoadBattleBoardAtlas(string atlasName)
+		{
+			return LoadAsset("battlegameboard/atlases", atlasName, typeof(Texture2D));
+		}
+
+		public static AssetBundleLoadAssetOperation LoadSpecialCell(string name)
+		{
+			return LoadAsset("battlegameboard/specialcell", name, typeof(GameObject));
+		}
+
+		public static void UnloadSpecialCell()
+		{
+			AssetBundleManager.UnloadAssetBundle("battlegameboard/specialcell", true);
+		}
+
+		// バトルトップ: "battletop/battletop" (the name follows the pattern).
+
+		public static AssetBundleLoadAssetOperation LoadBattleTopAsset<T>(string assetName) where T : UnityEngine.Object
+		{
+			return LoadAsset("battletop/battletop", assetName, typeof(T));
+		}
+
+		public static void UnloadBattleTop()
+		{
+			UnloadDirectory("battletop", true);
+		}
+
+		// ステージ: "stage/<id>" holds what Resources holds for the default stage under
+		// "Stages/default_merged", "Stages/default_cubes" and "Stages/defaultSetting".
+
+		public static AssetBundleLoadAssetOperation LoadStageCylinder(string stageID)
+		{
+			return LoadAsset("stage/" + stageID, stageID + "_merged", typeof(Texture2D));
+		}
+
+		public static AssetBundleLoadAssetOperation LoadStageCube(string stageID)
+		{
+			return LoadAsset("stage/" + stageID, stageID + "_cubes", typeof(Texture2D));
+		}
+
+		public static AssetBundleLoadAssetOperation LoadStageSetting(string stageID)
+		{
+			return LoadAsset("stage/" + stageID, stageID + "Setting", typeof(TextAsset), true);
+		}
+
+		// Tips: "tips/tips".
+
+		public static AssetBundleLoadAssetOperation LoadTips()
+		{
+			return LoadAsset("tips/tips", "tips", typeof(TextAsset), true);
+		}
+
+		// UGUI: a screen's views are "ugui/<directory>" (BattleTopViewController: "battle_top").
+
+		public static AssetBundleSearchAssetsOperation LoadUGUIBundles(string[] directories)
+		{
+			return new AssetBundleSearchAssetsOperation(directories.Select(directory => "ugui/" + directory.ToLower()).ToList());
+		}
+
+		public static void UnloadUGUIBundles(string[] directories)
+		{
+			foreach (var directory in directories)
+			{
+				AssetBundleManager.UnloadAssetBundle(("ugui/" + directory).ToLower());
+			}
+		}
+
+		public static AssetBundleLoadAssetOperation LoadUGUIAsset(string directory, string assetName)
+		{
+			return LoadAsset("ugui/" + directory, assetName, typeof(GameObject));
+		}
+
+		// 進化アイテム: "evitem/ev_item_<id>" and its name plate "evitem/ev_item_name_<id>" (AssetsVersions' names).
+
+		private static string EvItemName(string itemID, bool isName)
+		{
+			return (isName ? "ev_item_name_" : "ev_item_") + itemID;
+		}
+
+		public static LoadMaterialOperation LoadEvItemMaterial(string itemID, bool isName = false)
+		{
+			return MaterialManager.LoadMaterialAsync("evitem/" + EvItemName(itemID, isName), EvItemName(itemID, isName));
+		}
+
+		public static void UnloadEvItemMaterial(string itemID, bool isName = false)
+		{
+			UnloadMaterial("evitem/" + EvItemName(itemID, isName), EvItemName(itemID, isName));
+		}
+
+		// バナー: "eventbanner/<name>" (TopBannerModel) and "packbanner/<name>" (the name follows the pattern).
+
+		public static AssetBundleLoadAssetOperation LoadEventBanner(string bannerName)
+		{
+			return LoadAsset("eventbanner/" + bannerName, bannerName, typeof(Texture2D), true);
+		}
+
+		public static LoadMaterialOperation LoadEventBannerMaterial(string bannerName)
+		{
+			return MaterialManager.LoadMaterialAsync("eventbanner/" + bannerName, bannerName);
+		}
+
+		public static void UnloadEventBannerMaterial(string bannerName)
+		{
+			UnloadMaterial("eventbanner/" + bannerName, bannerName);
+		}
+
+		public static LoadMaterialOperation LoadPackBannerMaterial(string bannerName)
+		{
+			return MaterialManager.LoadMaterialAsync("packbanner/" + bannerName, bannerName);
+		}
+
+		public static void UnloadPackBannerMaterial(string bannerName)
+		{
+			UnloadMaterial("packbanner/" + bannerName, bannerName);
+		}
+
+		// エリアマップ: an area's layout "areamap/area<id>" and a layer sprite's set, one sprite
+		// per environment, "areamap/<sprite name>" (the names follow the pattern).
+
+		public static AssetBundleLoadAssetOperation LoadAreaMapAreaLayout(int areaID)
+		{
+			return LoadAsset("areamap/area" + areaID, "area" + areaID, typeof(BraleZo.ReversiD.AreaMap.AreaMapAreaLayout));
+		}
+
+		public static AssetBundleLoadAssetOperation LoadAreaMapSprites(string spriteName)
+		{
+			return LoadAsset("areamap/" + spriteName, null, typeof(UnityEngine.Sprite), false, LoadAssetType.AllAssets);
+		}
+
+		public static void UnloadAreaMap()
+		{
+			UnloadDirectory("areamap");
+		}
+
+		// ガチャ: the machine, levers, coin and pieces in "gacha/gacha_machine" (AssetsVersions'
+		// name), the stones and their textures in "gacha/gacha_stone" (the name follows the pattern).
+
+		public static AssetBundleLoadAssetOperation LoadGachaMachine()
+		{
+			return LoadAsset("gacha/gacha_machine", "GachaMachine", typeof(GameObject));
+		}
+
+		public static AssetBundleLoadAssetOperation LoadGachaLever(string leverName)
+		{
+			return LoadAsset("gacha/gacha_machine", "Lever" + leverName, typeof(GameObject));
+		}
+
+		public static AssetBundleLoadAssetOperation LoadGachaCoin()
+		{
+			return LoadAsset("gacha/gacha_machine", "Coin", typeof(GameObject));
+		}
+
+		public static AssetBundleLoadAssetOperation LoadGachaPiece(string pieceName)
+		{
+			return LoadAsset("gacha/gacha_machine", pieceName, typeof(GameObject));
+		}
+
+		public static AssetBundleLoadAssetOperation LoadGachaStone(string stoneName)
+		{
+			return LoadAsset("gacha/gacha_stone", stoneName, typeof(GameObject));
+		}
+
+		public static AssetBundleLoadAssetOperation LoadGachaStoneTexture(string textureName)
+		{
+			return LoadAsset("gacha/gacha_stone", textureName, typeof(Texture2D));
+		}
+
+		public static void UnloadGacha()
+		{
+			AssetBundleManager.UnloadAssetBundle("gacha/gacha_machine", true);
+		}
+
+		public static void UnloadGachaStone()
+		{
+			AssetBundleManager.UnloadAssetBundle("gacha/gacha_stone", true);
+		}
+
+		#endregion
 	} // class
 } // namespace

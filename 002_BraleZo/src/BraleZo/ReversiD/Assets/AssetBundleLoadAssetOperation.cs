@@ -14,6 +14,11 @@ namespace BraleZo.ReversiD.Assets
         protected bool m_AutoUnload;
         protected LoadAssetType m_LoadType;
 
+        /// <summary>
+        /// No operation: the value a variable holds before its load is started.
+        /// </summary>
+        public const AssetBundleLoadAssetOperation Null = null;
+
         public AssetBundleLoadAssetOperation(string bundleName, string assetName, Type type, LoadAssetType loadType, bool autoUnload)
         {
 	        m_AssetBundleName = bundleName;

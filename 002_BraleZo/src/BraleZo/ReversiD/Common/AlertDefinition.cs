@@ -258,6 +258,7 @@ namespace BraleZo.ReversiD.Common
             CLEAR_CACHE,
             CLEAR_CACHE_CONFIRMATION,
             CLEAR_CACHE_UNUSED,
+            CLEAR_CACHE_COMPLETED,
 			ASSET_MODIFIED,
 			ASSET_DOWNLOAD_ERROR,
             ASSET_DOWNLOAD_UNAUTH_ACCESS_ERROR1,
@@ -614,6 +615,8 @@ namespace BraleZo.ReversiD.Common
             { Message.CLEAR_CACHE,                         "アプリがインストールされた直後の状態に戻します。\n（対戦中のバトルデータも削除されます）\nキャッシュ削除後、ゲーム開始時に再度データのダウンロードが必要になります。\nダウンロードが完了するまで、ゲームはプレイできません。\nキャッシュ削除を行いますか？" },
             { Message.CLEAR_CACHE_CONFIRMATION,            "アプリインストール後にダウンロードされたデータは全て削除されます。プレイデータは削除されません。\n大量に通信が発生し時間が\nかかる可能性がございます。\n端末の空き容量が不十分の\n場合、ダウンロードを実行できないことがあります。\nキャッシュ削除を行いますか？" },
             { Message.CLEAR_CACHE_UNUSED,                  "不要になった古いキャッシュを削除します。\n\nキャッシュ削除を行いますか？" },
+            // No file holds this text: it is put together from the cache title and the deck screen's "削除しました。".
+            { Message.CLEAR_CACHE_COMPLETED,               "キャッシュを削除しました。" },
             { Message.ASSET_MODIFIED, "アセットが更新されました。タイトル画面に戻り最新のアセットをダウンロードします。" },
 			{ Message.ASSET_DOWNLOAD_ERROR,               "通信エラーが発生しました。\nネットワーク環境を確認してお試しください。" },
             { Message.ASSET_DOWNLOAD_UNAUTH_ACCESS_ERROR1, "ダウンロードに失敗しました。\n再度、ダウンロードを開始します。" },

@@ -358,12 +358,12 @@ namespace BraleZo.ReversiD.Common
         /// テキストフォーマットを作成
         /// </summary>
         /// <returns></returns>
-        public static TextFormat CreateFormat(string fontName, Color color, int fontSize, int align, bool wordWrap = false, float lineHeight = 1.2f)
+        public static TextFormat CreateFormat(string fontName, Color color, float fontSize, int align = TextFieldAlign.LEFT, bool wordWrap = false, float lineHeight = 1.2f)
         {
             var fmt = new TextFormat();
             fmt.font    = fontName;
             fmt.color   = color;
-            fmt.size    = fontSize;
+            fmt.size    = (int)fontSize;
             fmt.align   = align;
             fmt.wordWrap= wordWrap;
             fmt.swfTTFLineMultiplier = lineHeight;

@@ -253,7 +253,7 @@ namespace BraleZo.ReversiD.Utils
 		/// </summary>
 		public static void DrawMaterial(Material material, DisplayObject target)
 		{
-			var sprite = target as Sprite;
+			var sprite = target as pumpkin.display.Sprite;
 			if (sprite == null || material == null) return;
 			var tex = material.mainTexture;
 			sprite.graphics.clear();

@@ -8,7 +8,7 @@ namespace BraleZo.ReversiD.Battles.Presentations {
         public float Speed = 0.1f;
 
         public static IEnumerator Create(pumpkin.display.DisplayObject targetDisp) {
-            var load = BraleZo.ReversiD.Assets.AssetBundleUtils
+            var load = BraleZo.ReversiD.AssetBundles.AssetBundleUtils
                 .LoadBattleParticle("UNDEADSMOKE");
 			while (load.keepWaiting) {
 				yield return null;

@@ -116,8 +116,8 @@ namespace BraleZo.ReversiD.Main.Models
 					break;
 				case BattleBannerType.TRAINING_MATCH_INCENTIVE:
 					// Incentive banners replace the server-sent URLs with values from StaticData.
-					BannerURL = StaticData.Instance.PvPIncentiveBannerURL;
-					URL = StaticData.Instance.PvPIncentiveURL;
+					BannerURL = StaticData.Instance.TrainingMatchIncentiveBannerURL;
+					URL = StaticData.Instance.TrainingMatchIncentiveURL;
 					break;
 				case BattleBannerType.CLASS_MATCH_INCENTIVE:
 					BannerURL = StaticData.Instance.ClassMatchBannerURL;
