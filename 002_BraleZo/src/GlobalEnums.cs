@@ -129,6 +129,8 @@ public enum NavigationBarStyle
     TEAL,
     RED,
     LIGHT_BLUE,
+    // Past the base clip's frames, so NavigationBar.Style shows frame 1 for it.
+    ORANGE,
 }
 
 /// <summary>
@@ -151,6 +153,10 @@ public enum NavigationBarTitleIcon
     PRACTICE = 13,
     VS_PLAYER = 14,
     VS_CPU = 15,
+    // An event's quest shows the event icon; a battle against the computer (player versus
+    // environment) the vs-CPU icon.
+    QUEST_EVENT = EVENT,
+    PVE = VS_CPU,
 }
 
 public enum PowerUpDegree

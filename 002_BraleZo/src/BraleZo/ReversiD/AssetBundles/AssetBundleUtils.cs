@@ -1542,6 +1542,20 @@ namespace BraleZo.ReversiD.AssetBundles
 			UnloadMaterial("chara/" + type.ToLower() + "/" + charaID, charaID);
 		}
 
+		/// <summary>
+		/// Downloads the characters' bundles to the cache; with autoUnload false they stay loaded
+		/// for LoadChara until UnloadCharas.
+		/// </summary>
+		public static AssetBundlePreloadOperation PreloadCharas(IEnumerable<string> charaIDs, string type, bool autoUnload = true)
+		{
+			var settings = new Dictionary<string, bool>();
+			foreach (var charaID in charaIDs)
+			{
+				settings[("chara/" + type + "/" + charaID).ToLower()] = autoUnload;
+			}
+			return new AssetBundlePreloadOperation(new Dictionary<string, bool>(), settings);
+		}
+
 		public static void UnloadCharas(IEnumerable<string> charaIDs, string type, bool forced)
 		{
 			foreach (var charaID in charaIDs)
@@ -1558,22 +1572,27 @@ namespace BraleZo.ReversiD.AssetBundles
 			return MaterialManager.LoadMaterialAsync("chara/actorbtn/" + charaID, charaID + "_actorBtn");
 		}
 
-		// バトル・パーティクル: the misc effects in "battleparticle/battleparticle"; a skill's
-		// effect ID names its own bundle (SkillPresentation: "バンドル特定"); the skill-to-effect map
-		// is "battleparticle/skillparticlemapper" (the name follows the pattern).
+		// バトル・パーティクル: the effects every battle shares (isGlobal) are in
+		// "battleparticle/battleparticle", the preloader's "エフェクト用小物の画像セット"; any other
+		// effect, as a skill's effect ID, names its own bundle "battleparticle/<name>" (SkillPresentation:
+		// "バンドル特定"); the skill-to-effect map is "battleparticle/skillparticlemapper" (the name
+		// follows the pattern).
 
 		/// <summary>
-		/// One effect, or with no name every effect of the bundle (BattleWarmup loads them ahead of battle).
+		/// One effect, or with no name every shared effect (BattleWarmup loads them ahead of battle).
 		/// </summary>
-		public static AssetBundleLoadAssetOperation LoadBattleParticle(string particleName = null, bool autoUnload = false)
+		public static AssetBundleLoadAssetOperation LoadBattleParticle(string particleName = null, bool isGlobal = false)
 		{
-			return LoadAsset("battleparticle/battleparticle", particleName, typeof(GameObject), autoUnload,
-				particleName == null ? LoadAssetType.AllAssets : LoadAssetType.Asset);
+			if (particleName == null)
+			{
+				return LoadAsset("battleparticle/battleparticle", null, typeof(GameObject), false, LoadAssetType.AllAssets);
+			}
+			return LoadAsset(isGlobal ? "battleparticle/battleparticle" : "battleparticle/" + particleName, particleName, typeof(GameObject));
 		}
 
 		public static AssetBundleLoadAssetOperation LoadBattleSkillParticle(string fxID)
 		{
-			return LoadAsset("battleparticle/" + fxID, fxID, typeof(GameObject));
+			return LoadBattleParticle(fxID);
 		}
 
 		public static AssetBundleLoadAssetOperation LoadBattleParticleMapper()

@@ -7,6 +7,10 @@ namespace BraleZo.ReversiD.Common {
 		NORMAL,
 		CUP,
 		TRIAL_DECK,
-		CLASS_MATCH
+		CLASS_MATCH,
+		// The decks the colosseum selects from (PvPReadyNavigationController): a cup colosseum's
+		// narrowed deck rule is the cup deck, every other colosseum takes the normal deck.
+		NARROW = CUP,
+		TOP = NORMAL
 	}
 }

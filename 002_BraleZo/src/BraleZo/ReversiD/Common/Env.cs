@@ -17,5 +17,7 @@ namespace BraleZo.ReversiD.Common
         ENV_DNA = DAY,
         ENV_RNA = NIGHT,
         NONE = UNKNOWN,
+        // The event environment, as the battle model converter names it.
+        Event = EVENT,
     }
 }

@@ -14,6 +14,8 @@ namespace BraleZo.ReversiD.Common
         /// <summary> 敵(対AI戦) </summary>
         AI,
         /// <summary> 味方+敵 </summary>
-        PLAYER_AND_OPPONENT
+        PLAYER_AND_OPPONENT,
+        /// <summary> 敵 (the enemy's side of the battle UI), as the battle views name it </summary>
+        BOSS = OPPONENT,
     }
 }

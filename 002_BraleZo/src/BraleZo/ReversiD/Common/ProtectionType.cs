@@ -15,5 +15,7 @@ namespace BraleZo.ReversiD.Common
         /// <summary> スキル力を保護 </summary>
         SKILL,
         BOTH,
+        // No protection, as the battle presentations name it.
+        NONE = UNKNOWN,
     }
 }

@@ -59,5 +59,7 @@ namespace BraleZo.ReversiD.Common
         STATUSUP,
         /// <summary> 自傷（攻撃前に強化、自分にダメージ） </summary>
         MASOCHISTIC,
+        // No skill type, as the card detail views name it.
+        NONE = UNKNOWN,
     }
 }

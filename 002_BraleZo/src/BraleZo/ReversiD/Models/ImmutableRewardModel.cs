@@ -51,7 +51,7 @@ namespace BraleZo.ReversiD.Models
             return instance;
         }
 
-        public static ImmutableRewardModel CreateCard(ImmutableCardModel card, int amount)
+        public static ImmutableRewardModel CreateCard(ImmutableCardModel card, int amount = 1)
         {
             ImmutableRewardModel instance = new ImmutableRewardModel();
             instance.Type = RewardType.CARD;
@@ -61,7 +61,7 @@ namespace BraleZo.ReversiD.Models
             return instance;
         }
 
-        public static ImmutableRewardModel CreateEvoItem(ImmutableEvolutionItemModel evoItem, int amount)
+        public static ImmutableRewardModel CreateEvoItem(ImmutableEvolutionItemModel evoItem, int amount = 1)
         {
             ImmutableRewardModel instance = new ImmutableRewardModel();
             instance.Type = RewardType.EVOITEM;

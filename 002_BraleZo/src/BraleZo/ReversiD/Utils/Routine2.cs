@@ -233,4 +233,15 @@ namespace BraleZo.ReversiD.Utils
         ));
     }
   }
+
+  /// <summary>
+  /// The routine helpers in extension form, for a sequence of routines built with Select.
+  /// </summary>
+  public static class RoutineExtensions
+  {
+    public static Routine2 Serial(this IEnumerable<IEnumerator> routines)
+    {
+      return Routine2.Serial(routines);
+    }
+  }
 }

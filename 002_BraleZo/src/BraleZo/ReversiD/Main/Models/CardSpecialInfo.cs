@@ -15,6 +15,8 @@ namespace BraleZo.ReversiD.Main.Models
         public enum CardSpecialInfoType
         {
             UNKNOWN,
+            // No special, as the thumbnails name it.
+            NONE = UNKNOWN,
             COST_DOWN,
             COST_UP,
             ATK_DOWN,
