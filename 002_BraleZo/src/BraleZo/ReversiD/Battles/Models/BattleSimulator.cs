@@ -49,8 +49,9 @@ namespace BraleZo.ReversiD.Battles.Models
         /// <value>This instance has puttable cell.</value>
         private bool hasPuttableCell
         {
-            // Pass or play is decided for whichever side holds the turn in the game master.
-            get { return this.gm.IsPlayersTurn ? this.gm.HasPlayerPuttableCell : this.gm.HasOpponentPuttableCell; }
+            // Pass or play is decided for whichever side holds the turn in the game master; as on the
+            // battle screen, a side with no card left passes too.
+            get { return this.gm.IsPlayersTurn ? this.gm.HasPlayerPuttableCell && !this.gm.PlayersDeck.IsEmpty : this.gm.HasOpponentPuttableCell && !this.gm.OpponentsDeck.IsEmpty; }
         }
 
         /// <summary>
