@@ -82,16 +82,17 @@ public static class SkillUtils
     }
 
     /// <summary>
-    /// Skill.GetSkillCondition and Skill.GetSkillCalcMethod, in the form the turn states call them.
+    /// Skill.GetSkillCondition and Skill.GetSkillCalcMethod in the form their callers use: on the
+    /// skill, giving the T looked for.
     /// </summary>
-    public static ISkillCondition GetSkillCondition<T>(this ISkill skill)
+    public static T GetSkillCondition<T>(this ISkill skill) where T : class, ISkillCondition
     {
-        return Skill.GetSkillCondition<T>(skill);
+        return Skill.GetSkillCondition<T>(skill) as T;
     }
 
-    public static ICalcMethod GetSkillCalcMethod<T>(this ISkill skill)
+    public static T GetSkillCalcMethod<T>(this ISkill skill) where T : class, ICalcMethod
     {
-        return Skill.GetSkillCalcMethod<T>(skill);
+        return Skill.GetSkillCalcMethod<T>(skill) as T;
     }
 
     public static bool IsDeadlyPoison(ISkillDef skillDef)
