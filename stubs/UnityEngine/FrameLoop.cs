@@ -167,6 +167,7 @@ namespace UnityEngine
             Time.Reset();
             PlayerPrefs.Clear();
             Resources.Clear();
+            Input.SetTouches();
             SceneManager.Reset(buildScenes);
         }
 

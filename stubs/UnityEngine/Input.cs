@@ -1,5 +1,6 @@
 // Stands in for Unity's input (Input, Touch, TouchScreenKeyboard, LocationService): the engine and a
-// device can't be had here. There is no touch, key or button down; the mouse rests at (0, 0); location
+// device can't be had here. No key or button is down; there is no touch screen, so the touches are those
+// that code or a test hands in with SetTouches (none at first); the mouse rests at (0, 0); location
 // services are off; a keyboard opened on screen keeps its text.
 namespace UnityEngine
 {
@@ -22,14 +23,22 @@ namespace UnityEngine
             get { return Vector3.zero; }
         }
 
+        private static Touch[] sTouches = new Touch[0];
+
         public static int touchCount
         {
-            get { return 0; }
+            get { return sTouches.Length; }
         }
 
         public static Touch[] touches
         {
-            get { return new Touch[0]; }
+            get { return (Touch[])sTouches.Clone(); }
+        }
+
+        // The touches of the frames to come, until set again (FrameLoop.Reset clears them).
+        public static void SetTouches(params Touch[] touches)
+        {
+            sTouches = touches ?? new Touch[0];
         }
 
         public static bool multiTouchEnabled { get; set; } = true;
@@ -40,7 +49,11 @@ namespace UnityEngine
 
         public static Touch GetTouch(int index)
         {
-            throw new UnityException("Index out of bounds.");
+            if (index < 0 || index >= sTouches.Length)
+            {
+                throw new UnityException("Index out of bounds.");
+            }
+            return sTouches[index];
         }
 
         public static bool GetKey(KeyCode key)
