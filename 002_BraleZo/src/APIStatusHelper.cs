@@ -170,6 +170,22 @@ public class APIStatusHelper
     }
 
     /// <summary>
+    /// The server refused the serial code itself: any error that is not a system error.
+    /// </summary>
+    public static bool IsInvalidSerialCode(APIStatus status)
+    {
+        return !IsSuccess(status) && !IsSystemError(status);
+    }
+
+    /// <summary>
+    /// The server refused the invitation code itself: any error that is not a system error.
+    /// </summary>
+    public static bool IsInvalidInvitedCode(APIStatus status)
+    {
+        return !IsSuccess(status) && !IsSystemError(status);
+    }
+
+    /// <summary>
     /// デッキ編成がキャンセルされるかどうか
     /// </summary>
     public static bool IsSetDeckCancelableError(APIStatus status)

@@ -21,10 +21,22 @@ public static class CardVersions {
         foreach (var json in cards) {
             var version = new CardVersion ();
             version.Id = json["card_id"].Value;
+            version.Voice = json["voice"].AsInt;
 
             // A duplicate card_id keeps the last entry.
             mVersions[version.Id] = version;
         }
+    }
+
+    /// <summary>
+    /// The version of the card's voice bundle; 1 when the card is not listed.
+    /// </summary>
+    public static int VoiceAt (string cardId) {
+        CardVersion version;
+        if (mVersions == null || !mVersions.TryGetValue (cardId, out version)) {
+            return 1;
+        }
+        return version.Voice;
     }
 
     /// <summary>
@@ -52,6 +64,7 @@ public static class CardVersions {
 
 public class CardVersion {
     public string Id;
+    public int Voice;
 
     public override string ToString () {
         return String.Format ("[CardVersion {0}]", Id);

@@ -193,6 +193,7 @@ public enum Content : int
 	HISTORY,						//履歴
 	PURCHASE_BEGINNER_PACK,			//初心者応援パック
 	SHOP_CARD,						//交換所カード
+	REWARD,							//報酬
 	/// <summary>
 	/// MAX stays last, so its value equals the number of members before it.
 	/// </summary>

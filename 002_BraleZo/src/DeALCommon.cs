@@ -20,7 +20,8 @@ public enum BGM {
     MAIN,
     STAGE_CLEAR,
     BATTLE_CLASSMATCH,
-    BATTLE_HARDPVP
+    BATTLE_HARDPVP,
+    UNKNOWN
 };
 
 public enum SE_MAIN {

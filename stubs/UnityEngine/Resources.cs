@@ -160,6 +160,11 @@ namespace UnityEngine
             return (T)Placeholder(path, typeof(T));
         }
 
+        public static Object GetBuiltinResource(Type type, string path)
+        {
+            return Placeholder(path, type);
+        }
+
         public static Object[] FindObjectsOfTypeAll(Type type)
         {
             return sLoaded.Values.Where(o => Object.IsAlive(o) && type.IsInstanceOfType(o))

@@ -7,7 +7,7 @@ namespace pumpkin.text
 	public class TextFormat
 	{
 		public string font;
-		public int size = 12;
+		public float size = 12;
 		public Color color = Color.black;
 		public int align = TextFieldAlign.LEFT;
 		public float letterSpacing;

@@ -2654,7 +2654,7 @@ namespace BraleZo.ReversiD.Alerts
 		{
 			// true shows the confirmation text, false the completion text, under the same title.
 			return Alert.Create(parent_mc, ToTitle(AlertDefinition.Title.CLEAR_CACHE),
-				ToMessage(isConfirmation ? AlertDefinition.Message.CLEAR_CACHE : AlertDefinition.Message.CLEAR_CACHE_COMPLETED), null, null, callback, "sfx_sys005");
+				ToMessage(isConfirmation ? AlertDefinition.Message.CLEAR_CACHE : AlertDefinition.Message.CLEAR_CACHE_CONFIRMATION), null, null, callback, "sfx_sys005");
 		}
 
 		/// <summary>

@@ -93,7 +93,7 @@ namespace BraleZo.ReversiD.Alerts
 
         // With no link button the footer is pinned under the second rule. With one, the close area
         // sits 20 below the button.
-        cdz.y = nextAssetY + 20;
+        mFooter_mc.y = nextAssetY + 20;
       } 
       else
       {

@@ -62,7 +62,7 @@ namespace BraleZo.ReversiD.Alerts
         });
         
         // With no link buttons the footer is pinned under the second rule instead.
-        cdz.y = nextAssetY + 25;
+        mFooter_mc.y = nextAssetY + 25;
       } else {
         // フッターを底に埋める
         AlignFooter (mHLine_2_mc);

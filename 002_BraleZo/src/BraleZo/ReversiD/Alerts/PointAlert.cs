@@ -87,7 +87,7 @@ namespace BraleZo.ReversiD.Alerts
 			mSubMessage_txt.width = InnerWidth;
 			mSubMessage_txt.x = InnerLeft; 
 			mSubMessage_txt.y = 0f;
-			cdz.addChild(mSubMessage_txt);
+			mFooter_mc.addChild(mSubMessage_txt);
 			
 			// Null marks the points constructor. The shown total is capped, e.g. 130 of 100 reads
 			// 100/100pt.

@@ -31,14 +31,14 @@ namespace BraleZo.ReversiD.Alerts
     public RewardAlert(string title, ImmutableCardModel card, Action<IAlert, int> callback)
         : base(callback)
     {
-      mReward = ImmutableRewardModel.CreateCard(card);
+      mReward = ImmutableRewardModel.CreateCard(card, 1);
       Init(title);
     }
 
     public RewardAlert(string title, ImmutableEvolutionItemModel evoItem, Action<IAlert, int> callback)
         : base(callback)
     {
-      mReward = ImmutableRewardModel.CreateEvoItem(evoItem);
+      mReward = ImmutableRewardModel.CreateEvoItem(evoItem, 1);
       Init(title);
     }
 

@@ -358,7 +358,7 @@ namespace BraleZo.ReversiD.Common
         /// テキストフォーマットを作成
         /// </summary>
         /// <returns></returns>
-        public static TextFormat CreateFormat(string fontName, Color color, int fontSize, int align, bool wordWrap = false, float lineHeight = 1.2f)
+        public static TextFormat CreateFormat(string fontName, Color color, float fontSize, int align = TextFieldAlign.LEFT, bool wordWrap = false, float lineHeight = 1.2f)
         {
             var fmt = new TextFormat();
             fmt.font    = fontName;

@@ -87,7 +87,7 @@ namespace BraleZo.ReversiD.Controlers
             {
                 boardView.InitializeCell(cell.Col, cell.Row, cell.TribeBonus, cell.SpecialCellType, cell.SpecialCellOwner, cell is NullGameBoardCellModel, cell.IsCorner);
 
-                if(cell.Region == BattleConstants.Region.NULL)
+                if(cell.Region == BraleZo.ReversiD.Common.Region.UNKNOWN)
                     return;
 
                 var piece = BattleObjectPool.PiecePool.New();

@@ -169,7 +169,7 @@ namespace BraleZo.ReversiD.Utils
 			}
 		}
 
-		public static Rect GetBounds(DisplayObject disp, DisplayObject targetCoordinateSpace)
+		public static Rect GetBounds(this DisplayObject disp, DisplayObject targetCoordinateSpace)
 		{
 			var bounds = disp.getBounds(targetCoordinateSpace);
 			return new Rect(bounds.x, bounds.y, bounds.width, bounds.height);

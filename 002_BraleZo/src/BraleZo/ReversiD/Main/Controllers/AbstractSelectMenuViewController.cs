@@ -178,7 +178,7 @@ namespace BraleZo.ReversiD.Main.Controllers
 
 			MainScene.Instance.Unlock();
 
-			var viewRect = LayoutUtils.CalculateContentRect();
+			var viewRect = LayoutUtils.CalculateContentRect(0, 0);
 
 			// ヘッダー
 			mHeader_mc = new SelectMenuHeader();

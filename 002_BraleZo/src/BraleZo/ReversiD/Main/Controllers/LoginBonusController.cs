@@ -149,7 +149,7 @@ namespace BraleZo.ReversiD.Main.Controllers
             // Serial runs the tasks one after another. Each view and its reward alerts finish
             // before the next task starts.
             UnityUtils.StartCoroutine(
-                TaskList.Select(task => task.Execute()).Serial()
+                Routine.Serial(TaskList.Select(task => task.Execute()))
             );
         }
 

@@ -106,7 +106,7 @@ namespace BraleZo.ReversiD.Main.Controllers
 		IEnumerator CheckResultClassMatch() {
 			var classMatchLastSeasonResult = mMessageList == null ? null : mMessageList.ClassMatchLastSeasonResult;
 
-			if (classMatchLastSeasonResult == null || classMatchLastSeasonResult.LastClassId == ClassId.UNKNOWN) {
+			if (classMatchLastSeasonResult == null || classMatchLastSeasonResult.LastClassId == ClassMatchId.UNKNOWN) {
 				yield break;
 			}
 
@@ -167,6 +167,48 @@ namespace BraleZo.ReversiD.Main.Controllers
 			HardKeyInputService.Instance.Enabled = true;
 		}
 
+		IEnumerator CheckResultsBWMatch() {
+			var resultList = mMessageList.BWMatchResultList;
+
+			if (resultList == null) {
+				yield break;
+			}
+
+			// Each finished match shows its result display, with the match's own swf, then its
+			// messages.
+			foreach (ImmutableBWMatchResultModel result in resultList) {
+				var customSwfName = new string[] { "bwmatch", result.BWMatchID };
+
+				HardKeyInputService.Instance.Enabled = false;
+				MainScene.Instance.Lock(true);
+				yield return LoadSwfBundles(new [] {LinkageSWF.BWMATCH, customSwfName});
+				MainScene.Instance.Unlock();
+
+				bool waiting = true;
+				BWMatchResultDisplay result_mc = null;
+				result_mc = new BWMatchResultDisplay(result.Num, result.WhiteWinCount, result.BlackWinCount, result.PlayerWinCount, customSwfName, () => {
+					result_mc.Destroy();
+					mView_mc.removeChild(result_mc);
+					result_mc = null;
+					UnloadSwfBundles();
+					waiting = false;
+				});
+				mView_mc.addChild(result_mc);
+				result_mc.Show();
+
+				while (waiting) {
+					yield return null;
+				}
+				HardKeyInputService.Instance.Enabled = true;
+
+				if (result.MessageList != null) {
+					foreach (ResultMessageModel message in result.MessageList) {
+						yield return UnityUtils.StartCoroutine(ShowMessageAlert(message));
+					}
+				}
+			}
+		}
+
 		IEnumerator CheckMessages(ResultMessageType messageType) {
 
 			List<ResultMessageModel> list = mMessageList.GetMessageList(messageType);
@@ -217,7 +259,7 @@ namespace BraleZo.ReversiD.Main.Controllers
 
 		void AddBackground() {
 			RemoveBackground();
-			mBg_mc = new BackgroundView(0);
+			mBg_mc = new BackgroundView(0f);
 			mView_mc.addChild(mBg_mc);
 		}
 

@@ -122,7 +122,7 @@ namespace BraleZo.ReversiD.Main.Controllers
 			api = new SerialCodeAPI(UserManager.Instance.Session);
 			api.RegisterCallback((sender, data)=>{
 				
-				UserManager.Instance.MergeSerialCodeIncentive(data);
+				UserManager.Instance.MergeDistRewards(data.DistRewards);
 
 				success(serialCode, data);
 				

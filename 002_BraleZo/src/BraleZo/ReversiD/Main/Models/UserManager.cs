@@ -314,6 +314,16 @@ namespace BraleZo.ReversiD.Main.Models
       mUpdateUserDataEvent(this, new UserDataUpdateEventArgs());
     }
 
+    public void MergeGeneralMessageList(GeneralMessageListModel list)
+    {
+      // A list that names no cup title leaves the user's title as it is.
+      if (list == null || list.CupTitleId == CupTitleId.UNKNOWN) {
+        return;
+      }
+
+      ChangeCupTitleId(list.CupTitleId);
+    }
+
     public void ChangeClassMatchStatus(ImmutableClassMatchStatusModel newStatus)
     {
       if(newStatus == null) {

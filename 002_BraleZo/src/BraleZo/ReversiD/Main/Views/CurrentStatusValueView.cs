@@ -81,7 +81,7 @@ namespace BraleZo.ReversiD.Main.Views
 
         private void AddCurrent(bool isOver)
         {
-            var style = isOver ? NumberStyle.RED : mNumberStyle;
+            var style = isOver ? NumberStyle.RED100 : mNumberStyle;
 
             if (mCurrent_mc != null && mCurrent_mc.Style != style)
             {

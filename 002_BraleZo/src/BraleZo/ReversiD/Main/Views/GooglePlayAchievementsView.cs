@@ -21,6 +21,9 @@ namespace BraleZo.ReversiD.Main.Views
 		private Rect mCellPerRect;
 		
 		private TableView mTableView_mc;
+
+		/// <summary>The object that shows this view, as UIControl keeps it.</summary>
+		public object Delegate { get; set; }
 		
 		
 		public GooglePlayAchievementsView
@@ -138,7 +141,9 @@ namespace BraleZo.ReversiD.Main.Views
 			mTableView_mc.y = mContentRect.y;
 			
 			// テーブル更新処理
-			mTableView_mc.Delegate = this;
+			mTableView_mc.DelegateNumOfCells = DelegateNumOfCells;
+			mTableView_mc.DelegateCellRect = DelegateCellRect;
+			mTableView_mc.DelegateCreateCell = DelegateCreateCell;
 			
 			mAsset_mc.addChild( mTableView_mc );
 			

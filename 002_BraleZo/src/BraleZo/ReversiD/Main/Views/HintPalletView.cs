@@ -181,13 +181,13 @@ namespace BraleZo.ReversiD.Main.Views
 		protected override void Layout()
 		{	
 			base.Layout();
-			Utils.LayoutUtils.ScaleToStageScale(this.mAsset_mc);
+			LayoutUtils.ScaleToStageScale(this.mAsset_mc);
 
 			// mFromBottom is in unscaled asset units, so it is multiplied by the stage scale. For
 			// example, the default 504 at a scale of 0.5 places the top edge 252 pixels above the
 			// stage bottom.
-			this.y = Utils.LayoutUtils.STAGE_H - this.mFromBottom * this.mAsset_mc.scaleX;
-			this.x = (Utils.LayoutUtils.STAGE_W - this.mAsset_mc.width) * 0.5f;
+			this.y = LayoutUtils.STAGE_H - this.mFromBottom * this.mAsset_mc.scaleX;
+			this.x = (LayoutUtils.STAGE_W - this.mAsset_mc.width) * 0.5f;
 		}
 		
 		/// <summary>

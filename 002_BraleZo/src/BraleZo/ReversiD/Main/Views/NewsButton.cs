@@ -71,7 +71,7 @@ namespace BraleZo.ReversiD.Main.Views
 
         private void AddNewIconIfRequired()
         {
-            UserSummaryModel summary = UserManager.Instance.User.Summary;
+            ImmutableSummaryModel summary = UserManager.Instance.User.Summary;
             if (!summary.NewsUpdate)
             {
                 RemoveNewIcon();

@@ -136,7 +136,9 @@ namespace BraleZo.ReversiD.Main.Views
 						mTableView_mc.AddItem( mHeader_mc );
 						mTableView_mc.AddItem( mFooter_mc );
 						addChildAt( mTableView_mc, 0 );
-						mTableView_mc.Delegate = this;
+						mTableView_mc.DelegateNumOfCells = DelegateNumOfCells;
+						mTableView_mc.DelegateCellRect = DelegateCellRect;
+						mTableView_mc.DelegateCreateCell = DelegateCreateCell;
 						this.mNumOfTreeBoards = 0;
 						// Half the header and footer height is taken off before counting, then the
 						// count is rounded up so the papers always cover the item's height; e.g.

@@ -86,7 +86,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Menu {
         mAchievementListView_mc = new GooglePlayAchievementsView(subAchievementList);
         mAchievementListView_mc.Delegate = this;
         mView_mc.addChild(mAchievementListView_mc);
-      }, delegate(Data.APIError apiError) {
+      }, delegate(APIError apiError) {
         MainScene.Instance.Unlock();
         Alerts.AlertsFactory.CreateAPIError(Main.Helpers.CameraHelper.AlertLayer,
           apiError, delegate(IAlert alert, int index) {

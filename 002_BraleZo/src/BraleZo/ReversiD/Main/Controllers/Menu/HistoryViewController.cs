@@ -59,7 +59,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Menu {
         } else {
           AddHistoryView();
         }
-      }, delegate(AppAPI sender, Data.APIError apiError) {
+      }, delegate(AppAPI sender, APIError apiError) {
         MainScene.Instance.Unlock();
         Alerts.AlertsFactory.CreateAPIError(Main.Helpers.CameraHelper.AlertLayer, apiError, delegate(IAlert alert, int index) {
         }, "閉じる");
