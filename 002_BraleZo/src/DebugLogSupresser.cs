@@ -12,7 +12,7 @@ public class DebugLogSupresser : MonoBehaviour {
     /// </summary>
     void Awake() {
 
-        Debug.logger.logEnabled = LogEnabled;
+        UnityEngine.Debug.logger.logEnabled = LogEnabled;
         Destroy(this);
     }
 }

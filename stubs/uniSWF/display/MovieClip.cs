@@ -19,6 +19,8 @@ namespace pumpkin.display
 		public string swfURI;
 		public string symbolName;
 		public bool looping = true;
+		/// <summary>The clip's nine-slice grid, in stage coordinates (the swf sets it; none here).</summary>
+		public UnityEngine.Rect scale9Grid;
 
 		public MovieClip()
 		{
