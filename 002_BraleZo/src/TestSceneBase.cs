@@ -26,7 +26,7 @@ public class TestSceneBase : MonoBehaviour
 
         //UI CAMERA初期化
         UniSWFUtils.Initialize( "2D Camera" );
-        ResourceLoader.Initialize();
+        BraleZo.ReversiD.Battles.BattleEmbededResourceLoader.Initialize();
         yield return SetupAssetManagers();
         yield return SetupEmbedAssetBundles();
         yield return SetupAssetBundles();

@@ -78,7 +78,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Menu {
       // cannot overflow the comparer result.
       achievementList.Sort((GPAchievement a,GPAchievement b) => (int)Mathf.Sign(achievementIds.GetOrder(a.id) - achievementIds.GetOrder(b.id)));
       BattleListAPICache cache = new BattleListAPICache();
-      cache.Retrieve(delegate(ImmutableBattleListModel battles) {
+      cache.Retrieve(delegate(MutableBattleListModel battles) {
         MainScene.Instance.Unlock();
         int maxCount = battles.QuestList.MaxAreaCount;
         // GetRange throws when the area count is larger than the number of loaded achievements.
