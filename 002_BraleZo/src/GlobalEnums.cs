@@ -137,6 +137,7 @@ public enum NavigationBarStyle
 public enum NavigationBarTitleIcon
 {
     UNKNOWN = 0,
+    BATTLE = 1,
     CARD_BOX = 2,
     GACHA = 3,
     MENU = 4,

@@ -208,6 +208,12 @@ namespace UnityEngine
         }
     }
 
+    public enum PlayMode
+    {
+        StopSameLayer = 0,
+        StopAll = 4
+    }
+
     // The legacy Animation component: plays nothing; a clip it plays is over at once.
     public sealed class Animation : Behaviour
     {
@@ -242,6 +248,11 @@ namespace UnityEngine
         public bool Play(string animation)
         {
             return this[animation] != null;
+        }
+
+        public bool Play(string animation, PlayMode mode)
+        {
+            return Play(animation);
         }
 
         public void Stop()

@@ -107,7 +107,7 @@ namespace BraleZo.ReversiD.AreaMap
             // The tap plays the system sound and then reports the area id to the listeners.
             button.onClick.AddListener(() =>
                 { 
-                    AudioManager.PlayAudioEvent("sfx_sys002", false);
+                    AudioManager.PlayAudioEvent("sfx_sys002");
                     onLabelClick.Invoke(areaId);
                 });
             // Inactive areas get a button that cannot be tapped.

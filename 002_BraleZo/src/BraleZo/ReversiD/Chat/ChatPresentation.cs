@@ -155,7 +155,7 @@ namespace BraleZo.ReversiD.Chat
 			TouchEventMediator.Instance.AddColleague(this);
 			
 			_stampSetView = new BattleStampSetView(
-				stampExecutor: delegate(int[] indexs, IStamp stamp)
+				selectedCallback: delegate(int[] indexs, IStamp stamp)
 				{
 					// The chosen stamp is resolved again through the proxy by id; a null stamp or
 					// an unknown id sends nothing.
@@ -170,7 +170,7 @@ namespace BraleZo.ReversiD.Chat
 						)
 					);
 				},
-				itemExecutor: delegate(UIButton btn)
+				closeCallBack: delegate(UIButton btn)
 				{
 					UnityUtils.StartCoroutine(this.CloseUI());
 				}
@@ -523,7 +523,7 @@ namespace BraleZo.ReversiD.Chat
 			{
 				return;
 			}
-			UnityUtils.StartCoroutine(CloseUI);
+			UnityUtils.StartCoroutine(CloseUI());
 		}
 
 

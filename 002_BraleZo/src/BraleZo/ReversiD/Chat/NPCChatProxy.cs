@@ -35,7 +35,7 @@ namespace BraleZo.ReversiD.Chat
 		{
             // The NPC is chosen before the stamp list is applied, because Update writes reaction
             // rates into this nPC.
-            nPC = NPCClass.ChoiceNPC();
+            nPC = (NPCClass)NPCClass.ChoiceNPC();
 
             // A failure while reading the stamp list is logged, and construction finishes with the
             // default actions and rates.
@@ -138,13 +138,13 @@ namespace BraleZo.ReversiD.Chat
                 // 成立の対象ターン数を求める
                 if (x.CheckConditions(this, gameMaster, modelVisitor))
                 {
-                    // ID01 actions may fire on the turn their condition held. Every other timing
+                    // Immidiately actions may fire on the turn their condition held. Every other timing
                     // is deferred to the following turn, so FindAction only sees it once TurnCount
                     // has advanced.
                     int targetTurn;
                     switch (x.Timing)
                     {
-                        case NPCActionID.ID01:
+                        case ExecuteTiming.Immidiately:
                             targetTurn = gameMaster.TurnCount;
                             break;
                         default:
@@ -335,9 +335,9 @@ namespace BraleZo.ReversiD.Chat
         public EnemyStampVO(SimpleJSON.JSONNode node)
         {
             // The timing value is resolved before the null check on node["timing"]. A missing or
-            // unknown timing falls back to NoAction rather than throwing on the enum cast.
+            // unknown timing falls back to UNKNOWN rather than throwing on the enum cast.
             var id = (int)Utils.BattleUtils.ResolveParamAbsolute(node["timing"].AsFloat);
-            this.ActionID = node["timing"] != null && Enum.IsDefined(typeof(NPCActionID), id) ? ((NPCActionID)id) : NPCActionID.NoAction;
+            this.ActionID = node["timing"] != null && Enum.IsDefined(typeof(NPCActionID), id) ? ((NPCActionID)id) : NPCActionID.UNKNOWN;
             this.StampID = node["stamp_id"].Value;
             // A missing probability gives a weight of 0.
             this.Weight = node["probability"] == null ? 0 : node["probability"].AsFloat;

@@ -113,5 +113,8 @@ namespace BraleZo.ReversiD.Common
         WHITE_MASK,
         /// <summary> FM_N_REVERSID</summary>
         WHITE_BASE,
+        /// <summary> The battle start footer's stamina digits (the SUNRISE54 glyphs): white, and dark when the stamina is short. </summary>
+        SUNRISE_WHITE,
+        SUNRISE_DARK,
     }
 }

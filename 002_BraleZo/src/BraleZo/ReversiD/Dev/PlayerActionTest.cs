@@ -14,6 +14,7 @@ using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Battles.Views;
 
+using BraleZo.ReversiD.Battles.Presentations;
 namespace BraleZo.ReversiD.Dev
 {
 	/// <summary>

@@ -39,7 +39,7 @@ namespace BraleZo.ReversiD.Dev
 		{
 			Debug.Log("Start Preloading!!!");
 
-			yield return StartCoroutine(AssetBundlePreloader.Preload(false, OnProgress, OnFailure));
+			yield return StartCoroutine(AssetBundlePreloader.Preload(false, OnProgress, (error, errorType) => OnFailure(error)));
 
 			Debug.Log("End Preloading :)");
 		}

@@ -103,9 +103,9 @@ namespace BraleZo.ReversiD.Dev {
             int localAssetType = ApplicationSettings.AssetServerType != AssetServerType.LOCAL ? 0 : 1;
             localAssetType = GUI.SelectionGrid(new Rect(Screen.width * 0.71f, y, Screen.width * 0.26f, w), localAssetType, new string[] { "OFF", "ON" }, 2, buttonStyle);
 
-            // OFF means the pre-product asset server, ON the local one; applied every GUI pass.
+            // OFF means the main asset server, ON the local one; applied every GUI pass.
             ApplicationSettings.AssetServerType =
-                localAssetType != 1 ? AssetServerType.PRE_PRODUCT : AssetServerType.LOCAL;
+                localAssetType != 1 ? AssetServerType.MAIN : AssetServerType.LOCAL;
             y += w * 2.2f;
 
             GUI.Label(CreateRect(y, w), "ログイン", labelStyle);

@@ -7,6 +7,7 @@ using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Presentations;
 using BraleZo.ReversiD.Views;
 
+using BraleZo.ReversiD.Battles.Views;
 namespace BraleZo.ReversiD.Dev
 {
     /// <summary>

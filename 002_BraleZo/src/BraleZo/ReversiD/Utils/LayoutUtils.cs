@@ -264,7 +264,7 @@ namespace BraleZo.ReversiD.Utils
         /// <summary>
         /// ターゲットをステージにピッタリあわせるフィットします.
         /// </summary>
-        public static void FitToStage(DisplayObject target, float padding = 0, bool toCenter = true)
+        public static void FitToStage(this DisplayObject target, float padding = 0, bool toCenter = true)
         {
             // A null target is ignored rather than throwing.
             if (target == null) return;

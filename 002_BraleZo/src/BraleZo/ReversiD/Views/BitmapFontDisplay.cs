@@ -118,6 +118,8 @@ namespace BraleZo.ReversiD.Views {
             NumberStyle.RED126,
             NumberStyle.GREEN126,
             NumberStyle.SUNRISE54,
+            NumberStyle.SUNRISE_WHITE,
+            NumberStyle.SUNRISE_DARK,
             NumberStyle.RED84B_FOR_MAX
         };
 
@@ -365,6 +367,8 @@ namespace BraleZo.ReversiD.Views {
             {NumberStyle.CLASS_DIAMOND100i,      new StyleData(NumberStyle.WHITE100ibase, 100, 100, false, ClassDiamond100)}, 
             {NumberStyle.BATTLE_COIN100,            new StyleData(NumberStyle.WHITE100, 100, 100, false, BattleCoin100)},
             {NumberStyle.SUNRISE54,      new StyleData(NumberStyle.SUNRISE54, 54, 54)},
+            {NumberStyle.SUNRISE_WHITE,  new StyleData(NumberStyle.SUNRISE54, 54, 54)},
+            {NumberStyle.SUNRISE_DARK,   new StyleData(NumberStyle.SUNRISE54, 54, 54, false, GrayBase)},
             {NumberStyle.WHITE_MASK,      new StyleData(NumberStyle.WHITE84I, 100, 84, false, WhiteOverlay, WhiteOverlay)},
         };
 

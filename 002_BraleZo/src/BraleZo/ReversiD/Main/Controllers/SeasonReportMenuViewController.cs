@@ -44,7 +44,7 @@ namespace BraleZo.ReversiD.Main.Controllers
             SelectMenuInfoList = new List<ISelectMenuInfo>();
             
             int i = 0;
-            foreach (var seasonReport in list) {
+            foreach (ISeasonReport seasonReport in list) {
                 string name = seasonReport.DisplaySeasonName;
                 // Only the season matching the current report gets the "in progress" marker. With
                 // a null current report, no row is marked.

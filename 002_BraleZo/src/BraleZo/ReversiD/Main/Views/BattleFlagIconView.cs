@@ -55,7 +55,7 @@ namespace BraleZo.ReversiD.Main.Views
 				return;
 			}
 			
-			mNew_mc = new NewIcon(NewIconType.CELL, isSmall: true);
+			mNew_mc = new NewIcon(NewIconType.CELL);
 			if (IsSmallNewIcon)
 			{
 				mNew_mc.width  = 83;

@@ -192,8 +192,8 @@ namespace BraleZo.ReversiD.Main.Views
 
 		private void AddName()
 		{
-			// Sized from the cell width, so the asset must already be added.
-			mName_mc = new ColosseumRewardCellText(width);
+			// Sized from the cell width, so the asset must already be added; one line is the text's 36pt.
+			mName_mc = new ColosseumRewardCellText(width, 36f);
 			mBase_mc.addChild(mName_mc);
 			mName_mc.x = 93;
 			mName_mc.y = 137;

@@ -74,10 +74,10 @@ namespace BraleZo.ReversiD.Tutorial.Views
             // Item and particle start together; the title follows 0.2 seconds later and the
             // description 0.4 seconds later.
             return Routine2.Parallel(
-                BasicAnimation.ZoomUp(item),
+                BasicAnimation.ZoomUp(item, 0f),
                 Routine2.Func(() => { ShowParticle(); }),
-                Routine2.Then(DELAY, BasicAnimation.ZoomUp(title)),
-                Routine2.Then(DELAY*2, BasicAnimation.ZoomUp(desc))
+                Routine2.Then(DELAY, BasicAnimation.ZoomUp(title, 0f)),
+                Routine2.Then(DELAY*2, BasicAnimation.ZoomUp(desc, 0f))
             );
         }
 

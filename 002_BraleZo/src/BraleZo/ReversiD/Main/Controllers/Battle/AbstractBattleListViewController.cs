@@ -224,7 +224,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Battle
 			mListHeader_mc = CreateListHeaderView ();
 			mListView_mc = new ListView<BattleAreaCell> (null, CreateCell, UpdateCell);
 			mListView_mc.UpdateTableRect (GetListViewContentRect (), mCellHeightOffset, GetContentTopMargin ());
-			mListView_mc.AddScrollViewChild (mListHeader_mc);
+			mListView_mc.AddScrollViewChild (mListHeader_mc, 0f, 0f);
 			// The cell count comes from the current list. An empty list gives zero cells and no
 			// error, because UpdateEventList never leaves the list null.
 			mListView_mc.UpdateCellCount (mActiveBattleList.Count);

@@ -228,7 +228,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Battle
 		{
 			if (!mClassMatchInfo.IsSameDate(APIClock.Instance.Now))
 			{
-				Alert.Create(CameraHelper.AlertLayer, "クラスマッチ", "クラスマッチの情報が古いため、デッキ編成を行えません。", null, "閉じる");
+				Alert.Create(CameraHelper.AlertLayer, "クラスマッチ", "クラスマッチの情報が古いため、デッキ編成を行えません。", callback: null, closeLabel: "閉じる");
 				return;
 			}
 

@@ -168,7 +168,7 @@ namespace BraleZo.ReversiD.Main.Views.Battle
 		private void LoadAllBanners()
 		{
 			// Requests every image up front so later rotations find them cached or arriving.
-			foreach (var banner in mBannerList) ImageStore.Instance.GetImage(banner.BannerURL);
+			foreach (ImmutableBannerModel banner in mBannerList) ImageStore.Instance.GetImage(banner.BannerURL);
 		}
 
 		private void OnImageStore (object sender, ImageStoreEventArgs args)

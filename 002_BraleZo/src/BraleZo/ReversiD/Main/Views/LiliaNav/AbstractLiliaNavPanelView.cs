@@ -41,8 +41,8 @@ namespace BraleZo.ReversiD.Main.Views.LiliaNav
 			visible = true;
 			this.mAsset_mc.y += 60;
 			this.PlayShowSE();
-			FadeIn(this.mAsset_mc, 0.1f, ease: "linear");
-			return MoveTo(this.mAsset_mc, this.mAsset_mc.x, y, 0.3f, ease: "easeOutExpo");
+			FadeIn(this.mAsset_mc, 0.1f, transition: "linear");
+			return MoveTo(this.mAsset_mc, this.mAsset_mc.x, y, 0.3f, transition: "easeOutExpo");
 		}
 
 		protected override void Layout()

@@ -191,7 +191,7 @@ namespace BraleZo.ReversiD.Main.Views.LiliaNav
             MoveTo( tMovie_mc,
                     tMovie_mc.x, 250, 
                     0.3f, 0.3f, 
-                    easing: "easeOutExpo")
+                    transition: "easeOutExpo")
                 .OnStart( ()=> {
                     tMovie_mc.visible = true;
                     AudioManager.PlayAudioEvent("sfx_sys069_s");

@@ -75,11 +75,11 @@ namespace BraleZo.ReversiD.Main.Views.LiliaNav
             mTarget_mc.gotoAndStop(2);
             ScaleTo(    mTarget_mc,
                         1.13f, 0.1f, 
-                        easing: "easeOutExpo")
+                        transition: "easeOutExpo")
                 .OnComplete(()=>{
                     ScaleTo(    mTarget_mc,
                                 1f, 0.4f,
-                                easing: "easeOutBounce");
+                                transition: "easeOutBounce");
                 });
         }
 
@@ -109,7 +109,7 @@ namespace BraleZo.ReversiD.Main.Views.LiliaNav
 
             ScaleTo(    mBadge_mc,
                         1f, 0.4f, tDelay,
-                        easing: "easeOutBounce")
+                        transition: "easeOutBounce")
                 .OnComplete(()=> {
                     EndAnimation();
                 });

@@ -109,7 +109,7 @@ namespace BraleZo.ReversiD.Main.Views.PvPBattle
 			// Order matters: the panel pops in over 0.4s, the counter animates after a 0.5s pause,
 			// and only then do the title celebrations play.
 			return Routine2.Serial(
-				Tween.Create(0f, VIEW_MAX_SCALE, 0.4f, delay:0f, ease: Easing.easeOutBack)
+				Tween.Create(0f, VIEW_MAX_SCALE, 0.4f, delay:0f, easing: Easing.easeOutBack)
 					.OnStart(() => 
 					{
 						_mContainer_mc.visible = true;
@@ -206,7 +206,7 @@ namespace BraleZo.ReversiD.Main.Views.PvPBattle
 					});
 				}),
 				Routine2.Parallel(
-					Tween.Create (0f, 1.0f, 0.2f, ease:Easing.easeInOutExpo)
+					Tween.Create (0f, 1.0f, 0.2f, easing:Easing.easeInOutExpo)
 						.OnUpdate(x => blackBg.alpha = x)
 						.ToRoutine(),
 					Routine2.Then(0.6f,
@@ -228,7 +228,7 @@ namespace BraleZo.ReversiD.Main.Views.PvPBattle
 					// removed only once that 0.1s fade has finished.
 					GameObject.Destroy(particle_go);
 				}),
-				Tween.Create (1.0f, 0f, 0.1f, ease:Easing.easeInOutExpo)
+				Tween.Create (1.0f, 0f, 0.1f, easing:Easing.easeInOutExpo)
 					.OnUpdate(x => mc.alpha = x)
 					.OnComplete(() =>
 					{
@@ -278,24 +278,24 @@ namespace BraleZo.ReversiD.Main.Views.PvPBattle
 
 			return Routine2.Serial(  
 				Routine2.Parallel(
-					Tween.Create(0, 0.5f, 0.15f, ease: Easing.easeInOutQuad)
+					Tween.Create(0, 0.5f, 0.15f, easing: Easing.easeInOutQuad)
 						.OnUpdate((float v) => {
 							iconGlow_mc.alpha = v;
 						})
 						.ToRoutine(),
-					Tween.Create(0, 1.5f, 0.15f, ease: Easing.easeInOutQuad)
+					Tween.Create(0, 1.5f, 0.15f, easing: Easing.easeInOutQuad)
 						.OnUpdate((float v) => {
 							iconGlow_mc.scaleX = iconGlow_mc.scaleY = v;
 						})
 						.ToRoutine()
 				),
 				Routine2.Parallel(
-					Tween.Create(0.5f, 0, 0.3f, ease: Easing.easeInOutQuad)
+					Tween.Create(0.5f, 0, 0.3f, easing: Easing.easeInOutQuad)
 						.OnUpdate((float v) => {
 							iconGlow_mc.alpha = v;
 						})
 						.ToRoutine(),
-					Tween.Create(1.5f, 0, 0.3f, ease: Easing.easeInOutQuad)
+					Tween.Create(1.5f, 0, 0.3f, easing: Easing.easeInOutQuad)
 						.OnUpdate((float v) => {
 							iconGlow_mc.scaleX = iconGlow_mc.scaleY = v;
 						})

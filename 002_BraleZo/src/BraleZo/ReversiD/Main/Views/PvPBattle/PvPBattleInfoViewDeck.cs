@@ -59,7 +59,7 @@ namespace BraleZo.ReversiD.Main.Views.PvPBattle
         		mBaseButton.Destroy();
         	}
         	
-        	mDeckView_mc = new DeckView();
+        	mDeckView_mc = new DeckView(null, null);
         	mAsset_mc.addChild(mDeckView_mc);
         	mDeckView_mc.Update(newDeck);
         	// The scale and the offset are fixed positions in the asset's local space. They are

@@ -86,7 +86,7 @@ namespace BraleZo.ReversiD.Main.Views.PvPBattle
 				})
 				.OnStart(delegate {
 					AudioManager.PlayAudioEvent("sfx_sys060_s");
-					VibrateService.Start(VibrationKind.NORMAL);
+					VibrateService.Start(1);
 				});
 		}
 		

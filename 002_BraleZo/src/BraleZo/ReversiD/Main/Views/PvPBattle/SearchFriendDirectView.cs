@@ -90,7 +90,7 @@ namespace BraleZo.ReversiD.Main.Views.PvPBattle
         /// </summary>
         private void AddChildren()
         {
-            AddAsset(LinkageSWF.CreateMovieClip(LinkageSWF.PVP_READY, TypeName));
+            AddAsset(LinkageSWF.CreateMovieClip(LinkageSWF.PVP_READY, GetType().Name));
             this.AddFooter();
             this.AddInputField();
             this.AddPlayerId();

@@ -68,7 +68,7 @@ namespace BraleZo.ReversiD.Main.Views.PvPBattle
 
         protected override MovieClip CreateAsset()
         {
-            return LinkageSWF.CreateMovieClip(LinkageSWF.PVP_READY, TypeName);
+            return LinkageSWF.CreateMovieClip(LinkageSWF.PVP_READY, GetType().Name);
         }
 
         protected override void AddChildren()

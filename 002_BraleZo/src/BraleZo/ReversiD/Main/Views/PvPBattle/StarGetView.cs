@@ -28,7 +28,7 @@ namespace BraleZo.ReversiD.Main.Views.PvPBattle
             float scale = mStar_mc.scaleX;
             Scale(mStar_mc, 0f);
             ScaleTo(mStar_mc, scale, 0.3f, 0.1f, false, "easeInOutExpo").
-                OnStart(delegate { AudioManager.PlayAudioEvent("sfx_sys051_s", false); });
+                OnStart(delegate { AudioManager.PlayAudioEvent("sfx_sys051_s"); });
             scale = mTitle_mc.scaleX;
             Scale(mTitle_mc, 0f);
             // The title starts 0.3s after the star, and completion waits for its 0.3s tween,

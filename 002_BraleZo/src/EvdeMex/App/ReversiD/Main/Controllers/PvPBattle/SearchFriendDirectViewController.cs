@@ -141,7 +141,7 @@ namespace BraleZo.ReversiD.Main.Controllers.PvPBattle
 			}
 			else
 			{
-				PushOpponentListIfRequired(ReadyType);
+				PushOpponentListIfRequired(ReadyType, null);
 			}
 		}
 
