@@ -109,7 +109,7 @@ public abstract class AbstractGachaMachineCut : IGachaMachineCut
       .SetEase(Ease.OutExpo);
   }
 
-  protected void Swing(float value, float time)
+  protected void Swing(float value, float time = 1f)
   {
     mGachaMachineMain.MainCameraTf.DOShakePosition(time, new Vector3(0, 0, value), 10, 90, false, true);
   }

@@ -1822,6 +1822,14 @@ namespace BraleZo.ReversiD.Alerts
 		}
 
 		/// <summary>
+		/// 初心者応援パックを購入したときのアラートを作成
+		/// </summary>
+		public static Alert CreateBeginnerPackPurchased(DisplayObjectContainer parent_mc, Action<IAlert, int> callback = null)
+		{
+			return CreateSpecialPackPurchased(parent_mc, "初心者応援パック", callback);
+		}
+
+		/// <summary>
 		/// 購入情報復元に成功したときのアラートを作成
 		/// </summary>
 		/// <param name="parent_mc"></param>

@@ -113,5 +113,13 @@ namespace BraleZo.ReversiD.Common
         WHITE_MASK,
         /// <summary> FM_N_REVERSID</summary>
         WHITE_BASE,
+        // The card detail and shop numerals (drawn from their own glyph sets, as styles missing from the style table are).
+        PURE_YELLOW100,
+        PURE_YELLOW70,
+        PURE_PINK70,
+        PURE_PINK75,
+        CREAM75,
+        YELLOW_GREEN100,
+        BRONZE100,
     }
 }

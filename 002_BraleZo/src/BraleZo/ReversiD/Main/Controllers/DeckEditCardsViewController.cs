@@ -186,8 +186,8 @@ namespace BraleZo.ReversiD.Main.Controllers
 			// reject. The result can therefore be partial, which the usability check below
 			// reports.
 			foreach (ImmutableCardModel cardModel in info.deck) {
-				ValidateState validateState = ValidateSelectable(null, cardModel);
-				if (validateState != ValidateState.VALID) {
+				CardDisableReason validateState = ValidateSelectable(null, cardModel);
+				if (validateState != CardDisableReason.OK) {
 					break;
 				}
 				Check(cardModel);
@@ -285,7 +285,7 @@ namespace BraleZo.ReversiD.Main.Controllers
 		
 		private void ConfirmThenCheck(CardThumbnail thumb)
 		{
-			if (thumb.DisableReason != ValidateState.VALID) {
+			if (thumb.DisableReason != CardDisableReason.OK) {
 				ShowDisableReasonAlert(thumb.DisableReason, thumb.Card);
 				return ;
 			}

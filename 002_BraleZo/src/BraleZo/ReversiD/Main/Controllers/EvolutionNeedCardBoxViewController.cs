@@ -147,13 +147,13 @@ namespace BraleZo.ReversiD.Main.Controllers
 
 		void AddStatusView ()
 		{
-			mStatus_mc = new EvolutionNeedItemStatusView (tappedEvolutionButton: () => {
+			mStatus_mc = new EvolutionNeedItemStatusView (completeCallback: () => {
 				mTargetNeedItem.RemoveAllSelectedCards ();
 				mSelectedMaterialList.ForEach ((ImmutableCardModel card) => {
 					mTargetNeedItem.AddSelectedCard (card);
 				});
 				NavigationController.PopViewController ();
-			}, tappedClearButton: () => {
+			}, clearCallback: () => {
 				ClearAll ();
 			});
 

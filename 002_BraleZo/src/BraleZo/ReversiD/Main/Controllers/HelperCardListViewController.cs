@@ -177,7 +177,7 @@ namespace BraleZo.ReversiD.Main.Controllers
             if (!exist)
             {
                 string message = CommonDefinition.GetName(tribe) + "属性の駒を所持していないため、指定することができません。";
-                Alerts.Alert.Create(CameraHelper.AlertLayer, null, message, null, "閉じる");
+                Alerts.Alert.Create(CameraHelper.AlertLayer, null, message, null, closeLabel: "閉じる");
                 return;
             }
             

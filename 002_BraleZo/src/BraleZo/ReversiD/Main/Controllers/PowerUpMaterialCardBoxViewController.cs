@@ -273,17 +273,17 @@ namespace BraleZo.ReversiD.Main.Controllers
 		private void AddStatusView()
 		{
 			mStatus_mc = new PowerUpMaterialsStatusView(
-				onComplete: () =>
+				completeCallback: () =>
 				{
 					// The callback receives the live list object itself, so later changes on this
 					// screen are visible to the caller.
 					mCompleteCallback(mCurrentMaterialList);
 				},
-				onClear: () =>
+				clearCallback: () =>
 				{
 					ClearAll();
 				},
-				onDetailButtonSelect: () =>
+				powerUpCardSelectCallback: () =>
 				{
 					PresentNavigatablePosessionCardDetail(mPowerUpTargetCard, null, true, mDeckValidator, null, (saledCard) =>
 					 {

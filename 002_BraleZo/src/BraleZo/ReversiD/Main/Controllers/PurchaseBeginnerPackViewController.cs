@@ -59,7 +59,7 @@ namespace BraleZo.ReversiD.Main.Controllers
 
             // The list view is created after the base setup has run; selection buys the item, the
             // detail button opens the web view, and the close button dismisses.
-            mListView_mc = new PurchaseProductListView(mList, mAgeRange, 
+            mProductListView_mc = new PurchaseProductListView(mProductList, mAgeRange, 
                                                         LinkageSWF.CreateMovieClip(
                                                         LinkageSWF.BEGINNER_PACK, "BeginnerPackView"),
 			                                        (selectedIndex) => {
@@ -69,7 +69,7 @@ namespace BraleZo.ReversiD.Main.Controllers
 			}, () => {
             	Dismiss();
             });
-			mView_mc.addChild(mListView_mc);
+			mView_mc.addChild(mProductListView_mc);
 		}
 		
 		protected override void RemoveListView ()

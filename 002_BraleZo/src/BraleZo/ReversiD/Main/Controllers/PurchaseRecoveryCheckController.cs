@@ -51,7 +51,7 @@ namespace BraleZo.ReversiD.Main.Controllers
                 return;
             }
 
-            Utils.ApplicationUtils.LockStage(mContainer_mc.stage, true, true, false);
+            ReversiD.Utils.ApplicationUtils.LockStage(mContainer_mc.stage, true, true, false);
 
             // Optionally logs in again first, so recovery requests have a current session.
             if (mRetrieveSessionRequred)
@@ -86,7 +86,7 @@ namespace BraleZo.ReversiD.Main.Controllers
                 },
                 (APIError apiError) =>
                 {
-                    Utils.ApplicationUtils.UnlockStage(mContainer_mc.stage);
+                    ReversiD.Utils.ApplicationUtils.UnlockStage(mContainer_mc.stage);
                     AlertsFactory.CreateAPIError(mContainer_mc.stage, apiError,
                         (IAlert alert, int index) =>
                         {
@@ -133,7 +133,7 @@ namespace BraleZo.ReversiD.Main.Controllers
 
         private void Complete()
         {
-            Utils.ApplicationUtils.UnlockStage(mContainer_mc.stage);
+            ReversiD.Utils.ApplicationUtils.UnlockStage(mContainer_mc.stage);
 
             // The "check complete" alert shows only when asked for and nothing was recovered.
             if (mResultAlertRequired && IsRecoveryed != true)
@@ -154,7 +154,7 @@ namespace BraleZo.ReversiD.Main.Controllers
         private void CallResultCallback()
         {
             // Unlocks again because the error path reaches here without going through Complete.
-            Utils.ApplicationUtils.UnlockStage(mContainer_mc.stage);
+            ReversiD.Utils.ApplicationUtils.UnlockStage(mContainer_mc.stage);
 
             if (mResultCallback != null)
             {

@@ -64,7 +64,7 @@ namespace BraleZo.ReversiD.Main.Views
             // mCurrentTypeIndex is not reset when the info changes; it is corrected on the next
             // frame from the shared counter.
             CardSpecialInfo.CardSpecialInfoType type = this.mInfo.Types[this.mCurrentTypeIndex];
-            if (type == CardSpecialInfo.CardSpecialInfoType.NONE)
+            if (type == CardSpecialInfo.CardSpecialInfoType.UNKNOWN)
             {
                 return;
             }

@@ -370,7 +370,7 @@ namespace BraleZo.ReversiD.Main.Views
         {
 
             // Both skill sorts are drawn with the single SKILL display mode on the thumbnails.
-            CardSort updateSortClass = mCurrentCardSort == CardSort.SKILL1 || mCurrentCardSort == CardSort.SKILL2 ? CardSort.SKILL : mCurrentCardSort;
+            CardSort updateSortClass = mCurrentCardSort == CardSort.SKILL1 || mCurrentCardSort == CardSort.SKILL2 ? CardSort.SKILL_AND_COMBO : mCurrentCardSort;
             int cardNum = mDeck.Count;
             for (int i = 0, n = mCardThumbnailList.Count; i < n; i++)
             {

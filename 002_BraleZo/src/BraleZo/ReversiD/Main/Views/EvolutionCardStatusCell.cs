@@ -22,7 +22,7 @@ namespace BraleZo.ReversiD.Main.Views
 
 		public EvolutionCardStatusCell(
 		  Action<ITableCell, bool> cardSelectCallback,
-		  Action<ITableCell> selectCallback) :
+		  Action<ITableCell> selectCallback = null) :
 			base(cardSelectCallback, selectCallback)
 		{
 			// The select button exists only when a select callback is given; the no-argument

@@ -37,12 +37,12 @@ namespace BraleZo.ReversiD.Main.Views
 
     public void SetupDetailButton(System.Action<UIButton> callback)
     {
-      this.mDetailButton.SetUp(callback, (System.Action) null);
+      this.mDetailButton.SetUp(callback, null);
     }
 
     public void SetupCloseButton(System.Action<UIButton> callback)
     {
-      this.mCloseButton.SetUp(callback, (System.Action) null);
+      this.mCloseButton.SetUp(callback, null);
     }
 
     public IEnumerator Appear()

@@ -130,7 +130,7 @@ namespace BraleZo.ReversiD.Main.Views
             // returns at its null check.
             if (mAgeRange.MonthlyAmountLimitDisplayRequired) {
                 TextFormat format = ReversidText.CreateFormat (ReversidText.FONT_MINCYO, 
-                    ReversidText.COLOR_GOLD, 38, TextFieldAlign.CENTER, hasBg: false, leading: 12 / 10f);
+                    ReversidText.COLOR_GOLD, 38, TextFieldAlign.CENTER, wordWrap: false, lineHeight: 12 / 10f);
                 mLimited_txt = ReversidText.CreateField (format);
                 mAsset_mc.addChild (mLimited_txt);
                 mLimited_txt.width = 920;

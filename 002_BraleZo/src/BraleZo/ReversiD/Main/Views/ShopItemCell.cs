@@ -148,12 +148,12 @@ namespace BraleZo.ReversiD.Main.Views
 			if(thumbnailView == null) {
 				RemoveThumbnail();
 
-				thumbnailView = new EvolutionItemThumbnail(dotted: false);
+				thumbnailView = new EvolutionItemThumbnail(false);
 				mThumb_mc = thumbnailView;
 				mAsset_mc.addChild(mThumb_mc);
 			}
 
-			thumbnailView.Update(EvoItem, dotted: false);
+			thumbnailView.Update(EvoItem, false);
 		}
 
 		/// <summary>
@@ -169,7 +169,7 @@ namespace BraleZo.ReversiD.Main.Views
 					if(mCardThumbnailCallback != null) {
 						mCardThumbnailCallback(this);
 					}
-				}, dotted: false);
+				}, false);
 
 				mThumb_mc = thumbnailView;
 				mAsset_mc.addChild(mThumb_mc);

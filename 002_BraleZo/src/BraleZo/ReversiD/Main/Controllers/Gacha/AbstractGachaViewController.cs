@@ -285,7 +285,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Gacha
                 });
             mView_mc.addChild(mResult_mc);
             
-            mResult_mc.Lock();
+            mResult_mc.Lock(true);
         }
 
         private void PresentCardRarityDisplay(ImmutableCardModel card, System.Action completeCallback)
@@ -298,7 +298,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Gacha
 
             CharacterRarityView rarity_mc = null;
 
-            CameraHelper.Activate3Ds();
+            CameraHelper.Activate3Ds(true);
             // The reveal is given 5000 ms, and its done callback undoes every layer and background
             // change made here.
             rarity_mc = new CharacterRarityView(CameraHelper.Back2DStage, card.Id, card.RarityType,
@@ -321,7 +321,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Gacha
                 }, 5000f);
             CameraHelper.ModalLayer.addChild(rarity_mc);
 
-            CameraHelper.ActivateBack2D();
+            CameraHelper.ActivateBack2D(true);
             MainScene.Instance.HiddenBackground = true;
         }
 

@@ -181,7 +181,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Shop
 			mView_mc.addChild(mTopView_mc);
 			mTopView_mc.ScrollTo(mScrollY);
 			mTopView_mc.SetHeaderButtonCallbacks(()=>{
-				PresentModalPurchaseController(false, canPurchaseCoin:true);
+				PresentModalPurchaseController(false, connectLiveServerOnDestroy:true);
 			}, ()=>{
 				UseAddMaxBoxSlot(null, success=>{
 					ConnectPvP();
@@ -223,7 +223,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Shop
 		{
 			// After a purchase the view is rebuilt so the new sale list and balances show, then
 			// the jump target from the modal is applied either way.
-			PresentModalPurchaseController(true, canPurchaseCoin:true, saleProduct:saleProduct, destinationContent:Content.PURCHASE_SPECIAL_PACK, callback:(purchased, toContent)=>{
+			PresentModalPurchaseController(true, connectLiveServerOnDestroy:true, saleProduct:saleProduct, destinationContent:Content.PURCHASE_SPECIAL_PACK, closeCallback:(purchased, toContent)=>{
 				if(purchased)
 				{
 					AddTopView();

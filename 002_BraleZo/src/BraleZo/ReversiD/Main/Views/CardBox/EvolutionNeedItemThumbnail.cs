@@ -145,7 +145,7 @@ namespace BraleZo.ReversiD.Main.Views.CardBox
             // ENTER_FRAME listeners.
             this.addEventListener(CEvent.ENTER_FRAME, (e) =>
             {
-                this.mThumb_mc.alpha = BlinkView.GetBlinkValue();
+                this.mThumb_mc.alpha = BlinkView.GetBlinkValue(3f);
                 // The hand bobs between y 110 and 125 as the blink alpha goes from 0 to 1.
                 this.mHand_mc.y = 110f + this.mThumb_mc.alpha * 15;
             });

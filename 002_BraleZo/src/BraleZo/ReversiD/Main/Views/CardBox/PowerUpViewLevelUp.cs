@@ -82,7 +82,7 @@ namespace BraleZo.ReversiD.Main.Views.CardBox
 		{
 			base.Layout();
 			
-			var rect = LayoutUtils.CalculateContentRect();
+			var rect = LayoutUtils.CalculateContentRect(0f, 0f);
 			// Scales from a 1024-wide design: a content width of 768 gives scale 0.75.
 			var scale = rect.width / 1024;	//	スマホ縦持ち時に横幅に合わせて小さくするため
 		

@@ -98,7 +98,7 @@ namespace BraleZo.ReversiD.Main.Views.Gacha
             {
                 // The index is copied because mCardIndex moves forward before the timer fires.
                 int index = mCardIndex;
-                mAnimationTimerId = Utils.Timer.SetTimeout(400.0f, delegate
+                mAnimationTimerId = ReversiD.Utils.Timer.SetTimeout(400.0f, delegate
                 {
                     if (mFirstGetCallback != null)
                     {
@@ -109,7 +109,7 @@ namespace BraleZo.ReversiD.Main.Views.Gacha
             }
             else
             {
-                mAnimationTimerId = Utils.Timer.SetTimeout(100.0f, delegate
+                mAnimationTimerId = ReversiD.Utils.Timer.SetTimeout(100.0f, delegate
                 {
                     mBackButton.ResetState();
                     ShowNextCard();
@@ -276,7 +276,7 @@ namespace BraleZo.ReversiD.Main.Views.Gacha
 
         private void ClearAnimationTimer()
         {
-            Utils.Timer.ClearTimeout(mAnimationTimerId);
+            ReversiD.Utils.Timer.ClearTimeout(mAnimationTimerId);
         }
     }
 }

@@ -100,10 +100,10 @@ namespace BraleZo.ReversiD.Main.Views.Gacha
 			var btn1 = mFooter_mc.AsMovieClip( "exec_1_btn" );
 			var btn2 = mFooter_mc.AsMovieClip( "exec_2_btn" );
 
-			mButton_1 = InitButtonAt( btn1 , 1 , mGacha.GetRequiredStarPiece( 1 ) , mGacha.IsSalePriceNow_1 , ShowsDiscountAnimation : true );
+			mButton_1 = InitButtonAt( btn1 , 1 , mGacha.GetRequiredStarPiece( 1 ) , mGacha.IsSalePriceNow_1 , available : true );
 			// The 10-pull button looks discounted while it is free or on sale, so free pulls reuse
 			// the sale styling.
-			mButton_2 = InitButtonAt( btn2 , 10 , mGacha.GetRequiredStarPiece( 10 ) , mGacha.IsFreeNow_11 || mGacha.IsSalePriceNow_11 , ShowsDiscountAnimation : true );
+			mButton_2 = InitButtonAt( btn2 , 10 , mGacha.GetRequiredStarPiece( 10 ) , mGacha.IsFreeNow_11 || mGacha.IsSalePriceNow_11 , available : true );
 
 			mButton_1.Enabled = ! mGacha.Disable_1;
 			mButton_2.Enabled = ! mGacha.Disable_11;
@@ -145,7 +145,7 @@ namespace BraleZo.ReversiD.Main.Views.Gacha
 
 			mFooter_mc.addChild( field );
 
-			field.text 		= Utils.DateTimeUtils.CreateDurationText( mGacha.ToTime , "開催期間" );
+			field.text 		= ReversiD.Utils.DateTimeUtils.CreateDurationText( mGacha.ToTime , "開催期間" );
 			field.x 		= 35;
 			field.y 		= 33;
 		}
