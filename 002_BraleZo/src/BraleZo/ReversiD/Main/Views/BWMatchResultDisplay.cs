@@ -350,7 +350,8 @@ namespace BraleZo.ReversiD.Main.Views {
                 parent_mc.addChild(target_mc);
             }
 
-            BitmapFontDisplayFactory.AddShadow(target_mc, value);
+            // The shadow offsets of the factory's own example (4 percent of the size).
+            BitmapFontDisplayFactory.AddShadow(target_mc, value, 4f, 4f);
             return target_mc;
         }
 
