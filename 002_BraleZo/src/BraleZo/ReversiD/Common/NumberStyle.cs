@@ -121,5 +121,8 @@ namespace BraleZo.ReversiD.Common
         CREAM75,
         YELLOW_GREEN100,
         BRONZE100,
+        /// <summary> The battle start footer's stamina digits (the SUNRISE54 glyphs): white, and dark when the stamina is short. </summary>
+        SUNRISE_WHITE,
+        SUNRISE_DARK,
     }
 }
