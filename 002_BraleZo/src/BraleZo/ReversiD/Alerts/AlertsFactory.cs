@@ -1822,6 +1822,14 @@ namespace BraleZo.ReversiD.Alerts
 		}
 
 		/// <summary>
+		/// 初心者応援パックを購入したときのアラートを作成
+		/// </summary>
+		public static Alert CreateBeginnerPackPurchased(DisplayObjectContainer parent_mc, Action<IAlert, int> callback = null)
+		{
+			return CreateSpecialPackPurchased(parent_mc, "初心者応援パック", callback);
+		}
+
+		/// <summary>
 		/// 購入情報復元に成功したときのアラートを作成
 		/// </summary>
 		/// <param name="parent_mc"></param>
@@ -2654,7 +2662,7 @@ namespace BraleZo.ReversiD.Alerts
 		{
 			// true shows the confirmation text, false the completion text, under the same title.
 			return Alert.Create(parent_mc, ToTitle(AlertDefinition.Title.CLEAR_CACHE),
-				ToMessage(isConfirmation ? AlertDefinition.Message.CLEAR_CACHE : AlertDefinition.Message.CLEAR_CACHE_COMPLETED), null, null, callback, "sfx_sys005");
+				ToMessage(isConfirmation ? AlertDefinition.Message.CLEAR_CACHE : AlertDefinition.Message.CLEAR_CACHE_CONFIRMATION), null, null, callback, "sfx_sys005");
 		}
 
 		/// <summary>

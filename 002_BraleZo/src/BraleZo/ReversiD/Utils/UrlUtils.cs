@@ -3,50 +3,44 @@ using System;
 namespace BraleZo.ReversiD.Utils
 {
     /// <summary>
-    /// URLs for the web views and links: query parameters added with "?" or "&amp;" as the URL
-    /// already has a query (as AbstractBattleDetailViewController adds them), values escaped.
+    /// URLs for the web views and links: query parameters added and placeholders filled with
+    /// escaped values.
     /// </summary>
     public static class UrlUtils
     {
         /// <summary>
-        /// The URL with key=value added to its query, before any "#fragment".
+        /// The URL with the query parameter name=value added (value escaped).
         /// </summary>
-        public static string BuildUrl(string url, string key, string value)
+        public static string BuildUrl(string url, string name, string value)
         {
-            var fragment = string.Empty;
-            var hashIndex = url.IndexOf('#');
-            if (hashIndex >= 0)
+            if (string.IsNullOrEmpty(url))
             {
-                fragment = url.Substring(hashIndex);
-                url = url.Substring(0, hashIndex);
+                return url;
             }
-            var delimiter = (url.IndexOf("?") != -1) ? "&" : "?";
-            return url + delimiter + key + "=" + Uri.EscapeDataString(value ?? string.Empty) + fragment;
+            string separator = url.Contains("?") ? "&" : "?";
+            return url + separator + name + "=" + Uri.EscapeDataString(value ?? string.Empty);
         }
 
         /// <summary>
-        /// The URL with a placeholder (such as "{$session}") replaced by the escaped value.
-        /// </summary>
-        public static string Replace(string url, string placeholder, string value)
-        {
-            return url.Replace(placeholder, Uri.EscapeDataString(value ?? string.Empty));
-        }
-
-        /// <summary>
-        /// The page a web view requests: the session as a query parameter when there is one, and
-        /// the hash as the URL's fragment when there is one.
+        /// The URL a web view requests: the session as a query parameter when there is one, then
+        /// the hash (e.g. "#daily").
         /// </summary>
         public static string BuildRequestUrl(string url, string session, string hash)
         {
-            if (!string.IsNullOrEmpty(session))
+            string requestUrl = session == null ? url : BuildUrl(url, "session", session);
+            return string.IsNullOrEmpty(hash) ? requestUrl : requestUrl + hash;
+        }
+
+        /// <summary>
+        /// The URL with each placeholder key (e.g. "{$session}") replaced by the escaped value.
+        /// </summary>
+        public static string Replace(string url, string key, string value)
+        {
+            if (string.IsNullOrEmpty(url))
             {
-                url = BuildUrl(url, "session", session);
+                return url;
             }
-            if (!string.IsNullOrEmpty(hash))
-            {
-                url += "#" + hash.TrimStart('#');
-            }
-            return url;
+            return url.Replace(key, Uri.EscapeDataString(value ?? string.Empty));
         }
     }
 }

@@ -78,7 +78,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Menu {
       // cannot overflow the comparer result.
       achievementList.Sort((GPAchievement a,GPAchievement b) => (int)Mathf.Sign(achievementIds.GetOrder(a.id) - achievementIds.GetOrder(b.id)));
       BattleListAPICache cache = new BattleListAPICache();
-      cache.Retrieve(delegate(ImmutableBattleListModel battles) {
+      cache.Retrieve(delegate(MutableBattleListModel battles) {
         MainScene.Instance.Unlock();
         int maxCount = battles.QuestList.MaxAreaCount;
         // GetRange throws when the area count is larger than the number of loaded achievements.
@@ -86,7 +86,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Menu {
         mAchievementListView_mc = new GooglePlayAchievementsView(subAchievementList);
         mAchievementListView_mc.Delegate = this;
         mView_mc.addChild(mAchievementListView_mc);
-      }, delegate(Data.APIError apiError) {
+      }, delegate(APIError apiError) {
         MainScene.Instance.Unlock();
         Alerts.AlertsFactory.CreateAPIError(Main.Helpers.CameraHelper.AlertLayer,
           apiError, delegate(IAlert alert, int index) {
