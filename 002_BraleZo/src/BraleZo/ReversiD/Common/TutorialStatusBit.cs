@@ -4,7 +4,7 @@ namespace BraleZo.ReversiD.Common
     public enum TutorialStatusBit
     {
         /// <summary>
-        /// Values 13 to 15, 17 and 21 are unassigned, so bit numbers are not contiguous.
+        /// Values 7, 12 to 15, 17 and 21 are unassigned, so bit numbers are not contiguous.
         /// </summary>
         UNKNOWN,
         /// <summary> チュートリアル１ ※厳密には最後のイベントが終わってからだが終了直後に付与する </summary>
@@ -19,8 +19,6 @@ namespace BraleZo.ReversiD.Common
         BATTLE_5,
         /// <summary> チュートリアル６ ※厳密には最後のイベントが終わってからだが終了直後に付与する </summary>
         BATTLE_6,
-        /// <summary> レビュー依頼（チュートリアル1解禁後）: 1 表示済, 2 ストアを開いた, 3 報酬受取済 </summary>
-        REVIEW_1 = 7,
         /// <summary> ※使われていない </summary>
         CLASS_MATCH_RELEASED = 8,
         /// <summary>
@@ -30,8 +28,6 @@ namespace BraleZo.ReversiD.Common
         DECK_LEADER = 10,
         /// <summary> ※使われていない </summary>
         POWER_UP = 11,
-        /// <summary> レビュー依頼（チュートリアル完了後）: REVIEW_1 と同じ値 </summary>
-        REVIEW_2 = 12,
         INTRODUCE_CAMPAIGN = 16,
         CLASS_UP_BR_2 = 18,
         CLASS_UP_BR_1 = 19,

@@ -60,38 +60,6 @@ namespace BraleZo.ReversiD.Main.Helpers
             }
         }
 
-        /// <summary>
-        /// A review reward ("3" on either review bit, set by TutorialReviewRewardController) has been
-        /// received.
-        /// </summary>
-        public static bool IsReceivedReviewReward {
-            get { return "3" == ValueAt(TutorialStatusBit.REVIEW_1) || "3" == ValueAt(TutorialStatusBit.REVIEW_2); }
-        }
-
-        /// <summary>
-        /// The first review prompt is due once a quest area has been cleared and the prompt has not
-        /// been shown.
-        /// </summary>
-        public static bool RequiredReview_1 (ImmutableBattleAreaListModel quests)
-        {
-            return REQUIRED == ValueAt(TutorialStatusBit.REVIEW_1) && quests != null && quests.ClearedAreaCount > 0;
-        }
-
-        /// <summary>The store was opened from the first prompt ("2") and its reward is not yet given.</summary>
-        public static bool RequiredReviewReward_1 {
-            get { return "2" == ValueAt(TutorialStatusBit.REVIEW_1); }
-        }
-
-        /// <summary>The second prompt is due when neither prompt sent the player to the store.</summary>
-        public static bool RequiredReview_2 {
-            get { return REQUIRED == ValueAt(TutorialStatusBit.REVIEW_2) && "2" != ValueAt(TutorialStatusBit.REVIEW_1); }
-        }
-
-        /// <summary>The store was opened from the second prompt ("2") and its reward is not yet given.</summary>
-        public static bool RequiredReviewReward_2 {
-            get { return "2" == ValueAt(TutorialStatusBit.REVIEW_2); }
-        }
-
         public static string Status {
             get { 
                 return UserManager.Instance.User.TutorialStatus; 
