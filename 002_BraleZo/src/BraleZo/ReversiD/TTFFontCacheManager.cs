@@ -68,5 +68,25 @@ namespace BraleZo.ReversiD
 			}
 			fields.Add(field);
 		}
+
+		/// <summary>
+		/// key の登録をすべて外し、そのテキストフィールドをステージから取り除く.
+		/// </summary>
+		public void UnRegister(SceneKey key)
+		{
+			List<UnityTTFBitmapTextField> fields;
+			if (!mFields.TryGetValue(key, out fields))
+			{
+				return;
+			}
+			foreach (var field in fields)
+			{
+				if (field.parent != null)
+				{
+					field.parent.removeChild(field);
+				}
+			}
+			mFields.Remove(key);
+		}
 	}
 }
