@@ -363,7 +363,7 @@ namespace BraleZo.ReversiD.Common
             var fmt = new TextFormat();
             fmt.font    = fontName;
             fmt.color   = color;
-            fmt.size    = fontSize;
+            fmt.size    = (int)fontSize;
             fmt.align   = align;
             fmt.wordWrap= wordWrap;
             fmt.swfTTFLineMultiplier = lineHeight;
