@@ -57,13 +57,17 @@ namespace Stubs
 		/// <summary>The value for REVERSID_GAME_SERVER, e.g. "https://127.0.0.1:8443".</summary>
 		public string Url { get; private set; }
 
+		/// <summary>The value for UNITY_TRUSTED_CERTIFICATE: the thumbprint of this run's certificate.</summary>
+		public string CertificateThumbprint { get; private set; }
+
 		/// <summary>The requests received so far, oldest first.</summary>
 		public List<ReceivedRequest> Requests {
 			get { lock (mRequests) { return new List<ReceivedRequest>(mRequests); } }
 		}
 
 		public void Start () {
-			var certificate = TrustedCertificate();
+			var certificate = Certificate();
+			CertificateThumbprint = certificate.Thumbprint;
 			var builder = WebApplication.CreateSlimBuilder();
 			builder.Logging.ClearProviders();
 			builder.WebHost.ConfigureKestrel(options =>
@@ -132,38 +136,19 @@ namespace Stubs
 		}
 
 		/// <summary>
-		/// The game calls its server over HTTPS. The stand-in keeps one self-signed certificate for
-		/// 127.0.0.1 in the user's certificate store and trusts it there, as a local development
-		/// certificate is trusted.
+		/// The game calls its server over HTTPS. The stand-in makes a self-signed certificate for
+		/// 127.0.0.1 each time it starts; the UnityEngine stand-in's web requests accept it when
+		/// UNITY_TRUSTED_CERTIFICATE names its thumbprint, so nothing is trusted beyond the run.
 		/// </summary>
-		static X509Certificate2 TrustedCertificate () {
-			X509Certificate2 certificate = null;
-			using (var my = new X509Store(StoreName.My, StoreLocation.CurrentUser)) {
-				my.Open(OpenFlags.ReadWrite);
-				foreach (var found in my.Certificates.Find(X509FindType.FindBySubjectDistinguishedName, CERTIFICATE_SUBJECT, false)) {
-					if (found.HasPrivateKey && found.NotAfter > DateTime.Now.AddDays(1)) {
-						certificate = found;
-						break;
-					}
-				}
-				if (certificate == null) {
-					using (var key = RSA.Create(2048)) {
-						var request = new CertificateRequest(CERTIFICATE_SUBJECT, key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-						var names = new SubjectAlternativeNameBuilder();
-						names.AddIpAddress(IPAddress.Loopback);
-						request.CertificateExtensions.Add(names.Build());
-						request.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
-						var created = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(5));
-						certificate = X509CertificateLoader.LoadPkcs12(created.Export(X509ContentType.Pfx), null, X509KeyStorageFlags.Exportable);
-					}
-					my.Add(certificate);
-				}
+		static X509Certificate2 Certificate () {
+			using (var key = RSA.Create(2048)) {
+				var request = new CertificateRequest(CERTIFICATE_SUBJECT, key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+				var names = new SubjectAlternativeNameBuilder();
+				names.AddIpAddress(IPAddress.Loopback);
+				request.CertificateExtensions.Add(names.Build());
+				var created = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(5));
+				return X509CertificateLoader.LoadPkcs12(created.Export(X509ContentType.Pfx), null, X509KeyStorageFlags.Exportable);
 			}
-			using (var root = new X509Store(StoreName.Root, StoreLocation.CurrentUser)) {
-				root.Open(OpenFlags.ReadWrite);
-				root.Add(X509CertificateLoader.LoadCertificate(certificate.RawData));
-			}
-			return certificate;
 		}
 
 		/// <summary>dotnet run --project stubs/GameServer -- --replies FOLDER [--port 8443] [--log FILE]</summary>
@@ -184,7 +169,7 @@ namespace Stubs
 			using (var server = new GameServerStandIn(folder, port, log)) {
 				server.Start();
 				Console.WriteLine("Game server stand-in on " + server.Url + ", replies from " + Path.GetFullPath(folder));
-				Console.WriteLine("Point the game at it: REVERSID_GAME_SERVER=" + server.Url);
+				Console.WriteLine("Point the game at it: REVERSID_GAME_SERVER=" + server.Url + " UNITY_TRUSTED_CERTIFICATE=" + server.CertificateThumbprint);
 				var stop = new TaskCompletionSource<bool>();
 				Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.TrySetResult(true); };
 				stop.Task.Wait();

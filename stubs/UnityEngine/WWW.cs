@@ -14,7 +14,14 @@ namespace UnityEngine
 {
     public class WWW : CustomYieldInstruction, IDisposable
     {
-        internal static readonly HttpClient sHttp = new HttpClient();
+        // UNITY_TRUSTED_CERTIFICATE names (by its thumbprint) a self-signed server certificate that the
+        // requests accept as well, such as the game server stand-in's for the run.
+        internal static readonly HttpClient sHttp = new HttpClient(new HttpClientHandler
+        {
+            ServerCertificateCustomValidationCallback = (request, certificate, chain, errors) =>
+                errors == System.Net.Security.SslPolicyErrors.None || (certificate != null && string.Equals(certificate.Thumbprint,
+                    Environment.GetEnvironmentVariable("UNITY_TRUSTED_CERTIFICATE"), StringComparison.OrdinalIgnoreCase))
+        });
         private readonly Task mTask;
         private volatile bool mDone;
         private byte[] mBytes = new byte[0];

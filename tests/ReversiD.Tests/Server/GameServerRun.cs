@@ -31,6 +31,7 @@ namespace ReversiD.Tests.Server
             Copy(Path.Combine(AppContext.BaseDirectory, "Data", "Server", replies), Replies);
             Server = new GameServerStandIn(Replies);
             Server.Start();
+            Environment.SetEnvironmentVariable("UNITY_TRUSTED_CERTIFICATE", Server.CertificateThumbprint);
 
             ApplicationSettings.AppMode = AppMode.DEVELOPMENT;
             ApplicationSettings.GameServer = Server.Url;
