@@ -274,6 +274,13 @@ namespace BraleZo.ReversiD.Common
                     fmt.letterSpacing = 2;
                     break;
 
+                case FMT.MODEMIN_BLACK_20:
+                    fmt.font    = FontFace.MODEMIN;
+                    fmt.size    = 20;
+                    fmt.color   = ColorUtils.HexToColor(ReversidColor.BLACK);
+                    fmt.letterSpacing = 1;
+                    break;
+
                 case FMT.MODEMIN_WHITE_44:
                     fmt.font    = FontFace.MODEMIN;
                     fmt.size    = 44;
@@ -351,7 +358,7 @@ namespace BraleZo.ReversiD.Common
         /// テキストフォーマットを作成
         /// </summary>
         /// <returns></returns>
-        public static TextFormat CreateFormat(string fontName, Color color, int fontSize, int align, bool wordWrap = false, float lineHeight = 1.2f)
+        public static TextFormat CreateFormat(string fontName, Color color, float fontSize, int align = TextFieldAlign.LEFT, bool wordWrap = false, float lineHeight = 1.2f)
         {
             var fmt = new TextFormat();
             fmt.font    = fontName;

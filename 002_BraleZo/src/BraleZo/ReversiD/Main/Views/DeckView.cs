@@ -163,7 +163,7 @@ namespace BraleZo.ReversiD.Main.Views
             mName_txt.Text = mDeck.DeckName;
         }
 
-        public void CheckIncompleteDeck(List<IncompleteDeckReason> incompleteReasons, bool isDeckSelectMode)
+        public void CheckIncompleteDeck(List<IncompleteDeckReason> incompleteReasons, bool isDeckSelectMode = false)
         {
             // An EMPTY reason marks the deck incomplete only in deck-select mode. Anywhere else an
             // empty deck shows no reasons, and the sort button stays enabled.
@@ -370,7 +370,7 @@ namespace BraleZo.ReversiD.Main.Views
         {
 
             // Both skill sorts are drawn with the single SKILL display mode on the thumbnails.
-            CardSort updateSortClass = mCurrentCardSort == CardSort.SKILL1 || mCurrentCardSort == CardSort.SKILL2 ? CardSort.SKILL : mCurrentCardSort;
+            CardSort updateSortClass = mCurrentCardSort == CardSort.SKILL1 || mCurrentCardSort == CardSort.SKILL2 ? CardSort.SKILL_AND_COMBO : mCurrentCardSort;
             int cardNum = mDeck.Count;
             for (int i = 0, n = mCardThumbnailList.Count; i < n; i++)
             {

@@ -153,7 +153,7 @@ namespace BraleZo.ReversiD.Main.Views.LiliaNav
             var bit = LiliaNavHelper.GetCurrentActiveBit();
             // NONE means no mission is active, so nothing is highlighted; any other bit must have
             // been registered above.
-            if (bit == LiliaStatusBit.NONE) return;
+            if (bit == LiliaStatusBit.UNKNOWN) return;
             var tMission = mMissions[bit];
             tMission.Highlight();
         }
@@ -191,7 +191,7 @@ namespace BraleZo.ReversiD.Main.Views.LiliaNav
             MoveTo( tMovie_mc,
                     tMovie_mc.x, 250, 
                     0.3f, 0.3f, 
-                    easing: "easeOutExpo")
+                    transition: "easeOutExpo")
                 .OnStart( ()=> {
                     tMovie_mc.visible = true;
                     AudioManager.PlayAudioEvent("sfx_sys069_s");
