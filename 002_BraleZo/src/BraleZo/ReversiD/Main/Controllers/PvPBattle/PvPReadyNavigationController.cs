@@ -252,8 +252,8 @@ namespace BraleZo.ReversiD.Main.Controllers.PvPBattle
             // Must come after PopToTopViewController, which would otherwise overwrite it.
             ReadyInfo = readyInfo;
 
-            // Cup colosseum areas select from the cup decks (DeckType.CUP); all other areas use the normal decks.
-            var deckType = ReadyInfo.TargetBattleArea.IsCupColosseum ? DeckType.CUP : DeckType.NORMAL;
+            // Cup colosseum areas select from DeckType.NARROW; all other areas use DeckType.TOP.
+            var deckType = ReadyInfo.TargetBattleArea.IsCupColosseum ? DeckType.NARROW : DeckType.TOP;
             var view = new SelectDeckColosseumViewController(ContentView, deckType);
             view.SetSeClickEnabled(ReadyInfo.TargetBattleArea.StageSelectClick);
             PushViewController(view);
