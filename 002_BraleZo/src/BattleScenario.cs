@@ -193,7 +193,7 @@ public static class BattleScenario
 	{
 		return Routine2.Lazy (() => 
 			Routine2.Serial (
-		DevTools.CreateCharaAssetPool (gameMaster.Battle.BattleID, gameMaster.OpponentsDeck.AllCards.FirstOrDefault (card => card.Id == "e807b"), Region.BLACK)
+		DevTools.CreateCharaAssetPool (gameMaster.Battle.BattleID, gameMaster.OpponentsDeck.AllCards.FirstOrDefault (card => card.Id == "e807b"), Region.BLACK, false, false)
 		));
 	}
 

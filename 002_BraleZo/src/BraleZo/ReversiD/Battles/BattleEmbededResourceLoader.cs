@@ -62,6 +62,17 @@ namespace BraleZo.ReversiD.Battles
             return UnityEngine.Object.Instantiate(Load<T>(assetId));
         }
 
+        /// <summary>
+        /// The particle of the resource of that name, or null when no resource has the name.
+        /// </summary>
+        public static ParticleSystem Instantiate(string name)
+        {
+            BattleEmbededResource assetId;
+            if (!Enum.TryParse(name, out assetId)) return null;
+            var go = Instantiate<GameObject>(assetId);
+            return go != null ? go.GetComponent<ParticleSystem>() : null;
+        }
+
         public static MonoBehaviour InstantiateGoThenGetMonoBehaviour(BattleEmbededResource assetId, string className)
         {
             GameObject go = Instantiate<GameObject>(assetId);

@@ -169,8 +169,7 @@ namespace BraleZo.ReversiD.Presentations {
             // Each particle is instantiated and simulated, and unused assets are unloaded after
             // each one rather than once at the end.
             yield return _basicParticleNames.Concat(_basicParticleNamesForRegister.Keys.ToList()).ToList().Select(prtName => Routine2.Serial(
-                Routine2.FuncFlatten(() => BattleEmbededResourceLoader.Instantiate(name: prtName))
-                    .Func((ParticleSystem ps) => WarmupParticle(ps)),
+                Routine2.Func(() => WarmupParticle(BattleEmbededResourceLoader.Instantiate(name: prtName))),
 
                 Routine2.Func(() => UnityEngine.Resources.UnloadUnusedAssets())
             ));
