@@ -14,4 +14,5 @@ public enum BackgroundStyle : int
 	DEMON,
 	DRAGON,
 	EVENT,
+	NONE = UNKNOWN,
 }
