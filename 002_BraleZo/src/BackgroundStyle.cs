@@ -14,5 +14,4 @@ public enum BackgroundStyle : int
 	DEMON,
 	DRAGON,
 	EVENT,
-	NONE = UNKNOWN,
 }
