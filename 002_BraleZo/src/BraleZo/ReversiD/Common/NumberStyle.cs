@@ -124,5 +124,15 @@ namespace BraleZo.ReversiD.Common
         /// <summary> The battle start footer's stamina digits (the SUNRISE54 glyphs): white, and dark when the stamina is short. </summary>
         SUNRISE_WHITE,
         SUNRISE_DARK,
+        // The battle views' numerals (ATK, damage, HP bar, expressions), drawn from their own glyph sets in the same way.
+        ATK,
+        ATK_AURA,
+        MODIFIER_STYLE_DEFAULT,
+        MODIFIER_STYLE_EXPR,
+        GRAY20,
+        WHITE,
+        DMG_NORMAL,
+        DMG_SKILL,
+        YELLOW,
     }
 }
