@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
+using BraleZo.ReversiD.Battles.Models;
 
 public static class HistoryLoader
 {

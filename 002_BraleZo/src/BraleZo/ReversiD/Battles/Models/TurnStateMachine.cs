@@ -281,7 +281,7 @@ namespace BraleZo.ReversiD.Battles.Models
             return this.AllSkills?.FirstOrDefault(s => s.UqId == sDef.UqId && s.IsPrimary == sDef.IsPrimary);
         }
 
-        public RoutingVisitor Traverse(ModelVisitor mVisitor, PresentationVisitor pVisitor, string begin = null, string end = null, bool byAI = false)
+        public RoutingVisitor Traverse(ModelVisitor mVisitor, PresentationVisitor pVisitor = null, string begin = null, string end = null, bool byAI = false)
         {
             // A null begin or end skips the check and is passed to RoutingVisitor as is.
             if (begin != null && GetState(begin).IsConditional)
