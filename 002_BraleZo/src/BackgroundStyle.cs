@@ -14,4 +14,6 @@ public enum BackgroundStyle : int
 	DEMON,
 	DRAGON,
 	EVENT,
+	// No style, as BackgroundView.ChangeStyle names it.
+	NONE = UNKNOWN,
 }
