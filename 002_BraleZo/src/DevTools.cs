@@ -131,7 +131,7 @@ public static class DevTools
                         var pool = BattleWarmup.RetrieveCharaAssetPool(gameMaster.Battle.BattleID, card.UqId);
                         var chara = pool.Chara;
                         boardView.AttachChara(location, chara, SubstanceMode.CAMERAZOOM);
-                        piece.SetTrapStatus(card.Skill_Primary.IsTrap);
+                        piece.SetTrapStatus(card.Skill_Primary.IsTrap, region == gameMaster.PlayersRegion);
                     }),
                 Routine2.Func(() =>
                     {
