@@ -60,7 +60,7 @@ namespace BraleZo.ReversiD.Battles.Views
             header.mouseEnabled = false;
 
             var label = ReversidText.CreateShadowText(FontFace.MODEMIN, 36,
-                                                      result == BattleResult.WIN ? ReversidColor.CHAMOMILE : ReversidColor.CHAMOMILE,
+                                                      result == BattleResult.WIN ? ReversidColor.WIN_WHITE : ReversidColor.WIN_WHITE,
                                                       ReversidColor.PURE_BLACK,
                 headerLabel, TextFieldAlign.CENTER, 3, 0.8f, 2);
 
