@@ -35,5 +35,7 @@ namespace BraleZo.ReversiD.Common
         BATTLE_MENU     = 0x3D2E27,
         /// <summary> エリアマップ専用の巨人とか白ゾーン色 FFEDED </summary>
         AREAMAP_TITAN_WHITE = 0xFFEDED,
+        /// <summary> バトル結果の見出し文字色 (カモミール) </summary>
+        CHAMOMILE       = 0xF4EBC3,
     }
 }
