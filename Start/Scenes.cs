@@ -7,6 +7,7 @@ using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Main;
 using BraleZo.ReversiD.Main.Utils;
 using BraleZo.ReversiD.Services;
+using pumpkin.display;
 
 namespace Start
 {
