@@ -1,7 +1,11 @@
 // Stands in for Unity (WWW, WWWForm, AssetBundle, Caching, Hash128): the engine can't be had here.
 // WWW sends real HTTP by handing on to System.Net.Http (file:// and plain paths are read from disk).
 // An asset bundle holds the bytes it was loaded from; its assets are blank placeholders of the type
-// asked for, as Unity's bundle format can't be read here.
+// asked for, as Unity's bundle format can't be read here. A bundle file may instead list the data
+// assets that code reads from it (settings objects, text) as JSON:
+//     {"assets": [{"name": "...", "type": "EmbedSetting", "data": {...}}, {"name": "tips", "text": "..."}]}
+// Such an asset loads by name and type ("type" names the class; "text" makes a TextAsset), and
+// LoadAllAssets of a type gives the listed ones of that type.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -370,6 +374,12 @@ namespace UnityEngine
     {
         private static readonly List<AssetBundle> sLoaded = new List<AssetBundle>();
         private readonly Dictionary<string, Object> mAssets = new Dictionary<string, Object>();
+        private readonly List<Listed> mListed = new List<Listed>();
+
+        private class Listed
+        {
+            public string Name, Type, Data, Text;
+        }
 
         private AssetBundle()
         {
@@ -385,6 +395,7 @@ namespace UnityEngine
         public static AssetBundle LoadFromMemory(byte[] binary)
         {
             var bundle = new AssetBundle { bytes = binary, name = "" };
+            bundle.ReadListing();
             sLoaded.Add(bundle);
             return bundle;
         }
@@ -403,7 +414,71 @@ namespace UnityEngine
 
         public bool Contains(string name)
         {
-            return false;
+            return mListed.Any(l => IsNamed(l, name));
+        }
+
+        private void ReadListing()
+        {
+            if (bytes == null || bytes.Length == 0 || bytes[0] != (byte)'{')
+            {
+                return;
+            }
+            try
+            {
+                using (var doc = System.Text.Json.JsonDocument.Parse(bytes))
+                {
+                    if (!doc.RootElement.TryGetProperty("assets", out var assets))
+                    {
+                        return;
+                    }
+                    foreach (var a in assets.EnumerateArray())
+                    {
+                        mListed.Add(new Listed
+                        {
+                            Name = a.TryGetProperty("name", out var n) ? n.GetString() : "",
+                            Text = a.TryGetProperty("text", out var t) ? t.GetString() : null,
+                            Data = a.TryGetProperty("data", out var d) ? d.GetRawText() : null,
+                            Type = a.TryGetProperty("type", out var c) ? c.GetString() : nameof(TextAsset),
+                        });
+                    }
+                }
+            }
+            catch (System.Text.Json.JsonException)
+            {
+            }
+        }
+
+        private static bool IsNamed(Listed listed, string name)
+        {
+            return string.Equals(listed.Name, Path.GetFileNameWithoutExtension(name ?? ""), StringComparison.OrdinalIgnoreCase);
+        }
+
+        private static bool IsOfType(Listed listed, Type type)
+        {
+            return type == typeof(Object) || listed.Type == type.Name || (listed.Type == nameof(TextAsset) && type.IsAssignableFrom(typeof(TextAsset)));
+        }
+
+        private Object LoadListed(Listed listed, Type type)
+        {
+            string key = listed.Name + "|" + type.FullName;
+            if (!mAssets.TryGetValue(key, out var asset))
+            {
+                if (listed.Type == nameof(TextAsset))
+                {
+                    asset = new TextAsset(listed.Text ?? listed.Data ?? "");
+                }
+                else
+                {
+                    asset = ScriptableObject.CreateInstance(type);
+                    if (listed.Data != null)
+                    {
+                        JsonUtility.FromJsonOverwrite(listed.Data, asset);
+                    }
+                }
+                asset.name = listed.Name;
+                mAssets[key] = asset;
+            }
+            return asset;
         }
 
         public Object LoadAsset(string name)
@@ -418,6 +493,11 @@ namespace UnityEngine
 
         public Object LoadAsset(string name, Type type)
         {
+            var listed = mListed.FirstOrDefault(l => IsNamed(l, name) && IsOfType(l, type));
+            if (listed != null)
+            {
+                return LoadListed(listed, type == typeof(Object) && listed.Type == nameof(TextAsset) ? typeof(TextAsset) : type);
+            }
             if (type == typeof(Object))
             {
                 return null;
@@ -468,22 +548,26 @@ namespace UnityEngine
             return LoadAssetAsync(name, type);
         }
 
-        // Unity 4's name for LoadAllAssets: a bundle read here lists no assets.
+        // Unity 4's name for LoadAllAssets: the listed text assets.
         public Object[] LoadAll()
         {
-            return new Object[0];
+            return mListed.Where(l => l.Type == nameof(TextAsset)).Select(l => LoadListed(l, typeof(TextAsset))).ToArray();
         }
 
         public AssetBundleRequest LoadAllAssetsAsync()
         {
-            var request = new AssetBundleRequest { allAssets = new Object[0] };
+            var request = new AssetBundleRequest { allAssets = LoadAll() };
             request.Complete();
             return request;
         }
 
         public AssetBundleRequest LoadAllAssetsAsync(Type type)
         {
-            return LoadAllAssetsAsync();
+            var all = mListed.Where(l => l.Type != nameof(TextAsset) || type.IsAssignableFrom(typeof(TextAsset)))
+                .Where(l => IsOfType(l, type) && type != typeof(Object)).Select(l => LoadListed(l, type)).ToArray();
+            var request = new AssetBundleRequest { allAssets = all, asset = all.FirstOrDefault() };
+            request.Complete();
+            return request;
         }
 
         public void Unload(bool unloadAllLoadedObjects)
