@@ -1,6 +1,7 @@
 // The scenes' objects, which Unity would read from the scene files (not in the project). Each scene
 // holds what the code looks up in it: the objects it finds by tag and the MonoBehaviours whose single
 // instance it takes (set in their Awake). The start and the tests load the scenes through these.
+using System.Reflection;
 using UnityEngine;
 using BraleZo.ReversiD;
 using BraleZo.ReversiD.Assets;
@@ -20,6 +21,7 @@ namespace Start
 			FrameLoop.SceneContent[FIRST] = ApplicationMainScene;
 			FrameLoop.SceneContent["AssetManagers"] = AssetManagersScene;
 			FrameLoop.SceneContent["Main"] = MainScene;
+			FrameLoop.SceneContent["BattleTop"] = BattleTopScene;
 		}
 
 		static void ApplicationMainScene () {
@@ -30,7 +32,31 @@ namespace Start
 			services.AddComponent<ImageStore>();
 			services.AddComponent<MemoryManager>();
 
-			new GameObject("ApplicationMain").AddComponent<ApplicationMain>();
+			// The scene file also holds ApplicationMain's serialized fields, which Unity fills before Awake:
+			// the kerning tables of the number fonts.
+			var main = new GameObject("ApplicationMain");
+			main.SetActive(false);
+			var applicationMain = main.AddComponent<ApplicationMain>();
+			Serialized(applicationMain, "kerningParameters", Kerning());
+			Serialized(applicationMain, "kerningParametersItalic", Kerning());
+			main.SetActive(true);
+		}
+
+		// Sets a component's serialized field to the value the scene file holds, as Unity does on load.
+		static void Serialized (Component component, string field, object value) {
+			component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(component, value);
+		}
+
+		// The number fonts' kerning table asset: a row and a column for each glyph class (the digits,
+		// '.', '-' and the other signs), with no offsets.
+		static KerningParameters Kerning () {
+			const int classes = 13;
+			var kerning = ScriptableObject.CreateInstance<KerningParameters>();
+			kerning.datas = new KerningParameters.entry[classes];
+			for (int i = 0; i < classes; i++) {
+				kerning.datas[i].offset = new float[classes];
+			}
+			return kerning;
 		}
 
 		static void AssetManagersScene () {
@@ -49,6 +75,28 @@ namespace Start
 			Camera3D("3D Camera Front", "Main3DFrontCamera");
 
 			new GameObject("MainScene").AddComponent<BraleZo.ReversiD.Main.MainScene>();
+		}
+
+		// The battle tab's top screen, loaded over Main: its cameras, the containers its views go in, and
+		// the raycaster of its uGUI canvas.
+		static void BattleTopScene () {
+			var root = new GameObject("BattleTopScene");
+			root.SetActive(false);
+			var scene = root.AddComponent<BraleZo.ReversiD.Main.Views.Battle.BattleTopScene>();
+			scene.Camera2D = Child(root, "Camera2D").AddComponent<Camera>();
+			scene.Content2D = Child(root, "Content2D").transform;
+			scene.Camera3D = Child(root, "Camera3D").AddComponent<Camera>();
+			scene.Content3D = Child(root, "Content3D").transform;
+			var canvas = Child(root, "Canvas");
+			scene.CenterArea = Child(canvas, "CenterArea").AddComponent<RectTransform>();
+			Serialized(scene, "m_GraphicRaycaster", canvas.AddComponent<UnityEngine.UI.GraphicRaycaster>());
+			root.SetActive(true);
+		}
+
+		static GameObject Child (GameObject parent, string name) {
+			var child = new GameObject(name);
+			child.transform.SetParent(parent.transform, false);
+			return child;
 		}
 
 		static GameObject Camera2D (string name, string tag) {

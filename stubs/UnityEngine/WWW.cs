@@ -450,7 +450,7 @@ namespace UnityEngine
 
         private static bool IsNamed(Listed listed, string name)
         {
-            return string.Equals(listed.Name, Path.GetFileNameWithoutExtension(name ?? ""), StringComparison.OrdinalIgnoreCase);
+            return string.Equals(Path.GetFileNameWithoutExtension(listed.Name), Path.GetFileNameWithoutExtension(name ?? ""), StringComparison.OrdinalIgnoreCase);
         }
 
         private static bool IsOfType(Listed listed, Type type)

@@ -777,7 +777,7 @@ namespace BraleZo.ReversiD
             ApplicationUtils.SetProgressOnLockStage(40);
 
 
-            CacheErrorType initializeError = CacheErrorType.NORMAL;
+            CacheErrorType initializeError = CacheErrorType.NONE;
             yield return StartCoroutine(AssetBundleCacheManager.Initialize(
                     (CacheErrorType result) =>
                     {
@@ -786,7 +786,7 @@ namespace BraleZo.ReversiD
                 )
             );
 
-            if (initializeError != CacheErrorType.NORMAL)
+            if (initializeError != CacheErrorType.NONE)
             {
                 ApplicationUtils.SetProgressOnLockStage(59);
 

@@ -73,6 +73,8 @@ namespace BraleZo.ReversiD.Utils
 
 		public static DisplayObjectContainer GetLayer(Layer layer)
 		{
+			// Views made before any scene called Initialize go on the stage of the camera that woke last.
+			if (StageRef == null) Initialize(string.Empty);
 			if (layer == Layer.STAGE) return StageRef;
 			DisplayObjectContainer container;
 			return layers.TryGetValue(layer, out container) ? container : StageRef;

@@ -363,6 +363,20 @@ namespace BraleZo.ReversiD.Main.Controllers
 		#endregion
 
 		/// <summary>
+		/// The day's boundaries, on the epoch date as GetNextCheckDate compares them: midnight, morning,
+		/// noon and night (00:00, 06:00, 12:00, 18:00), in ascending order.
+		/// </summary>
+		static CheckLoginBonusDate()
+		{
+			var epoch = DateTimeUtils.UnixEpoch;
+			Midnight = new DateTime(epoch.Year, epoch.Month, epoch.Day, 0, 0, 0);
+			Morning = Midnight.AddHours(6);
+			Noon = Midnight.AddHours(12);
+			Night = Midnight.AddHours(18);
+			DateList = new List<DateTime> { Midnight, Morning, Noon, Night };
+		}
+
+		/// <summary>
 		/// ログインボーナス日付自動リセット
 		/// </summary>
 		/// <returns></returns>
