@@ -5,7 +5,8 @@
 // assets that code reads from it (settings objects, text) as JSON:
 //     {"assets": [{"name": "...", "type": "EmbedSetting", "data": {...}}, {"name": "tips", "text": "..."}]}
 // Such an asset loads by name and type ("type" names the class; "text" makes a TextAsset), and
-// LoadAllAssets of a type gives the listed ones of that type.
+// LoadAllAssets of a type gives the listed ones of that type. A bundle build's manifest is listed as
+// {"name": "AssetBundleManifest", "type": "AssetBundleManifest", "data": {"bundles": {"<bundle>": "<hash>"}}}.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -467,6 +468,10 @@ namespace UnityEngine
                 {
                     asset = new TextAsset(listed.Text ?? listed.Data ?? "");
                 }
+                else if (type == typeof(AssetBundleManifest))
+                {
+                    asset = AssetBundleManifest.FromListing(listed.Data);
+                }
                 else
                 {
                     asset = ScriptableObject.CreateInstance(type);
@@ -605,19 +610,37 @@ namespace UnityEngine
         public Object asset { get; internal set; }
     }
 
-    // The bundles and their hashes, as a bundle build writes them. A bundle read here lists none.
+    // The bundles and their hashes, as a bundle build writes them: those that the bundle file lists
+    // (see the top of this file); none when it lists no manifest.
     public class AssetBundleManifest : Object
     {
         private readonly Dictionary<string, Hash128> mHashes = new Dictionary<string, Hash128>();
+
+        internal static AssetBundleManifest FromListing(string data)
+        {
+            var manifest = new AssetBundleManifest();
+            using (var doc = System.Text.Json.JsonDocument.Parse(data ?? "{}"))
+            {
+                if (doc.RootElement.TryGetProperty("bundles", out var bundles))
+                {
+                    foreach (var b in bundles.EnumerateObject())
+                    {
+                        manifest.mHashes[b.Name] = Hash128.Parse(b.Value.GetString());
+                    }
+                }
+            }
+            return manifest;
+        }
 
         public string[] GetAllAssetBundles()
         {
             return mHashes.Keys.ToArray();
         }
 
+        // The bundles built in variants, named "<bundle>.<variant>".
         public string[] GetAllAssetBundlesWithVariant()
         {
-            return new string[0];
+            return mHashes.Keys.Where(n => n.Substring(n.LastIndexOf('/') + 1).Contains('.')).ToArray();
         }
 
         public Hash128 GetAssetBundleHash(string assetBundleName)

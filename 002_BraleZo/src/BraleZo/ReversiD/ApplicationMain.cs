@@ -786,7 +786,7 @@ namespace BraleZo.ReversiD
                 )
             );
 
-            if (initializeError != CacheErrorType.NORMAL)
+            if (initializeError != CacheErrorType.NONE)
             {
                 ApplicationUtils.SetProgressOnLockStage(59);
 
