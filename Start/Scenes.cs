@@ -2,6 +2,7 @@
 // holds what the code looks up in it: the objects it finds by tag and the MonoBehaviours whose single
 // instance it takes (set in their Awake). The start and the tests load the scenes through these.
 using UnityEngine;
+using pumpkin.display;
 using BraleZo.ReversiD;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Main;
@@ -19,6 +20,7 @@ namespace Start
 			FrameLoop.SceneContent[FIRST] = ApplicationMainScene;
 			FrameLoop.SceneContent["AssetManagers"] = AssetManagersScene;
 			FrameLoop.SceneContent["Main"] = MainScene;
+			BattleScene.Register();
 		}
 
 		static void ApplicationMainScene () {

@@ -34,7 +34,18 @@ namespace BraleZo.ReversiD.Battles
             cache = Enum.GetValues(typeof(BattleEmbededResource))                
                 .Cast<BattleEmbededResource>()
                 .Where(ber => ber != BattleEmbededResource.NONE)
-                .ToDictionary(assetId => assetId, assetId => Resources.Load(GetAssetPath(assetId)));
+                .ToDictionary(assetId => assetId, assetId => Resources.Load(GetAssetPath(assetId), GetAssetType(assetId)));
+        }
+
+        /// <summary>
+        /// The type of each asset, by its directory: textures and meshes as such, the stage's
+        /// combined material, and prefabs for the rest.
+        /// </summary>
+        private static Type GetAssetType(BattleEmbededResource assetName)
+        {
+            if (assetName == BattleEmbededResource.combined) return typeof(Material);
+            var directory = GetAssetDirectory(assetName);
+            return directory == TEXTURE_DIRECTORY ? typeof(Texture2D) : directory == MESH_DIRECTORY ? typeof(Mesh) : typeof(GameObject);
         }
 
         public static void ClearAll()

@@ -589,12 +589,12 @@ namespace BraleZo.ReversiD.Battles.Presentations
 				assetId = BattleEmbededResource.CellSavoid;
 				break;
 			default:
-				assetId = BattleEmbededResource.Dummy;
+				assetId = BattleEmbededResource.NONE;
 				break;
 			}
 
 			// Unknown reasons play nothing.
-			if (assetId == BattleEmbededResource.Dummy) yield break;
+			if (assetId == BattleEmbededResource.NONE) yield break;
 
 			var particle = BattleEmbededResourceLoader.
 	       	Instantiate<GameObject> (assetId).

@@ -70,8 +70,8 @@ namespace BraleZo.ReversiD.Battles.Presentations
 				return ;
 			}
 			// Any other type string is ignored silently.
-			var resource = type == "effect_decrease"    ? BattleEmbededResource.EFFECT_DECREASE :
-						   type == "effect_increase"	? BattleEmbededResource.EFFECT_INCREASE : BattleEmbededResource.NONE;
+			var resource = type == "effect_decrease"    ? BattleEmbededResource.effect_decrease :
+						   type == "effect_increase"	? BattleEmbededResource.effect_increase : BattleEmbededResource.NONE;
 
 			if (resource == BattleEmbededResource.NONE) 
 			{

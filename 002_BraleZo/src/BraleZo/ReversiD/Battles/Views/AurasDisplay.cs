@@ -52,7 +52,7 @@ namespace BraleZo.ReversiD.Battles.Views
 
         public void Show()
 		{
-            BattleEmbededResource res = IsMini ? BattleEmbededResource.BATTLE_AURA_MINI : BattleEmbededResource.BATTLE_AURA;
+            BattleEmbededResource res = IsMini ? BattleEmbededResource.Aura_mini : BattleEmbededResource.Aura;
 			// If the resource fails to load, IsShow stays false and nothing is tracked.
 			GameObject auraGo = BattleEmbededResourceLoader.Instantiate<GameObject>(res);
 			if (auraGo != null)

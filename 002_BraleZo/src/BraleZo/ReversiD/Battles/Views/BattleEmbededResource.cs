@@ -87,10 +87,5 @@ namespace BraleZo.ReversiD.Battles.Views {
 		CellDamageA,
 		CellDamageB,
 		CellSavoid,
-		BATTLE_AURA = Aura,
-		BATTLE_AURA_MINI = Aura_mini,
-		EFFECT_DECREASE = effect_decrease,
-		EFFECT_INCREASE = effect_increase,
-		Dummy = NONE,
 	}
 }
