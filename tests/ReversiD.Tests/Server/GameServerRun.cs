@@ -1,8 +1,14 @@
 using System;
+using System.Collections;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
+using BraleZo.ReversiD.Assets;
+using BraleZo.ReversiD.Cache;
 using BraleZo.ReversiD.Common;
+using BraleZo.ReversiD.Models;
 using SimpleJSON;
 using Stubs;
 using UnityEngine;
@@ -51,6 +57,92 @@ namespace ReversiD.Tests.Server
             return JSON.Parse(Server.Requests[index].Data)["data"];
         }
 
+        // The stand-in as the asset server too (ApplicationSettings.AssetServerType LOCAL, until the run ends;
+        // set before the static data is read, which takes the asset server from it), serving (under Android/)
+        // a blank bundle file for each SWF that LinkageSWF names and for the other bundles given, and the audio
+        // settings that the start reads: their hash, the DeAL settings (zipped JSON) and the audiosettings bundle.
+        public void ServeAssets(params string[] bundles)
+        {
+            ApplicationSettings.AssetServerType = AssetServerType.LOCAL;
+            var swfs = typeof(LinkageSWF).GetFields(BindingFlags.Public | BindingFlags.Static)
+                .Where(f => f.FieldType == typeof(string[])).Select(f => (string[])f.GetValue(null))
+                .Select(pair => ("swf/" + pair[0] + "/" + pair[1]).ToLower());
+            foreach (var bundle in swfs.Concat(bundles).Concat(new[] { "audiosettings", "audiosettinghash" }))
+            {
+                ServeFile(bundle, System.Text.Encoding.UTF8.GetBytes("blank asset bundle " + bundle));
+            }
+            var zipped = new MemoryStream();
+            using (var zip = new System.IO.Compression.GZipStream(zipped, System.IO.Compression.CompressionMode.Compress))
+            {
+                zip.Write(System.Text.Encoding.UTF8.GetBytes("{}"));
+            }
+            ServeFile("dealsettings.json", zipped.ToArray());
+        }
+
+        private void ServeFile(string name, byte[] bytes)
+        {
+            var file = Path.Combine(Replies, "Android", name);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            if (!File.Exists(file))
+            {
+                File.WriteAllBytes(file, bytes);
+            }
+        }
+
+        // The asset setup of the start (ApplicationMain.SetupEmbedAssetBundles, then after its security check and
+        // the static data, SetupAssetBundles and SetupAudio but their alerts): the embedded bundles, the asset
+        // bundle cache, the asset server and its version list (Android/Android; a manifest of none without it),
+        // the audio settings.
+        public void SetupAssets()
+        {
+            if (GameObject.FindObjectOfType<AssetOperationManager>() == null)
+            {
+                new GameObject("AssetManagers").AddComponent<AssetOperationManager>();
+            }
+            AssetBundleManager.ActiveVariants = new[] { "dxt5" };
+            RunRoutine(AssetBundleManager.InitializeForEmbedAssets());
+            CacheErrorType cacheError = CacheErrorType.NORMAL;
+            RunRoutine(AssetBundleCacheManager.Initialize(result => cacheError = result));
+            // The cache is set up once a process, as in the game, and an earlier run's folders are gone.
+            Directory.CreateDirectory(AssetBundleCacheManager.CacheFileBasePath);
+            Directory.CreateDirectory(AssetBundleCacheManager.TempFileBasePath);
+            if (cacheError != CacheErrorType.NONE || AssetBundleCacheManager.CleanCache() != CacheErrorType.NONE)
+            {
+                throw new InvalidOperationException("the asset bundle cache failed: " + cacheError);
+            }
+            ServeFile("Android", System.Text.Encoding.UTF8.GetBytes("blank asset bundle manifest"));
+            AssetBundleManager.SetAssetBundleBaseDownloadingURL(StaticData.Instance.AssetBundlePath);
+            var manifest = AssetBundleManager.Initialize(null);
+            RunRoutine(Wait(manifest));
+            bool audioFailed = false;
+            RunRoutine(AudioManager.Initialize(() => audioFailed = true));
+            var audio = audioFailed ? null : AudioManager.SetupDownloadProjectAsync();
+            if (audio != null)
+            {
+                RunRoutine(Wait(audio));
+            }
+            if (manifest.error != null || audio == null || audio.error != null)
+            {
+                throw new InvalidOperationException("the asset setup failed: " + (manifest.error ?? (audio == null ? "audio settings" : audio.error)));
+            }
+        }
+
+        private static IEnumerator Wait(CustomYieldInstruction operation)
+        {
+            yield return operation;
+        }
+
+        // Runs a coroutine of the game on the engine's frames until it ends.
+        public void RunRoutine(IEnumerator routine)
+        {
+            bool done = false;
+            UnityUtils.StartCoroutine(BraleZo.ReversiD.Utils.Routine2.Serial(routine, BraleZo.ReversiD.Utils.Routine2.Func(() => done = true)));
+            if (!RunUntil(() => done))
+            {
+                throw new TimeoutException("the game's coroutine did not end");
+            }
+        }
+
         // Runs frames until done holds, for at most the given seconds of real time.
         public bool RunUntil(Func<bool> done, double seconds = 20)
         {
@@ -69,6 +161,7 @@ namespace ReversiD.Tests.Server
 
         public void Dispose()
         {
+            ApplicationSettings.AssetServerType = AssetServerType.MAIN;
             Server.Dispose();
             FrameLoop.Reset();
             try { Directory.Delete(mData, true); } catch (IOException) { }
