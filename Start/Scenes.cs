@@ -3,6 +3,7 @@
 // instance it takes (set in their Awake). The start and the tests load the scenes through these.
 using System.Reflection;
 using UnityEngine;
+using pumpkin.display;
 using BraleZo.ReversiD;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Main;
@@ -22,6 +23,7 @@ namespace Start
 			FrameLoop.SceneContent["AssetManagers"] = AssetManagersScene;
 			FrameLoop.SceneContent["Main"] = MainScene;
 			FrameLoop.SceneContent["BattleTop"] = BattleTopScene;
+			BattleScene.Register();
 		}
 
 		static void ApplicationMainScene () {
