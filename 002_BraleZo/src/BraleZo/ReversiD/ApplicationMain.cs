@@ -777,7 +777,7 @@ namespace BraleZo.ReversiD
             ApplicationUtils.SetProgressOnLockStage(40);
 
 
-            CacheErrorType initializeError = CacheErrorType.NORMAL;
+            CacheErrorType initializeError = CacheErrorType.NONE;
             yield return StartCoroutine(AssetBundleCacheManager.Initialize(
                     (CacheErrorType result) =>
                     {
