@@ -8,7 +8,6 @@ using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Cache;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Login.Controllers;
-using BraleZo.ReversiD.Logger;
 using BraleZo.ReversiD.Main;
 using BraleZo.ReversiD.Main.Controllers;
 using BraleZo.ReversiD.Main.Helpers;
@@ -37,16 +36,17 @@ namespace ReversiD.Tests.Screens.Start
         public LoginViewController Login { get; private set; }
         public DownloadBundleViewController Download { get; private set; }
         public string Failure { get; private set; }
-        private readonly string mPlatformBefore = Environment.GetEnvironmentVariable("UNITY_PLATFORM");
+        private readonly List<string> mErrors = new List<string>();
 
         public StartRun(string replies)
         {
-            // The ad SDK runs in the editor's way: on the stand-in's default platform its bridge refuses.
-            Environment.SetEnvironmentVariable("UNITY_PLATFORM", "OSXEditor");
+            Application.logMessageReceived += OnLog;
             Run = new GameServerRun(System.IO.Path.Combine("..", "Screens", replies));
-            AddBlankSwfBundles(Run.Replies);
             AddBlankSounds(Run.Replies);
-            ApplicationSettings.AssetServerType = AssetServerType.LOCAL;
+            Run.ServeAssets("tips/tips", "ugui/battle_top");
+            // A new device: the session the game takes from PlayerPrefs when it starts (none), not an earlier
+            // run's in this process.
+            UserManager.Instance.InitWithSession(new ImmutableSessionModel());
             global::Start.Scenes.Register();
             SceneManager.LoadScene(global::Start.Scenes.FIRST);
         }
@@ -78,6 +78,11 @@ namespace ReversiD.Tests.Screens.Start
 
         IEnumerator AfterTheCheck()
         {
+            // The engine's state is the process's, as in the game: the sounds and the asset bundle cache of
+            // an earlier run here are torn down and cleared first, as ApplicationMain.Restart and the cache
+            // clearing of the support menu do.
+            yield return AudioManager.TearDown();
+
             // RegisterNotification, then RetrieveStaticData.
             bool pushed = false;
             PushNotificationHelper.RetrievePushToken(token => pushed = true, error => pushed = true);
@@ -106,11 +111,17 @@ namespace ReversiD.Tests.Screens.Start
                 Failure = "asset bundle cache: " + cacheError;
                 yield break;
             }
+            Directory.CreateDirectory(AssetBundleCacheManager.CacheFileBasePath);
+            Directory.CreateDirectory(AssetBundleCacheManager.TempFileBasePath);
+            if (AssetBundleCacheManager.CleanCache() != CacheErrorType.NONE) {
+                Failure = "asset bundle cache: not cleared";
+                yield break;
+            }
             AssetBundleManager.SetAssetBundleBaseDownloadingURL(StaticData.Instance.AssetBundlePath);
             AssetBundleLoadAssetOperation manifest = AssetBundleManager.Initialize(null);
             yield return manifest;
             if (manifest.error != null) {
-                Failure = "manifest: " + manifest.error + " " + string.Join(" ", Run.Server.Requests.ConvertAll(r => r.Path));
+                Failure = "manifest: " + manifest.error;
                 yield break;
             }
             yield return UnityUtils.StartCoroutine(AssetBundleManager.InitializeExpirationSettings());
@@ -136,16 +147,17 @@ namespace ReversiD.Tests.Screens.Start
             Login = new LoginViewController(Container, banners, () => ReadyDownloadAssetBundles(banners));
         }
 
-        // ReadyDownloadAssetBundles and DownloadAssetBundles, once the login has the user's data.
+        // ReadyDownloadAssetBundles and DownloadAssetBundles, once the login has the user's data. The ad SDK's
+        // launch report (AdLogger.SendLaunch, whose callback goes on here) is left out: the SDK's bridge refuses
+        // the stand-in's platform, and the SDK, once started in a process, keeps the platform it started on
+        // (the ad SDK's own tests cover the report).
         void ReadyDownloadAssetBundles(List<JSONNode> banners)
         {
-            AdLogger.SendLaunch(UserManager.Instance.User.UserId.ToString(), () => {
-                FirstPlayHelper.Log(FirstPlayLogId.APP_START, null, null);
-                bool isOpening = FirstPlayHelper.Status == FirstPlayStatus.INTRO;
-                Download = new DownloadBundleViewController(Container, banners != null && banners.Count > 0, isOpening,
-                    LoadNextScene, (error, cacheErrorType) => Failure = "download: " + error);
-                Download.StartDownloadAssetBundles();
-            });
+            FirstPlayHelper.Log(FirstPlayLogId.APP_START, null, null);
+            bool isOpening = FirstPlayHelper.Status == FirstPlayStatus.INTRO;
+            Download = new DownloadBundleViewController(Container, banners != null && banners.Count > 0, isOpening,
+                LoadNextScene, (error, cacheErrorType) => Failure = "download: " + error);
+            Download.StartDownloadAssetBundles();
         }
 
         // LoadNextScene.
@@ -156,25 +168,9 @@ namespace ReversiD.Tests.Screens.Start
             SceneManager.LoadScene(ApplicationScene.Main.ToString());
         }
 
-        // The swf art is missing: each swf bundle the screens name (LinkageSWF) is a blank one on the
-        // asset server, unless the replies hold it.
-        static void AddBlankSwfBundles(string replies)
-        {
-            foreach (var field in typeof(LinkageSWF).GetFields(BindingFlags.Public | BindingFlags.Static)) {
-                var pathAndName = field.GetValue(null) as string[];
-                if (pathAndName == null || pathAndName.Length != 2) {
-                    continue;
-                }
-                string file = Path.Combine(replies, "Android", "swf", pathAndName[0].ToLower(), pathAndName[1].ToLower());
-                if (!File.Exists(file)) {
-                    Directory.CreateDirectory(Path.GetDirectoryName(file));
-                    File.WriteAllText(file, "{\"assets\": []}");
-                }
-            }
-        }
-
-        // The sounds are missing too: each sound bank holds one blank sound, listed in the sound
-        // settings bundle (audiosettings) and kept in its own bundle, unless the replies hold them.
+        // The art and sounds are missing: the asset server holds a blank bundle for each swf (ServeAssets),
+        // and each sound bank one blank sound, listed in the sound settings bundle (audiosettings) and kept
+        // in its own bundle.
         static void AddBlankSounds(string replies)
         {
             string settings = Path.Combine(replies, "Android", "audiosettings");
@@ -195,10 +191,21 @@ namespace ReversiD.Tests.Screens.Start
             File.WriteAllText(settings, "{\"assets\": [" + string.Join(", ", listed) + "]}");
         }
 
+        // What went wrong, for a failed check: the failure and the requests the stand-in received.
+        public string Describe()
+        {
+            return Failure + "\n" + string.Join("\n", Run.Server.Requests.ConvertAll(r => r.Path)) + "\n" + string.Join("\n", mErrors.GetRange(Math.Max(0, mErrors.Count - 40), Math.Min(40, mErrors.Count)));
+        }
+
+        void OnLog(string message, string stackTrace, LogType type)
+        {
+            mErrors.Add(type + ": " + message + (type == LogType.Exception ? "\n" + stackTrace : ""));
+        }
+
         public void Dispose()
         {
+            Application.logMessageReceived -= OnLog;
             Run.Dispose();
-            Environment.SetEnvironmentVariable("UNITY_PLATFORM", mPlatformBefore);
         }
     }
 }

@@ -29,11 +29,11 @@ namespace ReversiD.Tests.Screens.Start
             {
                 Assert.True(start.RunToTheSecurityCheck());
                 start.StartBehindTheCheck();
-                Assert.True(start.Run.RunUntil(() => start.Login != null || start.Failure != null));
+                Assert.True(start.Run.RunUntil(() => start.Login != null || start.Failure != null), start.Describe());
                 Assert.True(start.Failure == null, start.Failure);
 
                 start.Login.SelectStart();
-                Assert.True(start.Run.RunUntil(() => start.TabBar != null || start.Failure != null, 60));
+                Assert.True(start.Run.RunUntil(() => start.TabBar != null || start.Failure != null, 60), start.Describe());
                 Assert.True(start.Failure == null, start.Failure);
                 FrameLoop.Run(600);
 
