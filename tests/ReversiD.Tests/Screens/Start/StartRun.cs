@@ -44,6 +44,8 @@ namespace ReversiD.Tests.Screens.Start
             // The ad SDK runs in the editor's way: on the stand-in's default platform its bridge refuses.
             Environment.SetEnvironmentVariable("UNITY_PLATFORM", "OSXEditor");
             Run = new GameServerRun(System.IO.Path.Combine("..", "Screens", replies));
+            // A new device: no session from an earlier run in this process.
+            UserManager.Instance.InitWithSession(new ImmutableSessionModel());
             AddBlankSwfBundles(Run.Replies);
             AddBlankSounds(Run.Replies);
             ApplicationSettings.AssetServerType = AssetServerType.LOCAL;
@@ -106,6 +108,11 @@ namespace ReversiD.Tests.Screens.Start
                 Failure = "asset bundle cache: " + cacheError;
                 yield break;
             }
+            // The cache is set up once a process, as in the game: a later run makes its folders again
+            // and forgets the bundles an earlier run cached.
+            Directory.CreateDirectory(AssetBundleCacheManager.CacheFileBasePath);
+            Directory.CreateDirectory(AssetBundleCacheManager.TempFileBasePath);
+            AssetBundleCacheManager.CleanCache();
             AssetBundleManager.SetAssetBundleBaseDownloadingURL(StaticData.Instance.AssetBundlePath);
             AssetBundleLoadAssetOperation manifest = AssetBundleManager.Initialize(null);
             yield return manifest;

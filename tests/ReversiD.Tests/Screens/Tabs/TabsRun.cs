@@ -1,114 +1,153 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
-using BraleZo.ReversiD;
-using BraleZo.ReversiD.Assets;
+using System.Reflection;
+using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main;
 using BraleZo.ReversiD.Main.Controllers;
 using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Main.Utils;
-using BraleZo.ReversiD.Models;
-using BraleZo.ReversiD.Services;
+using BraleZo.ReversiD.Main.Helpers;
 using pumpkin.display;
-using ReversiD.Tests.Server;
-using SimpleJSON;
+using pumpkin.events;
+using ReversiD.Tests.Screens.Start;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 namespace ReversiD.Tests.Screens.Tabs
 {
-    // The game after login, on the game server stand-in (replies in Data/Screens/Tabs): the first scene's
-    // ApplicationMain runs its start, which ends at the security check (the stand-in of the device check
-    // refuses); the test then logs in as the login screen does (static data, a session, the user's data)
-    // and loads the Main scene as ApplicationMain.LoadNextScene does, whose MainScene opens the main tabs.
+    // The main tabs as the game reaches them: the start behind its security check (StartRun, on the start's
+    // replies with the tabs' own, Data/Screens/Tabs, laid over them) through the login to the Main scene,
+    // whose MainTabBarController opens at the tab given (ApplicationSettings.StartedTabContent). The test
+    // then works the screens as a player does: it taps their art and reads what they show.
     public sealed class TabsRun : IDisposable
     {
-        public readonly GameServerRun Run;
+        public readonly StartRun Start;
+        private readonly List<string> mErrors = new List<string>();
 
-        public TabsRun()
+        public TabsRun(TabContent tab)
         {
-            Run = new GameServerRun(System.IO.Path.Combine("..", "Screens", "Tabs"));
-            FrameLoop.SceneContent["ApplicationMain"] = ApplicationMainScene;
-            FrameLoop.SceneContent["AssetManagers"] = AssetManagersScene;
-            FrameLoop.SceneContent["Main"] = MainSceneContent;
-
-            SceneManager.LoadScene("ApplicationMain");
-            // ApplicationMain's start ends at the security check, which shows its alert.
-            FrameLoop.Run(120);
-
-            bool loggedIn = false;
-            var staticData = new GetStaticDataAPI();
-            staticData.RegisterCallback((sender, node) => StaticData.Instance.RegisterStaticData(node), (sender, error) => { });
-            staticData.Send();
-            var uuid = new UuidAPI();
-            uuid.RegisterCallback((sender, session) => {
-                UserManager.Instance.InitWithSession(session);
-                UserManager.Instance.RetrieveUserData(error => loggedIn = error == null);
-            }, (sender, error) => { });
-            uuid.Send("1", "linkage-1", null);
-            if (!Run.RunUntil(() => loggedIn)) {
-                throw new Exception("login failed: " + string.Join("\n", Run.Server.Requests));
+            Application.logMessageReceived += OnLog;
+            Start = new StartRun("Start");
+            var tabs = Path.Combine(AppContext.BaseDirectory, "Data", "Screens", "Tabs");
+            foreach (var file in Directory.GetFiles(tabs, "*", SearchOption.AllDirectories))
+            {
+                var target = Path.Combine(Start.Run.Replies, Path.GetRelativePath(tabs, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target, true);
             }
-
-            SceneManager.LoadScene("Main");
+            Until(Start.RunToTheSecurityCheck, "the security check");
+            Start.StartBehindTheCheck();
+            Until(() => Start.Login != null || Start.Failure != null, "the login screen");
+            ApplicationSettings.StartedTabContent = tab;
+            Start.Login.SelectStart();
+            Until(() => Current != null && TabBar.SelectedTabContent == tab, "the tab");
+            Settle();
+            mErrors.Clear();
         }
 
-        // The tab bar controller once MainScene has opened it.
         public MainTabBarController TabBar
         {
+            get { return Start.TabBar; }
+        }
+
+        // The screen on top of the selected tab's navigation.
+        public AppViewController Current
+        {
             get {
-                var root = MainScene.Instance != null ? MainScene.Instance.RootController : null;
-                return root != null ? root.TabBarController : null;
+                var navigation = TabBar == null ? null : (AppNavigationController)typeof(MainTabBarController)
+                    .GetField("mActiveNavigationController", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(TabBar);
+                return navigation == null ? null : navigation.CurrentViewController;
+            }
+        }
+
+        // What the Main scene's stages show, in drawing order.
+        public IEnumerable<DisplayObject> Shown()
+        {
+            return new[] { CameraHelper.Back2DStage, CameraHelper.Front2DStage, CameraHelper.Foreground2DStage }.SelectMany(Tree);
+        }
+
+        static IEnumerable<DisplayObject> Tree(DisplayObject shown)
+        {
+            yield return shown;
+            var container = shown as DisplayObjectContainer;
+            if (container != null && shown.visible)
+            {
+                for (int i = 0; i < container.numChildren; i++)
+                {
+                    foreach (var child in Tree(container.getChildAt(i)))
+                    {
+                        yield return child;
+                    }
+                }
+            }
+        }
+
+        public List<T> Shown<T>() where T : DisplayObject
+        {
+            return Shown().OfType<T>().ToList();
+        }
+
+        // The art of that name drawn on top.
+        public DisplayObject Art(string name)
+        {
+            var art = Shown().LastOrDefault(o => o.name == name);
+            if (art == null)
+            {
+                throw new Exception("no " + name + " shown on " + Current);
+            }
+            return art;
+        }
+
+        // A tap: the press on the art, then a touch that ends; then the frames until the screen settles.
+        public void Tap(string name)
+        {
+            Tap(Art(name));
+        }
+
+        public void Tap(DisplayObject art)
+        {
+            art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_DOWN));
+            Input.SetTouches(new Touch { phase = TouchPhase.Ended });
+            FrameLoop.Run(2);
+            Input.SetTouches();
+            Settle();
+        }
+
+        // A tap on the menu's row at that index.
+        public void TapCell(int index)
+        {
+            Tap(Shown<BraleZo.ReversiD.Main.Views.SelectMenuCell>().First(c => c.Index == index).getChildAt(0));
+        }
+
+        // Frames until the screens stop moving and the stage is no longer locked.
+        public void Settle()
+        {
+            FrameLoop.Run(30);
+            Until(() => !BraleZo.ReversiD.Utils.ApplicationUtils.LockedStage(CameraHelper.Front2DStage), "the unlocked stage");
+        }
+
+        // Runs frames until done holds; else fails with the requests the stand-in received.
+        public void Until(Func<bool> done, string what)
+        {
+            if (!Start.Run.RunUntil(done) || Start.Failure != null)
+            {
+                throw new Exception(what + " did not come (" + Start.Failure + ") on " + Current + ": "
+                    + string.Join(" ", Start.Run.Server.Requests.Select(r => r.Path).Where(p => p.StartsWith("/api"))) + "\n" + string.Join("\n", mErrors) + "\n" + (MainScene.Instance == null ? "" : string.Join(" ", Shown().Select(o => o.GetType().Name + ":" + o.name))));
+            }
+        }
+
+        private void OnLog(string condition, string stackTrace, LogType type)
+        {
+            if (type == LogType.Exception || type == LogType.Error)
+            {
+                mErrors.Add(condition + "\n" + stackTrace);
             }
         }
 
         public void Dispose()
         {
-            Run.Dispose();
-        }
-
-        // The scenes' objects as Start/Scenes.cs makes them.
-        static void ApplicationMainScene()
-        {
-            Camera2D("2D Camera", "ApplicationMain2DCamera");
-            var services = new GameObject("Services");
-            services.AddComponent<HardKeyInputService>();
-            services.AddComponent<ImageStore>();
-            services.AddComponent<MemoryManager>();
-            new GameObject("ApplicationMain").AddComponent<ApplicationMain>();
-        }
-
-        static void AssetManagersScene()
-        {
-            var managers = new GameObject("AssetManagers");
-            managers.AddComponent<AssetOperationManager>();
-            managers.AddComponent<AssetBundleManager>();
-            managers.AddComponent<AudioManager>();
-            managers.AddComponent<MaterialManager>();
-        }
-
-        static void MainSceneContent()
-        {
-            Camera2D("2D Camera Foreground", "Main2DForegroundCamera");
-            Camera2D("2D Camera Front", "Main2DFrontCamera").AddComponent<SwipeRecognizer>();
-            Camera2D("2D Camera Back", "Main2DBackCamera");
-            Camera3D("3D Camera Back", "Main3DBackCamera");
-            Camera3D("3D Camera Front", "Main3DFrontCamera");
-            new GameObject("MainScene").AddComponent<MainScene>();
-        }
-
-        static GameObject Camera2D(string name, string tag)
-        {
-            var camera = Camera3D(name, tag);
-            camera.AddComponent<MovieClipOverlayCameraBehaviour>();
-            return camera;
-        }
-
-        static GameObject Camera3D(string name, string tag)
-        {
-            var camera = new GameObject(name);
-            camera.tag = tag;
-            camera.AddComponent<Camera>();
-            return camera;
+            Application.logMessageReceived -= OnLog;
+            Start.Dispose();
         }
     }
 }

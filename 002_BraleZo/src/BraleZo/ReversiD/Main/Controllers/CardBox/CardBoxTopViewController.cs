@@ -39,14 +39,13 @@ namespace BraleZo.ReversiD.Main.Controllers.CardBox
             Title = "駒箱";
         }
 
-        public override void Appear(bool animated, Content destinationContent = global::Content.DECK_FORMATION, INavigationOptions navigationOptions = null)
+        public override void Appear(bool animated, Content destinationContent = global::Content.UNKNOWN, INavigationOptions navigationOptions = null)
         {
             base.Appear(animated, destinationContent, navigationOptions);
             NavigationController.NavigationBar.HiddenDetail = true;
             ConnectPvP();
-            // DECK_FORMATION is the parameter default, so it stands for "no destination given" and
-            // then the top screen itself is shown.
-            ReadyToContent(destinationContent != global::Content.DECK_FORMATION ? destinationContent : Content);
+            // UNKNOWN (the tab bar's "no destination given") shows the top screen itself.
+            ReadyToContent(destinationContent != global::Content.UNKNOWN ? destinationContent : Content);
         }
 
         public override void Disappear(bool animated)
