@@ -39,5 +39,23 @@ namespace ReversiD.Tests.Screens.Tabs
                 Assert.Equal(new[] { "Bale" }, Names(tabs));
             }
         }
+
+        // A card's detail, from the owned cards, shows the server's detail of it; its protect button
+        // protects it.
+        [Fact]
+        public void ACardsDetailShowsItAndItsProtectButtonProtectsIt()
+        {
+            using (var tabs = new TabsRun(TabContent.CARD_BOX))
+            {
+                tabs.Tap("possessionCard_btn");
+                tabs.TapCard("Aria");
+                Assert.Equal("u1", (string)tabs.Sent("/api/cardbox/detail")["card_uqid"]);
+                tabs.Until(() => tabs.Texts().Contains("Aria"), "the detail");
+
+                tabs.Tap("protect_btn");
+                Assert.Equal("true", (string)tabs.Sent("/api/cardbox/protect")["switch"]);
+                Assert.Equal(2, ((pumpkin.display.MovieClip)tabs.Art("protect_btn")).currentFrame);
+            }
+        }
     }
 }

@@ -10,6 +10,7 @@ using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Helpers;
 using pumpkin.display;
 using pumpkin.events;
+using pumpkin.text;
 using ReversiD.Tests.Screens.Start;
 using UnityEngine;
 
@@ -28,6 +29,10 @@ namespace ReversiD.Tests.Screens.Tabs
         {
             Application.logMessageReceived += OnLog;
             Start = new StartRun("Start");
+            // UIButton keeps one GameObject for the process, for its buttons' touch trackers; the engine's
+            // reset between runs in this process (as no process of the game has) destroyed it: it lives again.
+            var buttons = typeof(BraleZo.ReversiD.UIControls.UIButton).GetField("mGameObject", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            typeof(UnityEngine.Object).GetField("mDestroyed", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(buttons, false);
             var tabs = Path.Combine(AppContext.BaseDirectory, "Data", "Screens", "Tabs");
             foreach (var file in Directory.GetFiles(tabs, "*", SearchOption.AllDirectories))
             {
@@ -111,6 +116,25 @@ namespace ReversiD.Tests.Screens.Tabs
             FrameLoop.Run(2);
             Input.SetTouches();
             Settle();
+        }
+
+        // The texts shown.
+        public List<string> Texts()
+        {
+            return Shown<TextField>().Select(t => t.text).ToList();
+        }
+
+        // A tap on the card's thumbnail.
+        public void TapCard(string name)
+        {
+            Tap(Shown<BraleZo.ReversiD.Main.Views.CardThumbnail>().Last(t => t.Card != null && t.Card.Name_JP == name).getChildAt(0));
+        }
+
+        // The data the game sent in its last request to the path.
+        public SimpleJSON.JSONNode Sent(string path)
+        {
+            var request = Start.Run.Server.Requests.Last(r => r.Path == path);
+            return SimpleJSON.JSON.Parse(request.Data)["data"];
         }
 
         // A tap on the menu's row at that index.

@@ -398,9 +398,9 @@ namespace BraleZo.ReversiD.Main.Controllers
             var api = new CardBoxProtectAPI(UserManager.Instance.Session);
             api.RegisterCallback(
                 (sender, uqid, isProtected) => {
-                    // The flag is set from the state before the request: a card that was not
-                    // protected becomes protected.
-                    mDisplayCard.Flag = !isProtected ? CardFlag.PROTECT : CardFlag.UNPROTECT;
+                    // The API hands back the state that was sent: a card that was not protected
+                    // becomes protected.
+                    mDisplayCard.Flag = isProtected ? CardFlag.PROTECT : CardFlag.UNPROTECT;
                     UnlockStage();
                     mDetailView_mc.Footer.UpdateProtect();
                     UserManager.Instance.UpdateCardIfRequired(mDisplayCard);
