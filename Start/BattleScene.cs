@@ -1,10 +1,13 @@
 // The battle scene's objects (scene "BattleMain", the name BattleNavigationHelper loads), which Unity
 // would read from the scene file (not in the project): the cameras and objects the battle code finds by
 // name or tag, the camera behaviours whose static handles it takes in their Awake, and BattleMain.
+using System.Reflection;
 using UnityEngine;
 using pumpkin.display;
+using TouchScript.Gestures;
 using TouchScript.Layers;
 using BraleZo.ReversiD.Battles;
+using BraleZo.ReversiD.Battles.Presentations.Pieces;
 
 namespace Start
 {
@@ -36,7 +39,31 @@ namespace Start
 
 			new GameObject("TouchScript").AddComponent<FullscreenLayer>();
 
+			// The touch areas over the UI, quads whose corners HitAreaLayout lays out: the menu button,
+			// the chat, and the four backstage pieces (their index set in the scene).
+			HitArea("menuHitArea").AddComponent<TapGesture>();
+			HitArea("chatHitArea").AddComponent<TapGesture>();
+			var index = typeof(PieceInteraction).GetField("index", BindingFlags.NonPublic | BindingFlags.Instance);
+			for (int i = 0; i < 4; i++) {
+				var piece = HitArea("Plane" + i);
+				piece.AddComponent<LongPressGesture>();
+				piece.AddComponent<MetaGesture>();
+				piece.AddComponent<PanGesture>();
+				piece.AddComponent<TapGesture>();
+				index.SetValue(piece.AddComponent<PieceOnBackstageInteraction>(), i);
+			}
+
 			new GameObject("BattleMain").AddComponent<BattleMain>();
+		}
+
+		static GameObject HitArea (string name) {
+			var area = new GameObject(name);
+			var quad = new Mesh();
+			quad.vertices = new Vector3[4];
+			quad.triangles = new[] { 0, 2, 1, 0, 3, 2 };
+			area.AddComponent<MeshFilter>().sharedMesh = quad;
+			area.AddComponent<MeshCollider>().sharedMesh = quad;
+			return area;
 		}
 
 		static GameObject Camera2D (string name) {

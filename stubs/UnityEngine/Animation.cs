@@ -171,7 +171,8 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return new AnimatorStateInfo { m_FullPath = mState, m_NormalizedTime = 0f, m_Length = 0f };
+            // Without the art the state holds no clip: it has played through at once.
+            return new AnimatorStateInfo { m_FullPath = mState, m_NormalizedTime = 1f, m_Length = 0f };
         }
     }
 

@@ -317,7 +317,12 @@ namespace UnityEngine
             }
             if (mPlaceholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !mDestroyed)
             {
-                return typeof(Transform).IsAssignableFrom(type) ? AddComponent(type) : AttachComponent(type, mScene.IsValid());
+                var made = typeof(Transform).IsAssignableFrom(type) ? AddComponent(type) : AttachComponent(type, mScene.IsValid());
+                // A blank renderer draws with a blank material, as the art's would.
+                if (made is Renderer renderer) renderer.sharedMaterial = new Material((Shader)null) { name = name };
+                // A blank particle system plays its duration once.
+                if (made is ParticleSystem particles) particles.loop = false;
+                return made;
             }
             return null;
         }

@@ -12,6 +12,7 @@ namespace UnityEngine
     {
         private bool mPlaying;
         private float mTime;
+        private float mPlayedAt;
         internal bool mEmissionEnabled = true;
         internal float mEmissionRate = 10f;
         internal bool mShapeEnabled = true;
@@ -41,10 +42,20 @@ namespace UnityEngine
             get { return mPlaying; }
         }
 
+        // The playback position runs with the game's time while playing: it wraps at the duration
+        // when looping, and stops there when not.
         public float time
         {
-            get { return mTime; }
-            set { mTime = value; }
+            get
+            {
+                if (!mPlaying)
+                {
+                    return mTime;
+                }
+                float t = mTime + (Time.time - mPlayedAt);
+                return loop ? (duration > 0f ? t % duration : 0f) : Math.Min(t, duration);
+            }
+            set { mTime = value; mPlayedAt = Time.time; }
         }
 
         public EmissionModule emission
@@ -76,6 +87,10 @@ namespace UnityEngine
         {
             foreach (var ps in WithChildren(withChildren))
             {
+                if (!ps.mPlaying)
+                {
+                    ps.mPlayedAt = Time.time;
+                }
                 ps.mPlaying = true;
             }
         }
@@ -85,6 +100,7 @@ namespace UnityEngine
             foreach (var ps in WithChildren(withChildren))
             {
                 ps.mPlaying = false;
+                ps.mTime = 0f;
             }
         }
 
@@ -92,6 +108,7 @@ namespace UnityEngine
         {
             foreach (var ps in WithChildren(withChildren))
             {
+                ps.mTime = ps.time;
                 ps.mPlaying = false;
             }
         }

@@ -286,6 +286,10 @@ namespace UnityEngine
 
         public Transform GetChild(int index)
         {
+            while (index >= mChildren.Count && gameObject.mPlaceholder)
+            {
+                gameObject.BlankChild("Child" + mChildren.Count);
+            }
             if (index < 0 || index >= mChildren.Count)
             {
                 throw new UnityException("Transform child out of bounds");

@@ -95,6 +95,9 @@ namespace pumpkin.display
 
 		public T getChildAt<T>(int index) where T : DisplayObject
 		{
+			while (mFromArt && index >= mChildren.Count && Blank<T>() is T blank) {
+				addChild(blank);
+			}
 			return getChildAt(index) as T;
 		}
 

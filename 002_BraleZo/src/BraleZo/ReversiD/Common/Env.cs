@@ -11,9 +11,9 @@ namespace BraleZo.ReversiD.Common
         HELL,
         TITAN,
         EVENT,
-        // Battle areas alternate between two environments by their number; NONE is no environment.
-        DAY,
-        NIGHT,
+        // Battle areas alternate between heaven and hell by their number; NONE is no environment.
+        DAY = HEAVEN,
+        NIGHT = HELL,
         ENV_DNA = DAY,
         ENV_RNA = NIGHT,
         NONE = UNKNOWN,

@@ -315,6 +315,16 @@ namespace BraleZo.ReversiD.Views {
             {NumberStyle.EMERALD100,    new StyleData(NumberStyle.WHITE100, 100, 100, false, Emerald)},
             {NumberStyle.BEIGE100,      new StyleData(NumberStyle.WHITE100, 100, 100, false, Beige)},
 
+            // The battle views' numerals, whose names carry no size: their own glyph sets, at 100.
+            {NumberStyle.ATK,           new StyleData(NumberStyle.ATK, 100, 100)},
+            {NumberStyle.ATK_AURA,      new StyleData(NumberStyle.ATK_AURA, 100, 100)},
+            {NumberStyle.MODIFIER_STYLE_DEFAULT, new StyleData(NumberStyle.MODIFIER_STYLE_DEFAULT, 100, 100)},
+            {NumberStyle.MODIFIER_STYLE_EXPR, new StyleData(NumberStyle.MODIFIER_STYLE_EXPR, 100, 100)},
+            {NumberStyle.WHITE,         new StyleData(NumberStyle.WHITE, 100, 100)},
+            {NumberStyle.DMG_NORMAL,    new StyleData(NumberStyle.DMG_NORMAL, 100, 100)},
+            {NumberStyle.DMG_SKILL,     new StyleData(NumberStyle.DMG_SKILL, 100, 100)},
+            {NumberStyle.YELLOW,        new StyleData(NumberStyle.YELLOW, 100, 100)},
+
             {NumberStyle.GOLD_PLATE_BLACK54,    new StyleData(NumberStyle.GOLD_PLATE_BLACK54, 54, 54)},
             {NumberStyle.GOLD_PLATE_RED54,      new StyleData(NumberStyle.GOLD_PLATE_RED54, 54, 54)},
 

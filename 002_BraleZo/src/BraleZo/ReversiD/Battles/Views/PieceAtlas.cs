@@ -213,7 +213,10 @@ namespace BraleZo.ReversiD.Battles.Views
         Vector3[] GetVertices (int i)
         {
             var vertices = new Vector3[VSIZE];
-            Array.Copy (_vertices, VSIZE * i, vertices, 0, VSIZE);
+            // A blank atlas (its art missing) holds no cells' vertices: the cell reads as blank.
+            if (_vertices.Length >= VSIZE * (i + 1)) {
+                Array.Copy (_vertices, VSIZE * i, vertices, 0, VSIZE);
+            }
             return vertices;
         }
         public void Revert(Texture2D tex)
