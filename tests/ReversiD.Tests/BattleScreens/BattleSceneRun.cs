@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using BraleZo.ReversiD.Battles;
 using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Common;
@@ -41,6 +42,16 @@ namespace ReversiD.Tests.BattleScreens
             Run = new GameServerRun(Path.Combine("..", "BattleScreens", replies));
             Run.ServeAssets(BattleBundles.Concat(cardIds.SelectMany(id => new[] { "chara/piece/" + id, "chara/512/" + id, "chara/boss/" + id })).ToArray());
             Application.logMessageReceived += OnLog;
+            // The tween engine, which the game makes once a process and keeps through the scene loads,
+            // lives again after an earlier run's engine reset.
+            var engine = typeof(Tween).GetNestedType("TweenEngine", BindingFlags.NonPublic);
+            var instance = engine.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static);
+            if ((UnityEngine.Object)instance.GetValue(null) == null) {
+                instance.SetValue(null, null);
+                var revived = new GameObject("_twnEngine_").AddComponent(engine);
+                engine.GetField("tweens", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(revived, new List<Tween>());
+                instance.SetValue(null, revived);
+            }
             Start.Scenes.Register();
 
             SceneManager.LoadScene(Start.Scenes.FIRST);
@@ -83,15 +94,42 @@ namespace ReversiD.Tests.BattleScreens
             }
         }
 
+        // The CPU's deck names the battle's board (getboard.json's "cpu" in the replies): another one.
+        public void UseBoard(string board)
+        {
+            var file = Path.Combine(Run.Replies, "api", "battle", "enemydeck.json");
+            File.WriteAllText(file, File.ReadAllText(file).Replace("\"board_type_id\":\"cpu\"", "\"board_type_id\":\"" + board + "\""));
+        }
+
+        // Runs until the player's turn takes input: the board, the backstage pieces and the menu.
+        public PlayersTurnState PlayersTurn()
+        {
+            PlayersTurnState turn = null;
+            if (!RunUntil(() => (turn = BattleState.CurrentState as PlayersTurnState) != null && turn.EnableInteraction)) {
+                throw new Exception("no player's turn:\n" + Describe());
+            }
+            return turn;
+        }
+
+        // The art of that name and type shown on top.
+        public T Art<T>(string name) where T : DisplayObject
+        {
+            T art = null;
+            if (!RunUntil(() => (art = Shown().OfType<T>().LastOrDefault(o => o.name == name)) != null, 20)) {
+                throw new Exception("no " + name + " shown:\n" + Describe());
+            }
+            return art;
+        }
+
         public BattleMain Battle
         {
             get { return UnityEngine.Object.FindObjectOfType<BattleMain>(); }
         }
 
-        // What the battle's uniSWF stage shows, in drawing order.
+        // What the battle's uniSWF stages show, in drawing order: the battle's, then the overlay's.
         public IEnumerable<DisplayObject> Shown()
         {
-            return Tree(UniSWFUtils.StageRef);
+            return Tree(UniSWFUtils.StageRef).Concat(Overlay2DCamera.Stage == null ? Enumerable.Empty<DisplayObject>() : Tree(Overlay2DCamera.Stage));
         }
 
         public static IEnumerable<DisplayObject> Tree(DisplayObject shown)
@@ -113,11 +151,21 @@ namespace ReversiD.Tests.BattleScreens
             return Tree(shown).OfType<TextField>().Select(t => t.text).ToList();
         }
 
-        // A tap on the art: the press that its listeners hear, then frames.
+        // A tap on the art: the press and the release that its listeners hear, then frames.
         public void Tap(DisplayObject art)
         {
             art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_DOWN));
+            art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_UP));
             FrameLoop.Run(2);
+        }
+
+        // Taps the art, as a player taps again, until the screen has taken the tap (its show over).
+        public bool TapUntil(DisplayObject art, Func<bool> taken)
+        {
+            return RunUntil(() => {
+                Tap(art);
+                return taken();
+            }, 20);
         }
 
         // The data the game sent in its last request to the path.

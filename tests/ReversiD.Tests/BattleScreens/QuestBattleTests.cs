@@ -6,6 +6,9 @@ using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main;
 using BraleZo.ReversiD.Views;
+using pumpkin.display;
+using TouchScript.Gestures;
+using UnityEngine;
 using Xunit;
 
 namespace ReversiD.Tests.BattleScreens
@@ -54,6 +57,38 @@ namespace ReversiD.Tests.BattleScreens
                 var texts = BattleSceneRun.Texts(clear);
                 Assert.Contains("Area 1 -Stage 1-", texts);
                 Assert.True(run.RunUntil(() => BattleSceneRun.Tree(clear).OfType<BitmapFontDisplay>().Any(n => n.Num == 120)), run.Describe());
+
+                // Its button back to the top leaves the battle for the Main scene.
+                Assert.True(run.TapUntil(run.Art<MovieClip>("btn_top"), () => !(BattleState.CurrentState is BattleEndState) || MainScene.Instance != null), run.Describe());
+                Assert.True(run.RunUntil(() => MainScene.Instance != null), run.Describe());
+            }
+        }
+
+        [Fact]
+        public void GivingUpFromTheBattleMenuEndsTheQuestAsGivenUp()
+        {
+            using (var run = new BattleSceneRun("Quest", Cards()))
+            {
+                // The usual board, on which the player, who starts, has places.
+                run.UseBoard("1");
+                run.EnterQuestBattle();
+                run.PlayersTurn();
+
+                // The menu's touch area over the enemy's UI, then the menu's give-up and the give-up
+                // screen's button.
+                GameObject.Find("menuHitArea").GetComponent<TapGesture>().SetState(Gesture.GestureState.Ended);
+                run.Tap(run.Art<Btn>("giveup"));
+                Assert.True(run.RunUntil(() => BattleState.CurrentState is GiveupState), run.Describe());
+                var game = run.Battle.GameMaster;
+                Assert.True(run.TapUntil(run.Art<MovieClip>("btn_giveup"), () => game.Battle.Result == BattleResult.GIVEUP), run.Describe());
+
+                Assert.True(run.RunUntil(() => run.Sent("/api/battle/progress") != null), run.Describe());
+                var progress = run.Sent("/api/battle/progress");
+                Assert.Equal("abort", (string)progress["result"]);
+                Assert.Equal("850", (string)progress["hp_remain"]);
+                Assert.Equal("800", (string)progress["enemy_hp_remain"]);
+                Assert.Null(run.Sent("/api/battle/regist"));
+                Assert.True(run.RunUntil(() => MainScene.Instance != null), run.Describe());
             }
         }
     }
