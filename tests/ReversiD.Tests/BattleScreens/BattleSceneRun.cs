@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using BraleZo.ReversiD.Battles;
 using BraleZo.ReversiD.Battles.Models;
+using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main;
 using BraleZo.ReversiD.Main.Helpers;
@@ -16,6 +17,7 @@ using pumpkin.events;
 using pumpkin.text;
 using ReversiD.Tests.Server;
 using SimpleJSON;
+using TouchScript.Gestures;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -52,6 +54,10 @@ namespace ReversiD.Tests.BattleScreens
                 engine.GetField("tweens", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(revived, new List<Tween>());
                 instance.SetValue(null, revived);
             }
+            // The battle's static state that BattleMain's teardown clears (the states and their menu, the
+            // piece atlases), for a battle of an earlier run in this process.
+            BattleState.Destroy();
+            PieceAtlas.DestroyAtlases();
             Start.Scenes.Register();
 
             SceneManager.LoadScene(Start.Scenes.FIRST);
@@ -88,8 +94,10 @@ namespace ReversiD.Tests.BattleScreens
             var quest = JSON.Parse(Data("quest.json"));
             var area = BattleAreaModel.Create(quest["area"]);
             var deck = new CardDeckModel(DeckType.TRIAL_DECK, quest["deck"], null);
+            // The states of an earlier battle in this process are left behind: a state of this one.
+            var earlier = BattleState.CurrentState;
             BattleNavigationHelper.MoveToQuestBattle(ImmutableBattleModel.Create(area, area[0], deck, new ImmutableBattleHelperModel(quest["helper"]), null));
-            if (!RunUntil(() => BattleState.CurrentState is PlayersTurnState || BattleState.CurrentState is BattleEndState)) {
+            if (!RunUntil(() => BattleState.CurrentState != earlier && (BattleState.CurrentState is PlayersTurnState || BattleState.CurrentState is BattleEndState))) {
                 throw new Exception("the battle did not start:\n" + Describe());
             }
         }
@@ -109,6 +117,19 @@ namespace ReversiD.Tests.BattleScreens
                 throw new Exception("no player's turn:\n" + Describe());
             }
             return turn;
+        }
+
+        // Gives the quest up on the player's turn: the menu's touch area over the enemy's UI, the menu's
+        // give-up, and the give-up screen's button. The battle then ends and goes back to the Main scene.
+        public void GiveUp()
+        {
+            PlayersTurn();
+            GameObject.Find("menuHitArea").GetComponent<TapGesture>().SetState(Gesture.GestureState.Ended);
+            Tap(Art<Btn>("giveup"));
+            if (!RunUntil(() => BattleState.CurrentState is GiveupState)
+                || !TapUntil(Art<MovieClip>("btn_giveup"), () => Battle.GameMaster.Battle.Result == BattleResult.GIVEUP)) {
+                throw new Exception("not given up:\n" + Describe());
+            }
         }
 
         // The art of that name and type shown on top.
@@ -198,6 +219,9 @@ namespace ReversiD.Tests.BattleScreens
 
         public void Dispose()
         {
+            // The screen the battle went back to is the process's: cleared for later runs, as a battle's
+            // entry clears it.
+            BattleNavigationHelper.ResetBattleJustBefore();
             Application.logMessageReceived -= OnLog;
             Run.Dispose();
         }

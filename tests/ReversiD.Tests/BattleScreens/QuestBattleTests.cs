@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using BraleZo.ReversiD.Battles.Models;
+using BraleZo.ReversiD.Battles.Presentations.Pieces;
 using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main;
@@ -72,22 +74,53 @@ namespace ReversiD.Tests.BattleScreens
                 // The usual board, on which the player, who starts, has places.
                 run.UseBoard("1");
                 run.EnterQuestBattle();
-                run.PlayersTurn();
+                run.GiveUp();
 
-                // The menu's touch area over the enemy's UI, then the menu's give-up and the give-up
-                // screen's button.
-                GameObject.Find("menuHitArea").GetComponent<TapGesture>().SetState(Gesture.GestureState.Ended);
-                run.Tap(run.Art<Btn>("giveup"));
-                Assert.True(run.RunUntil(() => BattleState.CurrentState is GiveupState), run.Describe());
                 var game = run.Battle.GameMaster;
-                Assert.True(run.TapUntil(run.Art<MovieClip>("btn_giveup"), () => game.Battle.Result == BattleResult.GIVEUP), run.Describe());
-
                 Assert.True(run.RunUntil(() => run.Sent("/api/battle/progress") != null), run.Describe());
                 var progress = run.Sent("/api/battle/progress");
                 Assert.Equal("abort", (string)progress["result"]);
                 Assert.Equal("850", (string)progress["hp_remain"]);
                 Assert.Equal("800", (string)progress["enemy_hp_remain"]);
                 Assert.Null(run.Sent("/api/battle/regist"));
+                Assert.True(run.RunUntil(() => MainScene.Instance != null), run.Describe());
+            }
+        }
+
+        [Fact]
+        public void PlayersPlaceOnACellReachesTheEngineAndTheBoardView()
+        {
+            using (var run = new BattleSceneRun("Quest", Cards()))
+            {
+                run.UseBoard("1");
+                run.EnterQuestBattle();
+                var turn = run.PlayersTurn();
+                var game = run.Battle.GameMaster;
+                int shown = GameBoardView.Instance.AllCells.Count(c => c.HasPiece);
+
+                // The first backstage piece, by its touch area's tap.
+                var plane = GameObject.Find("Plane0");
+                var card = plane.GetComponent<PieceOnBackstageInteraction>().UqId;
+                plane.GetComponent<TapGesture>().SetState(Gesture.GestureState.Ended);
+
+                // A tap on a cell that the player may take: the turn's input handler (PlayersTurnInteraction)
+                // submits the cell that its hit test finds under the touch. The stand-ins' physics hits nothing
+                // and the cell's art (its collider) is blank, so the test hands it the cell as the hit test would.
+                var cell = game.PlayerPuttableCells.First();
+                var interaction = typeof(PlayersTurnState).GetField("interaction", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(turn);
+                interaction.GetType().GetMethod("Submit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(interaction, new object[] { cell.Col, cell.Row });
+
+                // The engine holds the card on the cell and the flipped piece; the board view shows the new piece.
+                Assert.True(run.RunUntil(() => GameBoardView.Instance[cell.Col, cell.Row].HasPiece), run.Describe());
+                var placed = game.Board[cell.Col, cell.Row];
+                Assert.Equal(game.PlayersRegion, placed.Region);
+                Assert.Equal(card, placed.Card.UqId);
+                Assert.Equal(4, game.Board.FilledCells.Count(c => c.Region == game.PlayersRegion));
+                Assert.Equal(shown + 1, GameBoardView.Instance.AllCells.Count(c => c.HasPiece));
+
+                // The turn passes to the CPU, which places in its turn; then the player gives up.
+                Assert.True(run.RunUntil(() => game.Board.FilledCells.Count() == shown + 2), run.Describe());
+                run.GiveUp();
                 Assert.True(run.RunUntil(() => MainScene.Instance != null), run.Describe());
             }
         }
