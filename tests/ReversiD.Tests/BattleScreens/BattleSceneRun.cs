@@ -55,9 +55,10 @@ namespace ReversiD.Tests.BattleScreens
                 instance.SetValue(null, revived);
             }
             // The battle's static state that BattleMain's teardown clears (the states and their menu, the
-            // piece atlases), for a battle of an earlier run in this process.
+            // piece atlases, the decks), for a battle of an earlier run in this process.
             BattleState.Destroy();
             PieceAtlas.DestroyAtlases();
+            DeckRegistry.Instance.Destroy();
             Start.Scenes.Register();
 
             SceneManager.LoadScene(Start.Scenes.FIRST);
