@@ -19,13 +19,14 @@ namespace ReversiD.Tests.Screens.Tabs
     // The main tabs as the game reaches them: the start behind its security check (StartRun, on the start's
     // replies with the tabs' own, Data/Screens/Tabs, laid over them) through the login to the Main scene,
     // whose MainTabBarController opens at the tab given (ApplicationSettings.StartedTabContent). The test
-    // then works the screens as a player does: it taps their art and reads what they show.
+    // then works the screens as a player does: it taps their art and reads what they show. Other folders of
+    // Data/Screens given (as Decks, a full deck) are laid over those.
     public sealed class TabsRun : IDisposable
     {
         public readonly StartRun Start;
         private readonly List<string> mErrors = new List<string>();
 
-        public TabsRun(TabContent tab)
+        public TabsRun(TabContent tab, params string[] overlays)
         {
             Application.logMessageReceived += OnLog;
             Start = new StartRun("Start");
@@ -33,12 +34,30 @@ namespace ReversiD.Tests.Screens.Tabs
             // reset between runs in this process (as no process of the game has) destroyed it: it lives again.
             var buttons = typeof(BraleZo.ReversiD.UIControls.UIButton).GetField("mGameObject", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             typeof(UnityEngine.Object).GetField("mDestroyed", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(buttons, false);
-            var tabs = Path.Combine(AppContext.BaseDirectory, "Data", "Screens", "Tabs");
-            foreach (var file in Directory.GetFiles(tabs, "*", SearchOption.AllDirectories))
+            // The card detail's view is kept for the process too; an earlier run's engine reset could end
+            // it while it loaded its character (which left it half destroyed): the next run starts without it.
+            typeof(CardDetailViewController).GetField("mDetailView_mc", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            // The game's tween engine is made once for the process as well (its static constructor): when an
+            // earlier run's engine reset ended it, it is made again as that constructor makes it.
+            var engine = typeof(BraleZo.ReversiD.Utils.Tween).GetNestedType("TweenEngine", BindingFlags.NonPublic);
+            var instance = engine.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static);
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(engine.TypeHandle);
+            if (((UnityEngine.Object)instance.GetValue(null)) == null)
             {
-                var target = Path.Combine(Start.Run.Replies, Path.GetRelativePath(tabs, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target, true);
+                instance.SetValue(null, null);
+                var tweens = new GameObject("_twnEngine_").AddComponent(engine);
+                instance.SetValue(null, tweens);
+                engine.GetField("tweens", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(tweens, Activator.CreateInstance(engine.GetField("tweens", BindingFlags.NonPublic | BindingFlags.Instance).FieldType));
+            }
+            foreach (var overlay in new[] { "Tabs" }.Concat(overlays))
+            {
+                var tabs = Path.Combine(AppContext.BaseDirectory, "Data", "Screens", overlay);
+                foreach (var file in Directory.GetFiles(tabs, "*", SearchOption.AllDirectories))
+                {
+                    var target = Path.Combine(Start.Run.Replies, Path.GetRelativePath(tabs, file));
+                    Directory.CreateDirectory(Path.GetDirectoryName(target));
+                    File.Copy(file, target, true);
+                }
             }
             Until(Start.RunToTheSecurityCheck, "the security check");
             Start.StartBehindTheCheck();
@@ -141,6 +160,23 @@ namespace ReversiD.Tests.Screens.Tabs
         public void TapCell(int index)
         {
             Tap(Shown<BraleZo.ReversiD.Main.Views.SelectMenuCell>().First(c => c.Index == index).getChildAt(0));
+        }
+
+        // Scrolls the list on top down, a screen at a time, until the art of that name shows.
+        public void ScrollTo(string name)
+        {
+            var table = Shown<BraleZo.ReversiD.Views.TableView>().Last();
+            while (!Shown().Any(o => o.name == name) && table.ScrollY > -table.ContentSize.y)
+            {
+                table.ScrollY -= table.MaskRect.height;
+                FrameLoop.Run(2);
+            }
+        }
+
+        // A tap on the alert's button of that label.
+        public void TapAlert(string label)
+        {
+            Tap(Shown<BraleZo.ReversiD.Alerts.AlertButton>().Last(b => b.LabelName == label));
         }
 
         // Frames until the screens stop moving and the stage is no longer locked.
