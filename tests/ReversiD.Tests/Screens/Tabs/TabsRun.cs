@@ -143,10 +143,23 @@ namespace ReversiD.Tests.Screens.Tabs
             return Shown<TextField>().Select(t => t.text).ToList();
         }
 
-        // A tap on the card's thumbnail.
+        // A tap on the card's thumbnail (the card box's, where a screen shows the card twice).
         public void TapCard(string name)
         {
-            Tap(Shown<BraleZo.ReversiD.Main.Views.CardThumbnail>().Last(t => t.Card != null && t.Card.Name_JP == name).getChildAt(0));
+            var thumbs = Shown<BraleZo.ReversiD.Main.Views.CardThumbnail>().Where(t => t.Card != null && t.Card.Name_JP == name).ToList();
+            Tap((thumbs.LastOrDefault(InCardBox) ?? thumbs.Last()).getChildAt(0));
+        }
+
+        static bool InCardBox(DisplayObject shown)
+        {
+            for (var parent = shown.parent; parent != null; parent = parent.parent)
+            {
+                if (parent is BraleZo.ReversiD.Main.Views.CardBoxView)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         // The data the game sent in its last request to the path.
