@@ -1,6 +1,7 @@
 using System.Linq;
 using BraleZo.ReversiD.Main.Controllers;
 using BraleZo.ReversiD.Main.Views;
+using BraleZo.ReversiD.Main.Views.CardBox;
 using Xunit;
 
 namespace ReversiD.Tests.Screens.Tabs
@@ -78,6 +79,86 @@ namespace ReversiD.Tests.Screens.Tabs
                 tabs.Until(() => tabs.Current is DeckListViewController, "the decks again");
                 Assert.Equal(new[] { "Bale" }, tabs.Shown<CardThumbnail>().Where(t => t.Card != null && t.IsLeaderCard).Select(t => t.Card.Name_JP));
             }
+        }
+
+        // Deck assist: a top cost picked in the assist menu (80, the last) bounds the deck that the auto
+        // fill makes: Aria (60) and fifteen Dion (1) fit, Bale (12) and Cyra (8) no more.
+        [Fact]
+        public void TheDeckAssistsTopCostBoundsTheDeckTheAutoFillSends()
+        {
+            using (var tabs = OpenDecks())
+            {
+                tabs.Tap("editCards_btn");
+                tabs.Tap(tabs.Shown<CardBoxHeaderIconButton>().First(b => b.Text == "アシスト").getChildAt(0));
+                Assert.Contains("最大コスト", tabs.Texts());
+                tabs.TapCell(0);
+                tabs.TapCell(12);
+                tabs.Tap("Button_Complete_S");
+                tabs.Tap("Button_Complete_S");
+
+                tabs.Tap("clear_btn");
+                tabs.Tap("auto_btn");
+                tabs.Tap("complete_btn");
+                var cards = tabs.Sent("/api/deck/setdeck")["card_uqid"].Childs.Select(c => (string)c).ToList();
+                Assert.Equal(16, cards.Count);
+                Assert.Contains("u1", cards);
+                Assert.DoesNotContain("u2", cards);
+                Assert.DoesNotContain("u3", cards);
+            }
+        }
+
+        // The stock decks, from the card box's deck storage, list the server's saved decks; the
+        // favourite button marks one so.
+        [Fact]
+        public void TheStockDecksListTheServersSavedDecksAndMarkOneFavourite()
+        {
+            using (var tabs = new TabsRun(TabContent.CARD_BOX))
+            {
+                tabs.Tap("deckStorage_btn");
+                tabs.Until(() => tabs.Texts().Contains("Dawn"), "the stock decks");
+                Assert.Contains("light first", tabs.Texts());
+
+                tabs.Tap("fav_btn");
+                var sent = tabs.Sent("/api/stockdeck/favorite");
+                Assert.Equal(7, sent["deck_id"].AsInt);
+                Assert.True(sent["favorite"].AsBool);
+            }
+        }
+
+        // The helper cards, from the card box: a tribe's change lists that tribe's cards alone; the card
+        // picked is sent as its helper and shown in the list.
+        [Fact]
+        public void AHelperCardPickedForItsTribeIsSentAndShown()
+        {
+            using (var tabs = new TabsRun(TabContent.CARD_BOX))
+            {
+                tabs.Tap("helper_btn");
+                tabs.Until(() => tabs.Current is HelperCardListViewController && tabs.Shown<HelperCardCell>().Count == 3, "the helper cards");
+                var dragon = tabs.Shown<HelperCardCell>().First(c => c.Index == 2);
+                tabs.Tap(tabs.Shown().First(o => o.name == "btn_mc" && Within(o, dragon)));
+                tabs.Until(() => tabs.Current is HelperCardEditViewController, "the dragon's helper");
+                Assert.Equal(new[] { "Cyra" }, tabs.Shown<CardThumbnail>().Select(t => t.Card.Name_JP));
+
+                tabs.TapCard("Cyra");
+                tabs.Tap("complete_btn");
+                var sent = tabs.Sent("/api/cardbox/sethelper");
+                Assert.Equal(3, sent["element"].AsInt);
+                Assert.Equal("u3", (string)sent["card_uqid"]);
+                tabs.Until(() => tabs.Current is HelperCardListViewController, "the helper cards again");
+                Assert.Contains("Cyra", tabs.Texts());
+            }
+        }
+
+        static bool Within(pumpkin.display.DisplayObject shown, pumpkin.display.DisplayObject container)
+        {
+            for (var parent = shown.parent; parent != null; parent = parent.parent)
+            {
+                if (parent == container)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
     }
 }
