@@ -17,7 +17,7 @@ using UnityEngine;
 namespace ReversiD.Tests.Screens.Tabs
 {
     // The main tabs as the game reaches them: the start behind its security check (StartRun, on the start's
-    // replies with the tabs' own, Data/Screens/Tabs, laid over them) through the login to the Main scene,
+    // replies with the tabs' own, Data/Screens/Tabs, and a screen's given, laid over them) through the login to the Main scene,
     // whose MainTabBarController opens at the tab given (ApplicationSettings.StartedTabContent). The test
     // then works the screens as a player does: it taps their art and reads what they show.
     public sealed class TabsRun : IDisposable
@@ -25,7 +25,7 @@ namespace ReversiD.Tests.Screens.Tabs
         public readonly StartRun Start;
         private readonly List<string> mErrors = new List<string>();
 
-        public TabsRun(TabContent tab)
+        public TabsRun(TabContent tab, string screens = null)
         {
             Application.logMessageReceived += OnLog;
             Start = new StartRun("Start");
@@ -33,7 +33,7 @@ namespace ReversiD.Tests.Screens.Tabs
             // reset between runs in this process (as no process of the game has) destroyed it: it lives again.
             var buttons = typeof(BraleZo.ReversiD.UIControls.UIButton).GetField("mGameObject", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             typeof(UnityEngine.Object).GetField("mDestroyed", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(buttons, false);
-            var tabs = Path.Combine(AppContext.BaseDirectory, "Data", "Screens", "Tabs");
+            foreach (var tabs in new[] { "Tabs", screens }.Where(s => s != null).Select(s => Path.Combine(AppContext.BaseDirectory, "Data", "Screens", s)))
             foreach (var file in Directory.GetFiles(tabs, "*", SearchOption.AllDirectories))
             {
                 var target = Path.Combine(Start.Run.Replies, Path.GetRelativePath(tabs, file));
@@ -111,11 +111,17 @@ namespace ReversiD.Tests.Screens.Tabs
 
         public void Tap(DisplayObject art)
         {
+            Press(art);
+            Settle();
+        }
+
+        // A tap, without waiting for the screen to settle.
+        public void Press(DisplayObject art)
+        {
             art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_DOWN));
             Input.SetTouches(new Touch { phase = TouchPhase.Ended });
             FrameLoop.Run(2);
             Input.SetTouches();
-            Settle();
         }
 
         // The texts shown.
