@@ -17,13 +17,13 @@ namespace BraleZo.ReversiD.Main.Models
 		public List<MutableEvolutionItemModel> All { get; private set; }
 
 		/// <summary>
-		/// Maps an int to one of the four typed lists; any other value logs an error and returns
-		/// null.
+		/// Maps a tab index (0 to 3, the kinds in their order after UNKNOWN) to one of the four
+		/// typed lists; any other value logs an error and returns null.
 		/// </summary>
 		public List<MutableEvolutionItemModel> this[int index] {
 			get {
 				var items = default(List<MutableEvolutionItemModel>);
-				switch(index) {
+				switch(index + (int)EvolutionItemType.MATERIAL) {
 				case (int)EvolutionItemType.MATERIAL:
 					items = Materials; break;
 				case (int)EvolutionItemType.JEWEL:

@@ -98,7 +98,7 @@ namespace BraleZo.ReversiD.Main.Views
 		private void AddChildren() {
 			AddAsset(CreateAsset());
 
-			mBase_mc = (mAsset_mc as AppDisplayObjectContainer).AsMovieClip("base_mc");
+			mBase_mc = mAsset_mc.AsMovieClip("base_mc");
 			mBase_mc.stop();
 
 			AddName();
@@ -249,7 +249,7 @@ namespace BraleZo.ReversiD.Main.Views
 		}
 
 		private void InitPurchaseButton() {
-			var purchaseButtonContents = (mAsset_mc as AppDisplayObjectContainer).AsMovieClip("purchase_btn");
+			var purchaseButtonContents = mAsset_mc.AsMovieClip("purchase_btn");
 
 			mPurchaseButton = new UIShiftDownButton(purchaseButtonContents, (_) => {
 				SelectPositive();
