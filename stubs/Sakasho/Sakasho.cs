@@ -2,7 +2,8 @@
 // the token that links them to the game server), their birthday for the age limits on purchases, and the
 // store. It can't be had here, so this keeps the device's player in PlayerPrefs, as the SDK keeps its login
 // data on the device, and answers at once through the callbacks.
-// The store sells nothing and takes no payment: a purchase fails as "can't make payments".
+// The store sells nothing (unless a test puts products up) and takes no payment: a purchase fails as
+// "can't make payments".
 using System;
 using System.Globalization;
 using SimpleJSON;
@@ -157,11 +158,14 @@ public class SakashoProductCriteria
 
 public static class SakashoPayment
 {
-	// The store has no products on sale.
+	// The products on sale (a JSON array of the store's product objects): none, unless a test's own call
+	// puts some up. Their purchase still fails.
+	public static string Products = "[]";
+
 	public static void GetProducts(SakashoProductCriteria criteria, int page, int perPage, SakashoSystemCallback.OnSuccess onSuccess, SakashoSystemCallback.OnError onError)
 	{
 		var json = new JSONClass();
-		json["products"] = new JSONArray();
+		json["products"] = JSON.Parse(Products);
 		json["next_page"].AsInt = 0;
 		onSuccess(json.ToString());
 	}

@@ -32,16 +32,28 @@ namespace ReversiD.Tests.Screens.Shop
         {
             var tabs = new TabsRun(TabContent.SHOP, "Shop");
             tabs.Tap(((DisplayObjectContainer)tabs.Art(coin)).getChildByName(button));
-            // The lists' rows take their height from their art, which is blank here: the tables are
-            // given the rows' height as the art gives it, and show the rows through their own delegates.
+            ShowRows(tabs);
+            return tabs;
+        }
+
+        // The lists' rows take their height from their art, which is blank here: the tables are given the
+        // rows' height as the art gives it, and show the rows through their own delegates. (A list whose
+        // height comes from a blank footer's scale, infinite here, is given a screen's height.)
+        internal static void ShowRows(TabsRun tabs)
+        {
             foreach (var table in tabs.Shown<TableView>())
             {
+                if (float.IsNaN(table.MaskRect.height))
+                {
+                    typeof(ScrollView).GetProperty("MaskRect").SetValue(table, new Rect(0, 0, table.MaskRect.width, 800f));
+                    table.ContentSize = table.ContentSize;
+                    table.ScrollY = float.MaxValue;
+                }
                 var rect = table.DelegateCellRect;
                 table.DelegateCellRect = i => new Rect(rect(i).x, i * 200f, 400f, 200f);
                 table.ReloadVisibleCells();
             }
             tabs.Settle();
-            return tabs;
         }
 
         // A row's exchange button, then the confirmation's positive button.

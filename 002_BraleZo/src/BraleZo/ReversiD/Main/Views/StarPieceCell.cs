@@ -125,7 +125,7 @@ namespace BraleZo.ReversiD.Main.Views
 		{
 			AddAsset(LinkageSWF.CreateMovieClip(LinkageSWF.PURCHASE, "StarPieceCell"));
 
-			mBase_mc = (mAsset_mc as AppDisplayObjectContainer).AsMovieClip("base_mc");
+			mBase_mc = mAsset_mc.AsMovieClip("base_mc");
 
 			AddName();
 			AddPrice();
@@ -224,7 +224,7 @@ namespace BraleZo.ReversiD.Main.Views
 
 		private void InitButton()
 		{
-			mPurchase_btn = (mAsset_mc as AppDisplayObjectContainer).AsMovieClip("purchase_btn");
+			mPurchase_btn = mAsset_mc.AsMovieClip("purchase_btn");
 
 			mButton = new UIShiftDownButton(mPurchase_btn, _ => SelectPositive());
 			// Disabled state is shown through the cell colour rather than a button frame.
