@@ -416,12 +416,17 @@ namespace UnityEngine
             set { mSharedMaterials = new[] { value }; mInstanced = false; }
         }
 
-        // Unity gives the renderer its own copies of its materials on first use.
+        // Unity gives the renderer its own copies of its materials on first use. The renderer of a blank
+        // placeholder (art that can't be had) has a blank material.
         public Material material
         {
             get
             {
                 var all = materials;
+                if (all.Length == 0 && gameObject.mPlaceholder)
+                {
+                    all = materials = new[] { new Material((Shader)null) { name = gameObject.name } };
+                }
                 return all.Length > 0 ? all[0] : null;
             }
             set { sharedMaterial = value; mInstanced = true; }

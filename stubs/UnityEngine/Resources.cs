@@ -1,8 +1,9 @@
 // Stands in for Unity (UnityEngine.Resources): the engine can't be had here. Assets are files under
 // the Resources folders: the folders UNITY_RESOURCES_PATH lists (separated as PATH is), else
 // "Resources" beside the program. A path names a file without its extension. A text file loads as a
-// TextAsset. Art that isn't there (a prefab, texture, shader, settings asset...) asked for by its
-// type is a blank placeholder; a TextAsset that isn't there, or an asset asked for untyped, is null.
+// TextAsset, a .prefab file as a blank placeholder prefab. Art that isn't there (a prefab, texture, shader,
+// settings asset...) asked for by its type is a blank placeholder; a TextAsset that isn't there, or an
+// asset asked for untyped, is null.
 // A placeholder prefab hands out a blank child or component for each one that code looks up on it.
 using System;
 using System.Collections.Generic;
@@ -78,13 +79,14 @@ namespace UnityEngine
                 return null;
             }
             Object asset;
-            if (type.IsAssignableFrom(typeof(TextAsset)))
+            bool prefab = file.EndsWith(".prefab");
+            if (type.IsAssignableFrom(typeof(TextAsset)) && !prefab)
             {
                 asset = new TextAsset(File.ReadAllBytes(file));
             }
             else
             {
-                asset = Placeholder(path, type);
+                asset = Placeholder(path, prefab && type == typeof(Object) ? typeof(GameObject) : type);
             }
             if (asset != null)
             {

@@ -17,15 +17,16 @@ using UnityEngine;
 namespace ReversiD.Tests.Screens.Tabs
 {
     // The main tabs as the game reaches them: the start behind its security check (StartRun, on the start's
-    // replies with the tabs' own, Data/Screens/Tabs, laid over them) through the login to the Main scene,
-    // whose MainTabBarController opens at the tab given (ApplicationSettings.StartedTabContent). The test
+    // replies with the tabs' own, Data/Screens/Tabs, and a screen's own, if given, laid over them) through
+    // the login to the Main scene, whose MainTabBarController opens at the tab given
+    // (ApplicationSettings.StartedTabContent). The test
     // then works the screens as a player does: it taps their art and reads what they show.
     public sealed class TabsRun : IDisposable
     {
         public readonly StartRun Start;
         private readonly List<string> mErrors = new List<string>();
 
-        public TabsRun(TabContent tab)
+        public TabsRun(TabContent tab, string screens = null)
         {
             Application.logMessageReceived += OnLog;
             Start = new StartRun("Start");
@@ -33,12 +34,15 @@ namespace ReversiD.Tests.Screens.Tabs
             // reset between runs in this process (as no process of the game has) destroyed it: it lives again.
             var buttons = typeof(BraleZo.ReversiD.UIControls.UIButton).GetField("mGameObject", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             typeof(UnityEngine.Object).GetField("mDestroyed", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(buttons, false);
-            var tabs = Path.Combine(AppContext.BaseDirectory, "Data", "Screens", "Tabs");
-            foreach (var file in Directory.GetFiles(tabs, "*", SearchOption.AllDirectories))
+            foreach (var folder in new[] { "Tabs", screens }.Where(f => f != null))
             {
-                var target = Path.Combine(Start.Run.Replies, Path.GetRelativePath(tabs, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target, true);
+                var tabs = Path.Combine(AppContext.BaseDirectory, "Data", "Screens", folder);
+                foreach (var file in Directory.GetFiles(tabs, "*", SearchOption.AllDirectories))
+                {
+                    var target = Path.Combine(Start.Run.Replies, Path.GetRelativePath(tabs, file));
+                    Directory.CreateDirectory(Path.GetDirectoryName(target));
+                    File.Copy(file, target, true);
+                }
             }
             Until(Start.RunToTheSecurityCheck, "the security check");
             Start.StartBehindTheCheck();
