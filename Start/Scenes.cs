@@ -6,6 +6,7 @@ using UnityEngine;
 using pumpkin.display;
 using BraleZo.ReversiD;
 using BraleZo.ReversiD.Assets;
+using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main;
 using BraleZo.ReversiD.Main.Utils;
 using BraleZo.ReversiD.Services;
@@ -23,6 +24,7 @@ namespace Start
 			FrameLoop.SceneContent["AssetManagers"] = AssetManagersScene;
 			FrameLoop.SceneContent["Main"] = MainScene;
 			FrameLoop.SceneContent["BattleTop"] = BattleTopScene;
+			FrameLoop.SceneContent[ApplicationScene.SelectAppMode.ToString()] = SelectAppModeScene;
 			BattleScene.Register();
 		}
 
@@ -42,6 +44,12 @@ namespace Start
 			Serialized(applicationMain, "kerningParameters", Kerning());
 			Serialized(applicationMain, "kerningParametersItalic", Kerning());
 			main.SetActive(true);
+		}
+
+		// The developer start screen (ApplicationScene.SelectAppMode), which a development build opens
+		// first: its chosen settings lead on to the scene its serialized Destination names, ApplicationMain.
+		static void SelectAppModeScene () {
+			new GameObject("SelectAppMode").AddComponent<BraleZo.ReversiD.Dev.SelectAppMode>().Destination = ApplicationScene.ApplicationMain;
 		}
 
 		// Sets a component's serialized field to the value the scene file holds, as Unity does on load.

@@ -49,7 +49,7 @@ namespace UnityEngine
         }
 
         // Runs one frame: Start for new behaviours, FixedUpdate, Update, coroutines and Invoke,
-        // LateUpdate, end of frame, then the destroys and scene loads that are due.
+        // LateUpdate, OnGUI, end of frame, then the destroys and scene loads that are due.
         public static void Tick()
         {
             double began = RealSeconds;
@@ -90,6 +90,7 @@ namespace UnityEngine
             }
             RunInvokes();
             Call("LateUpdate");
+            Call("OnGUI");
             InEndOfFrame = true;
             try
             {

@@ -1,6 +1,8 @@
 // Stands in for Unity's immediate-mode GUI (GUI, GUILayout, GUIStyle, GUISkin, GUIContent, Event):
-// the engine can't be had here. Nothing is drawn and no control is ever pressed: a button answers
-// false and a field gives back the value it was given. Event.current is null, as outside OnGUI.
+// the engine can't be had here. Nothing is drawn and there is no pointer: the frame loop calls OnGUI,
+// and a GUI button or selection grid cell is pressed when code or a test names its text with
+// GUI.Press (the next time it is drawn); else a button answers false and a field gives back the value
+// it was given. Event.current is null, as outside OnGUI.
 namespace UnityEngine
 {
     public class RectOffset
@@ -113,12 +115,31 @@ namespace UnityEngine
         public static void Label(Rect position, string text, GUIStyle style) { }
         public static void Label(Rect position, GUIContent content, GUIStyle style) { }
         public static void Box(Rect position, string text) { }
-        public static bool Button(Rect position, string text) { return false; }
-        public static bool Button(Rect position, string text, GUIStyle style) { return false; }
+        private static string sPressed;
+
+        // Presses the control with this text the next time it is drawn.
+        public static void Press(string text) { sPressed = text; }
+
+        private static bool Pressed(string text)
+        {
+            bool pressed = sPressed != null && sPressed == text;
+            if (pressed)
+            {
+                sPressed = null;
+            }
+            return pressed;
+        }
+
+        public static bool Button(Rect position, string text) { return Pressed(text); }
+        public static bool Button(Rect position, string text, GUIStyle style) { return Pressed(text); }
         public static bool Button(Rect position, Texture image) { return false; }
         public static bool Toggle(Rect position, bool value, string text, GUIStyle style) { return value; }
         public static string TextField(Rect position, string text, int maxLength) { return text; }
-        public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount, GUIStyle style) { return selected; }
+        public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount, GUIStyle style)
+        {
+            int pressed = System.Array.FindIndex(texts, Pressed);
+            return pressed >= 0 ? pressed : selected;
+        }
     }
 
     public sealed class GUILayoutOption

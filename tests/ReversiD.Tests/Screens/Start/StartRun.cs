@@ -38,7 +38,7 @@ namespace ReversiD.Tests.Screens.Start
         public string Failure { get; private set; }
         private readonly List<string> mErrors = new List<string>();
 
-        public StartRun(string replies)
+        public StartRun(string replies, string firstScene = global::Start.Scenes.FIRST)
         {
             Application.logMessageReceived += OnLog;
             Run = new GameServerRun(System.IO.Path.Combine("..", "Screens", replies));
@@ -48,7 +48,7 @@ namespace ReversiD.Tests.Screens.Start
             // run's in this process.
             UserManager.Instance.InitWithSession(new ImmutableSessionModel());
             global::Start.Scenes.Register();
-            SceneManager.LoadScene(global::Start.Scenes.FIRST);
+            SceneManager.LoadScene(firstScene);
         }
 
         // The tab bar controller once MainScene has opened it.
