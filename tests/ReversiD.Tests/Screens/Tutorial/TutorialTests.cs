@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Controllers;
 using BraleZo.ReversiD.Main.Helpers;
@@ -38,6 +40,28 @@ namespace ReversiD.Tests.Screens.Tutorial
                 Assert.Equal("1", (string)sent["value"]);
                 tabs.Until(() => tabs.Shown<TutorialDeckView>().Count == 0, "the step's end");
                 Assert.False(TutorialHelper.RequiredDeckLeader);
+            }
+        }
+
+        // The server refuses the step's progress: its error comes up, and once it is closed the step ends
+        // and stays required.
+        [Fact]
+        public void ARefusedProgressShowsTheErrorAndLeavesTheStepRequired()
+        {
+            using (var tabs = new TabsRun(TabContent.CARD_BOX, "Tutorial"))
+            {
+                File.WriteAllText(Path.Combine(tabs.Start.Run.Replies, "api", "member", "tutorialprogress.json"), "{\"status\":\"errors.tutorial.invalidstep\"}");
+                tabs.Tap("deck_btn");
+                tabs.Until(() => tabs.Shown<TutorialDeckView>().Count > 0, "the deck leader step");
+                tabs.Settle();
+                var step = tabs.Shown<TutorialDeckView>().Single();
+                tabs.Tap(step);
+                tabs.Tap(step);
+
+                tabs.Tap(tabs.Shown<AlertButton>().Single().Button.Asset);
+                tabs.Until(() => tabs.Shown<TutorialDeckView>().Count == 0, "the step's end");
+                Assert.False(Alert.IsActive);
+                Assert.True(TutorialHelper.RequiredDeckLeader);
             }
         }
     }
