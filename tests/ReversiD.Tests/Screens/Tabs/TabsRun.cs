@@ -17,16 +17,15 @@ using UnityEngine;
 namespace ReversiD.Tests.Screens.Tabs
 {
     // The main tabs as the game reaches them: the start behind its security check (StartRun, on the start's
-    // replies with the tabs' own, Data/Screens/Tabs, laid over them) through the login to the Main scene,
+    // replies with the tabs' own, Data/Screens/Tabs, and the screens' folders given, laid over them) through the login to the Main scene,
     // whose MainTabBarController opens at the tab given (ApplicationSettings.StartedTabContent). The test
-    // then works the screens as a player does: it taps their art and reads what they show. Other folders of
-    // Data/Screens given (as Decks, a full deck) are laid over those.
+    // then works the screens as a player does: it taps their art and reads what they show.
     public sealed class TabsRun : IDisposable
     {
         public readonly StartRun Start;
         private readonly List<string> mErrors = new List<string>();
 
-        public TabsRun(TabContent tab, params string[] overlays)
+        public TabsRun(TabContent tab, params string[] screens)
         {
             Application.logMessageReceived += OnLog;
             Start = new StartRun("Start");
@@ -49,7 +48,7 @@ namespace ReversiD.Tests.Screens.Tabs
                 instance.SetValue(null, tweens);
                 engine.GetField("tweens", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(tweens, Activator.CreateInstance(engine.GetField("tweens", BindingFlags.NonPublic | BindingFlags.Instance).FieldType));
             }
-            foreach (var overlay in new[] { "Tabs" }.Concat(overlays))
+            foreach (var overlay in new[] { "Tabs" }.Concat(screens.Where(s => s != null)))
             {
                 var tabs = Path.Combine(AppContext.BaseDirectory, "Data", "Screens", overlay);
                 foreach (var file in Directory.GetFiles(tabs, "*", SearchOption.AllDirectories))
@@ -130,11 +129,17 @@ namespace ReversiD.Tests.Screens.Tabs
 
         public void Tap(DisplayObject art)
         {
+            Press(art);
+            Settle();
+        }
+
+        // A tap, without waiting for the screen to settle.
+        public void Press(DisplayObject art)
+        {
             art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_DOWN));
             Input.SetTouches(new Touch { phase = TouchPhase.Ended });
             FrameLoop.Run(2);
             Input.SetTouches();
-            Settle();
         }
 
         // The texts shown.
