@@ -149,6 +149,31 @@ namespace ReversiD.Tests.Screens.Tabs
             }
         }
 
+        // An event's decks (the class match's), chosen in the deck group from the deck type on the navigation
+        // bar, show the server's class match deck; edited, it is sent as a class match deck.
+        [Fact]
+        public void TheClassMatchDecksChosenInTheDeckGroupShowAndAreSentAsSuch()
+        {
+            using (var tabs = OpenDecks())
+            {
+                tabs.Tap(tabs.Shown().Last(o => o.name == "icons_mc").parent);
+                Assert.Contains("CLASS_MATCH", tabs.Texts());
+                tabs.TapCell(1);
+                tabs.Tap("Button_Complete");
+                Assert.Contains("Class", tabs.Texts());
+                Assert.Equal(new[] { "Dion", "Bale" }, DeckCards(tabs).Distinct());
+
+                tabs.Tap("editCards_btn");
+                tabs.TapCard("Bale");
+                tabs.TapCard("Cyra");
+                tabs.Tap("complete_btn");
+                var sent = tabs.Sent("/api/deck/setdeck");
+                Assert.Equal("class_match", (string)sent["deck_type"]);
+                Assert.Equal("u18", (string)sent["leader_card_uqid"]);
+                Assert.Contains("u3", sent["card_uqid"].Childs.Select(c => (string)c));
+            }
+        }
+
         static bool Within(pumpkin.display.DisplayObject shown, pumpkin.display.DisplayObject container)
         {
             for (var parent = shown.parent; parent != null; parent = parent.parent)
