@@ -16,9 +16,9 @@ namespace ReversiD.Tests.Screens.Menu
     {
         public readonly TabsRun Tabs;
 
-        public MenuRun()
+        public MenuRun(TabContent tab = TabContent.MENU)
         {
-            Tabs = new TabsRun(TabContent.MENU);
+            Tabs = new TabsRun(tab);
             var menu = Path.Combine(AppContext.BaseDirectory, "Data", "Screens", "Menu");
             foreach (var file in Directory.GetFiles(menu, "*", SearchOption.AllDirectories))
             {
@@ -26,7 +26,10 @@ namespace ReversiD.Tests.Screens.Menu
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
                 File.Copy(file, target, true);
             }
-            Tabs.Until(() => Tabs.Shown<MenuCell>().Count > 0, "the menu's rows");
+            if (tab == TabContent.MENU)
+            {
+                Tabs.Until(() => Tabs.Shown<MenuCell>().Count > 0, "the menu's rows");
+            }
         }
 
         // A tap on the menu's row for the content, scrolled to as a player scrolls the list down.

@@ -175,7 +175,7 @@ namespace BraleZo.ReversiD.Main.Controllers
 		/// </summary>
 		private static StampThumbnail AddStampThumbnail(MovieClip container, string layoutName)
 		{
-			var thumb = new StampThumbnail();
+			var thumb = new StampThumbnail(null);
 			container.addChild(thumb);
 
 			DisplayObject layout = container.getChildByName(layoutName);

@@ -7,7 +7,7 @@ namespace BraleZo.ReversiD.Main.Models
     /// <summary>
     /// Built from one server stamp entry; all fields except SetIndex are fixed after parsing.
     /// </summary>
-    public class StampModel : AppModel, IStamp
+    public class StampModel : AppModel, IStampInfo
     {
         public StampModel(JSONNode node)
         {
