@@ -433,7 +433,8 @@ namespace SimpleJSON
 				arr.Add(ParseValue());
 				SkipSpace();
 				if (mPos >= mText.Length) throw Error("']' is missing");
-				if (mText[mPos] == ',') { mPos++; continue; }
+				// A comma before the ']' ends the array too (the tribe test's embedded data has one).
+				if (mText[mPos] == ',') { mPos++; SkipSpace(); if (mPos < mText.Length && mText[mPos] == ']') { mPos++; return arr; } continue; }
 				if (mText[mPos] == ']') { mPos++; return arr; }
 				throw Error("',' or ']' is missing");
 			}

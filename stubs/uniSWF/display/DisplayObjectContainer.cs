@@ -33,6 +33,10 @@ namespace pumpkin.display
 
 		public DisplayObject addChild(DisplayObject child)
 		{
+			// A null child adds nothing (the download bar adds its audio notice, null outside the opening).
+			if (child == null) {
+				return null;
+			}
 			return addChildAt(child, child.mParent == this ? mChildren.Count - 1 : mChildren.Count);
 		}
 

@@ -26,6 +26,8 @@ namespace ReversiD.Tests.Screens.Menu
                 Assert.Equal(51000, UserManager.Instance.User.Gold);
                 menu.TapAlert(AbstractAlert.CLOSE_INDEX);
                 Assert.DoesNotContain("Welcome gift", menu.Tabs.Texts());
+                menu.Tabs.Tap("close_btn");
+                Assert.Empty(menu.Tabs.Shown<GiftBoxCell>());
             }
         }
 

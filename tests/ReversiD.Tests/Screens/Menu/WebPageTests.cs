@@ -27,6 +27,8 @@ namespace ReversiD.Tests.Screens.Menu
                 menu.Open(Content.WEBVIEW_NEWS);
                 Assert.Equal("https://web.example/news", Page(menu));
                 Assert.Contains("/api/common/getnews", menu.Tabs.Start.Run.Server.Requests.Select(r => r.Path));
+                menu.Tabs.Tap("close_btn");
+                Assert.Empty(menu.Tabs.Shown<WebView>());
             }
         }
 
@@ -44,6 +46,9 @@ namespace ReversiD.Tests.Screens.Menu
                 menu.Tabs.Until(() => menu.Tabs.Texts().Contains("K7Q2M9"), "the passcode");
                 Assert.Contains("/api/auth/passcode", menu.Tabs.Start.Run.Server.Requests.Select(r => r.Path));
                 Assert.Contains("100000000001", menu.Tabs.Texts());
+                menu.TapAlert(BraleZo.ReversiD.Alerts.AbstractAlert.CLOSE_INDEX);
+                menu.Tabs.Tap("close_btn");
+                Assert.Empty(menu.Tabs.Shown<WebView>());
             }
         }
     }

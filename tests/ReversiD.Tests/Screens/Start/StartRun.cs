@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using BraleZo.ReversiD;
 using BraleZo.ReversiD.Assets;
@@ -157,7 +158,26 @@ namespace ReversiD.Tests.Screens.Start
             bool isOpening = FirstPlayHelper.Status == FirstPlayStatus.INTRO;
             Download = new DownloadBundleViewController(Container, banners != null && banners.Count > 0, isOpening,
                 LoadNextScene, (error, cacheErrorType) => Failure = "download: " + error);
+            // The download bar's art starts empty; its blank placeholder is at full scale, which the bar
+            // reads as a download already complete (the Main scene would open while the preload runs).
+            foreach (var bar in Tree(Container.stage).Where(o => o.name == "progressBarMc"))
+            {
+                bar.scaleX = 0;
+            }
             Download.StartDownloadAssetBundles();
+        }
+
+        static IEnumerable<DisplayObject> Tree(DisplayObject shown)
+        {
+            yield return shown;
+            var container = shown as DisplayObjectContainer;
+            for (int i = 0; container != null && i < container.numChildren; i++)
+            {
+                foreach (var child in Tree(container.getChildAt(i)))
+                {
+                    yield return child;
+                }
+            }
         }
 
         // LoadNextScene.

@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using BraleZo.ReversiD.Main.Controllers.TribeTest;
+using BraleZo.ReversiD.Main.Helpers;
+using BraleZo.ReversiD.Main.Views.TribeTest;
+using pumpkin.display;
+using pumpkin.events;
+using ReversiD.Tests.Screens.Start;
+using UnityEngine;
+using Xunit;
+
+namespace ReversiD.Tests.Screens.Menu
+{
+    // The tribe test, which the Main scene's RootViewController opens instead of the tabs for a player
+    // whose first play stands at the tribe test (the server's firstplay_status, Data/Screens/TribeTest).
+    public class TribeTestTests
+    {
+        static IEnumerable<DisplayObject> Shown()
+        {
+            if (BraleZo.ReversiD.Main.MainScene.Instance == null)
+            {
+                return Enumerable.Empty<DisplayObject>();
+            }
+            return new[] { CameraHelper.Back2DStage, CameraHelper.Front2DStage, CameraHelper.Foreground2DStage }
+                .Where(s => s != null).SelectMany(Tree);
+        }
+
+        static IEnumerable<DisplayObject> Tree(DisplayObject shown)
+        {
+            yield return shown;
+            var container = shown as DisplayObjectContainer;
+            for (int i = 0; container != null && shown.visible && i < container.numChildren; i++)
+            {
+                foreach (var child in Tree(container.getChildAt(i)))
+                {
+                    yield return child;
+                }
+            }
+        }
+
+        // Past the intro the questions come; the skip button logs the question skipped at and leads to
+        // the choice of a tribe.
+        [Fact]
+        public void ThePlayerAtTheTribeTestSkipsItsQuestionsToChooseATribe()
+        {
+            using (var start = new StartRun("Start"))
+            {
+                // UIButton's process-long GameObject, destroyed by an earlier run's engine reset, lives
+                // again (as TabsRun does).
+                var buttons = typeof(BraleZo.ReversiD.UIControls.UIButton).GetField("mGameObject", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                typeof(UnityEngine.Object).GetField("mDestroyed", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(buttons, false);
+                var data = Path.Combine(AppContext.BaseDirectory, "Data", "Screens", "TribeTest");
+                foreach (var file in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
+                {
+                    File.Copy(file, Path.Combine(start.Run.Replies, Path.GetRelativePath(data, file)), true);
+                }
+                Assert.True(start.RunToTheSecurityCheck(), start.Describe());
+                start.StartBehindTheCheck();
+                Assert.True(start.Run.RunUntil(() => start.Login != null || start.Failure != null) && start.Failure == null, start.Describe());
+                start.Login.SelectStart();
+
+                Assert.True(start.Run.RunUntil(() => Shown().OfType<TestView>().Any(), 60), start.Describe());
+                var skip = Shown().Last(o => o.name == "skip_btn");
+                skip.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_DOWN));
+                Input.SetTouches(new Touch { phase = TouchPhase.Ended });
+                FrameLoop.Run(2);
+                Input.SetTouches();
+
+                Assert.True(start.Run.RunUntil(() => Shown().OfType<SelectTribeView>().Any()), start.Describe());
+                var log = start.Run.Server.Requests.Last(r => r.Path == "/api/member/firstplaylog");
+                var sent = SimpleJSON.JSON.Parse(log.Data)["data"];
+                Assert.Equal(6, sent["log_id"].AsInt);
+                Assert.Equal(1, sent["question_no"].AsInt);
+            }
+        }
+    }
+}
