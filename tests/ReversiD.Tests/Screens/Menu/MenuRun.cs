@@ -11,21 +11,15 @@ namespace ReversiD.Tests.Screens.Menu
 {
     // The menu tab as the game reaches it (TabsRun, with the menu's replies, Data/Screens/Menu, laid over the
     // start's and the tabs'): its top screen lists the menu's rows, and a tap on a row opens that row's screen
-    // as MenuTopViewController routes it.
+    // as MenuTopViewController routes it. The menu's jobs that another tab holds (the card box tab's stamps)
+    // open on that tab.
     public sealed class MenuRun : IDisposable
     {
         public readonly TabsRun Tabs;
 
         public MenuRun(TabContent tab = TabContent.MENU)
         {
-            Tabs = new TabsRun(tab);
-            var menu = Path.Combine(AppContext.BaseDirectory, "Data", "Screens", "Menu");
-            foreach (var file in Directory.GetFiles(menu, "*", SearchOption.AllDirectories))
-            {
-                var target = Path.Combine(Tabs.Start.Run.Replies, Path.GetRelativePath(menu, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target, true);
-            }
+            Tabs = new TabsRun(tab, "Menu");
             if (tab == TabContent.MENU)
             {
                 Tabs.Until(() => Tabs.Shown<MenuCell>().Count > 0, "the menu's rows");

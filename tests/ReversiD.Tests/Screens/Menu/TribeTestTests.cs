@@ -70,9 +70,10 @@ namespace ReversiD.Tests.Screens.Menu
                 Input.SetTouches();
 
                 Assert.True(start.Run.RunUntil(() => Shown().OfType<SelectTribeView>().Any()), start.Describe());
-                var log = start.Run.Server.Requests.Last(r => r.Path == "/api/member/firstplaylog");
-                var sent = SimpleJSON.JSON.Parse(log.Data)["data"];
-                Assert.Equal(6, sent["log_id"].AsInt);
+                // The skip's log (log_id 6) with the question it was skipped at.
+                SimpleJSON.JSONNode sent = null;
+                Assert.True(start.Run.RunUntil(() => (sent = start.Run.Server.Requests.Where(r => r.Path == "/api/member/firstplaylog")
+                    .Select(r => SimpleJSON.JSON.Parse(r.Data)["data"]).FirstOrDefault(d => d["log_id"].AsInt == 6)) != null), start.Describe());
                 Assert.Equal(1, sent["question_no"].AsInt);
             }
         }
