@@ -1,37 +1,210 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using BraleZo.ReversiD.Battles;
+using BraleZo.ReversiD.Battles.Models;
+using BraleZo.ReversiD.Battles.Views;
+using BraleZo.ReversiD.Common;
+using BraleZo.ReversiD.Main;
+using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
+using BraleZo.ReversiD.Models;
+using BraleZo.ReversiD.Utils;
+using pumpkin.display;
+using pumpkin.events;
+using pumpkin.text;
 using ReversiD.Tests.Server;
+using SimpleJSON;
+using TouchScript.Gestures;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
 namespace ReversiD.Tests.BattleScreens
 {
-    // One run of the battle scene: the game server stand-in answering from Data/BattleScreens/<replies>,
-    // the scenes registered as the start registers them, a player signed in, and the game's log kept.
+    // The game on the game server stand-in (replies in Data/BattleScreens/<replies>), with the scenes the
+    // start registers: ApplicationMain runs its start (which ends at the device check, refused by its
+    // stand-in), the player logs in as the login screen does (static data, a session, the user's data),
+    // and the Main scene opens, from which the battle screens are entered. The game's log is kept.
     public sealed class BattleSceneRun : IDisposable
     {
         public readonly GameServerRun Run;
         public readonly List<string> Log = new List<string>();
 
-        public BattleSceneRun(string replies)
+        // The battle's bundles beside those ServeAssets serves: its particles, board cells and top view,
+        // and each card's piece and picture.
+        static readonly string[] BattleBundles = {
+            "battleparticle/battleparticle", "battleparticle/skillparticlemapper", "battleparticle/b_ps_deadly_2",
+            "battlegameboard/specialcell", "battlegameboard/atlases", "ugui/battle_top",
+        };
+
+        public BattleSceneRun(string replies, params string[] cardIds)
         {
             Run = new GameServerRun(Path.Combine("..", "BattleScreens", replies));
+            Run.ServeAssets(BattleBundles.Concat(cardIds.SelectMany(id => new[] { "chara/piece/" + id, "chara/512/" + id, "chara/boss/" + id })).ToArray());
             Application.logMessageReceived += OnLog;
+            // The tween engine, which the game makes once a process and keeps through the scene loads,
+            // lives again after an earlier run's engine reset.
+            var engine = typeof(Tween).GetNestedType("TweenEngine", BindingFlags.NonPublic);
+            var instance = engine.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static);
+            if ((UnityEngine.Object)instance.GetValue(null) == null) {
+                instance.SetValue(null, null);
+                var revived = new GameObject("_twnEngine_").AddComponent(engine);
+                engine.GetField("tweens", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(revived, new List<Tween>());
+                instance.SetValue(null, revived);
+            }
+            // The battle's static state that BattleMain's teardown clears (the states and their menu, the
+            // piece atlases), for a battle of an earlier run in this process.
+            BattleState.Destroy();
+            PieceAtlas.DestroyAtlases();
             Start.Scenes.Register();
-            UserManager.Instance.InitWithSession(GameServerRun.Session("s-battle"));
+
+            SceneManager.LoadScene(Start.Scenes.FIRST);
+            FrameLoop.Run(120);
+
+            bool loggedIn = false;
+            var staticData = new GetStaticDataAPI();
+            staticData.RegisterCallback((sender, node) => StaticData.Instance.RegisterStaticData(node), (sender, error) => { });
+            staticData.Send();
+            var uuid = new UuidAPI();
+            uuid.RegisterCallback((sender, session) => {
+                UserManager.Instance.InitWithSession(session);
+                UserManager.Instance.RetrieveUserData(error => loggedIn = error == null);
+            }, (sender, error) => { });
+            uuid.Send("1", "linkage-1", null);
+            if (!Run.RunUntil(() => loggedIn)) {
+                throw new Exception("login failed:\n" + string.Join("\n", Log));
+            }
+
+            // The assets and sounds, as ApplicationMain sets them up once its checks have passed.
+            Run.SetupAssets();
+
+            SceneManager.LoadScene("Main");
+            if (!Run.RunUntil(() => MainScene.Instance != null)) {
+                throw new Exception("no main scene:\n" + string.Join("\n", Log));
+            }
+        }
+
+        // The quest battle of Data/BattleScreens/quest.json (its area, the trial deck and the helper),
+        // entered as the quest screen enters it: BattleNavigationHelper takes the Main scene down and
+        // loads the battle scene. Runs until the player's first turn waits for a place, or the battle ends.
+        public void EnterQuestBattle()
+        {
+            var quest = JSON.Parse(Data("quest.json"));
+            var area = BattleAreaModel.Create(quest["area"]);
+            var deck = new CardDeckModel(DeckType.TRIAL_DECK, quest["deck"], null);
+            // The states of an earlier battle in this process are left behind: a state of this one.
+            var earlier = BattleState.CurrentState;
+            BattleNavigationHelper.MoveToQuestBattle(ImmutableBattleModel.Create(area, area[0], deck, new ImmutableBattleHelperModel(quest["helper"]), null));
+            if (!RunUntil(() => BattleState.CurrentState != earlier && (BattleState.CurrentState is PlayersTurnState || BattleState.CurrentState is BattleEndState))) {
+                throw new Exception("the battle did not start:\n" + Describe());
+            }
+        }
+
+        // The CPU's deck names the battle's board (getboard.json's "cpu" in the replies): another one.
+        public void UseBoard(string board)
+        {
+            var file = Path.Combine(Run.Replies, "api", "battle", "enemydeck.json");
+            File.WriteAllText(file, File.ReadAllText(file).Replace("\"board_type_id\":\"cpu\"", "\"board_type_id\":\"" + board + "\""));
+        }
+
+        // Runs until the player's turn takes input: the board, the backstage pieces and the menu.
+        public PlayersTurnState PlayersTurn()
+        {
+            PlayersTurnState turn = null;
+            if (!RunUntil(() => (turn = BattleState.CurrentState as PlayersTurnState) != null && turn.EnableInteraction)) {
+                throw new Exception("no player's turn:\n" + Describe());
+            }
+            return turn;
+        }
+
+        // Gives the quest up on the player's turn: the menu's touch area over the enemy's UI, the menu's
+        // give-up, and the give-up screen's button. The battle then ends and goes back to the Main scene.
+        public void GiveUp()
+        {
+            PlayersTurn();
+            GameObject.Find("menuHitArea").GetComponent<TapGesture>().SetState(Gesture.GestureState.Ended);
+            Tap(Art<Btn>("giveup"));
+            if (!RunUntil(() => BattleState.CurrentState is GiveupState)
+                || !TapUntil(Art<MovieClip>("btn_giveup"), () => Battle.GameMaster.Battle.Result == BattleResult.GIVEUP)) {
+                throw new Exception("not given up:\n" + Describe());
+            }
+        }
+
+        // The art of that name and type shown on top.
+        public T Art<T>(string name) where T : DisplayObject
+        {
+            T art = null;
+            if (!RunUntil(() => (art = Shown().OfType<T>().LastOrDefault(o => o.name == name)) != null, 20)) {
+                throw new Exception("no " + name + " shown:\n" + Describe());
+            }
+            return art;
+        }
+
+        public BattleMain Battle
+        {
+            get { return UnityEngine.Object.FindObjectOfType<BattleMain>(); }
+        }
+
+        // What the battle's uniSWF stages show, in drawing order: the battle's, then the overlay's.
+        public IEnumerable<DisplayObject> Shown()
+        {
+            return Tree(UniSWFUtils.StageRef).Concat(Overlay2DCamera.Stage == null ? Enumerable.Empty<DisplayObject>() : Tree(Overlay2DCamera.Stage));
+        }
+
+        public static IEnumerable<DisplayObject> Tree(DisplayObject shown)
+        {
+            yield return shown;
+            var container = shown as DisplayObjectContainer;
+            if (container != null && shown.visible) {
+                for (int i = 0; i < container.numChildren; i++) {
+                    foreach (var child in Tree(container.getChildAt(i))) {
+                        yield return child;
+                    }
+                }
+            }
+        }
+
+        // The texts shown under the display object.
+        public static List<string> Texts(DisplayObject shown)
+        {
+            return Tree(shown).OfType<TextField>().Select(t => t.text).ToList();
+        }
+
+        // A tap on the art: the press and the release that its listeners hear, then frames.
+        public void Tap(DisplayObject art)
+        {
+            art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_DOWN));
+            art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_UP));
+            FrameLoop.Run(2);
+        }
+
+        // Taps the art, as a player taps again, until the screen has taken the tap (its show over).
+        public bool TapUntil(DisplayObject art, Func<bool> taken)
+        {
+            return RunUntil(() => {
+                Tap(art);
+                return taken();
+            }, 20);
+        }
+
+        // The data the game sent in its last request to the path.
+        public JSONNode Sent(string path)
+        {
+            var request = Run.Server.Requests.LastOrDefault(r => r.Path == path);
+            return request == null ? null : JSON.Parse(request.Data)["data"];
+        }
+
+        // What went wrong, for a failed check: the requests the stand-in received and the log's end.
+        public string Describe()
+        {
+            return string.Join("\n", Run.Server.Requests.Select(r => r.Path)) + "\n" + string.Join("\n", Log.Skip(Math.Max(0, Log.Count - 40)));
         }
 
         public static string Data(string name)
         {
             return File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "BattleScreens", name));
-        }
-
-        public void LoadBattleScene()
-        {
-            SceneManager.LoadScene("AssetManagers", LoadSceneMode.Additive);
-            SceneManager.LoadScene(Start.BattleScene.NAME, LoadSceneMode.Additive);
         }
 
         public bool RunUntil(Func<bool> done, double seconds = 60)
@@ -46,6 +219,9 @@ namespace ReversiD.Tests.BattleScreens
 
         public void Dispose()
         {
+            // The screen the battle went back to is the process's: cleared for later runs, as a battle's
+            // entry clears it.
+            BattleNavigationHelper.ResetBattleJustBefore();
             Application.logMessageReceived -= OnLog;
             Run.Dispose();
         }
