@@ -1,7 +1,8 @@
 // Stand-in for uniSWF (pumpkin.display.MovieClip): a clip with a timeline. The art of a symbol
 // isn't here: a clip made from "swf/...:symbol" is an empty clip of that name, its frames are those
 // the code sends it to (so a frame set by number or label reads back), and the children the code
-// looks up by name are blank ones of the asked type. A playing clip moves one frame each frame of
+// looks up by name are blank ones of the asked type; such a blank clip stands one unit tall and no
+// width at its origin (see AddBounds). A playing clip moves one frame each frame of
 // the Unity stand-in's loop and loops at the end.
 using System.Collections.Generic;
 using pumpkin.events;
@@ -44,6 +45,19 @@ namespace pumpkin.display
 			symbolName = symbol;
 			name = symbol;
 			mFromArt = true;
+		}
+
+		/// <summary>
+		/// The symbol's art isn't here: a clip made from one stands one unit tall at its origin, as art
+		/// has some height, so layout that divides by a piece's height (a frame stitched from pieces)
+		/// ends; it has no width, so layout that scales art to a width leaves it at its own scale.
+		/// </summary>
+		internal override void AddBounds(Affine m, ref Box box)
+		{
+			if (mFromArt) {
+				box.Add(m, 0, 0, 0, 1);
+			}
+			base.AddBounds(m, ref box);
 		}
 
 		public int currentFrame

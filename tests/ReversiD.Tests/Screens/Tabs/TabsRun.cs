@@ -25,7 +25,8 @@ namespace ReversiD.Tests.Screens.Tabs
         public readonly StartRun Start;
         private readonly List<string> mErrors = new List<string>();
 
-        public TabsRun(TabContent tab)
+        // replies: more folders of Data/Screens laid over the tabs' replies, for a tab's own.
+        public TabsRun(TabContent tab, params string[] replies)
         {
             Application.logMessageReceived += OnLog;
             Start = new StartRun("Start");
@@ -33,12 +34,15 @@ namespace ReversiD.Tests.Screens.Tabs
             // reset between runs in this process (as no process of the game has) destroyed it: it lives again.
             var buttons = typeof(BraleZo.ReversiD.UIControls.UIButton).GetField("mGameObject", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             typeof(UnityEngine.Object).GetField("mDestroyed", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(buttons, false);
-            var tabs = Path.Combine(AppContext.BaseDirectory, "Data", "Screens", "Tabs");
-            foreach (var file in Directory.GetFiles(tabs, "*", SearchOption.AllDirectories))
+            foreach (var folder in new[] { "Tabs" }.Concat(replies))
             {
-                var target = Path.Combine(Start.Run.Replies, Path.GetRelativePath(tabs, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target, true);
+                var tabs = Path.Combine(AppContext.BaseDirectory, "Data", "Screens", folder);
+                foreach (var file in Directory.GetFiles(tabs, "*", SearchOption.AllDirectories))
+                {
+                    var target = Path.Combine(Start.Run.Replies, Path.GetRelativePath(tabs, file));
+                    Directory.CreateDirectory(Path.GetDirectoryName(target));
+                    File.Copy(file, target, true);
+                }
             }
             Until(Start.RunToTheSecurityCheck, "the security check");
             Start.StartBehindTheCheck();
