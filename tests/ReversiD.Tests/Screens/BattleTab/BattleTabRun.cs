@@ -32,6 +32,15 @@ namespace ReversiD.Tests.Screens.BattleTab
             get { return Tabs.Current; }
         }
 
+        // The screen on top of the PvP ready screens (deck select, search), when they are open.
+        public AppViewController ReadyScreen
+        {
+            get {
+                var ready = BraleZo.ReversiD.Main.MainScene.Instance.PvPReadyNavigation;
+                return ready == null ? null : ready.CurrentViewController;
+            }
+        }
+
         // The path of the last API request the game server stand-in received.
         public string LastRequest
         {

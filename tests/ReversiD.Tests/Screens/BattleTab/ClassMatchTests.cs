@@ -1,5 +1,6 @@
 using BraleZo.ReversiD.Main.Controllers;
 using BraleZo.ReversiD.Main.Controllers.Battle;
+using BraleZo.ReversiD.Main.Controllers.PvPBattle;
 using Xunit;
 
 namespace ReversiD.Tests.Screens.BattleTab
@@ -16,6 +17,19 @@ namespace ReversiD.Tests.Screens.BattleTab
             Assert.Equal("/api/classmatch/info", run.LastRequest);
             Assert.Contains("Silver II", run.Tabs.Texts());
             return run;
+        }
+
+        // The start button opens the PvP ready screens at the deck select, with the class match decks.
+        [Fact]
+        public void TheStartButtonOpensTheDeckSelectOfTheClassMatchDecks()
+        {
+            using (var run = OpenClassMatch())
+            {
+                run.Tabs.Tap("start_btn");
+                run.Tabs.Until(() => run.ReadyScreen is SelectDeckClassMatchViewController, "the deck select");
+                Assert.Equal("/api/deck/list", run.LastRequest);
+                Assert.Contains("デッキ01", run.Tabs.Texts());
+            }
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using BraleZo.ReversiD.Main.Controllers.Battle;
+using BraleZo.ReversiD.Main.Controllers.PvPBattle;
 using Xunit;
 
 namespace ReversiD.Tests.Screens.BattleTab
@@ -22,7 +23,7 @@ namespace ReversiD.Tests.Screens.BattleTab
             using (var run = OpenPractice())
             {
                 run.Tabs.Tap("random_btn");
-                run.Tabs.Until(() => run.Tabs.Texts().Contains("デッキ01"), "the deck select");
+                run.Tabs.Until(() => run.ReadyScreen is SelectDeckQuickViewController && run.Tabs.Texts().Contains("デッキ01"), "the deck select");
                 Assert.Equal("/api/deck/list", run.LastRequest);
                 Assert.Equal("true", (string)run.Tabs.Sent("/api/deck/list")["with_trial_deck"]);
             }
@@ -34,7 +35,7 @@ namespace ReversiD.Tests.Screens.BattleTab
             using (var run = OpenPractice())
             {
                 run.Tabs.Tap("friend_btn");
-                run.Tabs.Until(() => run.Tabs.Texts().Contains("Rival Rin"), "the opponents");
+                run.Tabs.Until(() => run.ReadyScreen is PvPOpponentListViewController && run.Tabs.Texts().Contains("Rival Rin"), "the opponents");
                 Assert.Equal("/api/pvpbattle/friend", run.LastRequest);
                 Assert.Contains("対戦相手一覧", run.Tabs.Texts());
             }
@@ -46,6 +47,7 @@ namespace ReversiD.Tests.Screens.BattleTab
             using (var run = OpenPractice())
             {
                 run.Tabs.Tap("playerId_btn");
+                Assert.IsType<SearchFriendDirectViewController>(run.ReadyScreen);
                 Assert.Contains("プレイヤーID入力", run.Tabs.Texts());
             }
         }
