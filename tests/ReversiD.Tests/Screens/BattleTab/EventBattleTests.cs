@@ -7,8 +7,8 @@ using Xunit;
 
 namespace ReversiD.Tests.Screens.BattleTab
 {
-    // The player battle top lists the stand-in's events (vsplayer: a colosseum, a cup, a BW match); an
-    // event's row opens its screen from the server's detail, whose start button opens its deck select.
+    // The player battle top lists the stand-in's events (vsplayer: a colosseum, a cup, a BW match, whose own
+    // art bundle the asset server holds blank); an event's row opens its screen from the server's detail.
     public class EventBattleTests
     {
         static void TapEvent(BattleTabRun run, int index)
@@ -55,6 +55,23 @@ namespace ReversiD.Tests.Screens.BattleTab
                 Assert.IsType<CupRankingViewController>(run.Current);
                 Assert.Equal("CUP1", (string)run.Tabs.Sent("/api/cup/ranking")["cup_id"]);
                 Assert.Contains("Cup Queen", run.Tabs.Texts());
+            }
+        }
+
+        // The BW match's entry term: a team's entry button asks to confirm, and joining sends the team.
+        [Fact]
+        public void TheBWMatchAsksForATeamAndJoinsIt()
+        {
+            using (var run = new BattleTabRun("vsplayer"))
+            {
+                TapEvent(run, 2);
+                Assert.IsType<BWMatchBattleTermEntryViewController>(run.Current);
+                Assert.Equal("BW1", (string)run.Tabs.Sent("/api/bwmatch/info")["bwmatch_id"]);
+
+                run.Tabs.Tap("w_entry_btn");
+                Assert.Contains("白チームで参加しますか?", run.Tabs.Texts());
+                run.Tabs.Tap(run.Tabs.Shown<BraleZo.ReversiD.Alerts.AlertButton>().Single(b => b.LabelName == "参加"));
+                Assert.Equal("w", (string)run.Tabs.Sent("/api/bwmatch/join")["team"]);
             }
         }
     }
