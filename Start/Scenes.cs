@@ -25,6 +25,7 @@ namespace Start
 			FrameLoop.SceneContent["Main"] = MainScene;
 			FrameLoop.SceneContent["BattleTop"] = BattleTopScene;
 			FrameLoop.SceneContent[ApplicationScene.SelectAppMode.ToString()] = SelectAppModeScene;
+			FrameLoop.SceneContent[ApplicationScene.GachaMachine.ToString()] = GachaMachineScene;
 			BattleScene.Register();
 		}
 
@@ -50,6 +51,37 @@ namespace Start
 		// first: its chosen settings lead on to the scene its serialized Destination names, ApplicationMain.
 		static void SelectAppModeScene () {
 			new GameObject("SelectAppMode").AddComponent<BraleZo.ReversiD.Dev.SelectAppMode>().Destination = ApplicationScene.ApplicationMain;
+		}
+
+		// The gacha machine (ApplicationScene.GachaMachine), loaded over Main for a draw: GachaMachineMain on
+		// its first root object, with its serialized camera and black and white masks; the "Lever" (its
+		// collider, its attention arrows and its arm "lever_anm", which the lever art holds) and the
+		// "Inlet" that it finds by name. The machine, lever and stone art come from the gacha bundles.
+		static void GachaMachineScene () {
+			var root = new GameObject("GachaMachineMain");
+			root.SetActive(false);
+			var machine = root.AddComponent<GachaMachineMain>();
+			var camera = Child(root, "Main Camera");
+			camera.AddComponent<Camera>();
+			machine.MainCameraTf = camera.transform;
+			machine.BlackMask = Mask(camera, "BlackMask");
+			machine.WhiteMask = Mask(camera, "WhiteMask");
+			root.SetActive(true);
+
+			var lever = new GameObject("Lever");
+			lever.AddComponent<BoxCollider>();
+			var attention = Child(lever, "Attention");
+			for (int i = 1; i <= 3; i++) {
+				Mask(attention, "Arrow_" + i);
+			}
+			Child(lever, "lever_anm").AddComponent<Animation>();
+			new GameObject("Inlet");
+		}
+
+		static Renderer Mask (GameObject parent, string name) {
+			var mask = Child(parent, name).AddComponent<MeshRenderer>();
+			mask.sharedMaterial = new Material((Shader)null);
+			return mask;
 		}
 
 		// Sets a component's serialized field to the value the scene file holds, as Unity does on load.

@@ -1,7 +1,12 @@
+using System;
 using System.Linq;
 using BraleZo.ReversiD.Main.Controllers.Gacha;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Views;
+using BraleZo.ReversiD.Main.Views.Gacha;
+using TouchScript.Gestures;
+using TouchScript.Gestures.Simple;
+using UnityEngine;
 using BraleZo.ReversiD.Views;
 using ReversiD.Tests.Screens.Tabs;
 using Xunit;
@@ -13,8 +18,9 @@ namespace ReversiD.Tests.Screens.Shop
     public class GachaTests
     {
         // A single draw of the premium gacha costs its price in star pieces: the draw screen sends it and
-        // takes the server's result (the star pieces left). The machine that shows it then runs in the
-        // GachaMachine scene, which is not here (its scene and 3D art are not in the project).
+        // takes the server's result (the star pieces left). The gacha machine (the GachaMachine scene, its
+        // art blank) then waits for its lever, plays its cuts with the card drawn, and hands on to the card's
+        // rarity and detail; closed, the draw goes back to the gacha top.
         [Fact]
         public void APremiumPlatesButtonDrawsAfterTheConfirmation()
         {
@@ -27,6 +33,26 @@ namespace ReversiD.Tests.Screens.Shop
                 tabs.Until(() => tabs.Current is PremiumViewController && UserManager.Instance.User.VC == 20, "the draw");
                 var sent = tabs.Sent("/api/gacha/vc");
                 Assert.Equal(new[] { "p0101", "1", "5" }, new[] { (string)sent["gacha_id"], (string)sent["times"], (string)sent["vc_count"] });
+                // The machine's arrows ask for its lever to be pulled (TouchScript's pan on it).
+                var arrow = new Func<GachaMachineArrow>(() => UnityEngine.Object.FindObjectOfType<GachaMachineArrow>());
+                tabs.Until(() => arrow() != null && arrow().GetComponent<MeshRenderer>().enabled, "the lever's attention");
+                var lever = arrow().GetComponentInParent<SimplePanGesture>();
+                lever.SetState(Gesture.GestureState.Began);
+                lever.LocalDeltaPosition = new Vector3(0f, -1f, 0f);
+                lever.SetState(Gesture.GestureState.Changed);
+                FrameLoop.Run(2);
+                lever.SetState(Gesture.GestureState.Ended);
+                tabs.Until(() => tabs.Shown<CharacterRarityView>().Any(), "the drawn card's rarity");
+                // The machine showed the card drawn as the piece of its rarity, on its conveyor.
+                var machine = UnityEngine.SceneManagement.SceneManager.GetSceneByName("GachaMachine").GetRootGameObjects()[0];
+                Assert.Equal(new[] { "othello_s(Clone)" }, machine.GetComponentsInChildren<Transform>(true).Where(t => t.name.StartsWith("othello") && t.gameObject.activeSelf).Select(t => t.name));
+                tabs.Until(() => tabs.Texts().Contains("Dion"), "the drawn card's detail");
+                Assert.Equal("u4", (string)tabs.Sent("/api/cardbox/detail")["card_uqid"]);
+                // Closed once its character has loaded (its indicator on, then off).
+                tabs.Until(() => tabs.Shown<ActivityIndicator>().Any(a => a.visible), "the character's loading");
+                tabs.Until(() => tabs.Shown<ActivityIndicator>().All(a => !a.visible), "the character");
+                tabs.Tap(((pumpkin.display.DisplayObjectContainer)tabs.Art("CardDetailView")).getChildAt(0));
+                tabs.Until(() => tabs.Current is GachaTopViewController, "the gacha top");
             }
         }
 
