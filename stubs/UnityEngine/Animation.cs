@@ -21,10 +21,11 @@ namespace UnityEngine
             this.outTangent = outTangent;
         }
 
-        public float time { get; set; }
-        public float value { get; set; }
-        public float inTangent { get; set; }
-        public float outTangent { get; set; }
+        // Fields, so that a curve in a data asset (JsonUtility) reads its keys.
+        public float time;
+        public float value;
+        public float inTangent;
+        public float outTangent;
     }
 
     [Serializable]

@@ -1,7 +1,8 @@
 // Stands in for Unity (UnityEngine.Resources): the engine can't be had here. Assets are files under
 // the Resources folders: the folders UNITY_RESOURCES_PATH lists (separated as PATH is), else
 // "Resources" beside the program. A path names a file without its extension. A text file loads as a
-// TextAsset, a .prefab file as a blank placeholder prefab. Art that isn't there (a prefab, texture, shader,
+// TextAsset, a .json file asked for as a ScriptableObject type as that data asset (its serialized fields,
+// as JsonUtility reads them), a .prefab file as a blank placeholder prefab. Art that isn't there (a prefab, texture, shader,
 // settings asset...) asked for by its type is a blank placeholder; a TextAsset that isn't there, or an
 // asset asked for untyped, is null.
 // A placeholder prefab hands out a blank child or component for each one that code looks up on it.
@@ -83,6 +84,12 @@ namespace UnityEngine
             if (type.IsAssignableFrom(typeof(TextAsset)) && !prefab)
             {
                 asset = new TextAsset(File.ReadAllBytes(file));
+            }
+            else if (typeof(ScriptableObject).IsAssignableFrom(type) && file.EndsWith(".json"))
+            {
+                // A data asset (a ScriptableObject, e.g. a settings asset): its serialized fields as JSON.
+                asset = ScriptableObject.CreateInstance(type);
+                JsonUtility.FromJsonOverwrite(File.ReadAllText(file), asset);
             }
             else
             {

@@ -14,7 +14,8 @@ using Xunit;
 namespace ReversiD.Tests.Screens.Shop
 {
     // The gacha tab: its top screen lists the server's gachas, a plate's button draws (behind the
-    // confirmation), and its bingo banner shows the gacha's bingo sheet.
+    // confirmation) and the gacha machine shows the card drawn, and its bingo banner shows the gacha's
+    // bingo sheet.
     public class GachaTests
     {
         // A single draw of the premium gacha costs its price in star pieces: the draw screen sends it and
@@ -57,7 +58,7 @@ namespace ReversiD.Tests.Screens.Shop
         }
 
         // The bingo banner asks for the gacha's bingo sheet and shows it: the rewards of the cells not
-        // yet got, and the bingo's own reward.
+        // yet got, and the bingo's own reward; its close button closes it.
         [Fact]
         public void TheBingoBannerShowsTheServersBingoSheet()
         {
@@ -69,6 +70,12 @@ namespace ReversiD.Tests.Screens.Shop
                 var rewards = tabs.Shown<RewardThumbnail>().Select(r => r.Reward).ToList();
                 Assert.Equal(new long[] { 200, 300, 400, 600, 700, 800, 900 }, rewards.Take(7).Select(r => r.Gold));
                 Assert.Equal(50, rewards.Last().VC);
+                // It appears and its got cells blink on the timings of its settings asset; then its close
+                // button, switched on, closes it.
+                tabs.Until(() => tabs.Shown().Any(o => o.name == "BtnClose" && o.visible), "the close button");
+                tabs.Tap("BtnClose");
+                Assert.Empty(tabs.Shown<GachaBingoView>());
+                Assert.Empty(tabs.Errors);
             }
         }
     }

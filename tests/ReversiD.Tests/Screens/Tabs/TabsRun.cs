@@ -68,6 +68,12 @@ namespace ReversiD.Tests.Screens.Tabs
             mErrors.Clear();
         }
 
+        // The exceptions and errors the game logged since the tab opened.
+        public List<string> Errors
+        {
+            get { return mErrors; }
+        }
+
         public MainTabBarController TabBar
         {
             get { return Start.TabBar; }
