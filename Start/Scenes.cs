@@ -6,6 +6,7 @@ using UnityEngine;
 using pumpkin.display;
 using BraleZo.ReversiD;
 using BraleZo.ReversiD.Assets;
+using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main;
 using BraleZo.ReversiD.Main.Utils;
 using BraleZo.ReversiD.Services;
@@ -23,6 +24,8 @@ namespace Start
 			FrameLoop.SceneContent["AssetManagers"] = AssetManagersScene;
 			FrameLoop.SceneContent["Main"] = MainScene;
 			FrameLoop.SceneContent["BattleTop"] = BattleTopScene;
+			FrameLoop.SceneContent[ApplicationScene.SelectAppMode.ToString()] = SelectAppModeScene;
+			FrameLoop.SceneContent[ApplicationScene.GachaMachine.ToString()] = GachaMachineScene;
 			BattleScene.Register();
 		}
 
@@ -42,6 +45,43 @@ namespace Start
 			Serialized(applicationMain, "kerningParameters", Kerning());
 			Serialized(applicationMain, "kerningParametersItalic", Kerning());
 			main.SetActive(true);
+		}
+
+		// The developer start screen (ApplicationScene.SelectAppMode), which a development build opens
+		// first: its chosen settings lead on to the scene its serialized Destination names, ApplicationMain.
+		static void SelectAppModeScene () {
+			new GameObject("SelectAppMode").AddComponent<BraleZo.ReversiD.Dev.SelectAppMode>().Destination = ApplicationScene.ApplicationMain;
+		}
+
+		// The gacha machine (ApplicationScene.GachaMachine), loaded over Main for a draw: GachaMachineMain on
+		// its first root object, with its serialized camera and black and white masks; the "Lever" (its
+		// collider, its attention arrows and its arm "lever_anm", which the lever art holds) and the
+		// "Inlet" that it finds by name. The machine, lever and stone art come from the gacha bundles.
+		static void GachaMachineScene () {
+			var root = new GameObject("GachaMachineMain");
+			root.SetActive(false);
+			var machine = root.AddComponent<GachaMachineMain>();
+			var camera = Child(root, "Main Camera");
+			camera.AddComponent<Camera>();
+			machine.MainCameraTf = camera.transform;
+			machine.BlackMask = Mask(camera, "BlackMask");
+			machine.WhiteMask = Mask(camera, "WhiteMask");
+			root.SetActive(true);
+
+			var lever = new GameObject("Lever");
+			lever.AddComponent<BoxCollider>();
+			var attention = Child(lever, "Attention");
+			for (int i = 1; i <= 3; i++) {
+				Mask(attention, "Arrow_" + i);
+			}
+			Child(lever, "lever_anm").AddComponent<Animation>();
+			new GameObject("Inlet");
+		}
+
+		static Renderer Mask (GameObject parent, string name) {
+			var mask = Child(parent, name).AddComponent<MeshRenderer>();
+			mask.sharedMaterial = new Material((Shader)null);
+			return mask;
 		}
 
 		// Sets a component's serialized field to the value the scene file holds, as Unity does on load.
