@@ -55,10 +55,15 @@ namespace ReversiD.Tests.BattleScreens
                 instance.SetValue(null, revived);
             }
             // The battle's static state that BattleMain's teardown clears (the states and their menu, the
-            // piece atlases, the decks), for a battle of an earlier run in this process.
+            // piece atlases, the decks, the PvP session, the buffs, the bridge's data, the loaded
+            // resources), left by a battle or a battle screen of an earlier run in this process.
             BattleState.Destroy();
             PieceAtlas.DestroyAtlases();
             DeckRegistry.Instance.Destroy();
+            BraleZo.ReversiD.PvPs.PvP.Instance.Destroy();
+            BraleZo.ReversiD.Skills.BuffRegistry.Destroy();
+            BraleZo.ReversiD.Bridge.MainBattleBridge.ClearAll();
+            BattleEmbededResourceLoader.ClearAll();
             Start.Scenes.Register();
 
             SceneManager.LoadScene(Start.Scenes.FIRST);
@@ -80,6 +85,14 @@ namespace ReversiD.Tests.BattleScreens
 
             // The assets and sounds, as ApplicationMain sets them up once its checks have passed.
             Run.SetupAssets();
+
+            // The battle boards, fetched as the static data names a newer revision than the boards held
+            // (those of an earlier run in this process).
+            string boardError = "waiting";
+            BattleBoardJSON.RetrieveJSONIfRequired(error => boardError = error);
+            if (!Run.RunUntil(() => boardError != "waiting") || boardError != null) {
+                throw new Exception("no boards: " + boardError);
+            }
 
             SceneManager.LoadScene("Main");
             if (!Run.RunUntil(() => MainScene.Instance != null)) {
