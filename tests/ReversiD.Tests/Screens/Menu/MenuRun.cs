@@ -19,6 +19,7 @@ namespace ReversiD.Tests.Screens.Menu
 
         public MenuRun(TabContent tab = TabContent.MENU)
         {
+            NewDevice();
             Tabs = new TabsRun(tab, "Menu");
             if (tab == TabContent.MENU)
             {
@@ -53,8 +54,19 @@ namespace ReversiD.Tests.Screens.Menu
             Tabs.Tap(Tabs.Shown<AlertButton>().Last(b => b.Index == index).Button.Asset);
         }
 
+        // The device's settings are kept for the process (DeviceSetting), and so are the listeners of the
+        // push setting's change (a screen of an ended run left there): a run starts, and leaves, with a new
+        // device's settings and no such listener (none, as the helper starts).
+        static void NewDevice()
+        {
+            BraleZo.ReversiD.Caches.DeviceSetting.Reset();
+            typeof(BraleZo.ReversiD.Main.Notifications.PushNotificationHelper).GetField("EnabledNotificationEvent",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, (System.EventHandler<BraleZo.ReversiD.Main.Events.EnabledNotificationEventArgs>)delegate { });
+        }
+
         public void Dispose()
         {
+            NewDevice();
             Tabs.Dispose();
         }
     }
