@@ -1,11 +1,11 @@
 // Stand-in for uniSWF (pumpkin.display.MovieClip): a clip with a timeline. The art of a symbol
 // isn't here: a clip made from "swf/...:symbol" is an empty clip of that name, its frames are those
 // the code sends it to (so a frame set by number or label reads back), and the children the code
-// looks up by name are blank ones of the asked type; such a clip, empty, reads a one-unit width and
-// height. A playing clip moves one frame each frame of the Unity stand-in's loop and loops at the end.
+// looks up by name are blank ones of the asked type; such a blank clip stands one unit tall and no
+// width at its origin (see AddBounds). A playing clip moves one frame each frame of
+// the Unity stand-in's loop and loops at the end.
 using System.Collections.Generic;
 using pumpkin.events;
-using pumpkin.geom;
 
 namespace pumpkin.display
 {
@@ -45,6 +45,19 @@ namespace pumpkin.display
 			symbolName = symbol;
 			name = symbol;
 			mFromArt = true;
+		}
+
+		/// <summary>
+		/// The symbol's art isn't here: a clip made from one stands one unit tall at its origin, as art
+		/// has some height, so layout that divides by a piece's height (a frame stitched from pieces)
+		/// ends; it has no width, so layout that scales art to a width leaves it at its own scale.
+		/// </summary>
+		internal override void AddBounds(Affine m, ref Box box)
+		{
+			if (mFromArt) {
+				box.Add(m, 0, 0, 0, 1);
+			}
+			base.AddBounds(m, ref box);
 		}
 
 		public int currentFrame
@@ -145,37 +158,6 @@ namespace pumpkin.display
 				mLabels[label] = frame;
 			}
 			return frame;
-		}
-
-		/// <summary>
-		/// The symbol's own art isn't here: a clip made from a symbol that holds nothing else reads as a
-		/// one-unit square at its origin, so code that fits or tiles such a blank clip by the size it
-		/// reads gets a size. Only its width and height read so: its bounds, what holds it and a size set
-		/// on it see no art.
-		/// </summary>
-		public override float width
-		{
-			get { return BlankArt ? Unit().width : base.width; }
-		}
-
-		public override float height
-		{
-			get { return BlankArt ? Unit().height : base.height; }
-		}
-
-		bool BlankArt
-		{
-			get {
-				var drawn = BoundsIn(Affine.Identity);
-				return symbolName != null && numChildren == 0 && drawn.width == 0 && drawn.height == 0;
-			}
-		}
-
-		Rectangle Unit()
-		{
-			var box = new Box();
-			box.Add(Affine.Of(this), 0, 0, 1, 1);
-			return box.ToRectangle();
 		}
 
 		void GoTo(int frame)
