@@ -1,5 +1,10 @@
 using BraleZo.ReversiD.Main.Controllers.Battle;
 using BraleZo.ReversiD.Main.Controllers.PvPBattle;
+using System.Linq;
+using System.Reflection;
+using BraleZo.ReversiD.Views;
+using pumpkin.events;
+using UnityEngine;
 using Xunit;
 
 namespace ReversiD.Tests.Screens.BattleTab
@@ -41,14 +46,27 @@ namespace ReversiD.Tests.Screens.BattleTab
             }
         }
 
+        // Direct battle asks for a player id; the one the player types is searched and its player listed.
         [Fact]
-        public void DirectBattleAsksForThePlayerId()
+        public void DirectBattleSearchesTheTypedPlayerId()
         {
             using (var run = OpenPractice())
             {
                 run.Tabs.Tap("playerId_btn");
                 Assert.IsType<SearchFriendDirectViewController>(run.ReadyScreen);
                 Assert.Contains("プレイヤーID入力", run.Tabs.Texts());
+
+                // The player taps the field and types on the device's keyboard, which then closes.
+                var field = run.Tabs.Shown<InputUserIdView>().Single();
+                field.dispatchEvent(new MouseEvent(MouseEvent.CLICK));
+                var keyboard = (TouchScreenKeyboard)typeof(InputTextView).GetField("mKeyboard", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(field);
+                keyboard.text = "123456789012";
+                keyboard.active = false;
+                run.Tabs.Settle();
+                run.Tabs.Tap("confirm_btn");
+                Assert.Equal("123456789012", (string)run.Tabs.Sent("/api/pvpbattle/opponent")["user_uqid"]);
+                Assert.IsType<PvPOpponentListViewController>(run.ReadyScreen);
+                Assert.Contains("Far Fumi", run.Tabs.Texts());
             }
         }
 
