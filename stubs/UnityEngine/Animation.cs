@@ -21,10 +21,11 @@ namespace UnityEngine
             this.outTangent = outTangent;
         }
 
-        public float time { get; set; }
-        public float value { get; set; }
-        public float inTangent { get; set; }
-        public float outTangent { get; set; }
+        // Fields, so that a curve in a data asset (JsonUtility) reads its keys.
+        public float time;
+        public float value;
+        public float inTangent;
+        public float outTangent;
     }
 
     [Serializable]
@@ -171,7 +172,8 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return new AnimatorStateInfo { m_FullPath = mState, m_NormalizedTime = 0f, m_Length = 0f };
+            // Without the art the state holds no clip: it has played through at once.
+            return new AnimatorStateInfo { m_FullPath = mState, m_NormalizedTime = 1f, m_Length = 0f };
         }
     }
 

@@ -33,6 +33,10 @@ namespace pumpkin.display
 
 		public DisplayObject addChild(DisplayObject child)
 		{
+			// A null child adds nothing (the download bar adds its audio notice, null outside the opening).
+			if (child == null) {
+				return null;
+			}
 			return addChildAt(child, child.mParent == this ? mChildren.Count - 1 : mChildren.Count);
 		}
 
@@ -95,6 +99,9 @@ namespace pumpkin.display
 
 		public T getChildAt<T>(int index) where T : DisplayObject
 		{
+			while (mFromArt && index >= mChildren.Count && Blank<T>() is T blank) {
+				addChild(blank);
+			}
 			return getChildAt(index) as T;
 		}
 

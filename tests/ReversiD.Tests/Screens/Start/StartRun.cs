@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using BraleZo.ReversiD;
 using BraleZo.ReversiD.Assets;
@@ -38,7 +39,7 @@ namespace ReversiD.Tests.Screens.Start
         public string Failure { get; private set; }
         private readonly List<string> mErrors = new List<string>();
 
-        public StartRun(string replies)
+        public StartRun(string replies, string firstScene = global::Start.Scenes.FIRST)
         {
             Application.logMessageReceived += OnLog;
             Run = new GameServerRun(System.IO.Path.Combine("..", "Screens", replies));
@@ -48,7 +49,7 @@ namespace ReversiD.Tests.Screens.Start
             // run's in this process.
             UserManager.Instance.InitWithSession(new ImmutableSessionModel());
             global::Start.Scenes.Register();
-            SceneManager.LoadScene(global::Start.Scenes.FIRST);
+            SceneManager.LoadScene(firstScene);
         }
 
         // The tab bar controller once MainScene has opened it.
@@ -157,7 +158,26 @@ namespace ReversiD.Tests.Screens.Start
             bool isOpening = FirstPlayHelper.Status == FirstPlayStatus.INTRO;
             Download = new DownloadBundleViewController(Container, banners != null && banners.Count > 0, isOpening,
                 LoadNextScene, (error, cacheErrorType) => Failure = "download: " + error);
+            // The download bar's art starts empty; its blank placeholder is at full scale, which the bar
+            // reads as a download already complete (the Main scene would open while the preload runs).
+            foreach (var bar in Tree(Container.stage).Where(o => o.name == "progressBarMc"))
+            {
+                bar.scaleX = 0;
+            }
             Download.StartDownloadAssetBundles();
+        }
+
+        static IEnumerable<DisplayObject> Tree(DisplayObject shown)
+        {
+            yield return shown;
+            var container = shown as DisplayObjectContainer;
+            for (int i = 0; container != null && i < container.numChildren; i++)
+            {
+                foreach (var child in Tree(container.getChildAt(i)))
+                {
+                    yield return child;
+                }
+            }
         }
 
         // LoadNextScene.
