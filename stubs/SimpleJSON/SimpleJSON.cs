@@ -3,6 +3,8 @@
 // a parser (JSON.Parse / JSONNode.Parse) and a writer (ToString gives compact JSON).
 // A key or index that is missing reads as a placeholder node that equals null, reads as empty/0/false,
 // and, once something is written into it, joins the tree at that place.
+// The game writes some of its own messages with bare keys and words ("{accept: True}", PvPReadyPlayer):
+// the parser takes a bare key, or a bare word that is no number, true, false or null, as a string.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -386,17 +388,22 @@ namespace SimpleJSON
 			if (c == '{') return ParseObject();
 			if (c == '[') return ParseArray();
 			if (c == '"' || c == '\'') return new JSONData(ParseString());
-			int start = mPos;
-			while (mPos < mText.Length && ",:]}".IndexOf(mText[mPos]) < 0 && !char.IsWhiteSpace(mText[mPos])) mPos++;
-			if (mPos == start) throw Error("a value is missing");
-			string token = mText.Substring(start, mPos - start);
+			string token = ParseBare();
+			if (token.Length == 0) throw Error("a value is missing");
 			double d;
 			if (token == "true" || token == "false" || token == "null"
 				|| double.TryParse(token, NumberStyles.Float, CultureInfo.InvariantCulture, out d))
 			{
 				return new JSONData(token, false);
 			}
-			throw Error("unknown value '" + token + "'");
+			return new JSONData(token);
+		}
+
+		private string ParseBare()
+		{
+			int start = mPos;
+			while (mPos < mText.Length && ",:]}".IndexOf(mText[mPos]) < 0 && !char.IsWhiteSpace(mText[mPos])) mPos++;
+			return mText.Substring(start, mPos - start);
 		}
 
 		private JSONClass ParseObject()
@@ -408,8 +415,9 @@ namespace SimpleJSON
 			while (true)
 			{
 				SkipSpace();
-				if (mPos >= mText.Length || (mText[mPos] != '"' && mText[mPos] != '\'')) throw Error("a key is missing");
-				string key = ParseString();
+				if (mPos >= mText.Length) throw Error("a key is missing");
+				string key = mText[mPos] == '"' || mText[mPos] == '\'' ? ParseString() : ParseBare();
+				if (key.Length == 0) throw Error("a key is missing");
 				SkipSpace();
 				if (mPos >= mText.Length || mText[mPos] != ':') throw Error("':' is missing");
 				mPos++;

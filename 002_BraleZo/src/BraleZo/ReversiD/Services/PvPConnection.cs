@@ -208,7 +208,8 @@ namespace BraleZo.ReversiD.Services
 		}
 
 
-		const string NOT_PROCESS_RECEIVE_DATA = "";
+		// The match server answers in the key that the game sends in (Send above).
+		const string NOT_PROCESS_RECEIVE_DATA = "YOUR_16CHAR_KEY!";
 		
 		protected void Receive(string receivedData)
 		{
