@@ -53,6 +53,12 @@ namespace Start
 				index.SetValue(piece.AddComponent<PieceOnBackstageInteraction>(), i);
 			}
 
+			// The world's blocks, lights and wall, which the battle finds by name beside its blank world
+			// scene (WorldScene.Initialize, StageBuilder, WorldScene.Show).
+			new GameObject("AreaBlocks");
+			new GameObject("Lights");
+			new GameObject("WorldWall");
+
 			new GameObject("BattleMain").AddComponent<BattleMain>();
 		}
 

@@ -151,6 +151,11 @@ namespace pumpkin.display
 			if (frame < 1) {
 				frame = 1;
 			}
+			// A step on from a blank clip's labelled last frame goes round to frame 1, as its timeline
+			// ends there (BossAction steps its guide clip from a label until it is back at frame 1).
+			if (frame == mTotalFrames + 1 && mCurrentFrame == mTotalFrames && mLabels.ContainsValue(mTotalFrames)) {
+				frame = 1;
+			}
 			if (frame > mTotalFrames) {
 				mTotalFrames = frame;
 			}

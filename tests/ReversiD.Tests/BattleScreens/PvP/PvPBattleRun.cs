@@ -1,109 +1,89 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using BraleZo.ReversiD.Main;
-using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Services;
-using ReversiD.Tests.Server;
 using SimpleJSON;
 using Stubs;
-using UnityEngine;
-using UnityEngine.SceneManagement;
 
 namespace ReversiD.Tests.BattleScreens.PvP
 {
-    // A PvP battle's run: the game on the game server stand-in (replies in Data/BattleScreens/PvP) and the
-    // match server stand-in, logged in as the login screen does and on the Main scene, from which the PvP
-    // ready flow enters the battle; and the rival's device, the game's own play connection on the match
-    // stand-in, answering as the opponent's game does.
+    // A PvP battle's run: the game logged in on the Main scene (BattleSceneRun, on the quest's replies with
+    // the PvP ones, Data/BattleScreens/PvP, laid over them), the match server stand-in, and the rival's
+    // device on it.
     public sealed class PvPBattleRun : IDisposable
     {
         // The key that the game's PvPConnection encrypts its messages in.
         public const string MatchKey = "YOUR_16CHAR_KEY!";
 
-        public readonly GameServerRun Run;
+        public readonly BattleSceneRun Scene;
         public readonly MatchServerStandIn Match;
-        public readonly List<string> Log = new List<string>();
-
-        // The battle's bundles beside those ServeAssets serves: its particles, board cells and top view,
-        // and each card's piece and picture.
-        static readonly string[] BattleBundles = {
-            "battleparticle/battleparticle", "battleparticle/skillparticlemapper", "battleparticle/b_ps_deadly_2",
-            "battlegameboard/specialcell", "battlegameboard/atlases", "ugui/battle_top",
-        };
+        public readonly RivalDevice Rival;
 
         public PvPBattleRun(params string[] cardIds)
         {
-            Run = new GameServerRun(Path.Combine("..", "BattleScreens", "PvP"));
             Match = new MatchServerStandIn(MatchKey);
             Match.Start();
-            Run.ServeAssets(BattleBundles.Concat(cardIds.SelectMany(id => new[] { "chara/piece/" + id, "chara/512/" + id })).ToArray());
-            Application.logMessageReceived += OnLog;
-            if (Environment.GetEnvironmentVariable("F2_LOG") != null) AppDomain.CurrentDomain.FirstChanceException += (o, ev) => { if (!(ev.Exception is IOException || ev.Exception is OperationCanceledException || ev.Exception is System.Net.Sockets.SocketException || ev.Exception is System.Net.WebSockets.WebSocketException)) File.AppendAllText(Environment.GetEnvironmentVariable("F2_LOG"), "=== FIRST " + ev.Exception.GetType().Name + ": " + ev.Exception.Message + "\n" + new System.Diagnostics.StackTrace(1, true) + "\n"); };
-            Start.Scenes.Register();
-
-            SceneManager.LoadScene(Start.Scenes.FIRST);
-            FrameLoop.Run(120);
-
-            bool loggedIn = false;
-            var staticData = new GetStaticDataAPI();
-            staticData.RegisterCallback((sender, node) => StaticData.Instance.RegisterStaticData(node), (sender, error) => { });
-            staticData.Send();
+            Scene = new BattleSceneRun("Quest", cardIds);
+            var pvp = Path.Combine(AppContext.BaseDirectory, "Data", "BattleScreens", "PvP");
+            foreach (var file in Directory.GetFiles(pvp, "*", SearchOption.AllDirectories))
+            {
+                var target = Path.Combine(Scene.Run.Replies, Path.GetRelativePath(pvp, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target, true);
+            }
+            // The session with the live server that the PvP ready flow asks for (the login's reply is the
+            // quest's): the uuid reply again, as the login screen would have had it.
             var uuid = new UuidAPI();
-            uuid.RegisterCallback((sender, session) => {
-                UserManager.Instance.InitWithSession(session);
-                UserManager.Instance.RetrieveUserData(error => loggedIn = error == null);
-            }, (sender, error) => { });
+            bool signedIn = false;
+            uuid.RegisterCallback((sender, session) => { BraleZo.ReversiD.Main.Models.UserManager.Instance.InitWithSession(session); signedIn = true; }, (sender, error) => { });
             uuid.Send("1", "linkage-1", null);
-            Until(() => loggedIn, "the login");
-
-            Run.SetupAssets();
-            SceneManager.LoadScene("Main");
-            Until(() => MainScene.Instance != null, "the main scene");
+            Until(() => signedIn, "the session");
+            Rival = new RivalDevice(Match.Url);
+            Until(() => Rival.Play.AuthSucceed, "the rival's sign-in on the match server");
         }
 
+        // Runs frames until done holds, the rival's device listening on.
         public void Until(Func<bool> done, string what, double seconds = 60)
         {
-            if (Environment.GetEnvironmentVariable("F2_LOG") != null) File.AppendAllText(Environment.GetEnvironmentVariable("F2_LOG"), DateTime.Now.ToString("HH:mm:ss.fff ") + "UNTIL " + what + "\n");
-            if (!Run.RunUntil(done, seconds))
+            if (!Scene.RunUntil(() => { if (Rival != null) Rival.Listen(); return done(); }, seconds))
             {
-                if (Environment.GetEnvironmentVariable("F2_LOG") != null) File.AppendAllText(Environment.GetEnvironmentVariable("F2_LOG"), "TIMEOUT\n" + Describe());
                 throw new TimeoutException("no " + what + ":\n" + Describe());
             }
         }
 
-        public string Describe()
+        // The messages the match server stand-in received, as "memid action[ cmd]".
+        public List<string> Received()
         {
-            return string.Join("\n", Log)
-                + "\n--- game server:\n" + string.Join("\n", Run.Server.Requests)
-                + "\n--- match server:\n" + string.Join("\n", Match.Messages);
+            return Match.Messages.Where(m => m.Action != "ping").Select(m => m.MemId + " " + m.Action + (m.Command != null ? " " + m.Command : "")).ToList();
         }
 
-        private void OnLog(string condition, string stackTrace, LogType type)
+        public string Describe()
         {
-            Log.Add(type + ": " + condition + (type == LogType.Exception || type == LogType.Error ? "\n" + stackTrace : ""));
-            if (Environment.GetEnvironmentVariable("F2_LOG") != null) File.AppendAllText(Environment.GetEnvironmentVariable("F2_LOG"), DateTime.Now.ToString("HH:mm:ss.fff ") + Log[Log.Count - 1] + "\n");
+            return "state: " + BraleZo.ReversiD.Battles.Models.BattleState.CurrentState + "\n" + Scene.Describe() + "\n--- match server:\n" + string.Join("\n", Received());
         }
 
         public void Dispose()
         {
-            Application.logMessageReceived -= OnLog;
             BraleZo.ReversiD.PvPs.PvP.Instance.Destroy();
+            if (Rival != null)
+            {
+                Rival.Play.Destroy();
+            }
             Match.Dispose();
-            Run.Dispose();
+            Scene.Dispose();
         }
     }
 
-    // The rival's device: the game's own play connection, which answers the game's state questions
-    // (GET_STATE) by itself, and takes on each state that the opponent's PvP sequence takes on when the
+    // The rival's device: the game's own play connection, which answers the host's state questions
+    // (GET_STATE) by itself, taking on each state that the opponent's PvP sequence takes on when the
     // host's messages come (Opponent_Online's Accept* steps): a one-shot listener a command, listened to
     // again the frame after it was heard.
     public sealed class RivalDevice
     {
         public readonly PvPPlayConnection Play = new PvPPlayConnection("Play_UserId_2");
-        public readonly System.Collections.Concurrent.ConcurrentDictionary<CommandType, JSONNode> Heard = new System.Collections.Concurrent.ConcurrentDictionary<CommandType, JSONNode>();
+        public readonly ConcurrentDictionary<CommandType, JSONNode> Heard = new ConcurrentDictionary<CommandType, JSONNode>();
         private readonly HashSet<CommandType> mListening = new HashSet<CommandType>();
 
         private static readonly Dictionary<CommandType, GameStatus> Follows = new Dictionary<CommandType, GameStatus> {
@@ -123,7 +103,7 @@ namespace ReversiD.Tests.BattleScreens.PvP
         // Called each frame: listens again to each command heard since.
         public void Listen()
         {
-            if (!Play.AuthSucceed && Play.RoomId == null)
+            if (!Play.IsAlive)
             {
                 return;
             }
@@ -150,6 +130,32 @@ namespace ReversiD.Tests.BattleScreens.PvP
                     });
                 }
             }
+        }
+
+        public void Game(CommandType cmd, string content)
+        {
+            Play.Game(cmd, JSON.Parse(content) as JSONClass);
+        }
+
+        // As the opponent's PvP sequence tells its state (Opponent_Online.SyncGameState): the command,
+        // then, 30 frames on, the host's state asked for (GET_STATE), again until the host has taken it in.
+        public void Sync(PvPBattleRun run, CommandType cmd, string content, GameStatus next)
+        {
+            string state = null;
+            run.Until(() => {
+                if (state == next.ToString())
+                {
+                    return true;
+                }
+                Game(cmd, content);
+                int frames = 0;
+                run.Until(() => ++frames > 30, "the host's time to take " + cmd + " in");
+                state = null;
+                bool answered = false;
+                Play.PingPong(CommandType.GET_STATE, CommandType.RETURN_STATE, json => { state = json["state"].Value; answered = true; }, error => answered = true, () => answered = true);
+                run.Until(() => answered, "the host's state");
+                return state == next.ToString();
+            }, "the host's " + next);
         }
     }
 }

@@ -1,12 +1,12 @@
-using System;
 using System.Linq;
-using BraleZo.ReversiD.Battles;
-using BraleZo.ReversiD.Common;
+using System.Reflection;
 using BraleZo.ReversiD.Battles.Models;
+using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.PvP;
 using BraleZo.ReversiD.Services;
+using BraleZo.ReversiD.Views;
 using SimpleJSON;
 using Xunit;
 
@@ -14,21 +14,33 @@ namespace ReversiD.Tests.BattleScreens.PvP
 {
     public class PvPBattleTests
     {
+        // The display objects under the view, shown yet or not.
+        static System.Collections.Generic.IEnumerable<pumpkin.display.DisplayObject> All(pumpkin.display.DisplayObject shown)
+        {
+            yield return shown;
+            var container = shown as pumpkin.display.DisplayObjectContainer;
+            for (int i = 0; container != null && i < container.numChildren; i++)
+            {
+                foreach (var child in All(container.getChildAt(i)))
+                {
+                    yield return child;
+                }
+            }
+        }
+
         // A PvP battle as the game enters one: the ready flow (Main/PvP's PvPReady, worked as its screens
         // work it) invites the rival on the match server stand-in, takes both decks from the game server
-        // stand-in and enters the battle scene through BattleNavigationHelper; the battle's PvP state sends
+        // stand-in and enters the battle scene through BattleNavigationHelper. The battle's PvP state sends
         // the shuffled decks and the battle's start to the rival, whose device answers as the opponent's
-        // game does, and plays to its result.
+        // game does. Its board (Data/BattleScreens/PvP, board "2") leaves the first mover one place; then
+        // neither side can place and the battle ends on the HP.
         [Fact]
         public void PvPBattleFromTheReadyFlowToItsResult()
         {
             var ids = Enumerable.Range(1, 16).SelectMany(i => new[] { "c_p" + i, "c_r" + i }).ToArray();
             using (var run = new PvPBattleRun(ids))
             {
-                var rival = new RivalDevice(run.Match.Url);
-                Func<bool> rivalListens = () => { rival.Listen(); return false; };
-                run.Until(() => rival.Play.AuthSucceed, "rival's auth");
-
+                var rival = run.Rival;
                 var ready = new PvPReady();
                 // The deck screen hands the chosen deck; the navigation controller enters the battle.
                 ready.ConfirmDeckEvent += (sender, e) => ready.SetOwnDeck(new CardDeckModel(DeckType.NORMAL, 1, null));
@@ -37,17 +49,66 @@ namespace ReversiD.Tests.BattleScreens.PvP
                     args.BoardId, args.MatchingTimeSeconds, new PvPReadyInfoModel());
                 var opponent = new ImmutablePvPBattleOpponentModel(JSON.Parse(
                     "{\"user_id\":\"2\",\"user_name\":\"Rival\",\"realtime\":true,\"play_server\":\"" + run.Match.Url + "\"}"));
-                Assert.True(ready.Invite(opponent, PvPReadyType.FL, "1"), run.Describe());
+                Assert.True(ready.Invite(opponent, PvPReadyType.FL, "2"), run.Describe());
 
-                run.Until(() => { rival.Listen(); return run.Match.Messages.Any(m => m.Action == "create"); }, "room");
+                // The rival enters the room the game made, accepts, and answers the game's deck with its own.
+                run.Until(() => run.Match.Messages.Any(m => m.Action == "create"), "the room");
                 rival.Play.EnterRoom("1");
-                run.Until(() => { rival.Listen(); return rival.Play.EnteredRoomAsGuest; }, "rival in the room");
-                rival.Play.Game(CommandType.ACCEPT_INVITE, JSON.Parse("{accept: true}") as JSONClass);
-                run.Until(() => { rival.Listen(); return rival.Heard.ContainsKey(CommandType.DECK_NO); }, "host's deck no");
-                rival.Play.Game(CommandType.DECK_NO, JSON.Parse("{deck_no: 2}") as JSONClass);
+                run.Until(() => rival.Play.EnteredRoomAsGuest, "the rival in the room");
+                // The rival's player takes a moment to accept, as the game's invitation alert waits for a tap.
+                int frames = 0;
+                run.Until(() => ++frames > 10, "the rival's answer");
+                rival.Game(CommandType.ACCEPT_INVITE, "{accept: true}");
+                run.Until(() => rival.Heard.ContainsKey(CommandType.DECK_NO), "the game's deck");
+                rival.Game(CommandType.DECK_NO, "{deck_no: 2}");
 
-                run.Until(() => { rival.Listen(); return rival.Heard.ContainsKey(CommandType.STARTING); }, "battle start", 120);
-                run.Until(() => { rival.Listen(); return false; }, "explore", 60);
+                run.Until(() => rival.Heard.ContainsKey(CommandType.STARTING), "the battle's start", 120);
+                var preparing = rival.Heard[CommandType.PREPARING];
+                // The host draws who moves first; a first player's turn that runs out places on its own.
+                bool playerFirst = (string)preparing["initiative"] == "1";
+                if (!playerFirst)
+                {
+                    // The rival's one place, with the first card of its hand as the host dealt it.
+                    rival.Sync(run, CommandType.TURN_START_SYNC, "{}", GameStatus.PUT_PIECE);
+                    rival.Sync(run, CommandType.PLACED_PIECE, "{\"col\":2,\"row\":2,\"pieceID\":\"" + (string)preparing["deck_guest"]["backstage"][0]["uid"] + "\"}", GameStatus.PRESENTATION);
+                }
+                run.Until(() => BattleState.CurrentState is BattleEndState, "the battle's end", 120);
+                var clearView = typeof(BattleEndState).GetField("clearView", BindingFlags.NonPublic | BindingFlags.Instance);
+                ResultView result = null;
+                run.Until(() => (result = clearView.GetValue(BattleState.CurrentState) as ResultView) != null, "the result screen", 120);
+
+                // One place on the board: the one who placed has all its HP left and wins on the share of
+                // HP left. The rival's place cost the player one card's attack (10); the player's, the rival's.
+                var game = run.Scene.Battle.GameMaster;
+                Assert.Equal(playerFirst ? BattleResult.WIN : BattleResult.LOSE, game.Battle.Result);
+                Assert.Equal(playerFirst ? 16 : 16 - 10, game.PlayersDeck.CurrentHP);
+                Assert.Equal(playerFirst ? 800 - 10 : 800, game.OpponentsDeck.CurrentHP);
+                // The result screen of a practice match, with the rival the ready flow found.
+                Assert.IsType<PvPResultView>(result);
+                Assert.Equal("Rival", All(result).OfType<BraleZo.ReversiD.Main.Views.OpponentPreviewCell>().Single().Opponent.Username);
+
+                // The game server stand-in: the battle started as the ready flow set it up, its result registered.
+                var start = run.Scene.Sent("/api/pvpbattle/start");
+                Assert.Equal("FL", (string)start["pvp_type"]);
+                Assert.Equal(2, start["board_type_id"].AsInt);
+                Assert.Equal(2, start["opponent_user_id"].AsInt);
+                Assert.Equal(1, start["roomid"].AsInt);
+                Assert.Equal(2, start["opponent_deck_no"].AsInt);
+                var regist = run.Scene.Sent("/api/pvpbattle/regist");
+                Assert.Equal("pb-1", (string)regist["pvp_battle_no"]);
+                Assert.Equal(playerFirst ? "win" : "lose", (string)regist["result"]);
+                Assert.Equal(game.PlayersDeck.CurrentHP, regist["owner_hp_remain"].AsInt);
+                Assert.Equal(game.OpponentsDeck.CurrentHP, regist["opponent_hp_remain"].AsInt);
+
+                // The match server stand-in: the game's side of the match, in order, and the rival's deck and
+                // the battle number that reached the rival.
+                var game1 = run.Received().Where(m => m.StartsWith("1 ") && !m.EndsWith("GET_STATE") && !m.EndsWith("RETURN_STATE")).Distinct().ToList();
+                Assert.Equal(new[] { "1 auth", "1 create", "1 game DECK_NO", "1 game PREPARING", "1 game STARTING" }
+                    .Concat(playerFirst ? new[] { "1 game TURN_START_SYNC", "1 game I_TIME_OUT" } : new string[0])
+                    .Concat(new[] { "1 leave" }), game1);
+                Assert.Equal("pb-1", (string)rival.Heard[CommandType.STARTING]["battleNo"]);
+                Assert.Equal("2", (string)preparing["boardId"]);
+                Assert.Equal(16, preparing["deck_guest"]["backstage"].Count + preparing["deck_guest"]["rest"].Count);
             }
         }
     }
