@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using BraleZo.ReversiD.Battles;
 using BraleZo.ReversiD.Battles.Models;
+using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main;
 using BraleZo.ReversiD.Main.Helpers;
@@ -15,6 +17,7 @@ using pumpkin.events;
 using pumpkin.text;
 using ReversiD.Tests.Server;
 using SimpleJSON;
+using TouchScript.Gestures;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -41,6 +44,20 @@ namespace ReversiD.Tests.BattleScreens
             Run = new GameServerRun(Path.Combine("..", "BattleScreens", replies));
             Run.ServeAssets(BattleBundles.Concat(cardIds.SelectMany(id => new[] { "chara/piece/" + id, "chara/512/" + id, "chara/boss/" + id })).ToArray());
             Application.logMessageReceived += OnLog;
+            // The tween engine, which the game makes once a process and keeps through the scene loads,
+            // lives again after an earlier run's engine reset.
+            var engine = typeof(Tween).GetNestedType("TweenEngine", BindingFlags.NonPublic);
+            var instance = engine.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static);
+            if ((UnityEngine.Object)instance.GetValue(null) == null) {
+                instance.SetValue(null, null);
+                var revived = new GameObject("_twnEngine_").AddComponent(engine);
+                engine.GetField("tweens", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(revived, new List<Tween>());
+                instance.SetValue(null, revived);
+            }
+            // The battle's static state that BattleMain's teardown clears (the states and their menu, the
+            // piece atlases), for a battle of an earlier run in this process.
+            BattleState.Destroy();
+            PieceAtlas.DestroyAtlases();
             Start.Scenes.Register();
 
             SceneManager.LoadScene(Start.Scenes.FIRST);
@@ -77,10 +94,52 @@ namespace ReversiD.Tests.BattleScreens
             var quest = JSON.Parse(Data("quest.json"));
             var area = BattleAreaModel.Create(quest["area"]);
             var deck = new CardDeckModel(DeckType.TRIAL_DECK, quest["deck"], null);
+            // The states of an earlier battle in this process are left behind: a state of this one.
+            var earlier = BattleState.CurrentState;
             BattleNavigationHelper.MoveToQuestBattle(ImmutableBattleModel.Create(area, area[0], deck, new ImmutableBattleHelperModel(quest["helper"]), null));
-            if (!RunUntil(() => BattleState.CurrentState is PlayersTurnState || BattleState.CurrentState is BattleEndState)) {
+            if (!RunUntil(() => BattleState.CurrentState != earlier && (BattleState.CurrentState is PlayersTurnState || BattleState.CurrentState is BattleEndState))) {
                 throw new Exception("the battle did not start:\n" + Describe());
             }
+        }
+
+        // The CPU's deck names the battle's board (getboard.json's "cpu" in the replies): another one.
+        public void UseBoard(string board)
+        {
+            var file = Path.Combine(Run.Replies, "api", "battle", "enemydeck.json");
+            File.WriteAllText(file, File.ReadAllText(file).Replace("\"board_type_id\":\"cpu\"", "\"board_type_id\":\"" + board + "\""));
+        }
+
+        // Runs until the player's turn takes input: the board, the backstage pieces and the menu.
+        public PlayersTurnState PlayersTurn()
+        {
+            PlayersTurnState turn = null;
+            if (!RunUntil(() => (turn = BattleState.CurrentState as PlayersTurnState) != null && turn.EnableInteraction)) {
+                throw new Exception("no player's turn:\n" + Describe());
+            }
+            return turn;
+        }
+
+        // Gives the quest up on the player's turn: the menu's touch area over the enemy's UI, the menu's
+        // give-up, and the give-up screen's button. The battle then ends and goes back to the Main scene.
+        public void GiveUp()
+        {
+            PlayersTurn();
+            GameObject.Find("menuHitArea").GetComponent<TapGesture>().SetState(Gesture.GestureState.Ended);
+            Tap(Art<Btn>("giveup"));
+            if (!RunUntil(() => BattleState.CurrentState is GiveupState)
+                || !TapUntil(Art<MovieClip>("btn_giveup"), () => Battle.GameMaster.Battle.Result == BattleResult.GIVEUP)) {
+                throw new Exception("not given up:\n" + Describe());
+            }
+        }
+
+        // The art of that name and type shown on top.
+        public T Art<T>(string name) where T : DisplayObject
+        {
+            T art = null;
+            if (!RunUntil(() => (art = Shown().OfType<T>().LastOrDefault(o => o.name == name)) != null, 20)) {
+                throw new Exception("no " + name + " shown:\n" + Describe());
+            }
+            return art;
         }
 
         public BattleMain Battle
@@ -88,10 +147,10 @@ namespace ReversiD.Tests.BattleScreens
             get { return UnityEngine.Object.FindObjectOfType<BattleMain>(); }
         }
 
-        // What the battle's uniSWF stage shows, in drawing order.
+        // What the battle's uniSWF stages show, in drawing order: the battle's, then the overlay's.
         public IEnumerable<DisplayObject> Shown()
         {
-            return Tree(UniSWFUtils.StageRef);
+            return Tree(UniSWFUtils.StageRef).Concat(Overlay2DCamera.Stage == null ? Enumerable.Empty<DisplayObject>() : Tree(Overlay2DCamera.Stage));
         }
 
         public static IEnumerable<DisplayObject> Tree(DisplayObject shown)
@@ -113,11 +172,21 @@ namespace ReversiD.Tests.BattleScreens
             return Tree(shown).OfType<TextField>().Select(t => t.text).ToList();
         }
 
-        // A tap on the art: the press that its listeners hear, then frames.
+        // A tap on the art: the press and the release that its listeners hear, then frames.
         public void Tap(DisplayObject art)
         {
             art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_DOWN));
+            art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_UP));
             FrameLoop.Run(2);
+        }
+
+        // Taps the art, as a player taps again, until the screen has taken the tap (its show over).
+        public bool TapUntil(DisplayObject art, Func<bool> taken)
+        {
+            return RunUntil(() => {
+                Tap(art);
+                return taken();
+            }, 20);
         }
 
         // The data the game sent in its last request to the path.
@@ -150,6 +219,9 @@ namespace ReversiD.Tests.BattleScreens
 
         public void Dispose()
         {
+            // The screen the battle went back to is the process's: cleared for later runs, as a battle's
+            // entry clears it.
+            BattleNavigationHelper.ResetBattleJustBefore();
             Application.logMessageReceived -= OnLog;
             Run.Dispose();
         }
