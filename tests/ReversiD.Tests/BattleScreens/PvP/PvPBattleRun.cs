@@ -20,6 +20,7 @@ namespace ReversiD.Tests.BattleScreens.PvP
         public readonly BattleSceneRun Scene;
         public readonly MatchServerStandIn Match;
         public readonly RivalDevice Rival;
+        private readonly BraleZo.ReversiD.Common.GameMode mGameMode;
 
         public PvPBattleRun(params string[] cardIds)
         {
@@ -40,6 +41,8 @@ namespace ReversiD.Tests.BattleScreens.PvP
             uuid.RegisterCallback((sender, session) => { BraleZo.ReversiD.Main.Models.UserManager.Instance.InitWithSession(session); signedIn = true; }, (sender, error) => { });
             uuid.Send("1", "linkage-1", null);
             Until(() => signedIn, "the session");
+            ForgetBoards();
+            mGameMode = BraleZo.ReversiD.Common.ApplicationSettings.GameMode;
             Rival = new RivalDevice(Match.Url);
             Until(() => Rival.Play.AuthSucceed, "the rival's sign-in on the match server");
         }
@@ -64,8 +67,18 @@ namespace ReversiD.Tests.BattleScreens.PvP
             return "state: " + BraleZo.ReversiD.Battles.Models.BattleState.CurrentState + "\n" + Scene.Describe() + "\n--- match server:\n" + string.Join("\n", Received());
         }
 
+        // The boards that the game keeps for the process (BattleBoardJSON, fetched again on a new revision):
+        // this run's board and an earlier or later run's are other boards, so each run fetches its own.
+        static void ForgetBoards()
+        {
+            typeof(BraleZo.ReversiD.Common.BattleBoardJSON).GetProperty("JSON").SetValue(null, null);
+        }
+
         public void Dispose()
         {
+            ForgetBoards();
+            // The battle's mode, which the game sets back on leaving the result screen (not tapped here).
+            BraleZo.ReversiD.Common.ApplicationSettings.GameMode = mGameMode;
             BraleZo.ReversiD.PvPs.PvP.Instance.Destroy();
             if (Rival != null)
             {

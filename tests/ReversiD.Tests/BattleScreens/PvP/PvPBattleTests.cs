@@ -109,6 +109,7 @@ namespace ReversiD.Tests.BattleScreens.PvP
                 Assert.Equal("pb-1", (string)rival.Heard[CommandType.STARTING]["battleNo"]);
                 Assert.Equal("2", (string)preparing["boardId"]);
                 Assert.Equal(16, preparing["deck_guest"]["backstage"].Count + preparing["deck_guest"]["rest"].Count);
+                ready.Destroy();
             }
         }
     }
