@@ -42,6 +42,9 @@ namespace ReversiD.Tests.BattleScreens.PvP
             uuid.Send("1", "linkage-1", null);
             Until(() => signedIn, "the session");
             ForgetBoards();
+            // The checks that screens register for the ready flow while they are shown (a deck selection's
+            // "not now"), left by an earlier run's screens that the engine's reset took down unclosed.
+            ((List<Func<bool>>)typeof(BraleZo.ReversiD.Main.Helpers.PvPReadyHelper).GetField("mConnectableFuncs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
             mGameMode = BraleZo.ReversiD.Common.ApplicationSettings.GameMode;
             Rival = new RivalDevice(Match.Url);
             Until(() => Rival.Play.AuthSucceed, "the rival's sign-in on the match server");
