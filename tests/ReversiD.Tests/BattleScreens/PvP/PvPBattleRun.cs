@@ -1,0 +1,177 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using BraleZo.ReversiD.Services;
+using SimpleJSON;
+using Stubs;
+
+namespace ReversiD.Tests.BattleScreens.PvP
+{
+    // A PvP battle's run: the game logged in on the Main scene (BattleSceneRun, on the quest's replies with
+    // the PvP ones, Data/BattleScreens/PvP, laid over them), the match server stand-in, and the rival's
+    // device on it.
+    public sealed class PvPBattleRun : IDisposable
+    {
+        // The key that the game's PvPConnection encrypts its messages in.
+        public const string MatchKey = "YOUR_16CHAR_KEY!";
+
+        public readonly BattleSceneRun Scene;
+        public readonly MatchServerStandIn Match;
+        public readonly RivalDevice Rival;
+        private readonly BraleZo.ReversiD.Common.GameMode mGameMode;
+
+        public PvPBattleRun(params string[] cardIds)
+        {
+            Match = new MatchServerStandIn(MatchKey);
+            Match.Start();
+            Scene = new BattleSceneRun("Quest", cardIds);
+            var pvp = Path.Combine(AppContext.BaseDirectory, "Data", "BattleScreens", "PvP");
+            foreach (var file in Directory.GetFiles(pvp, "*", SearchOption.AllDirectories))
+            {
+                var target = Path.Combine(Scene.Run.Replies, Path.GetRelativePath(pvp, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target, true);
+            }
+            // The session with the live server that the PvP ready flow asks for (the login's reply is the
+            // quest's): the uuid reply again, as the login screen would have had it.
+            var uuid = new UuidAPI();
+            bool signedIn = false;
+            uuid.RegisterCallback((sender, session) => { BraleZo.ReversiD.Main.Models.UserManager.Instance.InitWithSession(session); signedIn = true; }, (sender, error) => { });
+            uuid.Send("1", "linkage-1", null);
+            Until(() => signedIn, "the session");
+            ForgetBoards();
+            // The checks that screens register for the ready flow while they are shown (a deck selection's
+            // "not now"), left by an earlier run's screens that the engine's reset took down unclosed.
+            ((List<Func<bool>>)typeof(BraleZo.ReversiD.Main.Helpers.PvPReadyHelper).GetField("mConnectableFuncs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
+            mGameMode = BraleZo.ReversiD.Common.ApplicationSettings.GameMode;
+            Rival = new RivalDevice(Match.Url);
+            Until(() => Rival.Play.AuthSucceed, "the rival's sign-in on the match server");
+        }
+
+        // Runs frames until done holds, the rival's device listening on.
+        public void Until(Func<bool> done, string what, double seconds = 60)
+        {
+            if (!Scene.RunUntil(() => { if (Rival != null) Rival.Listen(); return done(); }, seconds))
+            {
+                throw new TimeoutException("no " + what + ":\n" + Describe());
+            }
+        }
+
+        // The messages the match server stand-in received, as "memid action[ cmd]".
+        public List<string> Received()
+        {
+            return Match.Messages.Where(m => m.Action != "ping").Select(m => m.MemId + " " + m.Action + (m.Command != null ? " " + m.Command : "")).ToList();
+        }
+
+        public string Describe()
+        {
+            return "state: " + BraleZo.ReversiD.Battles.Models.BattleState.CurrentState + "\n" + Scene.Describe() + "\n--- match server:\n" + string.Join("\n", Received());
+        }
+
+        // The boards that the game keeps for the process (BattleBoardJSON, fetched again on a new revision):
+        // this run's board and an earlier or later run's are other boards, so each run fetches its own.
+        static void ForgetBoards()
+        {
+            typeof(BraleZo.ReversiD.Common.BattleBoardJSON).GetProperty("JSON").SetValue(null, null);
+        }
+
+        public void Dispose()
+        {
+            ForgetBoards();
+            // The battle's mode, which the game sets back on leaving the result screen (not tapped here).
+            BraleZo.ReversiD.Common.ApplicationSettings.GameMode = mGameMode;
+            BraleZo.ReversiD.PvPs.PvP.Instance.Destroy();
+            if (Rival != null)
+            {
+                Rival.Play.Destroy();
+            }
+            Match.Dispose();
+            Scene.Dispose();
+        }
+    }
+
+    // The rival's device: the game's own play connection, which answers the host's state questions
+    // (GET_STATE) by itself, taking on each state that the opponent's PvP sequence takes on when the
+    // host's messages come (Opponent_Online's Accept* steps): a one-shot listener a command, listened to
+    // again the frame after it was heard.
+    public sealed class RivalDevice
+    {
+        public readonly PvPPlayConnection Play = new PvPPlayConnection("Play_UserId_2");
+        public readonly ConcurrentDictionary<CommandType, JSONNode> Heard = new ConcurrentDictionary<CommandType, JSONNode>();
+        private readonly HashSet<CommandType> mListening = new HashSet<CommandType>();
+
+        private static readonly Dictionary<CommandType, GameStatus> Follows = new Dictionary<CommandType, GameStatus> {
+            { CommandType.PREPARING, GameStatus.STARTING },
+            { CommandType.STARTING, GameStatus.TURN_START_SYNCING },
+            { CommandType.TURN_START_SYNC, GameStatus.PUT_PIECE },
+            { CommandType.PLACED_PIECE, GameStatus.PRESENTATION },
+            { CommandType.I_TIME_OUT, GameStatus.PRESENTATION },
+            { CommandType.DECK_NO, GameStatus.NONE },
+        };
+
+        public RivalDevice(string server)
+        {
+            Play.Connect(server, "s-rival", 2);
+        }
+
+        // Called each frame: listens again to each command heard since.
+        public void Listen()
+        {
+            if (!Play.IsAlive)
+            {
+                return;
+            }
+            foreach (var follow in Follows)
+            {
+                bool listen;
+                lock (mListening)
+                {
+                    listen = mListening.Add(follow.Key);
+                }
+                if (listen)
+                {
+                    var cmd = follow.Key;
+                    Play.ListenOneShoot(cmd, json => {
+                        Heard[cmd] = json;
+                        if (follow.Value != GameStatus.NONE)
+                        {
+                            Play.SetGameStatus(follow.Value);
+                        }
+                        lock (mListening)
+                        {
+                            mListening.Remove(cmd);
+                        }
+                    });
+                }
+            }
+        }
+
+        public void Game(CommandType cmd, string content)
+        {
+            Play.Game(cmd, JSON.Parse(content) as JSONClass);
+        }
+
+        // As the opponent's PvP sequence tells its state (Opponent_Online.SyncGameState): the command,
+        // then, 30 frames on, the host's state asked for (GET_STATE), again until the host has taken it in.
+        public void Sync(PvPBattleRun run, CommandType cmd, string content, GameStatus next)
+        {
+            string state = null;
+            run.Until(() => {
+                if (state == next.ToString())
+                {
+                    return true;
+                }
+                Game(cmd, content);
+                int frames = 0;
+                run.Until(() => ++frames > 30, "the host's time to take " + cmd + " in");
+                state = null;
+                bool answered = false;
+                Play.PingPong(CommandType.GET_STATE, CommandType.RETURN_STATE, json => { state = json["state"].Value; answered = true; }, error => answered = true, () => answered = true);
+                run.Until(() => answered, "the host's state");
+                return state == next.ToString();
+            }, "the host's " + next);
+        }
+    }
+}
