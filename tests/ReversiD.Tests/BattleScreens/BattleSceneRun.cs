@@ -44,16 +44,7 @@ namespace ReversiD.Tests.BattleScreens
             Run = new GameServerRun(Path.Combine("..", "BattleScreens", replies));
             Run.ServeAssets(BattleBundles.Concat(cardIds.SelectMany(id => new[] { "chara/piece/" + id, "chara/512/" + id, "chara/boss/" + id })).ToArray());
             Application.logMessageReceived += OnLog;
-            // The tween engine, which the game makes once a process and keeps through the scene loads,
-            // lives again after an earlier run's engine reset.
-            var engine = typeof(Tween).GetNestedType("TweenEngine", BindingFlags.NonPublic);
-            var instance = engine.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static);
-            if ((UnityEngine.Object)instance.GetValue(null) == null) {
-                instance.SetValue(null, null);
-                var revived = new GameObject("_twnEngine_").AddComponent(engine);
-                engine.GetField("tweens", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(revived, new List<Tween>());
-                instance.SetValue(null, revived);
-            }
+            ProcessObjects.ReviveTweenEngine();
             // The battle's static state that BattleMain's teardown clears (the states and their menu, the
             // piece atlases, the decks, the PvP session, the buffs, the bridge's data, the loaded
             // resources), left by a battle or a battle screen of an earlier run in this process.

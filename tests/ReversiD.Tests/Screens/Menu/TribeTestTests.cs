@@ -48,10 +48,7 @@ namespace ReversiD.Tests.Screens.Menu
         {
             using (var start = new StartRun("Start"))
             {
-                // UIButton's process-long GameObject, destroyed by an earlier run's engine reset, lives
-                // again (as TabsRun does).
-                var buttons = typeof(BraleZo.ReversiD.UIControls.UIButton).GetField("mGameObject", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-                typeof(UnityEngine.Object).GetField("mDestroyed", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(buttons, false);
+                ProcessObjects.ReviveUIButtons();
                 var data = Path.Combine(AppContext.BaseDirectory, "Data", "Screens", "TribeTest");
                 foreach (var file in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
                 {

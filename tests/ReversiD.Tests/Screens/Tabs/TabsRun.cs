@@ -29,25 +29,11 @@ namespace ReversiD.Tests.Screens.Tabs
         {
             Application.logMessageReceived += OnLog;
             Start = new StartRun("Start");
-            // UIButton keeps one GameObject for the process, for its buttons' touch trackers; the engine's
-            // reset between runs in this process (as no process of the game has) destroyed it: it lives again.
-            var buttons = typeof(BraleZo.ReversiD.UIControls.UIButton).GetField("mGameObject", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            typeof(UnityEngine.Object).GetField("mDestroyed", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(buttons, false);
+            ProcessObjects.ReviveUIButtons();
             // The card detail's view is kept for the process too; an earlier run's engine reset could end
             // it while it loaded its character (which left it half destroyed): the next run starts without it.
             typeof(CardDetailViewController).GetField("mDetailView_mc", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            // The game's tween engine is made once for the process as well (its static constructor): when an
-            // earlier run's engine reset ended it, it is made again as that constructor makes it.
-            var engine = typeof(BraleZo.ReversiD.Utils.Tween).GetNestedType("TweenEngine", BindingFlags.NonPublic);
-            var instance = engine.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static);
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(engine.TypeHandle);
-            if (((UnityEngine.Object)instance.GetValue(null)) == null)
-            {
-                instance.SetValue(null, null);
-                var tweens = new GameObject("_twnEngine_").AddComponent(engine);
-                instance.SetValue(null, tweens);
-                engine.GetField("tweens", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(tweens, Activator.CreateInstance(engine.GetField("tweens", BindingFlags.NonPublic | BindingFlags.Instance).FieldType));
-            }
+            ProcessObjects.ReviveTweenEngine();
             foreach (var overlay in new[] { "Tabs" }.Concat(screens.Where(s => s != null)))
             {
                 var tabs = Path.Combine(AppContext.BaseDirectory, "Data", "Screens", overlay);
