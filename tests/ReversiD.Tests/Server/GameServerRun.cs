@@ -32,6 +32,9 @@ namespace ReversiD.Tests.Server
             mData = Path.Combine(Path.GetTempPath(), "reversid-server-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(mData, "persistent"));
             FrameLoop.Reset();
+            // AppAPI's events as a new process has them (its static constructor): the handlers of an earlier run's
+            // ApplicationMain, on its destroyed objects, are let go.
+            typeof(AppAPI).TypeInitializer.Invoke(null, null);
 
             Replies = Path.Combine(mData, "replies");
             Copy(Path.Combine(AppContext.BaseDirectory, "Data", "Server", replies), Replies);
