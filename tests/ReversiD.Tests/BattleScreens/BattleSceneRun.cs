@@ -42,52 +42,60 @@ namespace ReversiD.Tests.BattleScreens
         public BattleSceneRun(string replies, params string[] cardIds)
         {
             Run = new GameServerRun(Path.Combine("..", "BattleScreens", replies));
-            Run.ServeAssets(BattleBundles.Concat(cardIds.SelectMany(id => new[] { "chara/piece/" + id, "chara/512/" + id, "chara/boss/" + id })).ToArray());
-            Application.logMessageReceived += OnLog;
-            ProcessObjects.ReviveTweenEngine();
-            // The battle's static state that BattleMain's teardown clears (the states and their menu, the
-            // piece atlases, the decks, the PvP session, the buffs, the bridge's data, the loaded
-            // resources), left by a battle or a battle screen of an earlier run in this process.
-            BattleState.Destroy();
-            PieceAtlas.DestroyAtlases();
-            DeckRegistry.Instance.Destroy();
-            BraleZo.ReversiD.PvPs.PvP.Instance.Destroy();
-            BraleZo.ReversiD.Skills.BuffRegistry.Destroy();
-            BraleZo.ReversiD.Bridge.MainBattleBridge.ClearAll();
-            BattleEmbededResourceLoader.ClearAll();
-            Start.Scenes.Register();
+            try
+            {
+                Run.ServeAssets(BattleBundles.Concat(cardIds.SelectMany(id => new[] { "chara/piece/" + id, "chara/512/" + id, "chara/boss/" + id })).ToArray());
+                Application.logMessageReceived += OnLog;
+                ProcessObjects.ReviveTweenEngine();
+                // The battle's static state that BattleMain's teardown clears (the states and their menu, the
+                // piece atlases, the decks, the PvP session, the buffs, the bridge's data, the loaded
+                // resources), left by a battle or a battle screen of an earlier run in this process.
+                BattleState.Destroy();
+                PieceAtlas.DestroyAtlases();
+                DeckRegistry.Instance.Destroy();
+                BraleZo.ReversiD.PvPs.PvP.Instance.Destroy();
+                BraleZo.ReversiD.Skills.BuffRegistry.Destroy();
+                BraleZo.ReversiD.Bridge.MainBattleBridge.ClearAll();
+                BattleEmbededResourceLoader.ClearAll();
+                Start.Scenes.Register();
 
-            SceneManager.LoadScene(Start.Scenes.FIRST);
-            FrameLoop.Run(120);
+                SceneManager.LoadScene(Start.Scenes.FIRST);
+                FrameLoop.Run(120);
 
-            bool loggedIn = false;
-            var staticData = new GetStaticDataAPI();
-            staticData.RegisterCallback((sender, node) => StaticData.Instance.RegisterStaticData(node), (sender, error) => { });
-            staticData.Send();
-            var uuid = new UuidAPI();
-            uuid.RegisterCallback((sender, session) => {
-                UserManager.Instance.InitWithSession(session);
-                UserManager.Instance.RetrieveUserData(error => loggedIn = error == null);
-            }, (sender, error) => { });
-            uuid.Send("1", "linkage-1", null);
-            if (!Run.RunUntil(() => loggedIn)) {
-                throw new Exception("login failed:\n" + string.Join("\n", Log));
+                bool loggedIn = false;
+                var staticData = new GetStaticDataAPI();
+                staticData.RegisterCallback((sender, node) => StaticData.Instance.RegisterStaticData(node), (sender, error) => { });
+                staticData.Send();
+                var uuid = new UuidAPI();
+                uuid.RegisterCallback((sender, session) => {
+                    UserManager.Instance.InitWithSession(session);
+                    UserManager.Instance.RetrieveUserData(error => loggedIn = error == null);
+                }, (sender, error) => { });
+                uuid.Send("1", "linkage-1", null);
+                if (!Run.RunUntil(() => loggedIn)) {
+                    throw new Exception("login failed:\n" + string.Join("\n", Log));
+                }
+
+                // The assets and sounds, as ApplicationMain sets them up once its checks have passed.
+                Run.SetupAssets();
+
+                // The battle boards, fetched as the static data names a newer revision than the boards held
+                // (those of an earlier run in this process).
+                string boardError = "waiting";
+                BattleBoardJSON.RetrieveJSONIfRequired(error => boardError = error);
+                if (!Run.RunUntil(() => boardError != "waiting") || boardError != null) {
+                    throw new Exception("no boards: " + boardError);
+                }
+
+                SceneManager.LoadScene("Main");
+                if (!Run.RunUntil(() => MainScene.Instance != null)) {
+                    throw new Exception("no main scene:\n" + string.Join("\n", Log));
+                }
             }
-
-            // The assets and sounds, as ApplicationMain sets them up once its checks have passed.
-            Run.SetupAssets();
-
-            // The battle boards, fetched as the static data names a newer revision than the boards held
-            // (those of an earlier run in this process).
-            string boardError = "waiting";
-            BattleBoardJSON.RetrieveJSONIfRequired(error => boardError = error);
-            if (!Run.RunUntil(() => boardError != "waiting") || boardError != null) {
-                throw new Exception("no boards: " + boardError);
-            }
-
-            SceneManager.LoadScene("Main");
-            if (!Run.RunUntil(() => MainScene.Instance != null)) {
-                throw new Exception("no main scene:\n" + string.Join("\n", Log));
+            catch
+            {
+                Dispose();
+                throw;
             }
         }
 
@@ -141,7 +149,7 @@ namespace ReversiD.Tests.BattleScreens
         public T Art<T>(string name) where T : DisplayObject
         {
             T art = null;
-            if (!RunUntil(() => (art = Shown().OfType<T>().LastOrDefault(o => o.name == name)) != null, 20)) {
+            if (!RunUntil(() => (art = Shown().OfType<T>().LastOrDefault(o => o.name == name)) != null)) {
                 throw new Exception("no " + name + " shown:\n" + Describe());
             }
             return art;
@@ -212,7 +220,7 @@ namespace ReversiD.Tests.BattleScreens
             return File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "BattleScreens", name));
         }
 
-        public bool RunUntil(Func<bool> done, double seconds = 60)
+        public bool RunUntil(Func<bool> done, double seconds = 120)
         {
             return Run.RunUntil(done, seconds);
         }

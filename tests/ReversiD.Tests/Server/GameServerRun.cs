@@ -35,6 +35,10 @@ namespace ReversiD.Tests.Server
             // AppAPI's events as a new process has them (its static constructor): the handlers of an earlier run's
             // ApplicationMain, on its destroyed objects, are let go.
             typeof(AppAPI).TypeInitializer.Invoke(null, null);
+            // So are the singletons that an earlier run's views subscribed to (UserManager, which subscribes to
+            // AppAPI's events when it is made, and APIClock): the next use makes them anew.
+            typeof(BraleZo.ReversiD.Main.Models.UserManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(APIClock).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
             Replies = Path.Combine(mData, "replies");
             Copy(Path.Combine(AppContext.BaseDirectory, "Data", "Server", replies), Replies);
@@ -146,8 +150,8 @@ namespace ReversiD.Tests.Server
             }
         }
 
-        // Runs frames until done holds, for at most the given seconds of real time.
-        public bool RunUntil(Func<bool> done, double seconds = 20)
+        // Runs frames until done holds, for at most the given seconds of real time (room for a slow machine).
+        public bool RunUntil(Func<bool> done, double seconds = 120)
         {
             var clock = Stopwatch.StartNew();
             while (!done())

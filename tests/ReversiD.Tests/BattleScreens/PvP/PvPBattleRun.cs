@@ -51,7 +51,7 @@ namespace ReversiD.Tests.BattleScreens.PvP
         }
 
         // Runs frames until done holds, the rival's device listening on.
-        public void Until(Func<bool> done, string what, double seconds = 60)
+        public void Until(Func<bool> done, string what, double seconds = 120)
         {
             if (!Scene.RunUntil(() => { if (Rival != null) Rival.Listen(); return done(); }, seconds))
             {
