@@ -9,7 +9,7 @@ using UnityEngine;
 namespace ReversiD.Tests.Screens.BattleTab
 {
     // The battle tab's screens as the game opens them: the main tabs (TabsRun, with the battle tab's
-    // replies, Data/Screens/BattleTab) on a tall portrait phone's screen, as the game's layout is drawn for,
+    // replies, Data/Screens/BattleTab, and the screens' folders given laid over them) on a tall portrait phone's screen, as the game's layout is drawn for,
     // then the game's jump to a page of the battle tab (MainSceneHelper.JumpToTabContent, as banners,
     // messages and the Lilia navigation jump), which selects the tab on MainTabBarController with the
     // page as its destination. The battle tab's own top screen is built from uGUI prefabs, art that has
@@ -18,10 +18,10 @@ namespace ReversiD.Tests.Screens.BattleTab
     {
         public readonly TabsRun Tabs;
 
-        public BattleTabRun(string page)
+        public BattleTabRun(string page, params string[] screens)
         {
             Screen.SetResolution(720, 1560, true);
-            Tabs = new TabsRun(TabContent.CARD_BOX, "BattleTab");
+            Tabs = new TabsRun(TabContent.CARD_BOX, new[] { "BattleTab" }.Concat(screens).ToArray());
             MainSceneHelper.JumpToTabContent(page);
             Tabs.Until(() => Tabs.TabBar.SelectedTabContent == TabContent.PVP_BATTLE && !(Tabs.Current is BraleZo.ReversiD.Main.Controllers.Battle.BattleTopViewController), "the page " + page);
             Tabs.Settle();
