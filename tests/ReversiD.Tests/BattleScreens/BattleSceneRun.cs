@@ -49,7 +49,8 @@ namespace ReversiD.Tests.BattleScreens
                 ProcessObjects.ReviveTweenEngine();
                 // The battle's static state that BattleMain's teardown clears (the states and their menu, the
                 // piece atlases, the decks, the PvP session, the buffs, the bridge's data, the loaded
-                // resources), left by a battle or a battle screen of an earlier run in this process.
+                // resources), and the battle particles that its end unloads (their prefabs ended with the
+                // earlier run's objects), left by a battle or a battle screen of an earlier run in this process.
                 BattleState.Destroy();
                 PieceAtlas.DestroyAtlases();
                 DeckRegistry.Instance.Destroy();
@@ -57,6 +58,7 @@ namespace ReversiD.Tests.BattleScreens
                 BraleZo.ReversiD.Skills.BuffRegistry.Destroy();
                 BraleZo.ReversiD.Bridge.MainBattleBridge.ClearAll();
                 BattleEmbededResourceLoader.ClearAll();
+                BraleZo.ReversiD.AssetBundles.AssetBundleUtils.UnloadBattleParticle();
                 Start.Scenes.Register();
 
                 SceneManager.LoadScene(Start.Scenes.FIRST);

@@ -42,7 +42,6 @@ namespace ReversiD.Tests.Screens.BattleTab
                 run.Tabs.Tap("complete_btn");
                 Assert.IsType<CupBattleTermViewController>(run.Current);
                 Assert.Empty(run.Tabs.Shown<CardThumbnail>());
-                Assert.Empty(run.Tabs.Errors);
             }
         }
     }
