@@ -88,7 +88,8 @@ namespace ReversiD.Tests.BattleScreens
                 }
 
                 SceneManager.LoadScene("Main");
-                if (!Run.RunUntil(() => MainScene.Instance != null)) {
+                // Up to its tabs, as a player meets it before a screen enters a battle.
+                if (!Run.RunUntil(() => MainScene.Instance != null && MainScene.Instance.RootController != null && MainScene.Instance.RootController.Inited)) {
                     throw new Exception("no main scene:\n" + string.Join("\n", Log));
                 }
             }

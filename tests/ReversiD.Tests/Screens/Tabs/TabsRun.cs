@@ -38,6 +38,8 @@ namespace ReversiD.Tests.Screens.Tabs
                 // it while it loaded its character (which left it half destroyed): the next run starts without it.
                 typeof(CardDetailViewController).GetField("mDetailView_mc", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
                 ProcessObjects.ReviveTweenEngine();
+                // So are the card lists' sort and filter settings, which a new process starts without.
+                ((System.Collections.IDictionary)typeof(CardSortInfoFactory).GetField("mTable", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
                 foreach (var overlay in new[] { "Tabs" }.Concat(screens.Where(s => s != null)))
                 {
                     var tabs = Path.Combine(AppContext.BaseDirectory, "Data", "Screens", overlay);
