@@ -57,6 +57,8 @@ namespace ReversiD.Tests.BattleScreens
                 BraleZo.ReversiD.Skills.BuffRegistry.Destroy();
                 BraleZo.ReversiD.Bridge.MainBattleBridge.ClearAll();
                 BattleEmbededResourceLoader.ClearAll();
+                // And the confusion's stop button that an earlier battle made, which this battle makes anew.
+                typeof(BraleZo.ReversiD.Battles.Presentations.ConfusePresentation).GetField("_stopButton", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
                 Start.Scenes.Register();
 
                 SceneManager.LoadScene(Start.Scenes.FIRST);

@@ -32,9 +32,16 @@ namespace ReversiD.Tests.Server
             mData = Path.Combine(Path.GetTempPath(), "reversid-server-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(mData, "persistent"));
             FrameLoop.Reset();
-            // AppAPI's events as a new process has them (its static constructor): the handlers of an earlier run's
-            // ApplicationMain, on its destroyed objects, are let go.
-            typeof(AppAPI).TypeInitializer.Invoke(null, null);
+            // AppAPI's events as a new process has them, with only the empty handler that its static constructor
+            // gives each (the first of its list): the handlers of an earlier run's ApplicationMain, on its destroyed
+            // objects, are let go. (Invoking the static constructor again does not run it.)
+            foreach (var field in typeof(AppAPI).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+            {
+                if (typeof(Delegate).IsAssignableFrom(field.FieldType) && field.GetValue(null) is Delegate handlers)
+                {
+                    field.SetValue(null, handlers.GetInvocationList()[0]);
+                }
+            }
             // So are the singletons that an earlier run's views subscribed to (UserManager, which subscribes to
             // AppAPI's events when it is made, and APIClock): the next use makes them anew.
             typeof(BraleZo.ReversiD.Main.Models.UserManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
