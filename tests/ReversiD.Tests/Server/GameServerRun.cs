@@ -26,8 +26,13 @@ namespace ReversiD.Tests.Server
         public readonly string Replies;
         private readonly string mData;
 
+        // The run going on; a run that a failing helper left undisposed is ended when the next one starts.
+        private static GameServerRun sCurrent;
+
         public GameServerRun(string replies)
         {
+            sCurrent?.Dispose();
+            sCurrent = this;
             Environment.SetEnvironmentVariable("REVERSID_AES_KEY", AesKey);
             mData = Path.Combine(Path.GetTempPath(), "reversid-server-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(mData, "persistent"));
@@ -46,6 +51,20 @@ namespace ReversiD.Tests.Server
             // AppAPI's events when it is made, and APIClock): the next use makes them anew.
             typeof(BraleZo.ReversiD.Main.Models.UserManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             typeof(APIClock).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            // The engine's reset ended every coroutine, so the game's static handles on running routines (a check
+            // in flight, which makes later checks wait for it) are let go as a new process has none.
+            foreach (var type in typeof(AppAPI).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+            {
+                foreach (var field in type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.DeclaredOnly))
+                {
+                    if (!field.IsInitOnly && !field.IsLiteral && (typeof(IEnumerator).IsAssignableFrom(field.FieldType) || field.FieldType == typeof(Coroutine)))
+                    {
+                        field.SetValue(null, null);
+                    }
+                }
+            }
+            // The card cache has no user yet, so the login's user sets its file under this run's data folder.
+            typeof(BraleZo.ReversiD.Caches.APICardCache).GetField("mUserId", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0UL);
 
             Replies = Path.Combine(mData, "replies");
             Copy(Path.Combine(AppContext.BaseDirectory, "Data", "Server", replies), Replies);
@@ -175,8 +194,13 @@ namespace ReversiD.Tests.Server
 
         public void Dispose()
         {
+            if (sCurrent != this)
+            {
+                return;
+            }
+            sCurrent = null;
             ApplicationSettings.AssetServerType = AssetServerType.MAIN;
-            Server.Dispose();
+            Server?.Dispose();
             FrameLoop.Reset();
             try { Directory.Delete(mData, true); } catch (IOException) { }
         }
