@@ -49,8 +49,7 @@ namespace ReversiD.Tests.BattleScreens
                 ProcessObjects.ReviveTweenEngine();
                 // The battle's static state that BattleMain's teardown clears (the states and their menu, the
                 // piece atlases, the decks, the PvP session, the buffs, the bridge's data, the loaded
-                // resources), and the battle particles that its end unloads (their prefabs ended with the
-                // earlier run's objects), left by a battle or a battle screen of an earlier run in this process.
+                // resources), left by a battle or a battle screen of an earlier run in this process.
                 BattleState.Destroy();
                 PieceAtlas.DestroyAtlases();
                 DeckRegistry.Instance.Destroy();
@@ -58,7 +57,8 @@ namespace ReversiD.Tests.BattleScreens
                 BraleZo.ReversiD.Skills.BuffRegistry.Destroy();
                 BraleZo.ReversiD.Bridge.MainBattleBridge.ClearAll();
                 BattleEmbededResourceLoader.ClearAll();
-                BraleZo.ReversiD.AssetBundles.AssetBundleUtils.UnloadBattleParticle();
+                // And the confusion's stop button that an earlier battle made, which this battle makes anew.
+                typeof(BraleZo.ReversiD.Battles.Presentations.ConfusePresentation).GetField("_stopButton", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
                 Start.Scenes.Register();
 
                 SceneManager.LoadScene(Start.Scenes.FIRST);
@@ -90,7 +90,8 @@ namespace ReversiD.Tests.BattleScreens
                 }
 
                 SceneManager.LoadScene("Main");
-                if (!Run.RunUntil(() => MainScene.Instance != null)) {
+                // Up to its tabs, as a player meets it before a screen enters a battle.
+                if (!Run.RunUntil(() => MainScene.Instance != null && MainScene.Instance.RootController != null && MainScene.Instance.RootController.Inited)) {
                     throw new Exception("no main scene:\n" + string.Join("\n", Log));
                 }
             }
