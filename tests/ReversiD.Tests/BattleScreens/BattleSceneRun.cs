@@ -59,6 +59,9 @@ namespace ReversiD.Tests.BattleScreens
                 BattleEmbededResourceLoader.ClearAll();
                 // And the confusion's stop button that an earlier battle made, which this battle makes anew.
                 typeof(BraleZo.ReversiD.Battles.Presentations.ConfusePresentation).GetField("_stopButton", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+                // And the battle particles that its end unloads (an earlier battle that did not end left them loaded,
+                // their prefabs ended with its objects, and the stop button made anew from one had no GameObject).
+                BraleZo.ReversiD.AssetBundles.AssetBundleUtils.UnloadBattleParticle();
                 Start.Scenes.Register();
 
                 SceneManager.LoadScene(Start.Scenes.FIRST);
