@@ -36,6 +36,10 @@ namespace ReversiD.Tests.Server
             Environment.SetEnvironmentVariable("REVERSID_AES_KEY", AesKey);
             mData = Path.Combine(Path.GetTempPath(), "reversid-server-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(mData, "persistent"));
+            // The game keeps the persistent data path it first read (the user's own folder, where it was read before
+            // any run set it, so a battle snapshot another process left there sent the battle tab to its quest): this
+            // run's is read anew, as a new process does.
+            typeof(BraleZo.ReversiD.ApplicationMain).GetField("m_PersistentDataPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             FrameLoop.Reset();
             // AppAPI's events as a new process has them, with only the empty handler that its static constructor
             // gives each (the first of its list): the handlers of an earlier run's ApplicationMain, on its destroyed
