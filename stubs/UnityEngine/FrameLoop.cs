@@ -144,7 +144,8 @@ namespace UnityEngine
             return until();
         }
 
-        // For tests: destroys every object, clears the scenes, coroutines, time and PlayerPrefs in memory
+        // For tests: destroys every object in a scene (assets such as prefabs, which a bundle that the game
+        // keeps may hand out again, stay as Unity keeps them), clears the scenes, coroutines, time and PlayerPrefs in memory
         // (the PlayerPrefs file is not read again), and the quit flag. buildScenes names the scenes in
         // build order (SceneManager.LoadScene(int)); the first is loaded. Without them the game starts in an
         // untitled scene and each scene takes the next build index when it first loads.
@@ -152,7 +153,7 @@ namespace UnityEngine
         {
             foreach (var go in sObjects.ToArray())
             {
-                if (go.transform.parent == null)
+                if (go.transform.parent == null && go.mScene.IsValid())
                 {
                     go.DestroyNow();
                 }
