@@ -327,13 +327,17 @@ namespace UnityEngine
             return null;
         }
 
+        // The component of the type of that name, or of a type derived from it (as "MonoBehaviour" finds a script).
         public Component GetComponent(string type)
         {
             foreach (var c in mComponents)
             {
-                if ((c.GetType().Name == type || c.GetType().FullName == type) && !c.mDestroyed)
+                for (var t = c.GetType(); t != null && !c.mDestroyed; t = t.BaseType)
                 {
-                    return c;
+                    if (t.Name == type || t.FullName == type)
+                    {
+                        return c;
+                    }
                 }
             }
             return null;

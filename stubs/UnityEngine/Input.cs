@@ -1,6 +1,7 @@
 // Stands in for Unity's input (Input, Touch, TouchScreenKeyboard, LocationService): the engine and a
 // device can't be had here. No key or button is down; there is no touch screen, so the touches are those
-// that code or a test hands in with SetTouches (none at first); the mouse rests at (0, 0); location
+// that code or a test hands in with SetTouches (none at first); the mouse rests at (0, 0), or follows the
+// first touch as Unity simulates the mouse with touches; location
 // services are off; a keyboard opened on screen keeps its text.
 namespace UnityEngine
 {
@@ -20,7 +21,7 @@ namespace UnityEngine
     {
         public static Vector3 mousePosition
         {
-            get { return Vector3.zero; }
+            get { return sTouches.Length > 0 ? (Vector3)sTouches[0].position : Vector3.zero; }
         }
 
         private static Touch[] sTouches = new Touch[0];

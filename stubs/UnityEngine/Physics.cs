@@ -1,5 +1,9 @@
 // Stands in for Unity's physics: the engine can't be had here. Colliders keep their values; nothing is
-// simulated and a ray hits nothing.
+// simulated. A ray is cast against the enabled box colliders of active scene objects (their center and
+// size, placed by the transform's position, rotation and scale) and reports the nearest hit; other
+// colliders are not hit.
+using System.Linq;
+
 namespace UnityEngine
 {
     public struct Ray
@@ -44,14 +48,23 @@ namespace UnityEngine
     {
         public static bool Raycast(Ray ray, out RaycastHit hitInfo)
         {
-            hitInfo = default(RaycastHit);
-            return false;
+            return Raycast(ray, out hitInfo, Mathf.Infinity);
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = default(RaycastHit);
-            return false;
+            float nearest = maxDistance;
+            foreach (var box in Object.FindObjectsOfType<BoxCollider>().Where(b => b.enabled))
+            {
+                float distance;
+                if (box.Cast(ray, out distance) && distance <= nearest)
+                {
+                    nearest = distance;
+                    hitInfo = new RaycastHit { collider = box, point = ray.origin + ray.direction * distance, distance = distance };
+                }
+            }
+            return hitInfo.collider != null;
         }
     }
 
@@ -64,6 +77,33 @@ namespace UnityEngine
     {
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
+
+        // Where the ray enters the box (the slab test in the box's own space, where the ray's parameter
+        // is still the world distance), if it does ahead of its origin.
+        internal bool Cast(Ray ray, out float distance)
+        {
+            var origin = transform.InverseTransformPoint(ray.origin);
+            var direction = transform.InverseTransformPoint(ray.origin + ray.direction) - origin;
+            float enter = 0f, exit = Mathf.Infinity;
+            for (int i = 0; i < 3; i++)
+            {
+                float min = center[i] - size[i] / 2f, max = center[i] + size[i] / 2f;
+                if (direction[i] == 0f)
+                {
+                    if (origin[i] < min || origin[i] > max)
+                    {
+                        distance = 0f;
+                        return false;
+                    }
+                    continue;
+                }
+                float t1 = (min - origin[i]) / direction[i], t2 = (max - origin[i]) / direction[i];
+                enter = Mathf.Max(enter, Mathf.Min(t1, t2));
+                exit = Mathf.Min(exit, Mathf.Max(t1, t2));
+            }
+            distance = enter;
+            return enter <= exit;
+        }
     }
 
     public class MeshCollider : Collider

@@ -2,14 +2,16 @@
 // the Resources folders: the folders UNITY_RESOURCES_PATH lists (separated as PATH is), else
 // "Resources" beside the program. A path names a file without its extension. A text file loads as a
 // TextAsset, a .json file asked for as a ScriptableObject type as that data asset (its serialized fields,
-// as JsonUtility reads them), a .prefab file as a blank placeholder prefab. Art that isn't there (a prefab, texture, shader,
+// as JsonUtility reads them), a .prefab file as a blank placeholder prefab with the components it names. Art that isn't there (a prefab, texture, shader,
 // settings asset...) asked for by its type is a blank placeholder; a TextAsset that isn't there, or an
 // asset asked for untyped, is null.
 // A placeholder prefab hands out a blank child or component for each one that code looks up on it.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
@@ -94,12 +96,41 @@ namespace UnityEngine
             else
             {
                 asset = Placeholder(path, prefab && type == typeof(Object) ? typeof(GameObject) : type);
+                if (prefab && asset != null)
+                {
+                    AddComponents((asset as GameObject) ?? ((Component)asset).gameObject, file);
+                }
             }
             if (asset != null)
             {
                 asset.name = Path.GetFileNameWithoutExtension(file);
             }
             return asset;
+        }
+
+        // The components that a prefab in Unity's text form names beside its GameObject and Transform, with
+        // their vector values (m_Size: {x: 1, y: 2, z: 3} sets size). A file in no such form is a blank prefab.
+        private static void AddComponents(GameObject go, string file)
+        {
+            Component component = null;
+            foreach (var line in File.ReadLines(file))
+            {
+                var type = Regex.Match(line, @"^(\w+):\s*$");
+                if (type.Success)
+                {
+                    var t = typeof(Component).Assembly.GetType("UnityEngine." + type.Groups[1].Value);
+                    component = t != null && typeof(Component).IsAssignableFrom(t) && !typeof(Transform).IsAssignableFrom(t) ? go.AttachComponent(t, false) : null;
+                    continue;
+                }
+                var value = Regex.Match(line, @"^\s+m_(\w)(\w*): \{x: ([-.\deE]+), y: ([-.\deE]+), z: ([-.\deE]+)\}");
+                var property = component == null || !value.Success ? null
+                    : component.GetType().GetProperty(value.Groups[1].Value.ToLowerInvariant() + value.Groups[2].Value);
+                if (property != null && property.PropertyType == typeof(Vector3))
+                {
+                    Func<int, float> f = i => float.Parse(value.Groups[i].Value, CultureInfo.InvariantCulture);
+                    property.SetValue(component, new Vector3(f(3), f(4), f(5)));
+                }
+            }
         }
 
         // A blank stand-in for art that can't be had: an empty prefab, or an empty asset of the type.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Battles.Presentations.Pieces;
 using BraleZo.ReversiD.Battles.Views;
@@ -103,12 +102,13 @@ namespace ReversiD.Tests.BattleScreens
                 var card = plane.GetComponent<PieceOnBackstageInteraction>().UqId;
                 plane.GetComponent<TapGesture>().SetState(Gesture.GestureState.Ended);
 
-                // A tap on a cell that the player may take: the turn's input handler (PlayersTurnInteraction)
-                // submits the cell that its hit test finds under the touch. The stand-ins' physics hits nothing
-                // and the cell's art (its collider) is blank, so the test hands it the cell as the hit test would.
+                // A tap on a cell that the player may take, where the battle's camera shows it: the turn's input
+                // handler (PlayersTurnInteraction) casts the touch's ray and submits the cell that it hits.
                 var cell = game.PlayerPuttableCells.First();
-                var interaction = typeof(PlayersTurnState).GetField("interaction", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(turn);
-                interaction.GetType().GetMethod("Submit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(interaction, new object[] { cell.Col, cell.Row });
+                var point = Camera.main.WorldToScreenPoint(GameBoardView.Instance[cell.Col, cell.Row].transform.position);
+                Input.SetTouches(new Touch { position = new Vector2(point.x, point.y), phase = TouchPhase.Began });
+                FrameLoop.Run(1);
+                Input.SetTouches();
 
                 // The engine holds the card on the cell and the flipped piece; the board view shows the new piece.
                 Assert.True(run.RunUntil(() => GameBoardView.Instance[cell.Col, cell.Row].HasPiece), run.Describe());
