@@ -93,7 +93,7 @@ namespace ReversiD.Tests.BattleScreens
             {
                 run.UseBoard("1");
                 run.EnterQuestBattle();
-                var turn = run.PlayersTurn();
+                run.PlayersTurn();
                 var game = run.Battle.GameMaster;
                 int shown = GameBoardView.Instance.AllCells.Count(c => c.HasPiece);
 
