@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Battles;
 using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Battles.Views;
@@ -44,7 +45,8 @@ namespace ReversiD.Tests.BattleScreens
             Run = new GameServerRun(Path.Combine("..", "BattleScreens", replies));
             try
             {
-                Run.ServeAssets(BattleBundles.Concat(cardIds.SelectMany(id => new[] { "chara/piece/" + id, "chara/512/" + id, "chara/boss/" + id })).ToArray());
+                var bundles = BattleBundles.Concat(cardIds.SelectMany(id => new[] { "chara/piece/" + id, "chara/512/" + id, "chara/boss/" + id })).ToArray();
+                Run.ServeAssets(bundles);
                 Application.logMessageReceived += OnLog;
                 ProcessObjects.ReviveTweenEngine();
                 // The battle's static state that BattleMain's teardown clears (the states and their menu, the
@@ -80,6 +82,11 @@ namespace ReversiD.Tests.BattleScreens
 
                 // The assets and sounds, as ApplicationMain sets them up once its checks have passed.
                 Run.SetupAssets();
+                // The bundles that an earlier run left loaded hold its assets, destroyed when it ended: this
+                // battle loads them anew.
+                foreach (var bundle in bundles) {
+                    AssetBundleManager.UnloadAssetBundle(bundle, true);
+                }
 
                 // The battle boards, fetched as the static data names a newer revision than the boards held
                 // (those of an earlier run in this process).

@@ -31,6 +31,9 @@ namespace ReversiD.Tests.Server
             Environment.SetEnvironmentVariable("REVERSID_AES_KEY", AesKey);
             mData = Path.Combine(Path.GetTempPath(), "reversid-server-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(mData, "persistent"));
+            // The game keeps the folder it first took: this run's, not an earlier one's (nor the machine's, where
+            // another process's battle leaves its snapshots).
+            typeof(BraleZo.ReversiD.ApplicationMain).GetField("m_PersistentDataPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             FrameLoop.Reset();
             // AppAPI's events as a new process has them, with only the empty handler that its static constructor
             // gives each (the first of its list): the handlers of an earlier run's ApplicationMain, on its destroyed
