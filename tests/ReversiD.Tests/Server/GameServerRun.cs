@@ -36,9 +36,8 @@ namespace ReversiD.Tests.Server
             Environment.SetEnvironmentVariable("REVERSID_AES_KEY", AesKey);
             mData = Path.Combine(Path.GetTempPath(), "reversid-server-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(mData, "persistent"));
-            // The game keeps the persistent data path it first read (the user's own folder, where it was read before
-            // any run set it, so a battle snapshot another process left there sent the battle tab to its quest): this
-            // run's is read anew, as a new process does.
+            // The game keeps the folder it first took: this run's, not an earlier one's (nor the machine's, where
+            // another process's battle leaves its snapshots).
             typeof(BraleZo.ReversiD.ApplicationMain).GetField("m_PersistentDataPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             FrameLoop.Reset();
             // AppAPI's events as a new process has them, with only the empty handler that its static constructor
