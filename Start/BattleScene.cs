@@ -20,6 +20,11 @@ namespace Start
 		}
 
 		static void Build () {
+			// BattleMain is the first root, so that a scene change destroys it (its OnDestroy tears the battle down
+			// through the board and the world) before the world under "Battle"; it wakes last, once the rest is there.
+			var battleMain = new GameObject("BattleMain");
+			battleMain.SetActive(false);
+
 			new GameObject("Battle");
 
 			// CameraWork takes the camera of its first child.
@@ -59,7 +64,8 @@ namespace Start
 			new GameObject("Lights");
 			new GameObject("WorldWall");
 
-			new GameObject("BattleMain").AddComponent<BattleMain>();
+			battleMain.AddComponent<BattleMain>();
+			battleMain.SetActive(true);
 		}
 
 		static GameObject HitArea (string name) {

@@ -470,16 +470,17 @@ namespace UnityEngine
             {
                 Deactivate();
             }
-            foreach (var child in mTransform.mChildren.ToArray())
-            {
-                child.gameObject.DestroyNow();
-            }
+            // Top down, as Unity does: the object's behaviours end (OnDestroy) while its children are still there.
             foreach (var c in mComponents.ToArray())
             {
                 if (c is MonoBehaviour b)
                 {
                     b.DestroyNow();
                 }
+            }
+            foreach (var child in mTransform.mChildren.ToArray())
+            {
+                child.gameObject.DestroyNow();
             }
             foreach (var c in mComponents)
             {

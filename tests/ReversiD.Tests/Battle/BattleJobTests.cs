@@ -19,7 +19,9 @@ namespace ReversiD.Tests.Battle
             var simulator = new BattleSimulator(gameMaster);
             simulator.Simulate();
 
-            Assert.True(FrameLoop.Run(() => simulator.Status != SimulatorState.WORKING, 2000000));
+            // The AI thinks on a worker thread that the frames poll: up to two minutes of the machine's time.
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            FrameLoop.Run(() => simulator.Status != SimulatorState.WORKING || clock.Elapsed.TotalMinutes > 2, int.MaxValue);
             Assert.Equal(SimulatorState.FINISH, simulator.Status);
             Assert.Equal(BattleResult.WIN, simulator.Result);
             var player = gameMaster.PlayersDeck;
@@ -70,7 +72,8 @@ namespace ReversiD.Tests.Battle
             var simulator = new BattleSimulator(gameMaster);
             simulator.Simulate();
 
-            Assert.True(FrameLoop.Run(() => simulator.Status != SimulatorState.WORKING, 200000));
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            FrameLoop.Run(() => simulator.Status != SimulatorState.WORKING || clock.Elapsed.TotalMinutes > 2, int.MaxValue);
             Assert.Equal(BattleResult.LOSE, simulator.Result);
             Assert.Equal(BattleEndReason.COMPLETE_OCCUPATION, gameMaster.Battle.Reason);
             Assert.Equal(3, gameMaster.TurnCount);
