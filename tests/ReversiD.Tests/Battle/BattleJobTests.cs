@@ -1,7 +1,7 @@
 using System.Linq;
 using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Common;
-using UnityEngine;
+using ReversiD.Tests.Server;
 using Xunit;
 
 namespace ReversiD.Tests.Battle
@@ -19,9 +19,8 @@ namespace ReversiD.Tests.Battle
             var simulator = new BattleSimulator(gameMaster);
             simulator.Simulate();
 
-            // The AI thinks on a worker thread that the frames poll: up to two minutes of the machine's time.
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            FrameLoop.Run(() => simulator.Status != SimulatorState.WORKING || clock.Elapsed.TotalMinutes > 2, int.MaxValue);
+            // The AI thinks on a worker thread that the frames poll.
+            Assert.True(GameServerRun.RunFramesUntil(() => simulator.Status != SimulatorState.WORKING));
             Assert.Equal(SimulatorState.FINISH, simulator.Status);
             Assert.Equal(BattleResult.WIN, simulator.Result);
             var player = gameMaster.PlayersDeck;
@@ -72,8 +71,7 @@ namespace ReversiD.Tests.Battle
             var simulator = new BattleSimulator(gameMaster);
             simulator.Simulate();
 
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            FrameLoop.Run(() => simulator.Status != SimulatorState.WORKING || clock.Elapsed.TotalMinutes > 2, int.MaxValue);
+            Assert.True(GameServerRun.RunFramesUntil(() => simulator.Status != SimulatorState.WORKING));
             Assert.Equal(BattleResult.LOSE, simulator.Result);
             Assert.Equal(BattleEndReason.COMPLETE_OCCUPATION, gameMaster.Battle.Reason);
             Assert.Equal(3, gameMaster.TurnCount);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Battles;
 using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Battles.Views;
@@ -43,69 +42,53 @@ namespace ReversiD.Tests.BattleScreens
         public BattleSceneRun(string replies, params string[] cardIds)
         {
             Run = new GameServerRun(Path.Combine("..", "BattleScreens", replies));
-            try
-            {
-                var bundles = BattleBundles.Concat(cardIds.SelectMany(id => new[] { "chara/piece/" + id, "chara/512/" + id, "chara/boss/" + id })).ToArray();
-                Run.ServeAssets(bundles);
-                Application.logMessageReceived += OnLog;
-                ProcessObjects.ReviveTweenEngine();
-                // The battle's static state that BattleMain's teardown clears (the states and their menu, the
-                // piece atlases, the decks, the PvP session, the buffs, the bridge's data, the loaded
-                // resources), left by a battle or a battle screen of an earlier run in this process.
-                BattleState.Destroy();
-                PieceAtlas.DestroyAtlases();
-                DeckRegistry.Instance.Destroy();
-                BraleZo.ReversiD.PvPs.PvP.Instance.Destroy();
-                BraleZo.ReversiD.Skills.BuffRegistry.Destroy();
-                BraleZo.ReversiD.Bridge.MainBattleBridge.ClearAll();
-                BattleEmbededResourceLoader.ClearAll();
-                // And the confusion's stop button that an earlier battle made, which this battle makes anew.
-                typeof(BraleZo.ReversiD.Battles.Presentations.ConfusePresentation).GetField("_stopButton", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-                Start.Scenes.Register();
+            Run.ServeAssets(BattleBundles.Concat(cardIds.SelectMany(id => new[] { "chara/piece/" + id, "chara/512/" + id, "chara/boss/" + id })).ToArray());
+            Application.logMessageReceived += OnLog;
+            ProcessObjects.ReviveTweenEngine();
+            // The battle's static state that BattleMain's teardown clears (the states and their menu, the
+            // piece atlases, the decks, the PvP session, the buffs, the bridge's data, the loaded
+            // resources), left by a battle or a battle screen of an earlier run in this process.
+            BattleState.Destroy();
+            PieceAtlas.DestroyAtlases();
+            DeckRegistry.Instance.Destroy();
+            BraleZo.ReversiD.PvPs.PvP.Instance.Destroy();
+            BraleZo.ReversiD.Skills.BuffRegistry.Destroy();
+            BraleZo.ReversiD.Bridge.MainBattleBridge.ClearAll();
+            BattleEmbededResourceLoader.ClearAll();
+            Start.Scenes.Register();
 
-                SceneManager.LoadScene(Start.Scenes.FIRST);
-                FrameLoop.Run(120);
+            SceneManager.LoadScene(Start.Scenes.FIRST);
+            FrameLoop.Run(120);
 
-                bool loggedIn = false;
-                var staticData = new GetStaticDataAPI();
-                staticData.RegisterCallback((sender, node) => StaticData.Instance.RegisterStaticData(node), (sender, error) => { });
-                staticData.Send();
-                var uuid = new UuidAPI();
-                uuid.RegisterCallback((sender, session) => {
-                    UserManager.Instance.InitWithSession(session);
-                    UserManager.Instance.RetrieveUserData(error => loggedIn = error == null);
-                }, (sender, error) => { });
-                uuid.Send("1", "linkage-1", null);
-                if (!Run.RunUntil(() => loggedIn)) {
-                    throw new Exception("login failed:\n" + string.Join("\n", Log));
-                }
-
-                // The assets and sounds, as ApplicationMain sets them up once its checks have passed.
-                Run.SetupAssets();
-                // The bundles that an earlier run left loaded hold its assets, destroyed when it ended: this
-                // battle loads them anew.
-                foreach (var bundle in bundles) {
-                    AssetBundleManager.UnloadAssetBundle(bundle, true);
-                }
-
-                // The battle boards, fetched as the static data names a newer revision than the boards held
-                // (those of an earlier run in this process).
-                string boardError = "waiting";
-                BattleBoardJSON.RetrieveJSONIfRequired(error => boardError = error);
-                if (!Run.RunUntil(() => boardError != "waiting") || boardError != null) {
-                    throw new Exception("no boards: " + boardError);
-                }
-
-                SceneManager.LoadScene("Main");
-                // Up to its tabs, as a player meets it before a screen enters a battle.
-                if (!Run.RunUntil(() => MainScene.Instance != null && MainScene.Instance.RootController != null && MainScene.Instance.RootController.Inited)) {
-                    throw new Exception("no main scene:\n" + string.Join("\n", Log));
-                }
+            bool loggedIn = false;
+            var staticData = new GetStaticDataAPI();
+            staticData.RegisterCallback((sender, node) => StaticData.Instance.RegisterStaticData(node), (sender, error) => { });
+            staticData.Send();
+            var uuid = new UuidAPI();
+            uuid.RegisterCallback((sender, session) => {
+                UserManager.Instance.InitWithSession(session);
+                UserManager.Instance.RetrieveUserData(error => loggedIn = error == null);
+            }, (sender, error) => { });
+            uuid.Send("1", "linkage-1", null);
+            if (!Run.RunUntil(() => loggedIn)) {
+                throw new Exception("login failed:\n" + string.Join("\n", Log));
             }
-            catch
-            {
-                Dispose();
-                throw;
+
+            // The assets and sounds, as ApplicationMain sets them up once its checks have passed.
+            Run.SetupAssets();
+
+            // The battle boards, fetched as the static data names a newer revision than the boards held
+            // (those of an earlier run in this process).
+            string boardError = "waiting";
+            BattleBoardJSON.RetrieveJSONIfRequired(error => boardError = error);
+            if (!Run.RunUntil(() => boardError != "waiting") || boardError != null) {
+                throw new Exception("no boards: " + boardError);
+            }
+
+            SceneManager.LoadScene("Main");
+            // Up to its tabs, as a player meets it before a screen enters a battle.
+            if (!Run.RunUntil(() => MainScene.Instance != null && MainScene.Instance.RootController != null && MainScene.Instance.RootController.Inited)) {
+                throw new Exception("no main scene:\n" + string.Join("\n", Log));
             }
         }
 

@@ -32,9 +32,8 @@ namespace ReversiD.Tests.Libraries
                 api.RegisterCallback((sender, model) => session = model, (sender, apiError) => error = apiError);
                 api.Send("4711", "token \"quoted\" \\ end", null);
 
-                // The reply is read and decoded off the frames: up to two minutes of the machine's time.
-                var clock = System.Diagnostics.Stopwatch.StartNew();
-                Assert.True(FrameLoop.Run(() => session != null || error != null || clock.Elapsed.TotalMinutes > 2, int.MaxValue) && (session != null || error != null));
+                // The reply is read and decoded off the frames.
+                Assert.True(ReversiD.Tests.Server.GameServerRun.RunFramesUntil(() => session != null || error != null));
                 Assert.Null(error);
                 Assert.Equal("a1b2c3d4-uuid", session.UUID);
                 Assert.Equal("s-77\"x", session.Session);

@@ -182,6 +182,12 @@ namespace ReversiD.Tests.Server
         // Runs frames until done holds, for at most the given seconds of real time (room for a slow machine).
         public bool RunUntil(Func<bool> done, double seconds = 120)
         {
+            return RunFramesUntil(done, seconds);
+        }
+
+        // The same for a test of the engine alone, with no run: frames until done holds, by the machine's clock.
+        public static bool RunFramesUntil(Func<bool> done, double seconds = 120)
+        {
             var clock = Stopwatch.StartNew();
             while (!done())
             {

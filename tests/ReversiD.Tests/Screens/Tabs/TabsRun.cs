@@ -29,41 +29,31 @@ namespace ReversiD.Tests.Screens.Tabs
         {
             Application.logMessageReceived += OnLog;
             Start = new StartRun("Start");
-            // A start that does not reach the tab is taken down as a finished run is, so that the next run
-            // starts as clean.
-            try
+            ProcessObjects.ReviveUIButtons();
+            // The card detail's view is kept for the process too; an earlier run's engine reset could end
+            // it while it loaded its character (which left it half destroyed): the next run starts without it.
+            typeof(CardDetailViewController).GetField("mDetailView_mc", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            ProcessObjects.ReviveTweenEngine();
+            // So are the card lists' sort and filter settings, which a new process starts without.
+            ((System.Collections.IDictionary)typeof(CardSortInfoFactory).GetField("mTable", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            foreach (var overlay in new[] { "Tabs" }.Concat(screens.Where(s => s != null)))
             {
-                ProcessObjects.ReviveUIButtons();
-                // The card detail's view is kept for the process too; an earlier run's engine reset could end
-                // it while it loaded its character (which left it half destroyed): the next run starts without it.
-                typeof(CardDetailViewController).GetField("mDetailView_mc", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-                ProcessObjects.ReviveTweenEngine();
-                // So are the card lists' sort and filter settings, which a new process starts without.
-                ((System.Collections.IDictionary)typeof(CardSortInfoFactory).GetField("mTable", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-                foreach (var overlay in new[] { "Tabs" }.Concat(screens.Where(s => s != null)))
+                var tabs = Path.Combine(AppContext.BaseDirectory, "Data", "Screens", overlay);
+                foreach (var file in Directory.GetFiles(tabs, "*", SearchOption.AllDirectories))
                 {
-                    var tabs = Path.Combine(AppContext.BaseDirectory, "Data", "Screens", overlay);
-                    foreach (var file in Directory.GetFiles(tabs, "*", SearchOption.AllDirectories))
-                    {
-                        var target = Path.Combine(Start.Run.Replies, Path.GetRelativePath(tabs, file));
-                        Directory.CreateDirectory(Path.GetDirectoryName(target));
-                        File.Copy(file, target, true);
-                    }
+                    var target = Path.Combine(Start.Run.Replies, Path.GetRelativePath(tabs, file));
+                    Directory.CreateDirectory(Path.GetDirectoryName(target));
+                    File.Copy(file, target, true);
                 }
-                Until(Start.RunToTheSecurityCheck, "the security check");
-                Start.StartBehindTheCheck();
-                Until(() => Start.Login != null || Start.Failure != null, "the login screen");
-                ApplicationSettings.StartedTabContent = tab;
-                Start.Login.SelectStart();
-                Until(() => Current != null && TabBar.SelectedTabContent == tab, "the tab");
-                Settle();
-                mErrors.Clear();
             }
-            catch
-            {
-                Dispose();
-                throw;
-            }
+            Until(Start.RunToTheSecurityCheck, "the security check");
+            Start.StartBehindTheCheck();
+            Until(() => Start.Login != null || Start.Failure != null, "the login screen");
+            ApplicationSettings.StartedTabContent = tab;
+            Start.Login.SelectStart();
+            Until(() => Current != null && TabBar.SelectedTabContent == tab, "the tab");
+            Settle();
+            mErrors.Clear();
         }
 
         // The exceptions and errors the game logged since the tab opened.
