@@ -12,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
@@ -172,7 +173,9 @@ namespace Stubs
 				Console.WriteLine("Point the game at it: REVERSID_GAME_SERVER=" + server.Url + " UNITY_TRUSTED_CERTIFICATE=" + server.CertificateThumbprint);
 				var stop = new TaskCompletionSource<bool>();
 				Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.TrySetResult(true); };
-				stop.Task.Wait();
+				using (PosixSignalRegistration.Create(PosixSignal.SIGTERM, context => { context.Cancel = true; stop.TrySetResult(true); })) {
+					stop.Task.Wait();
+				}
 			}
 		}
 	}

@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.WebSockets;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -316,7 +317,9 @@ namespace Stubs
 				Console.WriteLine("PvP match server stand-in on " + server.Url + "; hand this address out as the opponent's play server.");
 				var stop = new TaskCompletionSource<bool>();
 				Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.TrySetResult(true); };
-				stop.Task.Wait();
+				using (PosixSignalRegistration.Create(PosixSignal.SIGTERM, context => { context.Cancel = true; stop.TrySetResult(true); })) {
+					stop.Task.Wait();
+				}
 			}
 		}
 	}
