@@ -1,8 +1,9 @@
 // Stands in for Unity's immediate-mode GUI (GUI, GUILayout, GUIStyle, GUISkin, GUIContent, Event):
 // the engine can't be had here. Nothing is drawn and there is no pointer: the frame loop calls OnGUI,
-// and a GUI button or selection grid cell is pressed when code or a test names its text with
-// GUI.Press (the next time it is drawn); else a button answers false and a field gives back the value
-// it was given. Event.current is null, as outside OnGUI.
+// and a GUI or GUILayout button, toggle or selection grid cell is pressed when code or a test names its
+// text with GUI.Press (the next time it is drawn; of several with that text, the one drawn at the index
+// given, counted from 0 in a frame); else a button answers false and a field or toggle gives back the
+// value it was given. Event.current is null, as outside OnGUI.
 namespace UnityEngine
 {
     public class RectOffset
@@ -116,13 +117,31 @@ namespace UnityEngine
         public static void Label(Rect position, GUIContent content, GUIStyle style) { }
         public static void Box(Rect position, string text) { }
         private static string sPressed;
+        private static int sIndex;
+        private static int sFrame;
+        private static int sMet;
 
-        // Presses the control with this text the next time it is drawn.
-        public static void Press(string text) { sPressed = text; }
-
-        private static bool Pressed(string text)
+        // Presses the control with this text the next time it is drawn: of several with that text, the
+        // one drawn at this index (from 0) in a frame.
+        public static void Press(string text, int index = 0)
         {
-            bool pressed = sPressed != null && sPressed == text;
+            sPressed = text;
+            sIndex = index;
+            sFrame = -1;
+        }
+
+        internal static bool Pressed(string text)
+        {
+            if (sPressed == null || sPressed != text)
+            {
+                return false;
+            }
+            if (sFrame != Time.frameCount)
+            {
+                sFrame = Time.frameCount;
+                sMet = 0;
+            }
+            bool pressed = sMet++ == sIndex;
             if (pressed)
             {
                 sPressed = null;
@@ -133,7 +152,7 @@ namespace UnityEngine
         public static bool Button(Rect position, string text) { return Pressed(text); }
         public static bool Button(Rect position, string text, GUIStyle style) { return Pressed(text); }
         public static bool Button(Rect position, Texture image) { return false; }
-        public static bool Toggle(Rect position, bool value, string text, GUIStyle style) { return value; }
+        public static bool Toggle(Rect position, bool value, string text, GUIStyle style) { return Pressed(text) ? !value : value; }
         public static string TextField(Rect position, string text, int maxLength) { return text; }
         public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount, GUIStyle style)
         {
@@ -154,7 +173,7 @@ namespace UnityEngine
         public static GUILayoutOption MinWidth(float minWidth) { return new GUILayoutOption(); }
         public static GUILayoutOption MaxWidth(float maxWidth) { return new GUILayoutOption(); }
         public static GUILayoutOption MaxHeight(float maxHeight) { return new GUILayoutOption(); }
-        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return false; }
+        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.Pressed(text); }
         public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { }
         public static string TextField(string text, params GUILayoutOption[] options) { return text; }
         public static string TextArea(string text, int maxLength, params GUILayoutOption[] options) { return text; }

@@ -41,5 +41,32 @@ namespace ReversiD.Tests.Screens.Dev
                 Assert.True(Alert.IsActive);
             }
         }
+
+        // The log switch (a toggle) and the FPS switch (the second OFF/ON pair, after the local asset server's).
+        [Fact]
+        public void TheDeveloperStartScreensLogAndFpsSwitchesTurnTheirSettingsOnAndOff()
+        {
+            using (var start = new StartRun("Start", ApplicationScene.SelectAppMode.ToString()))
+            {
+                FrameLoop.Run(3);
+                Assert.False(DebugLogSupresser.LogEnabled);
+                Assert.False(ApplicationSettings.FPSViewEnabled);
+                GUI.Press("");
+                FrameLoop.Run(1);
+                GUI.Press("ON", 1);
+                FrameLoop.Run(1);
+                Assert.True(DebugLogSupresser.LogEnabled);
+                Assert.True(ApplicationSettings.FPSViewEnabled);
+                Assert.Equal(AssetServerType.LOCAL, ApplicationSettings.AssetServerType);
+
+                GUI.Press("");
+                FrameLoop.Run(1);
+                GUI.Press("OFF", 1);
+                FrameLoop.Run(1);
+                Assert.False(DebugLogSupresser.LogEnabled);
+                Assert.False(ApplicationSettings.FPSViewEnabled);
+                Assert.Equal(AssetServerType.LOCAL, ApplicationSettings.AssetServerType);
+            }
+        }
     }
 }
