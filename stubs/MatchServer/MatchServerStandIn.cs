@@ -4,9 +4,13 @@
 // "create", lets the rival in on "enter" (telling the owner "comein"), hands each "game" message to the
 // other member, tells the other member of a "leave" and, when a socket closes, of a "disconnect".
 // The game reaches it through the play server address that the game server hands out with the opponent
-// (a setting of the run, e.g. ws://127.0.0.1:<port>/). Messages both ways are the JSON envelope
+// (a setting of the run, e.g. ws://127.0.0.1:<port>/). It is the live server too, at <address>live (the
+// session's live_server), where Services/PvPLiveConnection waits for an invitation: a "create" tells
+// the rival it names, on its live connections, that it is "invited" to the room, and "set" (the
+// player's matching values) is answered. Messages both ways are the JSON envelope
 // {memid, data} out and {success, data} back, encrypted with the game's own Services.AES in the key
-// that both sides share, as the protocol needs. It logs each message it received.
+// that both sides share, as the protocol needs. It keeps each message it received and prints it to
+// the log it is given.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -58,6 +62,7 @@ namespace Stubs
 		{
 			public MatchServerStandIn Server;
 			public WebSocket Socket;
+			public bool Live;
 			public string MemId;
 			public Room Room;
 			readonly SemaphoreSlim mSending = new SemaphoreSlim(1, 1);
@@ -82,6 +87,7 @@ namespace Stubs
 
 		readonly string mKey;
 		readonly int mPort;
+		readonly System.IO.TextWriter mLog;
 		readonly object mLock = new object();
 		readonly List<ReceivedMessage> mMessages = new List<ReceivedMessage>();
 		readonly Dictionary<string, Room> mRooms = new Dictionary<string, Room>();
@@ -91,9 +97,11 @@ namespace Stubs
 
 		/// <param name="key">the key the game encrypts its messages in (16, 24 or 32 characters)</param>
 		/// <param name="port">0 takes a free port</param>
-		public MatchServerStandIn (string key, int port = 0) {
+		/// <param name="log">where each message received is printed, or null</param>
+		public MatchServerStandIn (string key, int port = 0, System.IO.TextWriter log = null) {
 			mKey = key;
 			mPort = port;
+			mLog = log;
 		}
 
 		/// <summary>The play server address to hand the game, e.g. "ws://127.0.0.1:10080/".</summary>
@@ -135,7 +143,7 @@ namespace Stubs
 				context.Response.StatusCode = 400;
 				return;
 			}
-			var player = new Player { Server = this, Socket = await context.WebSockets.AcceptWebSocketAsync() };
+			var player = new Player { Server = this, Live = context.Request.Path.StartsWithSegments("/live"), Socket = await context.WebSockets.AcceptWebSocketAsync() };
 			lock (mLock) {
 				mPlayers.Add(player);
 			}
@@ -165,12 +173,15 @@ namespace Stubs
 			try {
 				envelope = JSON.Parse(AES.DecryptStringFromBytes(mKey, text));
 			} catch (Exception) {
+				Print("(not in the key) " + text);
 				player.Answer(Message("errors.play.invalid_data"), false);
 				return;
 			}
 			var data = envelope["data"];
 			lock (mLock) {
-				mMessages.Add(new ReceivedMessage { MemId = envelope["memid"].Value, Data = data, Text = data.ToString() });
+				var received = new ReceivedMessage { MemId = envelope["memid"].Value, Data = data, Text = data.ToString() };
+				mMessages.Add(received);
+				Print(received.ToString());
 				var action = data["action"].Value;
 				if (action != "auth" && player.MemId == null) {
 					player.Answer(Message("errors.play.auth_nomemid"), false);
@@ -197,6 +208,20 @@ namespace Stubs
 					var created = Action("create");
 					created["roomid"] = room.Id;
 					player.Answer(created);
+					var invited = Action("invited");
+					invited["roomid"] = room.Id;
+					invited["server"] = Url;
+					invited["owner"] = room.Owner;
+					invited["pvp_type"] = data["pvp_type"];
+					invited["board_type_id"] = data["board_type_id"];
+					foreach (var rival in mPlayers) {
+						if (rival.Live && rival.MemId == data["rival"].Value) {
+							rival.Answer(invited);
+						}
+					}
+					break;
+				case "set":
+					player.Answer(Action("set"));
 					break;
 				case "enter":
 					Room entered;
@@ -286,6 +311,14 @@ namespace Stubs
 			return others;
 		}
 
+		void Print (string line) {
+			if (mLog != null) {
+				lock (mLog) {
+					mLog.WriteLine(line);
+				}
+			}
+		}
+
 		static JSONClass Action (string action) {
 			var data = new JSONClass();
 			data["action"] = action;
@@ -312,9 +345,9 @@ namespace Stubs
 				Console.Error.WriteLine("usage: MatchServer --key <the game's 16, 24 or 32 character key> [--port 10080]");
 				Environment.Exit(2);
 			}
-			using (var server = new MatchServerStandIn(key, port)) {
+			using (var server = new MatchServerStandIn(key, port, Console.Out)) {
 				server.Start();
-				Console.WriteLine("PvP match server stand-in on " + server.Url + "; hand this address out as the opponent's play server.");
+				Console.WriteLine("PvP match server stand-in on " + server.Url + "; hand this address out as the opponent's play server, and " + server.Url + "live as the session's live server.");
 				var stop = new TaskCompletionSource<bool>();
 				Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.TrySetResult(true); };
 				using (PosixSignalRegistration.Create(PosixSignal.SIGTERM, context => { context.Cancel = true; stop.TrySetResult(true); })) {

@@ -68,6 +68,8 @@ namespace ReversiD.Tests.Server
             }
             // The card cache has no user yet, so the login's user sets its file under this run's data folder.
             typeof(BraleZo.ReversiD.Caches.APICardCache).GetField("mUserId", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0UL);
+            // The PvP connections try the match server's first port again (an earlier run's error switched them to the other).
+            typeof(BraleZo.ReversiD.Services.PvPConnection).GetField("tryReservedPort", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 
             Replies = Path.Combine(mData, "replies");
             Copy(Path.Combine(AppContext.BaseDirectory, "Data", "Server", replies), Replies);

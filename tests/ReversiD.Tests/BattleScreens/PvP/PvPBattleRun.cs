@@ -34,6 +34,9 @@ namespace ReversiD.Tests.BattleScreens.PvP
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
                 File.Copy(file, target, true);
             }
+            // The session's live server: the match server stand-in's lobby.
+            var session = Path.Combine(Scene.Run.Replies, "api", "auth", "uuid.json");
+            File.WriteAllText(session, File.ReadAllText(session).Replace("ws://127.0.0.1/live", Match.Url + "live"));
             // The session with the live server that the PvP ready flow asks for (the login's reply is the
             // quest's): the uuid reply again, as the login screen would have had it.
             var uuid = new UuidAPI();
