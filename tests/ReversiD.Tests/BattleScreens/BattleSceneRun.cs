@@ -93,10 +93,19 @@ namespace ReversiD.Tests.BattleScreens
         }
 
         // The quest battle of Data/BattleScreens/quest.json (its area, the trial deck and the helper),
-        // entered as the quest screen enters it: BattleNavigationHelper takes the Main scene down and
-        // loads the battle scene. Runs until the player's first turn waits for a place, or the battle ends.
+        // entered as the quest screen enters it: its deck select fetches the deck list (whose cards fill
+        // the card cache, which leaving the Main scene saves under the user's folder, where the battle's
+        // snapshots go), then BattleNavigationHelper takes the Main scene down and loads the battle scene.
+        // Runs until the player's first turn waits for a place, or the battle ends.
         public void EnterQuestBattle()
         {
+            bool listed = false;
+            var deckList = new DeckListAPI(UserManager.Instance.Session);
+            deckList.RegisterCallback((sender, decks) => listed = true, (sender, error) => { });
+            deckList.Send(DeckType.NORMAL, false, true);
+            if (!RunUntil(() => listed)) {
+                throw new Exception("no deck list:\n" + Describe());
+            }
             var quest = JSON.Parse(Data("quest.json"));
             var area = BattleAreaModel.Create(quest["area"]);
             var deck = new CardDeckModel(DeckType.TRIAL_DECK, quest["deck"], null);
