@@ -29,13 +29,17 @@ namespace ReversiD.Tests.Server
         // The run going on; a run that a failing helper left undisposed is ended when the next one starts.
         private static GameServerRun sCurrent;
 
+        // The device's data folder (persistent data path) that the runs keep while it is set, as a new start
+        // of the game on the same device finds it; while null, each run has its own, gone when it ends.
+        public static string Device;
+
         public GameServerRun(string replies)
         {
             sCurrent?.Dispose();
             sCurrent = this;
             Environment.SetEnvironmentVariable("REVERSID_AES_KEY", AesKey);
             mData = Path.Combine(Path.GetTempPath(), "reversid-server-" + Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(mData, "persistent"));
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Device ?? Path.Combine(mData, "persistent"));
             // The game keeps the folder it first took: this run's, not an earlier one's (nor the machine's, where
             // another process's battle leaves its snapshots).
             typeof(BraleZo.ReversiD.ApplicationMain).GetField("m_PersistentDataPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
@@ -54,6 +58,17 @@ namespace ReversiD.Tests.Server
             // AppAPI's events when it is made, and APIClock): the next use makes them anew.
             typeof(BraleZo.ReversiD.Main.Models.UserManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             typeof(APIClock).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            // A new process has checked no battle status yet (BattleTransition checks it once a process), asked
+            // to resume no battle (ConfirmRecoveryBattle asks once a process), is in no game mode and has left no
+            // battle for a screen to go back to.
+            typeof(BraleZo.ReversiD.Bridge.BattleTransition).GetProperty("Instance").SetValue(null, new BraleZo.ReversiD.Bridge.BattleTransition());
+            typeof(BraleZo.ReversiD.Main.Helpers.BattleStatusHelper).GetProperty("Status").SetValue(null, BraleZo.ReversiD.Bridge.TransitionStatus.UNKNOWN);
+            foreach (var field in typeof(BraleZo.ReversiD.Battles.Models.ConfirmRecoveryBattle).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+            {
+                field.SetValue(null, field.FieldType == typeof(bool) ? (object)false : null);
+            }
+            ApplicationSettings.GameMode = GameMode.UNKNOWN;
+            BraleZo.ReversiD.Main.Helpers.BattleNavigationHelper.ResetBattleJustBefore();
             // The engine's reset ended every coroutine, so the game's static handles on running routines (a check
             // in flight, which makes later checks wait for it) are let go as a new process has none.
             foreach (var type in typeof(AppAPI).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
