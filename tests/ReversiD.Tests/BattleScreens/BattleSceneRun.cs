@@ -39,10 +39,15 @@ namespace ReversiD.Tests.BattleScreens
             "battlegameboard/specialcell", "battlegameboard/atlases", "ugui/battle_top",
         };
 
+        public static string[] Bundles(string[] cardIds)
+        {
+            return BattleBundles.Concat(cardIds.SelectMany(id => new[] { "chara/piece/" + id, "chara/512/" + id, "chara/boss/" + id })).ToArray();
+        }
+
         public BattleSceneRun(string replies, params string[] cardIds)
         {
             Run = new GameServerRun(Path.Combine("..", "BattleScreens", replies));
-            Run.ServeAssets(BattleBundles.Concat(cardIds.SelectMany(id => new[] { "chara/piece/" + id, "chara/512/" + id, "chara/boss/" + id })).ToArray());
+            Run.ServeAssets(Bundles(cardIds));
             Application.logMessageReceived += OnLog;
             ProcessObjects.ReviveTweenEngine();
             // The battle's static state that BattleMain's teardown clears (the states and their menu, the

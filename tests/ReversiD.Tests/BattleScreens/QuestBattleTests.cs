@@ -19,7 +19,7 @@ namespace ReversiD.Tests.BattleScreens
     // then neither side can place and the battle ends on the HP.
     public class QuestBattleTests
     {
-        static string[] Cards()
+        internal static string[] Cards()
         {
             var ids = new List<string> { "c_h1" };
             for (int i = 1; i <= 16; i++) {
