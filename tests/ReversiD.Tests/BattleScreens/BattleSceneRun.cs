@@ -39,10 +39,15 @@ namespace ReversiD.Tests.BattleScreens
             "battlegameboard/specialcell", "battlegameboard/atlases", "ugui/battle_top",
         };
 
+        public static string[] Bundles(string[] cardIds)
+        {
+            return BattleBundles.Concat(cardIds.SelectMany(id => new[] { "chara/piece/" + id, "chara/512/" + id, "chara/boss/" + id })).ToArray();
+        }
+
         public BattleSceneRun(string replies, params string[] cardIds)
         {
             Run = new GameServerRun(Path.Combine("..", "BattleScreens", replies));
-            Run.ServeAssets(BattleBundles.Concat(cardIds.SelectMany(id => new[] { "chara/piece/" + id, "chara/512/" + id, "chara/boss/" + id })).ToArray());
+            Run.ServeAssets(Bundles(cardIds));
             Application.logMessageReceived += OnLog;
             ProcessObjects.ReviveTweenEngine();
             // The battle's static state that BattleMain's teardown clears (the states and their menu, the
@@ -93,10 +98,19 @@ namespace ReversiD.Tests.BattleScreens
         }
 
         // The quest battle of Data/BattleScreens/quest.json (its area, the trial deck and the helper),
-        // entered as the quest screen enters it: BattleNavigationHelper takes the Main scene down and
-        // loads the battle scene. Runs until the player's first turn waits for a place, or the battle ends.
+        // entered as the quest screen enters it: its deck select fetches the deck list (whose cards fill
+        // the card cache, which leaving the Main scene saves under the user's folder, where the battle's
+        // snapshots go), then BattleNavigationHelper takes the Main scene down and loads the battle scene.
+        // Runs until the player's first turn waits for a place, or the battle ends.
         public void EnterQuestBattle()
         {
+            bool listed = false;
+            var deckList = new DeckListAPI(UserManager.Instance.Session);
+            deckList.RegisterCallback((sender, decks) => listed = true, (sender, error) => { });
+            deckList.Send(DeckType.NORMAL, false, true);
+            if (!RunUntil(() => listed)) {
+                throw new Exception("no deck list:\n" + Describe());
+            }
             var quest = JSON.Parse(Data("quest.json"));
             var area = BattleAreaModel.Create(quest["area"]);
             var deck = new CardDeckModel(DeckType.TRIAL_DECK, quest["deck"], null);
