@@ -365,12 +365,7 @@ namespace BraleZo.ReversiD.Battles.Views
 			Routine2 r = Routine2.Parallel();
 			int finalDmg = 0;
 
-			// NO_SKILL returns the empty routine directly and skips BossAnim, even though BossAnim
-			// has a branch for NO_SKILL.
-			if( type == SkillDamageType.NO_SKILL ) {
-				return r;
-			}
-			else if( type == SkillDamageType.HEAL || type == SkillDamageType.DRAIN ) {
+			if( type == SkillDamageType.HEAL || type == SkillDamageType.DRAIN ) {
 				// Heal and drain amounts are negated so the same "Current -= damage" raises HP,
 				// and UpdateBar later sees a negative value and picks the green total display.
 				damage *= -1;
