@@ -35,7 +35,7 @@ namespace ReversiD.Tests.BattleScreens
         // The battle's bundles beside those ServeAssets serves: its particles, board cells and top view,
         // and each card's piece and picture.
         static readonly string[] BattleBundles = {
-            "battleparticle/battleparticle", "battleparticle/skillparticlemapper", "battleparticle/b_ps_deadly_2",
+            "battleparticle/battleparticle", "battleparticle/b_ps_deadly_2",
             "battlegameboard/specialcell", "battlegameboard/atlases", "ugui/battle_top",
         };
 
@@ -92,12 +92,12 @@ namespace ReversiD.Tests.BattleScreens
             }
         }
 
-        // The quest battle of Data/BattleScreens/quest.json (its area, the trial deck and the helper),
+        // The quest battle of Data/BattleScreens/quest.json or another (its area, the trial deck and the helper),
         // entered as the quest screen enters it: BattleNavigationHelper takes the Main scene down and
         // loads the battle scene. Runs until the player's first turn waits for a place, or the battle ends.
-        public void EnterQuestBattle()
+        public void EnterQuestBattle(string file = "quest.json")
         {
-            var quest = JSON.Parse(Data("quest.json"));
+            var quest = JSON.Parse(Data(file));
             var area = BattleAreaModel.Create(quest["area"]);
             var deck = new CardDeckModel(DeckType.TRIAL_DECK, quest["deck"], null);
             // The states of an earlier battle in this process are left behind: a state of this one.
