@@ -58,6 +58,8 @@ namespace ReversiD.Tests.BattleScreens
                 var texts = BattleSceneRun.Texts(clear);
                 Assert.Contains("Area 1 -Stage 1-", texts);
                 Assert.True(run.RunUntil(() => BattleSceneRun.Tree(clear).OfType<BitmapFontDisplay>().Any(n => n.Num == 120)), run.Describe());
+                // Its sparkles are made from the basic particles that the battle's warm-up registered.
+                Assert.DoesNotContain(run.Log, line => line.Contains("オリジナルパーティクルが存在しない"));
 
                 // Its button back to the top leaves the battle for the Main scene.
                 Assert.True(run.TapUntil(run.Art<MovieClip>("btn_top"), () => !(BattleState.CurrentState is BattleEndState) || MainScene.Instance != null), run.Describe());

@@ -168,11 +168,17 @@ namespace BraleZo.ReversiD.Presentations {
         public static IEnumerator WarmUp_BasicPaticles() {
             // Each particle is instantiated and simulated, and unused assets are unloaded after
             // each one rather than once at the end.
-            yield return _basicParticleNames.Concat(_basicParticleNamesForRegister.Keys.ToList()).ToList().Select(prtName => Routine2.Serial(
-                Routine2.Func(() => WarmupParticle(BattleEmbededResourceLoader.Instantiate(name: prtName))),
+            yield return Routine2.Serial(_basicParticleNames.Concat(_basicParticleNamesForRegister.Keys.ToList()).ToList().Select(prtName => Routine2.Serial(
+                Routine2.Func(() => {
+                    var particle = BattleEmbededResourceLoader.Instantiate(name: prtName);
+                    WarmupParticle(particle);
+                    if (particle && _basicParticleNamesForRegister.ContainsKey(prtName)) {
+                        ParticleManager.Instance.RegisterBasicParticle(_basicParticleNamesForRegister[prtName], particle);
+                    }
+                }),
 
                 Routine2.Func(() => UnityEngine.Resources.UnloadUnusedAssets())
-            ));
+            )));
         }
 
         static void WarmupParticle(ParticleSystem particle) {
