@@ -7,6 +7,12 @@
 // Such an asset loads by name and type ("type" names the class; "text" makes a TextAsset), and
 // LoadAllAssets of a type gives the listed ones of that type. A bundle build's manifest is listed as
 // {"name": "AssetBundleManifest", "type": "AssetBundleManifest", "data": {"bundles": {"<bundle>": "<hash>"}}}.
+// A prefab is listed as {"name": "...", "type": "GameObject", "data": {"components": {"<class's full name>": {<fields>}},
+// "children": [{"name": "...", "components": {...}, "children": [...]}]}}: a blank placeholder prefab with those
+// components and named children ("active": false leaves one inactive). A field of an object type (or a list of
+// them) takes the path of an object in the prefab, as Transform.Find reads it ("" is the prefab itself), or
+// {"asset": "<name>"} for another asset of the bundle, or a list of these; other fields are read as JsonUtility
+// reads them.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -472,6 +478,10 @@ namespace UnityEngine
                 {
                     asset = AssetBundleManifest.FromListing(listed.Data);
                 }
+                else if (type == typeof(GameObject))
+                {
+                    asset = ListedPrefab(listed.Name, listed.Data);
+                }
                 else
                 {
                     asset = ScriptableObject.CreateInstance(type);
@@ -484,6 +494,87 @@ namespace UnityEngine
                 mAssets[key] = asset;
             }
             return asset;
+        }
+
+        private GameObject ListedPrefab(string name, string data)
+        {
+            var root = GameObject.Asset(name);
+            var fields = new List<KeyValuePair<Component, System.Text.Json.JsonElement>>();
+            using (var doc = System.Text.Json.JsonDocument.Parse(data ?? "{}"))
+            {
+                AddListed(root, doc.RootElement, fields);
+                foreach (var pair in fields)
+                {
+                    SetListedFields(root, pair.Key, pair.Value);
+                }
+            }
+            return root;
+        }
+
+        private static void AddListed(GameObject go, System.Text.Json.JsonElement node, List<KeyValuePair<Component, System.Text.Json.JsonElement>> fields)
+        {
+            if (node.TryGetProperty("components", out var components))
+            {
+                foreach (var c in components.EnumerateObject())
+                {
+                    var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(c.Name)).FirstOrDefault(t => t != null);
+                    if (type == null)
+                    {
+                        throw new InvalidOperationException("The listed prefab " + go.name + " names no class " + c.Name);
+                    }
+                    fields.Add(new KeyValuePair<Component, System.Text.Json.JsonElement>(go.GetComponent(type), c.Value));
+                }
+            }
+            if (node.TryGetProperty("active", out var active) && active.ValueKind == System.Text.Json.JsonValueKind.False)
+            {
+                go.mActiveSelf = false;
+            }
+            if (node.TryGetProperty("children", out var children))
+            {
+                foreach (var child in children.EnumerateArray())
+                {
+                    AddListed(go.BlankChild(child.GetProperty("name").GetString()), child, fields);
+                }
+            }
+        }
+
+        private void SetListedFields(GameObject root, Component component, System.Text.Json.JsonElement values)
+        {
+            JsonUtility.FromJsonOverwrite(values.GetRawText(), component);
+            foreach (var value in values.EnumerateObject())
+            {
+                System.Reflection.FieldInfo field = null;
+                for (var t = component.GetType(); field == null && t != null; t = t.BaseType)
+                {
+                    field = t.GetField(value.Name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+                }
+                var type = field == null ? typeof(object) : field.FieldType;
+                var element = type.IsArray ? type.GetElementType() : type.IsGenericType ? type.GetGenericArguments()[0] : type;
+                if (!typeof(Object).IsAssignableFrom(element))
+                {
+                    continue;
+                }
+                var refs = value.Value.ValueKind == System.Text.Json.JsonValueKind.Array ? value.Value.EnumerateArray().ToArray() : new[] { value.Value };
+                var named = Array.CreateInstance(element, refs.Length);
+                for (int i = 0; i < refs.Length; i++)
+                {
+                    var go = refs[i].ValueKind == System.Text.Json.JsonValueKind.Object ? (GameObject)LoadAsset(refs[i].GetProperty("asset").GetString(), typeof(GameObject))
+                        : refs[i].GetString() == "" ? root : root.transform.Find(refs[i].GetString()).gameObject;
+                    named.SetValue(element == typeof(GameObject) ? (object)go : go.GetComponent(element), i);
+                }
+                if (type.IsArray)
+                {
+                    field.SetValue(component, named);
+                }
+                else if (type.IsGenericType)
+                {
+                    field.SetValue(component, Activator.CreateInstance(type, named));
+                }
+                else
+                {
+                    field.SetValue(component, named.GetValue(0));
+                }
+            }
         }
 
         public Object LoadAsset(string name)

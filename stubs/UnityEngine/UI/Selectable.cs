@@ -76,7 +76,9 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Button : Selectable
+    // A click (a press released on it) that the event system sends invokes onClick while the button is active and
+    // interactable.
+    public class Button : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent
@@ -89,6 +91,14 @@ namespace UnityEngine.UI
         {
             get { return m_OnClick; }
             set { m_OnClick = value; }
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left && IsActive() && interactable)
+            {
+                m_OnClick.Invoke();
+            }
         }
 
     }
