@@ -119,17 +119,18 @@ namespace Start
 			new GameObject("MainScene").AddComponent<BraleZo.ReversiD.Main.MainScene>();
 		}
 
-		// The battle tab's top screen, loaded over Main: its cameras, the containers its views go in, and
-		// the raycaster of its uGUI canvas.
+		// The battle tab's top screen, loaded over Main: its cameras (the 3D one with the Animator that plays its
+		// controller), its uGUI canvas with the raycaster and the containers its views go in.
 		static void BattleTopScene () {
 			var root = new GameObject("BattleTopScene");
 			root.SetActive(false);
 			var scene = root.AddComponent<BraleZo.ReversiD.Main.Views.Battle.BattleTopScene>();
 			scene.Camera2D = Child(root, "Camera2D").AddComponent<Camera>();
-			scene.Content2D = Child(root, "Content2D").transform;
 			scene.Camera3D = Child(root, "Camera3D").AddComponent<Camera>();
+			scene.Camera3D.gameObject.AddComponent<Animator>();
 			scene.Content3D = Child(root, "Content3D").transform;
 			var canvas = Child(root, "Canvas");
+			scene.Content2D = Child(canvas, "Content2D").transform;
 			scene.CenterArea = Child(canvas, "CenterArea").AddComponent<RectTransform>();
 			Serialized(scene, "m_GraphicRaycaster", canvas.AddComponent<UnityEngine.UI.GraphicRaycaster>());
 			root.SetActive(true);

@@ -95,8 +95,9 @@ namespace ReversiD.Tests.Server
 
         // The stand-in as the asset server too (ApplicationSettings.AssetServerType LOCAL, until the run ends;
         // set before the static data is read, which takes the asset server from it), serving (under Android/)
-        // a blank bundle file for each SWF that LinkageSWF names and for the other bundles given, and the audio
-        // settings that the start reads: their hash, the DeAL settings (zipped JSON) and the audiosettings bundle.
+        // a blank bundle file for each SWF that LinkageSWF names and for the other bundles given (the game's own
+        // file of a bundle, where the game ships one, AssetBundles/Android/<bundle>), and the audio settings that
+        // the start reads: their hash, the DeAL settings (zipped JSON) and the audiosettings bundle.
         public void ServeAssets(params string[] bundles)
         {
             ApplicationSettings.AssetServerType = AssetServerType.LOCAL;
@@ -105,7 +106,8 @@ namespace ReversiD.Tests.Server
                 .Select(pair => ("swf/" + pair[0] + "/" + pair[1]).ToLower());
             foreach (var bundle in swfs.Concat(bundles).Concat(new[] { "audiosettings", "audiosettinghash" }))
             {
-                ServeFile(bundle, System.Text.Encoding.UTF8.GetBytes("blank asset bundle " + bundle));
+                var shipped = Path.Combine(AppContext.BaseDirectory, "AssetBundles", "Android", bundle);
+                ServeFile(bundle, File.Exists(shipped) ? File.ReadAllBytes(shipped) : System.Text.Encoding.UTF8.GetBytes("blank asset bundle " + bundle));
             }
             var zipped = new MemoryStream();
             using (var zip = new System.IO.Compression.GZipStream(zipped, System.IO.Compression.CompressionMode.Compress))

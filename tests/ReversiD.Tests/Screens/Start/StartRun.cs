@@ -44,7 +44,7 @@ namespace ReversiD.Tests.Screens.Start
             Application.logMessageReceived += OnLog;
             Run = new GameServerRun(System.IO.Path.Combine("..", "Screens", replies));
             AddBlankSounds(Run.Replies);
-            Run.ServeAssets("tips/tips", "ugui/battle_top");
+            Run.ServeAssets("tips/tips", "ugui/battle_top", "battletop/battletop");
             // A new device: the session the game takes from PlayerPrefs when it starts (none), not an earlier
             // run's in this process.
             UserManager.Instance.InitWithSession(new ImmutableSessionModel());
