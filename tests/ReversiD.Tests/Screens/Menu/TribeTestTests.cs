@@ -9,6 +9,7 @@ using BraleZo.ReversiD.Main.Views.TribeTest;
 using pumpkin.display;
 using pumpkin.events;
 using ReversiD.Tests.Screens.Start;
+using ReversiD.Tests.Screens.Tabs;
 using UnityEngine;
 using Xunit;
 
@@ -59,12 +60,8 @@ namespace ReversiD.Tests.Screens.Menu
                 Assert.True(start.Run.RunUntil(() => start.Login != null || start.Failure != null) && start.Failure == null, start.Describe());
                 start.Login.SelectStart();
 
-                Assert.True(start.Run.RunUntil(() => Shown().OfType<TestView>().Any(), 60), start.Describe());
-                var skip = Shown().Last(o => o.name == "skip_btn");
-                skip.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_DOWN));
-                Input.SetTouches(new Touch { phase = TouchPhase.Ended });
-                FrameLoop.Run(2);
-                Input.SetTouches();
+                Assert.True(start.Run.RunUntil(() => Shown().OfType<TestView>().Any() && !TabsRun.Locked, 60), start.Describe());
+                TabsRun.Press(Shown().Last(o => o.name == "skip_btn"));
 
                 Assert.True(start.Run.RunUntil(() => Shown().OfType<SelectTribeView>().Any()), start.Describe());
                 // The skip's log (log_id 6) with the question it was skipped at.

@@ -30,7 +30,7 @@ namespace ReversiD.Tests.Screens.Shop
                 Assert.Contains(tabs.Texts(), t => t.StartsWith("開催期間"));
                 tabs.Tap("exec_1_btn");
                 Assert.Contains(tabs.Texts(), t => t.StartsWith("星のかけら5個"));
-                tabs.Press(tabs.Art("AlertButton_DARK_BROWN_2"));
+                TabsRun.Press(tabs.Art("AlertButton_DARK_BROWN_2"));
                 tabs.Until(() => tabs.Current is PremiumViewController && UserManager.Instance.User.VC == 20, "the draw");
                 var sent = tabs.Sent("/api/gacha/vc");
                 Assert.Equal(new[] { "p0101", "1", "5" }, new[] { (string)sent["gacha_id"], (string)sent["times"], (string)sent["vc_count"] });

@@ -36,6 +36,25 @@ namespace ReversiD.Tests.Screens.Tabs
             ProcessObjects.ReviveTweenEngine();
             // So are the card lists' sort and filter settings, which a new process starts without.
             ((System.Collections.IDictionary)typeof(CardSortInfoFactory).GetField("mTable", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            // So are the flags that a web page or a modal (the missions, the gift box, the favourites) is up, which
+            // an earlier run's engine reset left set: the battle tab's home would take no tap with one up. And the
+            // events of alerts, web pages and the PvP ready screens keep only the empty handler they start with,
+            // without an earlier run's screens (a web page or the home left up), which threw on this run's alerts.
+            typeof(WebViewController).GetProperty("Existed").SetValue(null, false);
+            foreach (var modal in new[] { typeof(MissionModalNavigationController), typeof(GiftBoxModalNavigationController), typeof(FavoriteModalNavigationController) })
+            {
+                modal.GetProperty("Presented").SetValue(null, false);
+            }
+            foreach (var owner in new[] { typeof(BraleZo.ReversiD.Alerts.AbstractAlert), typeof(WebViewController), typeof(BraleZo.ReversiD.Main.Controllers.PvPBattle.PvPReadyNavigationController) })
+            {
+                foreach (var field in owner.GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+                {
+                    if (field.GetValue(null) is Delegate handlers)
+                    {
+                        field.SetValue(null, handlers.GetInvocationList()[0]);
+                    }
+                }
+            }
             foreach (var overlay in new[] { "Tabs" }.Concat(screens.Where(s => s != null)))
             {
                 var tabs = Path.Combine(AppContext.BaseDirectory, "Data", "Screens", overlay);
@@ -115,7 +134,7 @@ namespace ReversiD.Tests.Screens.Tabs
             return art;
         }
 
-        // A tap: the press on the art, then a touch that ends; then the frames until the screen settles.
+        // A tap: the press on the art, then a touch that ends and its release; then the frames until the screen settles.
         public void Tap(string name)
         {
             Tap(Art(name));
@@ -127,13 +146,44 @@ namespace ReversiD.Tests.Screens.Tabs
             Settle();
         }
 
-        // A tap, without waiting for the screen to settle.
-        public void Press(DisplayObject art)
+        // A tap, without waiting for the screen to settle. While the stage is locked, its lock takes the touch
+        // and the tap does nothing. The release goes where the finger lifts: to the art, or to its stage when the
+        // tap took the art away.
+        public static void Press(DisplayObject art)
         {
+            if (Locked)
+            {
+                return;
+            }
+            var stage = art.stage;
             art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_DOWN));
             Input.SetTouches(new Touch { phase = TouchPhase.Ended });
             FrameLoop.Run(2);
             Input.SetTouches();
+            (art.stage != null ? art : stage).dispatchEvent(new MouseEvent(MouseEvent.MOUSE_UP));
+        }
+
+        // A tap on a uGUI button (the battle tab home's), as the event system sends a player's: a click, unless
+        // the stage is locked or the raycaster of the button's canvas is off; then the frames until the screen settles.
+        public void Tap(UnityEngine.UI.Button button)
+        {
+            var canvas = button.transform;
+            while (canvas != null && canvas.GetComponents<UnityEngine.UI.GraphicRaycaster>().Length == 0)
+            {
+                canvas = canvas.parent;
+            }
+            if (!Locked && canvas != null && canvas.GetComponents<UnityEngine.UI.GraphicRaycaster>()[0].enabled)
+            {
+                UnityEngine.EventSystems.ExecuteEvents.Execute<UnityEngine.EventSystems.IPointerClickHandler>(button.gameObject,
+                    new UnityEngine.EventSystems.PointerEventData(null), (handler, e) => handler.OnPointerClick((UnityEngine.EventSystems.PointerEventData)e));
+            }
+            Settle();
+        }
+
+        // Whether the Main scene's stage lock (ApplicationUtils.LockStage's overlay over the screen) is up.
+        public static bool Locked
+        {
+            get { return BraleZo.ReversiD.Utils.ApplicationUtils.LockedStage(CameraHelper.Front2DStage); }
         }
 
         // The texts shown.
@@ -195,7 +245,7 @@ namespace ReversiD.Tests.Screens.Tabs
         public void Settle()
         {
             FrameLoop.Run(30);
-            Until(() => !BraleZo.ReversiD.Utils.ApplicationUtils.LockedStage(CameraHelper.Front2DStage), "the unlocked stage");
+            Until(() => !Locked, "the unlocked stage");
         }
 
         // Runs frames until done holds; else fails with the requests the stand-in received.
