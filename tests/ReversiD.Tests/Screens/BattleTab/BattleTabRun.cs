@@ -1,35 +1,50 @@
 using System;
 using System.Linq;
+using BraleZo.ReversiD.Main.Controllers.Battle;
 using BraleZo.ReversiD.Main.Controllers;
-using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
+using BraleZo.ReversiD.Main.Views.Battle;
 using ReversiD.Tests.Screens.Tabs;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace ReversiD.Tests.Screens.BattleTab
 {
-    // The battle tab's screens as the game opens them: the main tabs (TabsRun, with the battle tab's
+    // The battle tab's screens as a player reaches them: the main tabs (TabsRun, with the battle tab's
     // replies, Data/Screens/BattleTab, and the screens' folders given laid over them) on a tall portrait phone's screen, as the game's layout is drawn for,
-    // then the game's jump to a page of the battle tab (MainSceneHelper.JumpToTabContent, as banners,
-    // messages and the Lilia navigation jump), which selects the tab on MainTabBarController with the
-    // page as its destination. The battle tab's own top screen is built from uGUI prefabs, art that has
-    // no blank form here, so the run starts on the card box tab and jumps.
+    // open at the battle tab's home (BattleTopViewController), where the login leaves the player; the run
+    // then taps the home's button given (VSCPUButton, VSPlayerButton), if any, and waits for its page.
     public sealed class BattleTabRun : IDisposable
     {
         public readonly TabsRun Tabs;
 
-        public BattleTabRun(string page, params string[] screens)
+        public BattleTabRun(string homeButton, params string[] screens)
         {
             Screen.SetResolution(720, 1560, true);
-            Tabs = new TabsRun(TabContent.CARD_BOX, new[] { "BattleTab" }.Concat(screens).ToArray());
-            MainSceneHelper.JumpToTabContent(page);
-            Tabs.Until(() => Tabs.TabBar.SelectedTabContent == TabContent.PVP_BATTLE && !(Tabs.Current is BraleZo.ReversiD.Main.Controllers.Battle.BattleTopViewController), "the page " + page);
-            Tabs.Settle();
+            Tabs = new TabsRun(TabContent.PVP_BATTLE, new[] { "BattleTab" }.Concat(screens).ToArray());
+            if (homeButton != null)
+            {
+                TapHome(homeButton);
+                Tabs.Until(() => !(Tabs.Current is BattleTopViewController), "the page of " + homeButton);
+                Tabs.Settle();
+            }
         }
 
         public AppViewController Current
         {
             get { return Tabs.Current; }
+        }
+
+        // The home's menu (the battle_top bundle's BattleTopMenuView, in the BattleTop scene), once it shows.
+        public BattleTopMenuView HomeMenu
+        {
+            get { return UnityEngine.Object.FindObjectOfType<BattleTopMenuView>(); }
+        }
+
+        // A tap on the home menu's button of that name.
+        public void TapHome(string button)
+        {
+            Tabs.Tap(HomeMenu.transform.Find(button).GetComponent<Button>());
         }
 
         // The screen on top of the PvP ready screens (deck select, search), when they are open.

@@ -11,7 +11,7 @@ namespace ReversiD.Tests.Screens.BattleTab
     {
         static BattleTabRun OpenClassMatch()
         {
-            var run = new BattleTabRun("vsplayer");
+            var run = new BattleTabRun("VSPlayerButton");
             run.Tabs.Tap("classMatch_btn");
             Assert.IsType<ClassMatchTopViewController>(run.Current);
             Assert.Equal("/api/classmatch/info", run.LastRequest);

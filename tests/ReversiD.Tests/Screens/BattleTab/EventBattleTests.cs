@@ -19,7 +19,7 @@ namespace ReversiD.Tests.Screens.BattleTab
         [Fact]
         public void TheColosseumShowsItsDetailAndOpensItsDeckSelect()
         {
-            using (var run = new BattleTabRun("vsplayer"))
+            using (var run = new BattleTabRun("VSPlayerButton"))
             {
                 TapEvent(run, 0);
                 Assert.IsType<ColosseumViewController>(run.Current);
@@ -34,7 +34,7 @@ namespace ReversiD.Tests.Screens.BattleTab
         [Fact]
         public void TheCupShowsItsBattleTermItsRankingAndItsDeckSelect()
         {
-            using (var run = new BattleTabRun("vsplayer"))
+            using (var run = new BattleTabRun("VSPlayerButton"))
             {
                 TapEvent(run, 1);
                 Assert.IsType<CupBattleTermViewController>(run.Current);
@@ -48,7 +48,7 @@ namespace ReversiD.Tests.Screens.BattleTab
         [Fact]
         public void TheCupsRankingListsTheServersTopPlayers()
         {
-            using (var run = new BattleTabRun("vsplayer"))
+            using (var run = new BattleTabRun("VSPlayerButton"))
             {
                 TapEvent(run, 1);
                 run.Tabs.Tap("top100_btn");
@@ -62,7 +62,7 @@ namespace ReversiD.Tests.Screens.BattleTab
         [Fact]
         public void TheBWMatchAsksForATeamAndJoinsIt()
         {
-            using (var run = new BattleTabRun("vsplayer"))
+            using (var run = new BattleTabRun("VSPlayerButton"))
             {
                 TapEvent(run, 2);
                 Assert.IsType<BWMatchBattleTermEntryViewController>(run.Current);

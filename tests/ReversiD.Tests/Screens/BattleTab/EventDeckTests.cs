@@ -18,7 +18,7 @@ namespace ReversiD.Tests.Screens.BattleTab
         [Fact]
         public void TheCupsDeckButtonShowsTheCupDeckAndSendsAnEditedOneAsACupDeck()
         {
-            using (var run = new BattleTabRun("vsplayer", "EventDecks"))
+            using (var run = new BattleTabRun("VSPlayerButton", "EventDecks"))
             {
                 run.Tabs.Tap(run.Tabs.Shown<BattleAreaCell>().First(c => c.Index == 1).getChildAt(0));
                 Assert.IsType<CupBattleTermViewController>(run.Current);

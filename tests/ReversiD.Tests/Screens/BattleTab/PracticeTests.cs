@@ -15,7 +15,7 @@ namespace ReversiD.Tests.Screens.BattleTab
     {
         static BattleTabRun OpenPractice()
         {
-            var run = new BattleTabRun("vsplayer");
+            var run = new BattleTabRun("VSPlayerButton");
             Assert.IsType<VsPlayerTopViewController>(run.Current);
             run.Tabs.Tap("practice_btn");
             Assert.IsType<PracticeBattleTopViewController>(run.Current);

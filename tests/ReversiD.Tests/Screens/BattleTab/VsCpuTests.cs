@@ -17,7 +17,7 @@ namespace ReversiD.Tests.Screens.BattleTab
         [Fact]
         public void TheTopListsTheServersEventsAndAnEventsStageLeadsToTheDeckSelect()
         {
-            using (var run = new BattleTabRun("vscpu"))
+            using (var run = new BattleTabRun("VSCPUButton"))
             {
                 Assert.IsType<VsCpuTopViewController>(run.Current);
                 Assert.Contains("開催期間:2027/01/15 07:59:59まで", run.Tabs.Texts());
@@ -36,7 +36,7 @@ namespace ReversiD.Tests.Screens.BattleTab
         [Fact]
         public void TheQuestButtonListsTheServersQuestAreasAndTheirStages()
         {
-            using (var run = new BattleTabRun("vscpu"))
+            using (var run = new BattleTabRun("VSCPUButton"))
             {
                 run.Tabs.Tap("quest_btn");
                 run.Tabs.Until(() => run.Current is QuestListViewController && run.Tabs.Shown<BattleAreaCell>().Count == 1, "the quests");
