@@ -108,4 +108,23 @@ namespace ReversiD.Tests.Ixdalor
             Assert.Empty(results);
         }
     }
+
+    // In the editor the SDK keeps its preferences (the reporter's launch already reported) in files: a saved
+    // value is read back by the next reporter, so a launch is reported as the first only once.
+    public class AdEditorPreferencesTests : IxdalorTest
+    {
+        public AdEditorPreferencesTests(AdServerFixture ads) : base(ads, "OSXEditor")
+        {
+        }
+
+        [Fact]
+        public void InTheEditor_SavedPreferencesAreReadBack()
+        {
+            string value = System.Guid.NewGuid().ToString("N");
+            var saved = new global::Ixdalor.Core.Base.Util.SharedPreferences("Tests");
+            saved.SetString("saved", value);
+            Assert.True(saved.Save());
+            Assert.Equal(value, new global::Ixdalor.Core.Base.Util.SharedPreferences("Tests").GetString("saved"));
+        }
+    }
 }

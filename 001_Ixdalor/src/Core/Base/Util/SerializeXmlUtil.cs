@@ -90,8 +90,8 @@ namespace Ixdalor.Core.Base.Util
                         var serializer = new XmlSerializer(obj.GetType());
                         serializer.Serialize(writer, obj);
 
-                        s.Close();
                         writer.Close();
+                        s.Close();
                     }
                 }
                 catch (Exception e)
@@ -183,8 +183,8 @@ namespace Ixdalor.Core.Base.Util
                         var serializer = new XmlSerializer(obj.GetType());
                         serializer.Serialize(writer, obj);
 
-                        s.Close();
                         writer.Close();
+                        s.Close();
                         MLog.ifo("save {0}.", path);
                     }
                     return true;
