@@ -1,5 +1,6 @@
 // Stand-in for Prime31's Google Cloud Messaging plug-in (push notifications on Android). Google's push
-// service can't be had here: registration fails, and no notification ever arrives.
+// service can't be had here: registration succeeds, as on a device, with a fresh token that no server
+// knows, and no notification ever arrives.
 using System;
 using System.Collections.Generic;
 
@@ -9,9 +10,9 @@ public static class GoogleCloudMessagingManager
 	public static event Action<string> registrationFailedEvent;
 	public static event Action<Dictionary<string, object>> notificationReceivedEvent;
 
-	internal static void RegistrationFailed(string error)
+	internal static void RegistrationSucceeded(string token)
 	{
-		if (registrationFailedEvent != null) registrationFailedEvent(error);
+		if (registrationSucceededEvent != null) registrationSucceededEvent(token);
 	}
 }
 
@@ -23,7 +24,7 @@ public static class GoogleCloudMessaging
 
 	public static void register(string senderId)
 	{
-		GoogleCloudMessagingManager.RegistrationFailed("Google Cloud Messaging is not available");
+		GoogleCloudMessagingManager.RegistrationSucceeded(Guid.NewGuid().ToString("N"));
 	}
 
 	public static void unRegister()

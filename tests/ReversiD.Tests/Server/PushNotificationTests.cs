@@ -8,12 +8,12 @@ using Xunit;
 namespace ReversiD.Tests.Server
 {
     // Push notifications are turned on and off through the server (PushTokenAPI): off sends no token and
-    // records the setting once the server has answered; on needs a token from the device's push service,
-    // which the stand-in never gives, so the player is told and nothing is sent.
+    // records the setting once the server has answered; on sends the token that the device's push service
+    // gave when the game registered with it (the stand-in's is a fresh one).
     public class PushNotificationTests
     {
         [Fact]
-        public void TurningPushOffIsSentToTheServerAndTurningItOnWithoutATokenIsRefused()
+        public void TurningPushOffAndOnIsSentToTheServerWithTheDevicesToken()
         {
             using (var run = new GameServerRun("Push"))
             {
@@ -34,11 +34,14 @@ namespace ReversiD.Tests.Server
 
                     result = null;
                     PushNotificationHelper.UpdateEnabledNotification(true);
-                    Assert.NotNull(result);
-                    Assert.Contains("トークンを取得できませんでした", result.ErrorMessage);
-                    Assert.False(DeviceSetting.EnabledPushNotification);
-                    Assert.Single(run.Server.Requests);
-                    Assert.Null(PushNotificationHelper.PushTokenIfEnabled);
+                    Assert.True(run.RunUntil(() => result != null));
+                    Assert.Null(result.ErrorMessage);
+                    Assert.True(result.Enabled);
+                    Assert.True(DeviceSetting.EnabledPushNotification);
+                    Assert.Equal("/api/app/pushtoken", run.Server.Requests[1].Path);
+                    string token = run.SentData(1)["push_token"];
+                    Assert.False(string.IsNullOrEmpty(token));
+                    Assert.Equal(token, PushNotificationHelper.PushTokenIfEnabled);
                 }
                 finally
                 {
