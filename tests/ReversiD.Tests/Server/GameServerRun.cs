@@ -39,11 +39,15 @@ namespace ReversiD.Tests.Server
             // The game keeps the folder it first took: this run's, not an earlier one's (nor the machine's, where
             // another process's battle leaves its snapshots).
             typeof(BraleZo.ReversiD.ApplicationMain).GetField("m_PersistentDataPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            // So does the asset bundle cache, which is set up once a process (its hashers made) in that folder.
+            typeof(AssetBundleCacheManager).GetField("cachePath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Array.Clear((Array)typeof(AssetBundleCacheManager).GetField("md5", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
             FrameLoop.Reset();
-            // AppAPI's events as a new process has them, with only the empty handler that its static constructor
-            // gives each (the first of its list): the handlers of an earlier run's ApplicationMain, on its destroyed
-            // objects, are let go. (Invoking the static constructor again does not run it.)
-            foreach (var field in typeof(AppAPI).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+            // AppAPI's events and the alerts' as a new process has them, with only the empty handler that their
+            // static constructors give each (the first of its list): the handlers of an earlier run's ApplicationMain
+            // and views, on their destroyed objects, are let go. (Invoking the static constructor again does not run it.)
+            foreach (var field in typeof(AppAPI).GetFields(BindingFlags.NonPublic | BindingFlags.Static)
+                .Concat(typeof(BraleZo.ReversiD.Alerts.AbstractAlert).GetFields(BindingFlags.NonPublic | BindingFlags.Static)))
             {
                 if (typeof(Delegate).IsAssignableFrom(field.FieldType) && field.GetValue(null) is Delegate handlers)
                 {
@@ -54,6 +58,8 @@ namespace ReversiD.Tests.Server
             // AppAPI's events when it is made, and APIClock): the next use makes them anew.
             typeof(BraleZo.ReversiD.Main.Models.UserManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             typeof(APIClock).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            // A new process shows no alert: an earlier run's (the start's security check alert) is let go.
+            BraleZo.ReversiD.Alerts.Alert.ClearAll();
             // The engine's reset ended every coroutine, so the game's static handles on running routines (a check
             // in flight, which makes later checks wait for it) are let go as a new process has none.
             foreach (var type in typeof(AppAPI).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))

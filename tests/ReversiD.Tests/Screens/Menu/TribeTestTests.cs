@@ -15,7 +15,8 @@ using Xunit;
 namespace ReversiD.Tests.Screens.Menu
 {
     // The tribe test, which the Main scene's RootViewController opens instead of the tabs for a player
-    // whose first play stands at the tribe test (the server's firstplay_status, Data/Screens/TribeTest).
+    // whose first play stands at the tribe test (the server's firstplay_status, Data/Screens/TribeTest):
+    // after the login the game goes straight to the Main scene, with no download.
     public class TribeTestTests
     {
         static IEnumerable<DisplayObject> Shown()
@@ -48,7 +49,6 @@ namespace ReversiD.Tests.Screens.Menu
         {
             using (var start = new StartRun("Start"))
             {
-                ProcessObjects.ReviveUIButtons();
                 var data = Path.Combine(AppContext.BaseDirectory, "Data", "Screens", "TribeTest");
                 foreach (var file in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
                 {
@@ -56,13 +56,15 @@ namespace ReversiD.Tests.Screens.Menu
                 }
                 Assert.True(start.RunToTheSecurityCheck(), start.Describe());
                 start.StartBehindTheCheck();
-                Assert.True(start.Run.RunUntil(() => start.Login != null || start.Failure != null) && start.Failure == null, start.Describe());
-                start.Login.SelectStart();
+                start.TapStart();
 
-                Assert.True(start.Run.RunUntil(() => Shown().OfType<TestView>().Any(), 60), start.Describe());
+                Assert.True(start.Run.RunUntil(() => Shown().OfType<TestView>().Any()
+                    && !BraleZo.ReversiD.Utils.ApplicationUtils.LockedStage(CameraHelper.Front2DStage)), start.Describe());
+                Assert.DoesNotContain("/Android/tips/tips", start.Run.Server.Requests.Select(r => r.Path));
                 var skip = Shown().Last(o => o.name == "skip_btn");
                 skip.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_DOWN));
                 Input.SetTouches(new Touch { phase = TouchPhase.Ended });
+                skip.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_UP));
                 FrameLoop.Run(2);
                 Input.SetTouches();
 

@@ -1,53 +1,49 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using BraleZo.ReversiD;
+using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Assets;
-using BraleZo.ReversiD.Cache;
-using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Login.Controllers;
 using BraleZo.ReversiD.Main;
 using BraleZo.ReversiD.Main.Controllers;
-using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Main.Notifications;
-using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Utils;
 using pumpkin.display;
+using pumpkin.events;
+using pumpkin.text;
 using ReversiD.Tests.Server;
-using SimpleJSON;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
 namespace ReversiD.Tests.Screens.Start
 {
     // The game's start on the game server stand-in (replies in Data/Screens/<name>). The first scene's
-    // ApplicationMain runs as the start runs it (Start/Scenes.cs) and stops at the security check, whose
-    // device checks always refuse here. The run then goes on behind the check as ApplicationMain goes on
-    // after it: static data, the storage check, the asset bundles and sounds, the login screen
-    // (LoginViewController), the download screen (DownloadBundleViewController) and the Main scene,
-    // whose MainScene opens the main tabs.
+    // ApplicationMain runs as the start runs it (Start/Scenes.cs), as Unity's editor runs it, and stops at
+    // the security check, whose device checks always refuse here. The run then goes on behind the check
+    // with ApplicationMain's own next step, RegisterNotification (the call the check guards): the push
+    // token, static data, the storage check, the asset bundles and sounds, the login screen. The test taps
+    // the screens as a player does; after the login the game downloads the bundles (the download screen)
+    // and loads the Main scene, whose MainScene opens the main tabs.
     public sealed class StartRun : IDisposable
     {
+        // The host runs the game as Unity's editor does (as Start/ does), on a platform that the ad SDK knows.
+        private const string Platform = "OSXEditor";
+
         public readonly GameServerRun Run;
-        public DisplayObjectContainer Container { get; private set; }
-        public LoginViewController Login { get; private set; }
-        public DownloadBundleViewController Download { get; private set; }
-        public string Failure { get; private set; }
+        private readonly string mPlatformBefore = Environment.GetEnvironmentVariable("UNITY_PLATFORM");
         private readonly List<string> mErrors = new List<string>();
+        private bool mBehindTheCheck;
 
         public StartRun(string replies, string firstScene = global::Start.Scenes.FIRST)
         {
+            Environment.SetEnvironmentVariable("UNITY_PLATFORM", Platform);
             Application.logMessageReceived += OnLog;
             Run = new GameServerRun(System.IO.Path.Combine("..", "Screens", replies));
             AddBlankSounds(Run.Replies);
             Run.ServeAssets("tips/tips", "ugui/battle_top");
-            // A new device: the session the game takes from PlayerPrefs when it starts (none), not an earlier
-            // run's in this process.
-            UserManager.Instance.InitWithSession(new ImmutableSessionModel());
+            ProcessObjects.ReviveUIButtons();
             global::Start.Scenes.Register();
             SceneManager.LoadScene(firstScene);
         }
@@ -61,114 +57,82 @@ namespace ReversiD.Tests.Screens.Start
             }
         }
 
+        // ApplicationMain's stage (its 2D camera's), where the start shows its screens and alerts.
+        public Stage Stage
+        {
+            get { return GameObject.FindGameObjectWithTag("ApplicationMain2DCamera").GetComponent<MovieClipOverlayCameraBehaviour>().stage; }
+        }
+
+        // What went wrong behind the security check: the text of the alert that the start shows (a failed
+        // request, the asset bundles, the storage), or null.
+        public string Failure
+        {
+            get {
+                var camera = GameObject.FindGameObjectWithTag("ApplicationMain2DCamera");
+                var alert = !mBehindTheCheck || camera == null ? null : Tree(Stage).OfType<AbstractAlert>().LastOrDefault();
+                return alert == null ? null : "alert: " + string.Join(" ", Tree(alert).OfType<TextField>().Select(t => t.text));
+            }
+        }
+
         // Runs ApplicationMain's start until it stops at the security check (its alert is up).
         public bool RunToTheSecurityCheck()
         {
-            return Run.RunUntil(() => ApplicationMain.Instance != null && BraleZo.ReversiD.Alerts.Alert.IsActive);
+            return Run.RunUntil(() => ApplicationMain.Instance != null && Alert.IsActive);
         }
 
-        // Goes on behind the security check as ApplicationMain does after it, up to the login screen.
+        // Goes on behind the security check: its alert is taken away unanswered (so nothing that its buttons
+        // do runs) and ApplicationMain goes on with the call that the check guards.
         public void StartBehindTheCheck()
         {
-            var camera = GameObject.FindGameObjectWithTag("ApplicationMain2DCamera");
-            Stage stage = camera.GetComponent<MovieClipOverlayCameraBehaviour>().stage;
-            Container = new DisplayObjectContainer();
-            stage.addChild(Container);
-            UnityUtils.StartCoroutine(AfterTheCheck());
-        }
-
-        IEnumerator AfterTheCheck()
-        {
-            // The engine's state is the process's, as in the game: the sounds and the asset bundle cache of
-            // an earlier run here are torn down and cleared first, as ApplicationMain.Restart and the cache
-            // clearing of the support menu do.
-            yield return AudioManager.TearDown();
-
-            // RegisterNotification, then RetrieveStaticData.
-            bool pushed = false;
-            PushNotificationHelper.RetrievePushToken(token => pushed = true, error => pushed = true);
-            while (!pushed) {
-                yield return null;
-            }
-            bool staticData = false;
-            var api = new GetStaticDataAPI();
-            api.RegisterCallback((sender, node) => {
-                StaticData.Instance.RegisterStaticData(node);
-                staticData = true;
-            }, (sender, error) => Failure = "static data: " + error.Message);
-            api.Send();
-            while (!staticData) {
-                yield return null;
-            }
-
-            // CheckRemainingStorage, then SetupAssetBundles.
-            if (!StorageChecker.CheckRemainingStorage()) {
-                Failure = "storage";
-                yield break;
-            }
-            CacheErrorType cacheError = CacheErrorType.NONE;
-            yield return UnityUtils.StartCoroutine(AssetBundleCacheManager.Initialize(result => cacheError = result));
-            if (cacheError != CacheErrorType.NONE) {
-                Failure = "asset bundle cache: " + cacheError;
-                yield break;
-            }
-            Directory.CreateDirectory(AssetBundleCacheManager.CacheFileBasePath);
-            Directory.CreateDirectory(AssetBundleCacheManager.TempFileBasePath);
-            if (AssetBundleCacheManager.CleanCache() != CacheErrorType.NONE) {
-                Failure = "asset bundle cache: not cleared";
-                yield break;
-            }
-            AssetBundleManager.SetAssetBundleBaseDownloadingURL(StaticData.Instance.AssetBundlePath);
-            AssetBundleLoadAssetOperation manifest = AssetBundleManager.Initialize(null);
-            yield return manifest;
-            if (manifest.error != null) {
-                Failure = "manifest: " + manifest.error;
-                yield break;
-            }
-            yield return UnityUtils.StartCoroutine(AssetBundleManager.InitializeExpirationSettings());
-
-            // SetupAudio.
-            bool audioError = false;
-            yield return UnityUtils.StartCoroutine(AudioManager.Initialize(() => audioError = true));
-            if (audioError) {
-                Failure = "audio";
-                yield break;
-            }
-            AudioSetupProjectOperation project = AudioManager.SetupDownloadProjectAsync();
-            yield return project;
-            if (project.error != null) {
-                Failure = "audio project: " + project.error;
-                yield break;
-            }
-            yield return AudioUtils.LoadBank(AudioBankType.EMBED_LOGIN);
-            AudioUtils.PlayBGM("mus012");
-
-            // AddLoginViewController.
-            List<JSONNode> banners = StaticData.Instance.GetActiveBanners();
-            Login = new LoginViewController(Container, banners, () => ReadyDownloadAssetBundles(banners));
-        }
-
-        // ReadyDownloadAssetBundles and DownloadAssetBundles, once the login has the user's data. The ad SDK's
-        // launch report (AdLogger.SendLaunch, whose callback goes on here) is left out: the SDK's bridge refuses
-        // the stand-in's platform, and the SDK, once started in a process, keeps the platform it started on
-        // (the ad SDK's own tests cover the report).
-        void ReadyDownloadAssetBundles(List<JSONNode> banners)
-        {
-            FirstPlayHelper.Log(FirstPlayLogId.APP_START, null, null);
-            bool isOpening = FirstPlayHelper.Status == FirstPlayStatus.INTRO;
-            Download = new DownloadBundleViewController(Container, banners != null && banners.Count > 0, isOpening,
-                LoadNextScene, (error, cacheErrorType) => Failure = "download: " + error);
-            // The download bar's art starts empty; its blank placeholder is at full scale, which the bar
-            // reads as a download already complete (the Main scene would open while the preload runs).
-            foreach (var bar in Tree(Container.stage).Where(o => o.name == "progressBarMc"))
+            // The sound engine's set-up is kept for the process: an earlier run's here is torn down first, as
+            // ApplicationMain.Restart does, so the start sets it up as a new process does.
+            Run.RunRoutine(AudioManager.TearDown());
+            foreach (var alert in Tree(Stage).OfType<AbstractAlert>().ToList())
             {
-                bar.scaleX = 0;
+                alert.Hide();
             }
-            Download.StartDownloadAssetBundles();
+            mBehindTheCheck = true;
+            // The download bar's art starts empty; its blank placeholder is at full scale, which the bar reads
+            // as a download already complete (the Main scene would open while the preload runs).
+            Stage.addEventListener(CEvent.ADDED_TO_STAGE, e => {
+                if (((DisplayObject)e.target).name == "progressBarMc")
+                {
+                    ((DisplayObject)e.target).scaleX = 0;
+                }
+            }, true);
+            typeof(ApplicationMain).GetMethod("RegisterNotification", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ApplicationMain.Instance, null);
         }
 
+        // The login screen's start: a tap on the screen (its full-screen tap area), once it shows.
+        public void TapStart()
+        {
+            Tap("TapArea");
+        }
+
+        // A tap on the start's art of that name where a player's goes: once it shows and the stage is not
+        // locked, the press, the touch's end and the release.
+        public void Tap(string name)
+        {
+            DisplayObject art = null;
+            if (!Run.RunUntil(() => Failure != null || ((art = Tree(Stage).LastOrDefault(o => o.name == name)) != null
+                && !ApplicationUtils.LockedStage(Stage))) || Failure != null)
+            {
+                throw new Exception("no " + name + " to tap:\n" + Describe());
+            }
+            art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_DOWN));
+            Input.SetTouches(new Touch { phase = TouchPhase.Ended });
+            art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_UP));
+            FrameLoop.Run(2);
+            Input.SetTouches();
+        }
+
+        // What is shown (the visible objects) under the object.
         static IEnumerable<DisplayObject> Tree(DisplayObject shown)
         {
+            if (!shown.visible)
+            {
+                yield break;
+            }
             yield return shown;
             var container = shown as DisplayObjectContainer;
             for (int i = 0; container != null && i < container.numChildren; i++)
@@ -178,14 +142,6 @@ namespace ReversiD.Tests.Screens.Start
                     yield return child;
                 }
             }
-        }
-
-        // LoadNextScene.
-        void LoadNextScene()
-        {
-            Login.Destroy();
-            Download.Destroy();
-            SceneManager.LoadScene(ApplicationScene.Main.ToString());
         }
 
         // The art and sounds are missing: the asset server holds a blank bundle for each swf (ServeAssets),
@@ -211,7 +167,7 @@ namespace ReversiD.Tests.Screens.Start
             File.WriteAllText(settings, "{\"assets\": [" + string.Join(", ", listed) + "]}");
         }
 
-        // What went wrong, for a failed check: the failure and the requests the stand-in received.
+        // What went wrong, for a failed check: the alert shown, the requests the stand-in received and the log.
         public string Describe()
         {
             return Failure + "\n" + string.Join("\n", Run.Server.Requests.ConvertAll(r => r.Path)) + "\n" + string.Join("\n", mErrors.GetRange(Math.Max(0, mErrors.Count - 40), Math.Min(40, mErrors.Count)));
@@ -226,6 +182,7 @@ namespace ReversiD.Tests.Screens.Start
         {
             Application.logMessageReceived -= OnLog;
             Run.Dispose();
+            Environment.SetEnvironmentVariable("UNITY_PLATFORM", mPlatformBefore);
         }
     }
 }

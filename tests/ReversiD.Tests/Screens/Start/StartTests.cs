@@ -29,12 +29,9 @@ namespace ReversiD.Tests.Screens.Start
             {
                 Assert.True(start.RunToTheSecurityCheck());
                 start.StartBehindTheCheck();
-                Assert.True(start.Run.RunUntil(() => start.Login != null || start.Failure != null), start.Describe());
-                Assert.True(start.Failure == null, start.Failure);
-
-                start.Login.SelectStart();
-                Assert.True(start.Run.RunUntil(() => start.TabBar != null || start.Failure != null, 60), start.Describe());
-                Assert.True(start.Failure == null, start.Failure);
+                start.TapStart();
+                Assert.True(start.Run.RunUntil(() => start.TabBar != null || start.Failure != null), start.Describe());
+                Assert.True(start.Failure == null, start.Describe());
                 FrameLoop.Run(600);
 
                 Assert.Equal(TabContent.PVP_BATTLE, start.TabBar.SelectedTabContent);

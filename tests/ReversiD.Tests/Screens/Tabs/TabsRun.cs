@@ -48,9 +48,8 @@ namespace ReversiD.Tests.Screens.Tabs
             }
             Until(Start.RunToTheSecurityCheck, "the security check");
             Start.StartBehindTheCheck();
-            Until(() => Start.Login != null || Start.Failure != null, "the login screen");
             ApplicationSettings.StartedTabContent = tab;
-            Start.Login.SelectStart();
+            Start.TapStart();
             Until(() => Current != null && TabBar.SelectedTabContent == tab, "the tab");
             Settle();
             mErrors.Clear();
