@@ -7,6 +7,7 @@ using BraleZo.ReversiD.Main.Helpers;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Views.Tutorial;
 using ReversiD.Tests.Screens.Tabs;
+using UnityEngine;
 using Xunit;
 
 namespace ReversiD.Tests.Screens.Tutorial
@@ -43,10 +44,11 @@ namespace ReversiD.Tests.Screens.Tutorial
             }
         }
 
-        // The server refuses the step's progress: its error comes up, and once it is closed the step ends
-        // and stays required.
+        // The server refuses the step's progress with the tutorial's error (errors.tutorial.invalidstep), a system
+        // error: it comes up, and once it is closed the game quits, as on every system error; the step stays
+        // required.
         [Fact]
-        public void ARefusedProgressShowsTheErrorAndLeavesTheStepRequired()
+        public void ARefusedProgressShowsTheSystemErrorAndTheGameQuits()
         {
             using (var tabs = new TabsRun(TabContent.CARD_BOX, "Tutorial"))
             {
@@ -59,8 +61,7 @@ namespace ReversiD.Tests.Screens.Tutorial
                 tabs.Tap(step);
 
                 tabs.Tap(tabs.Shown<AlertButton>().Single().Button.Asset);
-                tabs.Until(() => tabs.Shown<TutorialDeckView>().Count == 0, "the step's end");
-                Assert.False(Alert.IsActive);
+                tabs.Until(() => FrameLoop.QuitRequested, "the quit");
                 Assert.True(TutorialHelper.RequiredDeckLeader);
             }
         }
