@@ -315,7 +315,7 @@ namespace UnityEngine
                     return c;
                 }
             }
-            if (mPlaceholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !mDestroyed)
+            if (mPlaceholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !mDestroyed && !AddedAtRunTime(type))
             {
                 var made = typeof(Transform).IsAssignableFrom(type) ? AddComponent(type) : AttachComponent(type, mScene.IsValid());
                 // A blank renderer draws with a blank material, as the art's would.
@@ -325,6 +325,50 @@ namespace UnityEngine
                 return made;
             }
             return null;
+        }
+
+        // A game's script that its own code adds (AddComponent<T>) is on an object only once added, as a
+        // prefab carries just the scripts its file lists: a placeholder makes up engine and library
+        // components and the game's other scripts (those its art carries), not these.
+        private static readonly Dictionary<System.Reflection.Assembly, HashSet<Type>> sAddedAtRunTime = new Dictionary<System.Reflection.Assembly, HashSet<Type>>();
+
+        private static bool AddedAtRunTime(Type type)
+        {
+            if (type.Assembly == typeof(GameObject).Assembly)
+            {
+                return false;
+            }
+            lock (sAddedAtRunTime)
+            {
+                if (!sAddedAtRunTime.TryGetValue(type.Assembly, out var added))
+                {
+                    // The generic methods the assembly calls are its MethodSpec rows (tokens 0x2B......).
+                    added = new HashSet<Type>();
+                    var module = type.Assembly.ManifestModule;
+                    for (int row = 1; ; row++)
+                    {
+                        System.Reflection.MethodBase called;
+                        try
+                        {
+                            called = module.ResolveMethod(0x2B000000 | row);
+                        }
+                        catch (ArgumentOutOfRangeException)
+                        {
+                            break;
+                        }
+                        catch (ArgumentException)
+                        {
+                            continue; // an instantiation over a caller's type parameter
+                        }
+                        if (called.Name == nameof(AddComponent) && called.DeclaringType == typeof(GameObject))
+                        {
+                            added.Add(called.GetGenericArguments()[0]);
+                        }
+                    }
+                    sAddedAtRunTime[type.Assembly] = added;
+                }
+                return added.Contains(type);
+            }
         }
 
         // The component of the type of that name, or of a type derived from it (as "MonoBehaviour" finds a script).

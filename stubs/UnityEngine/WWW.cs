@@ -522,7 +522,7 @@ namespace UnityEngine
                     {
                         throw new InvalidOperationException("The listed prefab " + go.name + " names no class " + c.Name);
                     }
-                    fields.Add(new KeyValuePair<Component, System.Text.Json.JsonElement>(go.GetComponent(type), c.Value));
+                    fields.Add(new KeyValuePair<Component, System.Text.Json.JsonElement>(go.GetComponent(type) ?? go.AttachComponent(type, false), c.Value));
                 }
             }
             if (node.TryGetProperty("active", out var active) && active.ValueKind == System.Text.Json.JsonValueKind.False)
