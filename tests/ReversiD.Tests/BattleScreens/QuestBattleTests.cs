@@ -126,5 +126,41 @@ namespace ReversiD.Tests.BattleScreens
                 Assert.True(run.RunUntil(() => MainScene.Instance != null), run.Describe());
             }
         }
+
+        [Fact]
+        public void LongPressingABoardPieceWithACardShowsTheCardsDetail()
+        {
+            using (var run = new BattleSceneRun("Quest", Cards()))
+            {
+                run.UseBoard("1");
+                run.EnterQuestBattle();
+                var turn = run.PlayersTurn();
+                var game = run.Battle.GameMaster;
+
+                // The player's card placed by taps (its backstage piece, then a cell it may take, where the
+                // battle's camera shows it, pressed and released); the CPU places in its turn.
+                GameObject.Find("Plane0").GetComponent<TapGesture>().SetState(Gesture.GestureState.Ended);
+                var cell = game.PlayerPuttableCells.First();
+                var point = Camera.main.WorldToScreenPoint(GameBoardView.Instance[cell.Col, cell.Row].transform.position);
+                Input.SetTouches(new Touch { position = new Vector2(point.x, point.y), phase = TouchPhase.Began });
+                FrameLoop.Run(1);
+                Input.SetTouches(new Touch { position = new Vector2(point.x, point.y), phase = TouchPhase.Ended });
+                FrameLoop.Run(1);
+                Input.SetTouches();
+                Assert.True(run.RunUntil(() => BattleState.CurrentState is PlayersTurnState next && next != turn && next.EnableInteraction), run.Describe());
+
+                // A long press on a board piece that holds a card shows that card's detail; the touch's
+                // release closes it.
+                var held = game.Board.FilledCells.First(c => c.Card != null);
+                var piece = GameBoardView.Instance[held.Col, held.Row].Piece;
+                piece.GetComponent<LongPressGesture>().SetState(Gesture.GestureState.Ended);
+                Assert.True(run.RunUntil(() => run.Shown().OfType<CharaDetail>().Any(d => d.visible && BattleSceneRun.Texts(d).Contains(held.Card.Name_JP))), run.Describe());
+                piece.GetComponent<MetaGesture>().SetState(Gesture.GestureState.Ended);
+                Assert.True(run.RunUntil(() => !CharaDetail.IsShow), run.Describe());
+
+                run.GiveUp();
+                Assert.True(run.RunUntil(() => MainScene.Instance != null), run.Describe());
+            }
+        }
     }
 }

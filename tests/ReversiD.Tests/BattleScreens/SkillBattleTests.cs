@@ -83,10 +83,11 @@ namespace ReversiD.Tests.BattleScreens
                 }
                 run.GiveUp();
                 Assert.True(run.RunUntil(() => MainScene.Instance != null), run.Describe());
-                // No skill name, particle mapper or step timing failed, and the HP bars followed the attacks and
-                // skills with no correction to the model's HP.
+                // No skill name, particle mapper or step timing failed, the HP bars followed the attacks and
+                // skills with no correction to the model's HP, and a flipped piece's card detail was let go by
+                // its card's id (CharaDetail.RemoveCache threw on none).
                 Assert.DoesNotContain(run.Log, l => l.Contains("スキル名生成に失敗") || l.Contains("マッパーの初期化に失敗") || l.Contains("the data for state")
-                    || l.Contains("HP (model:"));
+                    || l.Contains("HP (model:") || l.Contains("ArgumentNullException"));
             }
         }
     }
