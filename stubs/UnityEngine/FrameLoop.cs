@@ -14,6 +14,7 @@ namespace UnityEngine
     {
         private static readonly List<GameObject> sObjects = new List<GameObject>();
         private static readonly List<MonoBehaviour> sBehaviours = new List<MonoBehaviour>();
+        // Locked: the game starts coroutines from a web socket's worker thread too (its PvP heartbeat).
         private static readonly List<Coroutine> sCoroutines = new List<Coroutine>();
         private static readonly List<InvokeEntry> sInvokes = new List<InvokeEntry>();
         private static readonly List<KeyValuePair<Object, float>> sDestroys = new List<KeyValuePair<Object, float>>();
@@ -81,7 +82,7 @@ namespace UnityEngine
             }
             Call("FixedUpdate");
             Call("Update");
-            foreach (var c in sCoroutines.ToArray())
+            foreach (var c in Coroutines())
             {
                 if (c.Ready(false))
                 {
@@ -94,7 +95,7 @@ namespace UnityEngine
             InEndOfFrame = true;
             try
             {
-                foreach (var c in sCoroutines.ToArray())
+                foreach (var c in Coroutines())
                 {
                     if (c.Ready(true))
                     {
@@ -160,7 +161,7 @@ namespace UnityEngine
             }
             sObjects.Clear();
             sBehaviours.Clear();
-            sCoroutines.Clear();
+            lock (sCoroutines) sCoroutines.Clear();
             sInvokes.Clear();
             sDestroys.Clear();
             sPolls.Clear();
@@ -224,24 +225,29 @@ namespace UnityEngine
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
         {
             var c = new Coroutine(owner, routine, methodName);
-            sCoroutines.Add(c);
+            lock (sCoroutines) sCoroutines.Add(c);
             c.Step();
             return c;
         }
 
+        private static Coroutine[] Coroutines()
+        {
+            lock (sCoroutines) return sCoroutines.ToArray();
+        }
+
         internal static void RemoveCoroutine(Coroutine c)
         {
-            sCoroutines.Remove(c);
+            lock (sCoroutines) sCoroutines.Remove(c);
         }
 
         internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> which)
         {
-            foreach (var c in sCoroutines.ToArray())
+            foreach (var c in Coroutines())
             {
                 if (c.mOwner == owner && (which == null || which(c)))
                 {
                     c.Stop();
-                    sCoroutines.Remove(c);
+                    lock (sCoroutines) sCoroutines.Remove(c);
                 }
             }
         }
