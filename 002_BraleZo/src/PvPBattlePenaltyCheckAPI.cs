@@ -12,7 +12,7 @@ public class PvPBattlePenaltyCheckAPI : AppAPI
 
     public PvPBattlePenaltyCheckAPI(ImmutableSessionModel session) : base(session)
     {
-        mPath = "pvpbattle/penaltycheck";
+        mPath = "/pvpbattle/penaltycheck";
     }
 
     public void RegisterCallback(Action<AppAPI, JSONNode> succeedCallback, Action<AppAPI, APIError> failureCallback)

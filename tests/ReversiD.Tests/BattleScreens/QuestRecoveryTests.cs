@@ -95,7 +95,7 @@ namespace ReversiD.Tests.BattleScreens
 
         // The player's place: the first backstage piece, by its touch area's tap, then a touch on the first
         // cell the player may take, where the battle's camera shows it.
-        static void Place(GameMaster game)
+        internal static void Place(GameMaster game)
         {
             GameObject.Find("Plane0").GetComponent<TapGesture>().SetState(Gesture.GestureState.Ended);
             var cell = game.PlayerPuttableCells.First();

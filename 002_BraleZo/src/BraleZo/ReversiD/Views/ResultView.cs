@@ -229,7 +229,7 @@ namespace BraleZo.ReversiD.Views
     {
       // The fade-in and the report button reveal run together; the back button is left for
       // subclasses.
-      yield return Routine2.Serial(
+      return Routine2.Serial(
         Routine2.Parallel(
           ShowContainer(),
           ShowReportBtn()
@@ -238,18 +238,18 @@ namespace BraleZo.ReversiD.Views
     }
     protected IEnumerator ShowBackBtn()
     {
-      yield return Routine2.Serial(
+      return Routine2.Lazy(() => Routine2.Serial(
         Tween.Create(btnY + backBtn.height, btnY, 0.6f, 0, Easing.easeOutExpo)
           .OnUpdate((v) =>
           {
           backBtn.y = v;
           })
           .ToRoutine()
-      );
+      ));
     }
     protected IEnumerator ShowReportBtn()
     {
-      yield return Routine2.Serial(
+      return Routine2.Serial(
         Tween.Create(0.1f, 1, 0.1f, 0, Easing.easeOutExpo)
           .OnUpdate((v) =>
           {
@@ -293,7 +293,7 @@ namespace BraleZo.ReversiD.Views
     }
     protected IEnumerator ShowContainer()
     {
-      yield return Tween.Create(0f, 1f, 0.4f, 0f, Easing.easeInOutExpo)
+      return Tween.Create(0f, 1f, 0.4f, 0f, Easing.easeInOutExpo)
         .OnStart(() =>
         {
           visible = true;
