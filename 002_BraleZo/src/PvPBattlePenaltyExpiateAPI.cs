@@ -13,7 +13,7 @@ public class PvPBattlePenaltyExpiateAPI : AppAPI
 
     public PvPBattlePenaltyExpiateAPI(ImmutableSessionModel session) : base(session)
     {
-        mPath = "pvpbattle/penaltyexpiate";
+        mPath = "/pvpbattle/penaltyexpiate";
     }
     
     public void RegisterCallback(Action<AppAPI, string, ImmutableBattleResultModel> succeedCallback, Action<AppAPI, APIError> failureCallback)
