@@ -32,11 +32,11 @@ namespace ReversiD.Tests.BattleScreens
         public readonly GameServerRun Run;
         public readonly List<string> Log = new List<string>();
 
-        // The battle's bundles beside those ServeAssets serves: its particles, board cells and top view,
-        // and each card's piece and picture.
+        // The battle's bundles beside those ServeAssets serves: its particles, board cells, the battle tab
+        // home's views and background, and each card's piece and picture.
         static readonly string[] BattleBundles = {
             "battleparticle/battleparticle", "battleparticle/b_ps_deadly_2",
-            "battlegameboard/specialcell", "battlegameboard/atlases", "ugui/battle_top",
+            "battlegameboard/specialcell", "battlegameboard/atlases", "ugui/battle_top", "battletop/battletop",
         };
 
         public static string[] Bundles(string[] cardIds)
@@ -50,6 +50,7 @@ namespace ReversiD.Tests.BattleScreens
             Run.ServeAssets(Bundles(cardIds));
             Application.logMessageReceived += OnLog;
             ProcessObjects.ReviveTweenEngine();
+            ProcessObjects.ReviveUIButtons();
             // The battle's static state that BattleMain's teardown clears (the states and their menu, the
             // piece atlases, the decks, the PvP session, the buffs, the bridge's data, the loaded
             // resources), left by a battle or a battle screen of an earlier run in this process.
