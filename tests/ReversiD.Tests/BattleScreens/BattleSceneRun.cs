@@ -130,14 +130,35 @@ namespace ReversiD.Tests.BattleScreens
             File.WriteAllText(file, File.ReadAllText(file).Replace("\"board_type_id\":\"cpu\"", "\"board_type_id\":\"" + board + "\""));
         }
 
-        // Runs until the player's turn takes input: the board, the backstage pieces and the menu.
-        public PlayersTurnState PlayersTurn()
+        // Runs until the player's turn (a new one, after the turn given) takes input: the board, the backstage
+        // pieces and the menu.
+        public PlayersTurnState PlayersTurn(PlayersTurnState after = null)
         {
             PlayersTurnState turn = null;
-            if (!RunUntil(() => (turn = BattleState.CurrentState as PlayersTurnState) != null && turn.EnableInteraction)) {
+            if (!RunUntil(() => (turn = BattleState.CurrentState as PlayersTurnState) != null && turn != after && turn.EnableInteraction)) {
                 throw new Exception("no player's turn:\n" + Describe());
             }
             return turn;
+        }
+
+        // The player's place: the first backstage piece, by its touch area's tap, then a touch on the first
+        // cell the player may take, where the battle's camera shows it.
+        public static void Place(GameMaster game)
+        {
+            GameObject.Find("Plane0").GetComponent<TapGesture>().SetState(Gesture.GestureState.Ended);
+            Touch(game.PlayerPuttableCells.First());
+        }
+
+        // A touch on the cell where the battle's camera shows it, then its release: the turn's input handler
+        // (PlayersTurnInteraction) casts the touch's ray and submits the cell that it hits.
+        public static void Touch(ICell cell)
+        {
+            var point = Camera.main.WorldToScreenPoint(GameBoardView.Instance[cell.Col, cell.Row].transform.position);
+            Input.SetTouches(new Touch { position = new Vector2(point.x, point.y), phase = TouchPhase.Began });
+            FrameLoop.Run(1);
+            Input.SetTouches(new Touch { position = new Vector2(point.x, point.y), phase = TouchPhase.Ended });
+            FrameLoop.Run(1);
+            Input.SetTouches();
         }
 
         // Gives the quest up on the player's turn: the menu's touch area over the enemy's UI, the menu's

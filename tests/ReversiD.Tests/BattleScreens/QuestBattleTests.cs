@@ -107,10 +107,7 @@ namespace ReversiD.Tests.BattleScreens
                 // A tap on a cell that the player may take, where the battle's camera shows it: the turn's input
                 // handler (PlayersTurnInteraction) casts the touch's ray and submits the cell that it hits.
                 var cell = game.PlayerPuttableCells.First();
-                var point = Camera.main.WorldToScreenPoint(GameBoardView.Instance[cell.Col, cell.Row].transform.position);
-                Input.SetTouches(new Touch { position = new Vector2(point.x, point.y), phase = TouchPhase.Began });
-                FrameLoop.Run(1);
-                Input.SetTouches();
+                BattleSceneRun.Touch(cell);
 
                 // The engine holds the card on the cell and the flipped piece; the board view shows the new piece.
                 Assert.True(run.RunUntil(() => GameBoardView.Instance[cell.Col, cell.Row].HasPiece), run.Describe());
@@ -139,15 +136,8 @@ namespace ReversiD.Tests.BattleScreens
 
                 // The player's card placed by taps (its backstage piece, then a cell it may take, where the
                 // battle's camera shows it, pressed and released); the CPU places in its turn.
-                GameObject.Find("Plane0").GetComponent<TapGesture>().SetState(Gesture.GestureState.Ended);
-                var cell = game.PlayerPuttableCells.First();
-                var point = Camera.main.WorldToScreenPoint(GameBoardView.Instance[cell.Col, cell.Row].transform.position);
-                Input.SetTouches(new Touch { position = new Vector2(point.x, point.y), phase = TouchPhase.Began });
-                FrameLoop.Run(1);
-                Input.SetTouches(new Touch { position = new Vector2(point.x, point.y), phase = TouchPhase.Ended });
-                FrameLoop.Run(1);
-                Input.SetTouches();
-                Assert.True(run.RunUntil(() => BattleState.CurrentState is PlayersTurnState next && next != turn && next.EnableInteraction), run.Describe());
+                BattleSceneRun.Place(game);
+                run.PlayersTurn(turn);
 
                 // A long press on a board piece that holds a card shows that card's detail; the touch's
                 // release closes it.

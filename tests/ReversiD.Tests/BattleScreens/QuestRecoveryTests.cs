@@ -36,7 +36,7 @@ namespace ReversiD.Tests.BattleScreens
                     run.EnterQuestBattle();
                     run.PlayersTurn();
                     var game = run.Battle.GameMaster;
-                    Place(game);
+                    BattleSceneRun.Place(game);
                     Assert.True(run.RunUntil(() => game.Board.FilledCells.Count() == 6 + 2), run.Describe());
                     run.PlayersTurn();
                     // The CPU's place left the battle's snapshot at the player's next turn, under the user's folder.
@@ -64,7 +64,7 @@ namespace ReversiD.Tests.BattleScreens
                     Assert.Equal(850 - 8, PlayerUI.Instance.Hpbar.Current);
                     Assert.Equal(800 - 10, EnemyUI.Instance.Hpbar.Current);
                     Assert.Single(game.PlayerPuttableCells);
-                    Place(game);
+                    BattleSceneRun.Place(game);
 
                     // Neither side can place again: the battle ends, and its result reaches the server.
                     Assert.True(GameServerRun.RunFramesUntil(() => tabs.Start.Run.Server.Requests.Any(r => r.Path == "/api/battle/regist")), tabs.Start.Describe());
@@ -91,20 +91,6 @@ namespace ReversiD.Tests.BattleScreens
             var tab = tabs.Shown<TabButton>().Single(b => b.TabContent == TabContent.PVP_BATTLE);
             Tap(BattleSceneRun.Tree(tab).First(o => o.name == "base_mc"));
             return tabs;
-        }
-
-        // The player's place: the first backstage piece, by its touch area's tap, then a touch on the first
-        // cell the player may take, where the battle's camera shows it.
-        internal static void Place(GameMaster game)
-        {
-            GameObject.Find("Plane0").GetComponent<TapGesture>().SetState(Gesture.GestureState.Ended);
-            var cell = game.PlayerPuttableCells.First();
-            var point = Camera.main.WorldToScreenPoint(GameBoardView.Instance[cell.Col, cell.Row].transform.position);
-            Input.SetTouches(new Touch { position = new Vector2(point.x, point.y), phase = TouchPhase.Began });
-            FrameLoop.Run(1);
-            Input.SetTouches(new Touch { position = new Vector2(point.x, point.y), phase = TouchPhase.Ended });
-            FrameLoop.Run(1);
-            Input.SetTouches();
         }
 
         // A player's tap on a button's art: the press, then the release (the touch that ends, and the mouse up).

@@ -34,9 +34,10 @@ namespace ReversiD.Tests.BattleScreens
                 var cpu = game.OpponentsDeck;
 
                 var left = Skills.ToList();
+                PlayersTurnState turn = null;
                 while (left.Count > 0)
                 {
-                    run.PlayersTurn();
+                    turn = run.PlayersTurn(turn);
                     // A backstage piece whose skill is still to be seen: the damage first, the heal and the
                     // drain once the CPU's attacks have left the player room for them; else the first piece.
                     var hand = Enumerable.Range(0, 4).Select(i => GameObject.Find("Plane" + i).GetComponent<PieceOnBackstageInteraction>())
@@ -54,12 +55,7 @@ namespace ReversiD.Tests.BattleScreens
                     // camera shows it (the turn's input handler casts the touch's ray), and its release.
                     piece.GetComponent<TapGesture>().SetState(Gesture.GestureState.Ended);
                     var cell = game.PlayerPuttableCells.First();
-                    var point = Camera.main.WorldToScreenPoint(GameBoardView.Instance[cell.Col, cell.Row].transform.position);
-                    Input.SetTouches(new Touch { position = new Vector2(point.x, point.y), phase = TouchPhase.Began });
-                    FrameLoop.Run(1);
-                    Input.SetTouches(new Touch { position = new Vector2(point.x, point.y), phase = TouchPhase.Ended });
-                    FrameLoop.Run(1);
-                    Input.SetTouches();
+                    BattleSceneRun.Touch(cell);
 
                     // The engine: the card on the cell and the HP that its skill moved, read as the card lands
                     // (before the CPU's turn). The screen: the skill's cut-in with its name art, and its

@@ -70,7 +70,7 @@ namespace ReversiD.Tests.BattleScreens.PvP
                     if (game.HasPlayerInitiative)
                     {
                         run.Scene.PlayersTurn();
-                        QuestRecoveryTests.Place(game);
+                        BattleSceneRun.Place(game);
                     }
                     else
                     {
