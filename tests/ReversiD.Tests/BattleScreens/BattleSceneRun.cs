@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using BraleZo.ReversiD.Battles;
 using BraleZo.ReversiD.Battles.Models;
+using BraleZo.ReversiD.Battles.Presentations;
 using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main;
@@ -145,8 +146,20 @@ namespace ReversiD.Tests.BattleScreens
         // cell the player may take, where the battle's camera shows it.
         public static void Place(GameMaster game)
         {
-            GameObject.Find("Plane0").GetComponent<TapGesture>().SetState(Gesture.GestureState.Ended);
+            Select(GameObject.Find("Plane0"));
             Touch(game.PlayerPuttableCells.First());
+        }
+
+        // A tap on a backstage piece's touch area, then the frames until the board shows the cells where its card
+        // may go: the combo worker (a thread) finds them, and until it has, the board takes no place.
+        public static void Select(GameObject piece)
+        {
+            piece.GetComponent<TapGesture>().SetState(Gesture.GestureState.Ended);
+            var updating = typeof(ComboablePresentation).GetField("isUpdatingCellColor", BindingFlags.NonPublic | BindingFlags.Static);
+            if (!GameServerRun.RunFramesUntil(() => !(bool)updating.GetValue(null)))
+            {
+                throw new TimeoutException("the selected card's cells were not shown");
+            }
         }
 
         // A touch on the cell where the battle's camera shows it, then its release: the turn's input handler

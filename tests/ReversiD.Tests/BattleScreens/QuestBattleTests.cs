@@ -102,7 +102,7 @@ namespace ReversiD.Tests.BattleScreens
                 // The first backstage piece, by its touch area's tap.
                 var plane = GameObject.Find("Plane0");
                 var card = plane.GetComponent<PieceOnBackstageInteraction>().UqId;
-                plane.GetComponent<TapGesture>().SetState(Gesture.GestureState.Ended);
+                BattleSceneRun.Select(plane);
 
                 // A tap on a cell that the player may take, where the battle's camera shows it: the turn's input
                 // handler (PlayersTurnInteraction) casts the touch's ray and submits the cell that it hits.

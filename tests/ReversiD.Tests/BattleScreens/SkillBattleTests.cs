@@ -53,7 +53,7 @@ namespace ReversiD.Tests.BattleScreens
 
                     // The piece's tap, then a tap on a cell that the player may take, where the battle's
                     // camera shows it (the turn's input handler casts the touch's ray), and its release.
-                    piece.GetComponent<TapGesture>().SetState(Gesture.GestureState.Ended);
+                    BattleSceneRun.Select(piece.gameObject);
                     var cell = game.PlayerPuttableCells.First();
                     BattleSceneRun.Touch(cell);
 
