@@ -1,8 +1,12 @@
 // Stands in for Unity's input (Input, Touch, TouchScreenKeyboard, LocationService): the engine and a
 // device can't be had here. No key or button is down; there is no touch screen, so the touches are those
 // that code or a test hands in with SetTouches (none at first); the mouse rests at (0, 0), or follows the
-// first touch as Unity simulates the mouse with touches; location
+// first touch as Unity simulates the mouse with touches; the device's location is the setting
+// UNITY_LOCATION="<latitude>,<longitude>" (the service, started, runs at once), and unset, location
 // services are off; a keyboard opened on screen keeps its text.
+using System;
+using System.Globalization;
+
 namespace UnityEngine
 {
     public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
@@ -85,22 +89,41 @@ namespace UnityEngine
 
     public class LocationService
     {
+        private LocationInfo mData;
+
+        // The device's location that UNITY_LOCATION gives, if it is set.
+        private static bool TryGetSetting(out float latitude, out float longitude)
+        {
+            latitude = longitude = 0f;
+            var parts = (Environment.GetEnvironmentVariable("UNITY_LOCATION") ?? "").Split(',');
+            return parts.Length == 2
+                && float.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out latitude)
+                && float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out longitude);
+        }
+
         public bool isEnabledByUser
         {
-            get { return false; }
+            get { return TryGetSetting(out _, out _); }
         }
 
         public LocationServiceStatus status { get; private set; }
 
         public LocationInfo lastData
         {
-            get { return default(LocationInfo); }
+            get { return status == LocationServiceStatus.Running ? mData : default(LocationInfo); }
         }
 
-        // With no device to ask, starting fails at once.
+        // With no location set, starting fails at once; with one, the service runs and has it.
         public void Start()
         {
-            status = LocationServiceStatus.Failed;
+            float latitude, longitude;
+            if (!TryGetSetting(out latitude, out longitude))
+            {
+                status = LocationServiceStatus.Failed;
+                return;
+            }
+            mData = new LocationInfo { latitude = latitude, longitude = longitude, timestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0 };
+            status = LocationServiceStatus.Running;
         }
 
         public void Start(float desiredAccuracyInMeters, float updateDistanceInMeters = 10f)

@@ -1,3 +1,4 @@
+using System;
 using BraleZo.ReversiD.Main.Controllers.Battle;
 using BraleZo.ReversiD.Main.Controllers.PvPBattle;
 using System.Linq;
@@ -70,7 +71,30 @@ namespace ReversiD.Tests.Screens.BattleTab
             }
         }
 
-        // The near search asks the device for its location, which the stand-in never has: the game says so.
+        // With the device's location set, the near search sends it and lists the server's opponents near by.
+        [Fact]
+        public void NearBattleSendsTheLocationAndListsTheOpponents()
+        {
+            var before = Environment.GetEnvironmentVariable("UNITY_LOCATION");
+            Environment.SetEnvironmentVariable("UNITY_LOCATION", "43.0621,141.3544");
+            try
+            {
+                using (var run = OpenPractice())
+                {
+                    run.Tabs.Tap("near_btn");
+                    run.Tabs.Until(() => run.ReadyScreen is PvPOpponentListViewController && run.Tabs.Texts().Contains("Near Nao"), "the opponents");
+                    var sent = run.Tabs.Sent("/api/pvpbattle/nearsearch");
+                    Assert.Equal(43.0621, sent["lat"].AsDouble, 4);
+                    Assert.Equal(141.3544, sent["lon"].AsDouble, 4);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("UNITY_LOCATION", before);
+            }
+        }
+
+        // The near search asks the device for its location, which it has not unless set: the game says so.
         [Fact]
         public void NearBattleSaysWhenTheLocationIsMissing()
         {
