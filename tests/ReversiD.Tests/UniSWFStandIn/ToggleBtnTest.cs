@@ -6,11 +6,12 @@ using Xunit;
 
 namespace ReversiD.Tests.UniSWFStandIn
 {
-    // The battle menu's ON/OFF button, built on the stage from blank art, toggled through mouse events.
+    // The battle menu's ON/OFF button, built on the stage from blank art, toggled by taps (the press
+    // toggles it; each tap ends with its release).
     public class ToggleBtnTest
     {
         [Fact]
-        public void MouseDownOnTheArtTogglesTheButton()
+        public void ATapOnTheArtTogglesTheButton()
         {
             FrameLoop.Reset();
             var stage = new GameObject("2D Camera").AddComponent<MovieClipOverlayCameraBehaviour>().stage;
@@ -21,14 +22,17 @@ namespace ReversiD.Tests.UniSWFStandIn
             var art = button.getChildAt<MovieClip>(0);
 
             art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_DOWN));
+            art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_UP));
             Assert.True(button.Value);
             Assert.Equal(2, art.currentFrame);
 
             art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_DOWN));
+            art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_UP));
             Assert.False(button.Value);
 
             button.Reset();
             art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_DOWN));
+            art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_UP));
             Assert.False(button.Value);
         }
     }

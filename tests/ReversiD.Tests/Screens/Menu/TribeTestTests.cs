@@ -59,7 +59,7 @@ namespace ReversiD.Tests.Screens.Menu
                 start.StartBehindTheCheck();
                 start.TapStart();
 
-                Assert.True(start.Run.RunUntil(() => Shown().OfType<TestView>().Any() && !TabsRun.Locked, 60), start.Describe());
+                Assert.True(start.Run.RunUntil(() => Shown().OfType<TestView>().Any() && !TabsRun.Locked), start.Describe());
                 Assert.DoesNotContain("/Android/tips/tips", start.Run.Server.Requests.Select(r => r.Path));
                 TabsRun.Press(Shown().Last(o => o.name == "skip_btn"));
 
