@@ -3,7 +3,8 @@
 // Scenes.cs) and runs the UnityEngine stand-in's frame loop until the game quits or the number of
 // frames given on the command line has run. The game's log goes to the console. It runs the game as Unity's
 // editor does: the platform (the UnityEngine stand-in's UNITY_PLATFORM) is OSXEditor unless set, one that the
-// ad SDK knows.
+// ad SDK knows; and as a host, each frame takes its 1/60 s of real time, so the loads on other threads get the
+// frames' time they get in Unity.
 //
 //     dotnet run --project Start -- [frames]
 using System;
@@ -20,6 +21,7 @@ namespace Start
 				Environment.SetEnvironmentVariable("UNITY_PLATFORM", "OSXEditor");
 			}
 
+			FrameLoop.Paced = true;
 			Scenes.Register();
 			SceneManager.LoadScene(Scenes.FIRST);
 
