@@ -102,7 +102,6 @@ namespace BraleZo.ReversiD.Services
                 case "invited":
                     // An invitation only records where to play; the room is joined later through a
                     // separate play connection using these values.
-                    State = PvPConnectionState.INVITED_FROM_HOST;
                     RoomId = data["roomid"];
                     PlayServer = data["server"];
                     // Throws if "owner" is missing or not a number, because ulong.Parse does not
@@ -110,6 +109,9 @@ namespace BraleZo.ReversiD.Services
                     OpponentId = ulong.Parse(data["owner"]);
                     PvPType = data["pvp_type"];
                     BoardId = data["board_type_id"];
+                    // Set last: the message comes on the socket's thread, and the guest reads these values
+                    // as soon as it sees the state.
+                    State = PvPConnectionState.INVITED_FROM_HOST;
                     break;
                 default:
                     // Any action other than "set" or "invited" moves the connection into a service
