@@ -16,20 +16,21 @@ using BraleZo.ReversiD.Utils;
 using pumpkin.display;
 using pumpkin.events;
 using pumpkin.text;
+using ReversiD.Tests.Screens.Start;
 using ReversiD.Tests.Server;
 using SimpleJSON;
 using TouchScript.Gestures;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 namespace ReversiD.Tests.BattleScreens
 {
-    // The game on the game server stand-in (replies in Data/BattleScreens/<replies>), with the scenes the
-    // start registers: ApplicationMain runs its start (which ends at the device check, refused by its
-    // stand-in), the player logs in as the login screen does (static data, a session, the user's data),
-    // and the Main scene opens, from which the battle screens are entered. The game's log is kept.
+    // The game as it starts (StartRun: ApplicationMain behind its security check, the login screen tapped, the
+    // download, the Main scene at its battle tab), on the game server stand-in with the replies of
+    // Data/BattleScreens/<replies> (each folder laid over the one before), from which the battle screens are
+    // entered. The game's log is kept.
     public sealed class BattleSceneRun : IDisposable
     {
+        public readonly StartRun Start;
         public readonly GameServerRun Run;
         public readonly List<string> Log = new List<string>();
 
@@ -45,16 +46,19 @@ namespace ReversiD.Tests.BattleScreens
             return BattleBundles.Concat(cardIds.SelectMany(id => new[] { "chara/piece/" + id, "chara/512/" + id, "chara/boss/" + id })).ToArray();
         }
 
-        public BattleSceneRun(string replies, params string[] cardIds)
+        public BattleSceneRun(string replies, params string[] cardIds) : this(new[] { replies }, cardIds, null)
         {
-            Run = new GameServerRun(Path.Combine("..", "BattleScreens", replies));
-            Run.ServeAssets(Bundles(cardIds));
+        }
+
+        // The replies mended by prepare (given the run's replies folder) before the start.
+        public BattleSceneRun(string[] replies, string[] cardIds, Action<string> prepare)
+        {
             Application.logMessageReceived += OnLog;
-            ProcessObjects.ReviveTweenEngine();
-            ProcessObjects.ReviveUIButtons();
             // The battle's static state that BattleMain's teardown clears (the states and their menu, the
             // piece atlases, the decks, the PvP session, the buffs, the bridge's data, the loaded
-            // resources), left by a battle or a battle screen of an earlier run in this process.
+            // resources), left by a battle or a battle screen of an earlier run in this process; and the
+            // boards that the game keeps for the process (fetched again on a new revision), an earlier
+            // run's: the start fetches this run's.
             BattleState.Destroy();
             PieceAtlas.DestroyAtlases();
             DeckRegistry.Instance.Destroy();
@@ -62,41 +66,40 @@ namespace ReversiD.Tests.BattleScreens
             BraleZo.ReversiD.Skills.BuffRegistry.Destroy();
             BraleZo.ReversiD.Bridge.MainBattleBridge.ClearAll();
             BattleEmbededResourceLoader.ClearAll();
-            Start.Scenes.Register();
+            ForgetBoards();
 
-            SceneManager.LoadScene(Start.Scenes.FIRST);
-            FrameLoop.Run(120);
-
-            bool loggedIn = false;
-            var staticData = new GetStaticDataAPI();
-            staticData.RegisterCallback((sender, node) => StaticData.Instance.RegisterStaticData(node), (sender, error) => { });
-            staticData.Send();
-            var uuid = new UuidAPI();
-            uuid.RegisterCallback((sender, session) => {
-                UserManager.Instance.InitWithSession(session);
-                UserManager.Instance.RetrieveUserData(error => loggedIn = error == null);
-            }, (sender, error) => { });
-            uuid.Send("1", "linkage-1", null);
-            if (!Run.RunUntil(() => loggedIn)) {
-                throw new Exception("login failed:\n" + string.Join("\n", Log));
+            Start = new StartRun(Path.Combine(AppContext.BaseDirectory, "Data", "BattleScreens", replies[0]));
+            Run = Start.Run;
+            foreach (var folder in replies.Skip(1).Select(r => Path.Combine(AppContext.BaseDirectory, "Data", "BattleScreens", r)))
+            {
+                foreach (var file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
+                {
+                    var target = Path.Combine(Run.Replies, Path.GetRelativePath(folder, file));
+                    Directory.CreateDirectory(Path.GetDirectoryName(target));
+                    File.Copy(file, target, true);
+                }
             }
+            prepare?.Invoke(Run.Replies);
+            Run.ServeAssets(Bundles(cardIds));
+            ProcessObjects.ReviveTweenEngine();
 
-            // The assets and sounds, as ApplicationMain sets them up once its checks have passed.
-            Run.SetupAssets();
-
-            // The battle boards, fetched as the static data names a newer revision than the boards held
-            // (those of an earlier run in this process).
-            string boardError = "waiting";
-            BattleBoardJSON.RetrieveJSONIfRequired(error => boardError = error);
-            if (!Run.RunUntil(() => boardError != "waiting") || boardError != null) {
-                throw new Exception("no boards: " + boardError);
+            // Up to the Main scene's tabs, as a player meets it before a screen enters a battle.
+            if (!Start.RunToTheSecurityCheck())
+            {
+                throw new Exception("no security check:\n" + Start.Describe());
             }
-
-            SceneManager.LoadScene("Main");
-            // Up to its tabs, as a player meets it before a screen enters a battle.
-            if (!Run.RunUntil(() => MainScene.Instance != null && MainScene.Instance.RootController != null && MainScene.Instance.RootController.Inited)) {
-                throw new Exception("no main scene:\n" + string.Join("\n", Log));
+            Start.StartBehindTheCheck();
+            Start.TapStart();
+            if (!Run.RunUntil(() => Start.Failure != null || MainScene.Instance != null && MainScene.Instance.RootController != null && MainScene.Instance.RootController.Inited) || Start.Failure != null) {
+                throw new Exception("no main scene:\n" + Start.Describe());
             }
+        }
+
+        // The boards that the game keeps for the process (BattleBoardJSON): this run's and another run's are
+        // other boards.
+        static void ForgetBoards()
+        {
+            typeof(BattleBoardJSON).GetProperty("JSON").SetValue(null, null);
         }
 
         // The quest battle of Data/BattleScreens/quest.json or another (its area, the trial deck and the helper),
@@ -227,12 +230,19 @@ namespace ReversiD.Tests.BattleScreens
             return Tree(shown).OfType<TextField>().Select(t => t.text).ToList();
         }
 
-        // A tap on the art: the press and the release that its listeners hear, then frames.
-        public void Tap(DisplayObject art)
+        // A tap on the art where a player's goes: once its stage is not locked, the press, the touch's end and
+        // the release, then frames.
+        public static void Tap(DisplayObject art)
         {
+            if (!GameServerRun.RunFramesUntil(() => art.stage == null || !ApplicationUtils.LockedStage(art.stage)))
+            {
+                throw new TimeoutException("the stage stayed locked");
+            }
             art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_DOWN));
+            Input.SetTouches(new Touch { phase = TouchPhase.Ended });
             art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_UP));
             FrameLoop.Run(2);
+            Input.SetTouches();
         }
 
         // Taps the art, as a player taps again, until the screen has taken the tap (its show over).
@@ -277,8 +287,9 @@ namespace ReversiD.Tests.BattleScreens
             // The screen the battle went back to is the process's: cleared for later runs, as a battle's
             // entry clears it.
             BattleNavigationHelper.ResetBattleJustBefore();
+            ForgetBoards();
             Application.logMessageReceived -= OnLog;
-            Run.Dispose();
+            Start.Dispose();
         }
     }
 }

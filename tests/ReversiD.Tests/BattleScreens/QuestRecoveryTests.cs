@@ -8,7 +8,6 @@ using BraleZo.ReversiD.Battles.Views;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main.Views;
 using pumpkin.display;
-using pumpkin.events;
 using ReversiD.Tests.Screens.Tabs;
 using ReversiD.Tests.Server;
 using SimpleJSON;
@@ -53,7 +52,7 @@ namespace ReversiD.Tests.BattleScreens
                     AlertButton yes = null;
                     Assert.True(GameServerRun.RunFramesUntil(() => (yes = Shown<AlertButton>().FirstOrDefault(b => b.LabelName == AlertDefinition.EnumToLabel(AlertDefinition.Label.YES))) != null), tabs.Start.Describe());
                     Assert.Contains(AlertDefinition.EnumToMessage(AlertDefinition.Message.RECOVERY_QUEST), BattleSceneRun.Texts(Overlay2DCamera.Stage));
-                    Tap(yes);
+                    BattleSceneRun.Tap(yes);
 
                     // The battle goes on from its snapshot, at the player's turn: the two pieces placed before and
                     // the HP that each place took (the player's 10, the CPU's 8) on the board and the HP bars.
@@ -89,18 +88,8 @@ namespace ReversiD.Tests.BattleScreens
             var tabs = new TabsRun(TabContent.CARD_BOX, "BattleTab", "Recovery");
             tabs.Start.Run.ServeAssets(BattleSceneRun.Bundles(QuestBattleTests.Cards()));
             var tab = tabs.Shown<TabButton>().Single(b => b.TabContent == TabContent.PVP_BATTLE);
-            Tap(BattleSceneRun.Tree(tab).First(o => o.name == "base_mc"));
+            TabsRun.Press(BattleSceneRun.Tree(tab).First(o => o.name == "base_mc"));
             return tabs;
-        }
-
-        // A player's tap on a button's art: the press, then the release (the touch that ends, and the mouse up).
-        static void Tap(DisplayObject art)
-        {
-            art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_DOWN));
-            Input.SetTouches(new Touch { phase = TouchPhase.Ended });
-            art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_UP));
-            FrameLoop.Run(2);
-            Input.SetTouches();
         }
 
         // The art of that type on the battle's overlay (its dialogs).

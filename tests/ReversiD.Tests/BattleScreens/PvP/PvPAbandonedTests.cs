@@ -33,10 +33,8 @@ namespace ReversiD.Tests.BattleScreens.PvP
             try
             {
                 var ids = Enumerable.Range(1, 16).SelectMany(i => new[] { "c_p" + i, "c_r" + i }).ToArray();
-                using (var run = new PvPBattleRun(ids))
+                using (var run = new PvPBattleRun(ids, "PvPAbandoned"))
                 {
-                    var board = Path.Combine(AppContext.BaseDirectory, "Data", "BattleScreens", "PvPAbandoned", "api", "common", "getboard.json");
-                    File.Copy(board, Path.Combine(run.Scene.Run.Replies, "api", "common", "getboard.json"), true);
                     // The deck select's deck list, as the ready flow's deck screen fetches it: its cards fill the card
                     // cache, whose save when the Main scene is left makes the user's folder, where the snapshots go.
                     bool listed = false;

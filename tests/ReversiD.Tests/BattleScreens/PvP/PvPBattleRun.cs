@@ -9,9 +9,9 @@ using Stubs;
 
 namespace ReversiD.Tests.BattleScreens.PvP
 {
-    // A PvP battle's run: the game logged in on the Main scene (BattleSceneRun, on the quest's replies with
-    // the PvP ones, Data/BattleScreens/PvP, laid over them), the match server stand-in, and the rival's
-    // device on it.
+    // A PvP battle's run: the game started to the Main scene (BattleSceneRun, on the quest's replies with
+    // the PvP ones, Data/BattleScreens/PvP, laid over them, whose session names the match server stand-in as
+    // the live server), the match server stand-in, and the rival's device on it.
     public sealed class PvPBattleRun : IDisposable
     {
         // The key that the game's PvPConnection encrypts its messages in.
@@ -22,32 +22,19 @@ namespace ReversiD.Tests.BattleScreens.PvP
         public readonly RivalDevice Rival;
         private readonly BraleZo.ReversiD.Common.GameMode mGameMode;
 
-        public PvPBattleRun(params string[] cardIds)
+        // The replies given (folders of Data/BattleScreens) are laid over the PvP ones.
+        public PvPBattleRun(string[] cardIds, params string[] replies)
         {
             Match = new MatchServerStandIn(MatchKey);
             Match.Start();
-            Scene = new BattleSceneRun("Quest", cardIds);
-            var pvp = Path.Combine(AppContext.BaseDirectory, "Data", "BattleScreens", "PvP");
-            foreach (var file in Directory.GetFiles(pvp, "*", SearchOption.AllDirectories))
-            {
-                var target = Path.Combine(Scene.Run.Replies, Path.GetRelativePath(pvp, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target, true);
-            }
-            // The session's live server: the match server stand-in's lobby.
-            var session = Path.Combine(Scene.Run.Replies, "api", "auth", "uuid.json");
-            File.WriteAllText(session, File.ReadAllText(session).Replace("ws://127.0.0.1/live", Match.Url + "live"));
-            // The session with the live server that the PvP ready flow asks for (the login's reply is the
-            // quest's): the uuid reply again, as the login screen would have had it.
-            var uuid = new UuidAPI();
-            bool signedIn = false;
-            uuid.RegisterCallback((sender, session) => { BraleZo.ReversiD.Main.Models.UserManager.Instance.InitWithSession(session); signedIn = true; }, (sender, error) => { });
-            uuid.Send("1", "linkage-1", null);
-            Until(() => signedIn, "the session");
-            ForgetBoards();
             // The checks that screens register for the ready flow while they are shown (a deck selection's
             // "not now"), left by an earlier run's screens that the engine's reset took down unclosed.
             ((List<Func<bool>>)typeof(BraleZo.ReversiD.Main.Helpers.PvPReadyHelper).GetField("mConnectableFuncs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
+            // The session's live server: the match server stand-in's lobby.
+            Scene = new BattleSceneRun(new[] { "Quest", "PvP" }.Concat(replies).ToArray(), cardIds, folder => {
+                var session = Path.Combine(folder, "api", "auth", "uuid.json");
+                File.WriteAllText(session, File.ReadAllText(session).Replace("ws://127.0.0.1/live", Match.Url + "live"));
+            });
             mGameMode = BraleZo.ReversiD.Common.ApplicationSettings.GameMode;
             Rival = new RivalDevice(Match.Url);
             Until(() => Rival.Play.AuthSucceed, "the rival's sign-in on the match server");
@@ -73,16 +60,8 @@ namespace ReversiD.Tests.BattleScreens.PvP
             return "state: " + BraleZo.ReversiD.Battles.Models.BattleState.CurrentState + "\n" + Scene.Describe() + "\n--- match server:\n" + string.Join("\n", Received());
         }
 
-        // The boards that the game keeps for the process (BattleBoardJSON, fetched again on a new revision):
-        // this run's board and an earlier or later run's are other boards, so each run fetches its own.
-        static void ForgetBoards()
-        {
-            typeof(BraleZo.ReversiD.Common.BattleBoardJSON).GetProperty("JSON").SetValue(null, null);
-        }
-
         public void Dispose()
         {
-            ForgetBoards();
             // The battle's mode, which the game sets back on leaving the result screen (not tapped here).
             BraleZo.ReversiD.Common.ApplicationSettings.GameMode = mGameMode;
             BraleZo.ReversiD.PvPs.PvP.Instance.Destroy();
