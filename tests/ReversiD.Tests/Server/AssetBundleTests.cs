@@ -1,12 +1,15 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using BraleZo.ReversiD.Assets;
 using BraleZo.ReversiD.Cache;
-using BraleZo.ReversiD.Models;
+using ReversiD.Tests.Screens.Start;
 using Xunit;
 
 namespace ReversiD.Tests.Server
 {
-    // The SWF art's asset bundles, as the start sets them up (GameServerRun.SetupAssets): the version
+    // The SWF art's asset bundles, as the start sets them up (StartRun, up to the login screen): the version
     // list (the platform bundle's manifest, Data/Server/Bundles/Android/Android) comes from the asset server,
     // the bundles it names are downloaded at its versions into the asset bundle cache, and a clip is made
     // from one (a blank one: the bundle files hold no art).
@@ -15,16 +18,15 @@ namespace ReversiD.Tests.Server
         [Fact]
         public void BundlesOfTheVersionListAreDownloadedIntoTheCacheAndGiveClips()
         {
-            using (var run = new GameServerRun("Bundles"))
+            using (var start = new StartRun(Path.Combine(AppContext.BaseDirectory, "Data", "Server", "Bundles")))
             {
-                run.ServeAssets();
-                bool registered = false;
-                var api = new GetStaticDataAPI();
-                api.RegisterCallback((sender, data) => { StaticData.Instance.RegisterStaticData(data); registered = true; }, (sender, error) => { });
-                api.Send();
-                Assert.True(run.RunUntil(() => registered));
+                var run = start.Run;
                 LinkageSWF.ForceUnloadSwfs(LinkageSWF.DECK, LinkageSWF.MENU);
-                run.SetupAssets();
+                Assert.True(start.RunToTheSecurityCheck());
+                start.StartBehindTheCheck();
+                var login = typeof(BraleZo.ReversiD.ApplicationMain).GetField("mLoginViewController", BindingFlags.NonPublic | BindingFlags.Instance);
+                Assert.True(run.RunUntil(() => start.Failure != null || login.GetValue(BraleZo.ReversiD.ApplicationMain.Instance) != null), start.Describe());
+                Assert.Null(start.Failure);
                 Assert.Equal(new[] { "swf/main/deck_1_13_0", "swf/main/menu" }, AssetBundleManager.GetAllAssetBundleNames().OrderBy(n => n));
 
                 run.RunRoutine(Wait(LinkageSWF.LoadSwfs(LinkageSWF.DECK, LinkageSWF.MENU)));

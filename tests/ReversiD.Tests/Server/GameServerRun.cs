@@ -150,49 +150,6 @@ namespace ReversiD.Tests.Server
             }
         }
 
-        // The asset setup of the start (ApplicationMain.SetupEmbedAssetBundles, then after its security check and
-        // the static data, SetupAssetBundles and SetupAudio but their alerts): the embedded bundles, the asset
-        // bundle cache, the asset server and its version list (Android/Android; a manifest of none without it),
-        // the audio settings.
-        public void SetupAssets()
-        {
-            if (GameObject.FindObjectOfType<AssetOperationManager>() == null)
-            {
-                new GameObject("AssetManagers").AddComponent<AssetOperationManager>();
-            }
-            AssetBundleManager.ActiveVariants = new[] { "dxt5" };
-            RunRoutine(AssetBundleManager.InitializeForEmbedAssets());
-            CacheErrorType cacheError = CacheErrorType.NORMAL;
-            RunRoutine(AssetBundleCacheManager.Initialize(result => cacheError = result));
-            // The cache is set up once a process, as in the game, and an earlier run's folders are gone.
-            Directory.CreateDirectory(AssetBundleCacheManager.CacheFileBasePath);
-            Directory.CreateDirectory(AssetBundleCacheManager.TempFileBasePath);
-            if (cacheError != CacheErrorType.NONE || AssetBundleCacheManager.CleanCache() != CacheErrorType.NONE)
-            {
-                throw new InvalidOperationException("the asset bundle cache failed: " + cacheError);
-            }
-            ServeFile("Android", System.Text.Encoding.UTF8.GetBytes("blank asset bundle manifest"));
-            AssetBundleManager.SetAssetBundleBaseDownloadingURL(StaticData.Instance.AssetBundlePath);
-            var manifest = AssetBundleManager.Initialize(null);
-            RunRoutine(Wait(manifest));
-            bool audioFailed = false;
-            RunRoutine(AudioManager.Initialize(() => audioFailed = true));
-            var audio = audioFailed ? null : AudioManager.SetupDownloadProjectAsync();
-            if (audio != null)
-            {
-                RunRoutine(Wait(audio));
-            }
-            if (manifest.error != null || audio == null || audio.error != null)
-            {
-                throw new InvalidOperationException("the asset setup failed: " + (manifest.error ?? (audio == null ? "audio settings" : audio.error)));
-            }
-        }
-
-        private static IEnumerator Wait(CustomYieldInstruction operation)
-        {
-            yield return operation;
-        }
-
         // Runs a coroutine of the game on the engine's frames until it ends.
         public void RunRoutine(IEnumerator routine)
         {
