@@ -109,13 +109,7 @@ namespace ReversiD.Tests.BattleScreens
         // Runs until the player's first turn waits for a place, or the battle ends.
         public void EnterQuestBattle(string file = "quest.json")
         {
-            bool listed = false;
-            var deckList = new DeckListAPI(UserManager.Instance.Session);
-            deckList.RegisterCallback((sender, decks) => listed = true, (sender, error) => { });
-            deckList.Send(DeckType.NORMAL, false, true);
-            if (!RunUntil(() => listed)) {
-                throw new Exception("no deck list:\n" + Describe());
-            }
+            ListDecks();
             var quest = JSON.Parse(Data(file));
             var area = BattleAreaModel.Create(quest["area"]);
             var deck = new CardDeckModel(DeckType.TRIAL_DECK, quest["deck"], null);
@@ -124,6 +118,18 @@ namespace ReversiD.Tests.BattleScreens
             BattleNavigationHelper.MoveToQuestBattle(ImmutableBattleModel.Create(area, area[0], deck, new ImmutableBattleHelperModel(quest["helper"]), null));
             if (!RunUntil(() => BattleState.CurrentState != earlier && (BattleState.CurrentState is PlayersTurnState || BattleState.CurrentState is BattleEndState))) {
                 throw new Exception("the battle did not start:\n" + Describe());
+            }
+        }
+
+        // The deck list, as a battle's deck select fetches it.
+        public void ListDecks()
+        {
+            bool listed = false;
+            var deckList = new DeckListAPI(UserManager.Instance.Session);
+            deckList.RegisterCallback((sender, decks) => listed = true, (sender, error) => { });
+            deckList.Send(DeckType.NORMAL, false, true);
+            if (!RunUntil(() => listed)) {
+                throw new Exception("no deck list:\n" + Describe());
             }
         }
 

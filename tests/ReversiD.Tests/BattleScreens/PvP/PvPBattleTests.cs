@@ -42,7 +42,10 @@ namespace ReversiD.Tests.BattleScreens.PvP
             {
                 var rival = run.Rival;
                 var ready = new PvPReady();
-                // The deck screen hands the chosen deck; the navigation controller enters the battle.
+                // The deck screen lists the decks (their cards fill the card cache, whose save as the Main scene
+                // is left makes the user's folder for the battle's snapshots) and hands the chosen deck; the
+                // navigation controller enters the battle.
+                run.Scene.ListDecks();
                 ready.ConfirmDeckEvent += (sender, e) => ready.SetOwnDeck(new CardDeckModel(DeckType.NORMAL, 1, null));
                 ready.ReadyCompleteEvent += (sender, args) => BattleNavigationHelper.MoveToPvPBattle(
                     args.Play, args.ReadyType, args.OwnDeck, args.OpponentDeck, args.Opponent, args.IsHost,
@@ -85,6 +88,7 @@ namespace ReversiD.Tests.BattleScreens.PvP
                 Assert.Equal(playerFirst ? 800 - 10 : 800, game.OpponentsDeck.CurrentHP);
                 // The result screen of a practice match, with the rival the ready flow found.
                 Assert.IsType<PvPResultView>(result);
+                Assert.DoesNotContain(run.Scene.Log, l => l.Contains("[Recovery] Serialize failed"));
                 Assert.Equal("Rival", All(result).OfType<BraleZo.ReversiD.Main.Views.OpponentPreviewCell>().Single().Opponent.Username);
 
                 // The game server stand-in: the battle started as the ready flow set it up, its result registered.
