@@ -14,7 +14,6 @@ using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.Utils;
 using pumpkin.display;
-using pumpkin.events;
 using pumpkin.text;
 using ReversiD.Tests.Screens.Start;
 using ReversiD.Tests.Server;
@@ -230,19 +229,14 @@ namespace ReversiD.Tests.BattleScreens
             return Tree(shown).OfType<TextField>().Select(t => t.text).ToList();
         }
 
-        // A tap on the art where a player's goes: once its stage is not locked, the press, the touch's end and
-        // the release, then frames.
+        // A tap on the art where a player's goes: once its stage is not locked, StartRun.Tap.
         public static void Tap(DisplayObject art)
         {
             if (!GameServerRun.RunFramesUntil(() => art.stage == null || !ApplicationUtils.LockedStage(art.stage)))
             {
                 throw new TimeoutException("the stage stayed locked");
             }
-            art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_DOWN));
-            Input.SetTouches(new Touch { phase = TouchPhase.Ended });
-            art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_UP));
-            FrameLoop.Run(2);
-            Input.SetTouches();
+            StartRun.Tap(art);
         }
 
         // Taps the art, as a player taps again, until the screen has taken the tap (its show over).

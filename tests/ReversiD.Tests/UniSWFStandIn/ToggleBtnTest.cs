@@ -1,6 +1,6 @@
 using BraleZo.ReversiD.Battles.Views;
 using pumpkin.display;
-using pumpkin.events;
+using ReversiD.Tests.Screens.Start;
 using UnityEngine;
 using Xunit;
 
@@ -21,18 +21,15 @@ namespace ReversiD.Tests.UniSWFStandIn
             stage.addChild(button);
             var art = button.getChildAt<MovieClip>(0);
 
-            art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_DOWN));
-            art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_UP));
+            StartRun.Tap(art);
             Assert.True(button.Value);
             Assert.Equal(2, art.currentFrame);
 
-            art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_DOWN));
-            art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_UP));
+            StartRun.Tap(art);
             Assert.False(button.Value);
 
             button.Reset();
-            art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_DOWN));
-            art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_UP));
+            StartRun.Tap(art);
             Assert.False(button.Value);
         }
     }

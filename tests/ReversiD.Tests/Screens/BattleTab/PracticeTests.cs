@@ -4,7 +4,6 @@ using BraleZo.ReversiD.Main.Controllers.PvPBattle;
 using System.Linq;
 using System.Reflection;
 using BraleZo.ReversiD.Views;
-using pumpkin.events;
 using UnityEngine;
 using Xunit;
 
@@ -59,7 +58,7 @@ namespace ReversiD.Tests.Screens.BattleTab
 
                 // The player taps the field and types on the device's keyboard, which then closes.
                 var field = run.Tabs.Shown<InputUserIdView>().Single();
-                field.dispatchEvent(new MouseEvent(MouseEvent.CLICK));
+                run.Tabs.Tap(field);
                 var keyboard = (TouchScreenKeyboard)typeof(InputTextView).GetField("mKeyboard", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(field);
                 keyboard.text = "123456789012";
                 keyboard.active = false;

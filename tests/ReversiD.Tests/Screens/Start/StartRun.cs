@@ -119,11 +119,25 @@ namespace ReversiD.Tests.Screens.Start
             {
                 throw new Exception("no " + name + " to tap:\n" + Describe());
             }
+            Tap(art);
+        }
+
+        // A player's tap on the art (every test's, once the art's stage takes taps): the press, a touch that
+        // ends, and the release where the finger lifts: on the art, or on its stage when the tap took the art
+        // away. A release on the art that leaves it on the stage ends with its CLICK, as uniSWF sends it (the
+        // mouse events bubble up to the stage).
+        public static void Tap(DisplayObject art)
+        {
+            var stage = art.stage;
             art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_DOWN));
             Input.SetTouches(new Touch { phase = TouchPhase.Ended });
-            art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_UP));
             FrameLoop.Run(2);
             Input.SetTouches();
+            (art.stage != null || stage == null ? art : stage).dispatchEvent(new MouseEvent(MouseEvent.MOUSE_UP));
+            if (art.stage != null)
+            {
+                art.dispatchEvent(new MouseEvent(MouseEvent.CLICK));
+            }
         }
 
         // What is shown (the visible objects) under the object.

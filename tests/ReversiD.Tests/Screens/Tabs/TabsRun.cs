@@ -9,7 +9,6 @@ using BraleZo.ReversiD.Main.Controllers;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Helpers;
 using pumpkin.display;
-using pumpkin.events;
 using pumpkin.text;
 using ReversiD.Tests.Screens.Start;
 using UnityEngine;
@@ -145,21 +144,14 @@ namespace ReversiD.Tests.Screens.Tabs
             Settle();
         }
 
-        // A tap, without waiting for the screen to settle. While the stage is locked, its lock takes the touch
-        // and the tap does nothing. The release goes where the finger lifts: to the art, or to its stage when the
-        // tap took the art away.
+        // A tap (StartRun.Tap), without waiting for the screen to settle. While the stage is locked, its lock
+        // takes the touch and the tap does nothing.
         public static void Press(DisplayObject art)
         {
-            if (Locked)
+            if (!Locked)
             {
-                return;
+                StartRun.Tap(art);
             }
-            var stage = art.stage;
-            art.dispatchEvent(new MouseEvent(MouseEvent.MOUSE_DOWN));
-            Input.SetTouches(new Touch { phase = TouchPhase.Ended });
-            FrameLoop.Run(2);
-            Input.SetTouches();
-            (art.stage != null ? art : stage).dispatchEvent(new MouseEvent(MouseEvent.MOUSE_UP));
         }
 
         // A tap on a uGUI button (the battle tab home's), as the event system sends a player's: a click, unless
