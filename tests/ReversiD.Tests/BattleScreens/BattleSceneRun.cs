@@ -82,14 +82,15 @@ namespace ReversiD.Tests.BattleScreens
             Run.ServeAssets(Bundles(cardIds));
             ProcessObjects.ReviveTweenEngine();
 
-            // Up to the Main scene's tabs, as a player meets it before a screen enters a battle.
+            // Up to the Main scene's tabs, as a player meets it before a screen enters a battle: the battle tab's
+            // home shown and the stage unlocked (a battle entered while the home loads broke off its loading).
             if (!Start.RunToTheSecurityCheck())
             {
                 throw new Exception("no security check:\n" + Start.Describe());
             }
             Start.StartBehindTheCheck();
             Start.TapStart();
-            if (!Run.RunUntil(() => Start.Failure != null || MainScene.Instance != null && MainScene.Instance.RootController != null && MainScene.Instance.RootController.Inited) || Start.Failure != null) {
+            if (!Run.RunUntil(() => Start.Failure != null || MainScene.Instance != null && MainScene.Instance.RootController != null && MainScene.Instance.RootController.Inited && !Screens.Tabs.TabsRun.Locked) || Start.Failure != null) {
                 throw new Exception("no main scene:\n" + Start.Describe());
             }
         }
