@@ -47,6 +47,14 @@ namespace ReversiD.Tests.Server
             typeof(AssetBundleCacheManager).GetField("cachePath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Array.Clear((Array)typeof(AssetBundleCacheManager).GetField("md5", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
             FrameLoop.Reset();
+            // The reset ended an earlier run's downloads in flight (their requests are never done): a new process has
+            // no asset operation running and no bundle or material downloading, which a later load would wait for.
+            foreach (var inFlight in new[] { typeof(AssetOperationManager).GetField("m_InProgressOperations", BindingFlags.NonPublic | BindingFlags.Static),
+                typeof(AssetBundleManager).GetField("m_DownloadingBundles", BindingFlags.NonPublic | BindingFlags.Static),
+                typeof(MaterialManager).GetField("m_DownloadingMaterials", BindingFlags.NonPublic | BindingFlags.Static) })
+            {
+                ((IList)inFlight.GetValue(null)).Clear();
+            }
             // AppAPI's events and the alerts' as a new process has them, with only the empty handler that their
             // static constructors give each (the first of its list): the handlers of an earlier run's ApplicationMain
             // and views, on their destroyed objects, are let go. (Invoking the static constructor again does not run it.)
