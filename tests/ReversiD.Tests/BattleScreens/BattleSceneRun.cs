@@ -71,12 +71,7 @@ namespace ReversiD.Tests.BattleScreens
             Run = Start.Run;
             foreach (var folder in replies.Skip(1).Select(r => Path.Combine(AppContext.BaseDirectory, "Data", "BattleScreens", r)))
             {
-                foreach (var file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
-                {
-                    var target = Path.Combine(Run.Replies, Path.GetRelativePath(folder, file));
-                    Directory.CreateDirectory(Path.GetDirectoryName(target));
-                    File.Copy(file, target, true);
-                }
+                Run.Lay(folder);
             }
             prepare?.Invoke(Run.Replies);
             Run.ServeAssets(Bundles(cardIds));

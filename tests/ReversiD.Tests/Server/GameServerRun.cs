@@ -204,6 +204,16 @@ namespace ReversiD.Tests.Server
             try { Directory.Delete(mData, true); } catch (IOException) { }
         }
 
+        // Lays the replies of a folder over the run's (a file of the same name is replaced).
+        public void Lay(string folder)
+        {
+            if (!Directory.Exists(folder))
+            {
+                throw new DirectoryNotFoundException(folder);
+            }
+            Copy(folder, Replies);
+        }
+
         private static void Copy(string from, string to)
         {
             Directory.CreateDirectory(to);
@@ -215,7 +225,7 @@ namespace ReversiD.Tests.Server
             {
                 var target = Path.Combine(to, Path.GetRelativePath(from, file));
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target);
+                File.Copy(file, target, true);
             }
         }
     }

@@ -50,11 +50,7 @@ namespace ReversiD.Tests.Screens.Menu
         {
             using (var start = new StartRun("Start"))
             {
-                var data = Path.Combine(AppContext.BaseDirectory, "Data", "Screens", "TribeTest");
-                foreach (var file in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
-                {
-                    File.Copy(file, Path.Combine(start.Run.Replies, Path.GetRelativePath(data, file)), true);
-                }
+                start.Run.Lay(Path.Combine(AppContext.BaseDirectory, "Data", "Screens", "TribeTest"));
                 Assert.True(start.RunToTheSecurityCheck(), start.Describe());
                 start.StartBehindTheCheck();
                 start.TapStart();

@@ -56,13 +56,7 @@ namespace ReversiD.Tests.Screens.Tabs
             }
             foreach (var overlay in new[] { "Tabs" }.Concat(screens.Where(s => s != null)))
             {
-                var tabs = Path.Combine(AppContext.BaseDirectory, "Data", "Screens", overlay);
-                foreach (var file in Directory.GetFiles(tabs, "*", SearchOption.AllDirectories))
-                {
-                    var target = Path.Combine(Start.Run.Replies, Path.GetRelativePath(tabs, file));
-                    Directory.CreateDirectory(Path.GetDirectoryName(target));
-                    File.Copy(file, target, true);
-                }
+                Start.Run.Lay(Path.Combine(AppContext.BaseDirectory, "Data", "Screens", overlay));
             }
             Until(Start.RunToTheSecurityCheck, "the security check");
             Start.StartBehindTheCheck();
