@@ -79,15 +79,7 @@ namespace ReversiD.Tests.BattleScreens
 
             // Up to the Main scene's tabs, as a player meets it before a screen enters a battle: the battle tab's
             // home shown and the stage unlocked (a battle entered while the home loads broke off its loading).
-            if (!Start.RunToTheSecurityCheck())
-            {
-                throw new Exception("no security check:\n" + Start.Describe());
-            }
-            Start.StartBehindTheCheck();
-            Start.TapStart();
-            if (!Run.RunUntil(() => Start.Failure != null || MainScene.Instance != null && MainScene.Instance.RootController != null && MainScene.Instance.RootController.Inited && !Screens.Tabs.TabsRun.Locked) || Start.Failure != null) {
-                throw new Exception("no main scene:\n" + Start.Describe());
-            }
+            Start.RunToTheMainScene(() => MainScene.Instance.RootController != null && MainScene.Instance.RootController.Inited && !Screens.Tabs.TabsRun.Locked);
         }
 
         // The boards that the game keeps for the process (BattleBoardJSON): this run's and another run's are

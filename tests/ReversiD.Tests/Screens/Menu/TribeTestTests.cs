@@ -51,11 +51,7 @@ namespace ReversiD.Tests.Screens.Menu
             using (var start = new StartRun("Start"))
             {
                 start.Run.Lay(Path.Combine(AppContext.BaseDirectory, "Data", "Screens", "TribeTest"));
-                Assert.True(start.RunToTheSecurityCheck(), start.Describe());
-                start.StartBehindTheCheck();
-                start.TapStart();
-
-                Assert.True(start.Run.RunUntil(() => Shown().OfType<TestView>().Any() && !TabsRun.Locked), start.Describe());
+                start.RunToTheMainScene(() => Shown().OfType<TestView>().Any() && !TabsRun.Locked);
                 Assert.DoesNotContain("/Android/tips/tips", start.Run.Server.Requests.Select(r => r.Path));
                 TabsRun.Press(Shown().Last(o => o.name == "skip_btn"));
 

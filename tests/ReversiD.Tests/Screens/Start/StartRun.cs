@@ -109,6 +109,22 @@ namespace ReversiD.Tests.Screens.Start
             Tap("TapArea");
         }
 
+        // The start as a player meets it, up to the Main scene: to the security check, behind it, the login
+        // screen tapped; then runs until the Main scene is up and shows what is asked (shown, if given).
+        public void RunToTheMainScene(Func<bool> shown = null)
+        {
+            if (!RunToTheSecurityCheck())
+            {
+                throw new Exception("no security check:\n" + Describe());
+            }
+            StartBehindTheCheck();
+            TapStart();
+            if (!Run.RunUntil(() => Failure != null || MainScene.Instance != null && (shown == null || shown())) || Failure != null)
+            {
+                throw new Exception("no main scene:\n" + Describe());
+            }
+        }
+
         // A tap on the start's art of that name where a player's goes: once it shows and the stage is not
         // locked, the press, the touch's end and the release.
         public void Tap(string name)

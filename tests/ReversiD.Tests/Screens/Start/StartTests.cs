@@ -27,11 +27,7 @@ namespace ReversiD.Tests.Screens.Start
         {
             using (var start = new StartRun("Start"))
             {
-                Assert.True(start.RunToTheSecurityCheck());
-                start.StartBehindTheCheck();
-                start.TapStart();
-                Assert.True(start.Run.RunUntil(() => start.TabBar != null || start.Failure != null), start.Describe());
-                Assert.True(start.Failure == null, start.Describe());
+                start.RunToTheMainScene(() => start.TabBar != null);
                 FrameLoop.Run(600);
 
                 Assert.Equal(TabContent.PVP_BATTLE, start.TabBar.SelectedTabContent);

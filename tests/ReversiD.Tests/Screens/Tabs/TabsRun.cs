@@ -58,10 +58,9 @@ namespace ReversiD.Tests.Screens.Tabs
             {
                 Start.Run.Lay(Path.Combine(AppContext.BaseDirectory, "Data", "Screens", overlay));
             }
-            Until(Start.RunToTheSecurityCheck, "the security check");
-            Start.StartBehindTheCheck();
+            // Read only when the Main scene builds its tabs.
             ApplicationSettings.StartedTabContent = tab;
-            Start.TapStart();
+            Start.RunToTheMainScene();
             Until(() => Current != null && TabBar.SelectedTabContent == tab, "the tab");
             Settle();
             mErrors.Clear();
