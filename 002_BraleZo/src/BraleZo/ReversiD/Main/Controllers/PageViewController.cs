@@ -434,6 +434,7 @@ namespace BraleZo.ReversiD.Main.Controllers
       RemoveArrows();
       if (mPageContainer_mc != null) {
         mPageContainer_mc.removeChild(mPageView_mc);
+        mPageView_mc.RemoveTweens(null);
         mView_mc.removeChild(mPageContainer_mc);
         mPageView_mc = null;
         mPageContainer_mc = null;
