@@ -26,8 +26,11 @@ namespace ReversiD.Tests.BattleScreens.PvP
         // moves first. On the new start the battle tab's home polls the battle status: the user's data names the
         // PvP battle (Data/Screens/PvPAbandoned), the server finds no penalty and no player left on it, and the
         // game settles it from its PvP snapshot with the AI, registers the result and offers to show it.
-        [Fact]
-        public void AnAbandonedPvPBattleIsSettledByTheAIFromTheHomesCheck()
+        // The player's cards deal 23 (attack 13, damage skill 10; 16 x 30 HP), the rival's 11 and heal 6 (16 x 25 HP).
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void AnAbandonedPvPBattleIsSettledByTheAIFromTheHomesCheck(bool playerFirst)
         {
             GameServerRun.Device = Path.Combine(Path.GetTempPath(), "reversid-device-" + Guid.NewGuid().ToString("N"));
             try
@@ -60,12 +63,19 @@ namespace ReversiD.Tests.BattleScreens.PvP
                     run.Until(() => ++frames > 10, "the rival's answer");
                     rival.Game(CommandType.ACCEPT_INVITE, "{accept: true}");
                     run.Until(() => rival.Heard.ContainsKey(CommandType.DECK_NO), "the game's deck");
+                    // The host's draw of who moves first (Random.value >= .5): the engine's generator, seeded before
+                    // each frame with a seed whose first draws all fall on the side asked for.
+                    int seed = Enumerable.Range(0, 100000).First(i => {
+                        UnityEngine.Random.InitState(i);
+                        return Enumerable.Range(0, 8).All(j => UnityEngine.Random.value >= .5f == playerFirst);
+                    });
                     rival.Game(CommandType.DECK_NO, "{deck_no: 2}");
-                    run.Until(() => rival.Heard.ContainsKey(CommandType.STARTING), "the battle's start");
+                    run.Until(() => { UnityEngine.Random.InitState(seed); return rival.Heard.ContainsKey(CommandType.STARTING); }, "the battle's start");
 
                     // The first place: the player's by a tap on the cell, or the rival's on its one cell.
                     var game = run.Scene.Battle.GameMaster;
-                    if (game.HasPlayerInitiative)
+                    Assert.Equal(playerFirst, game.HasPlayerInitiative);
+                    if (playerFirst)
                     {
                         run.Scene.PlayersTurn();
                         BattleSceneRun.Place(game);
@@ -87,8 +97,9 @@ namespace ReversiD.Tests.BattleScreens.PvP
 
                 // The game started again on the same device, at the battle tab's home as the login leaves it. Its
                 // check asks for the penalty, then the battle's status (no player left), and the AI plays the rest
-                // (the other side's one place): the player's place cost the rival one card's attack (10), the
-                // rival's the player's, and the player, with the smaller share of HP left, loses.
+                // (the other side's one place), as the live rules play it: the player's place cost the rival 23, the
+                // rival's cost the player 11 and healed the rival 6 (nothing at full HP, moving first), and the
+                // player, with the greater share of HP left, wins.
                 using (var home = new BattleTabRun(null, "PvPAbandoned"))
                 {
                     var tabs = home.Tabs;
@@ -98,9 +109,9 @@ namespace ReversiD.Tests.BattleScreens.PvP
                     Assert.Equal("pb-1", (string)tabs.Sent("/api/pvpbattle/check")["pvp_battle_no"]);
                     var regist = tabs.Sent("/api/pvpbattle/regist");
                     Assert.Equal("pb-1", (string)regist["pvp_battle_no"]);
-                    Assert.Equal("lose", (string)regist["result"]);
-                    Assert.Equal(16 - 10, regist["owner_hp_remain"].AsInt);
-                    Assert.Equal(800 - 10, regist["opponent_hp_remain"].AsInt);
+                    Assert.Equal("win", (string)regist["result"]);
+                    Assert.Equal(480 - 11, regist["owner_hp_remain"].AsInt);
+                    Assert.Equal(400 - 23 + (playerFirst ? 6 : 0), regist["opponent_hp_remain"].AsInt);
 
                     // The player asks to see the result: the battle scene shows the settled battle (the AI's place on
                     // its board) and fades its result screen in, with the rival of the snapshot.
@@ -110,7 +121,7 @@ namespace ReversiD.Tests.BattleScreens.PvP
                     ResultView result = null;
                     tabs.Until(() => BattleState.CurrentState is BattleEndState && (result = clearView.GetValue(BattleState.CurrentState) as ResultView) != null, "the result screen");
                     var settled = UnityEngine.Object.FindObjectOfType<BraleZo.ReversiD.Battles.BattleMain>().GameMaster;
-                    Assert.Equal(BattleResult.LOSE, settled.Battle.Result);
+                    Assert.Equal(BattleResult.WIN, settled.Battle.Result);
                     Assert.Equal(4 + 2, settled.Board.FilledCells.Count());
                     Assert.IsType<PvPResultView>(result);
                     tabs.Until(() => result.visible && result.alpha == 1, "the result screen shown");
@@ -123,6 +134,7 @@ namespace ReversiD.Tests.BattleScreens.PvP
             {
                 try { Directory.Delete(GameServerRun.Device, true); } catch (IOException) { }
                 GameServerRun.Device = null;
+                UnityEngine.Random.InitState(Environment.TickCount);
             }
         }
 

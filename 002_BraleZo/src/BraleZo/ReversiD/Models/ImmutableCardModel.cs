@@ -154,6 +154,7 @@ namespace BraleZo.ReversiD.Models
 		[Newtonsoft.Json.JsonIgnore]
 		public int DeckLimitCount { get; protected set; }
 		/// <summary>スキル保持用（スキル１）</summary>
+		[Newtonsoft.Json.JsonProperty]
 		public ISkillDef Skill_Primary { get; protected set; }
 		/// <summary>スキル保持用（スキル２）</summary>
 		public ISkillDef Skill_Secondary { get; set; }
