@@ -140,11 +140,11 @@ namespace BraleZo.ReversiD.Utils
 
     /// <summary>
     /// The factory is called only when this step is reached, not when the routine is built; its
-    /// result is added to an empty parallel group.
+    /// result is added to an empty serial group, which hands its yields on as the step itself would.
     /// </summary>
     public static Routine2 Lazy(Func<IEnumerator> lazyFactory)
     {
-      var lazy = Parallel();
+      var lazy = Serial();
       return Serial(Func(() => { lazy.Add(lazyFactory()); }), lazy);
     }
 
