@@ -5,16 +5,12 @@ using System.Reflection;
 using BraleZo.ReversiD.Alerts;
 using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Main.Helpers;
-using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Main.PvP;
 using BraleZo.ReversiD.Main.Views;
 using BraleZo.ReversiD.Services;
 using BraleZo.ReversiD.Views;
 using ReversiD.Tests.Screens.BattleTab;
 using ReversiD.Tests.Screens.Tabs;
 using ReversiD.Tests.Server;
-using SimpleJSON;
 using Xunit;
 
 namespace ReversiD.Tests.BattleScreens.PvP
@@ -38,31 +34,9 @@ namespace ReversiD.Tests.BattleScreens.PvP
                 var ids = Enumerable.Range(1, 16).SelectMany(i => new[] { "c_p" + i, "c_r" + i }).ToArray();
                 using (var run = new PvPBattleRun(ids, "PvPAbandoned"))
                 {
-                    // The deck select's deck list, as the ready flow's deck screen fetches it: its cards fill the card
-                    // cache, whose save when the Main scene is left makes the user's folder, where the snapshots go.
-                    bool listed = false;
-                    var deckList = new DeckListAPI(UserManager.Instance.Session);
-                    deckList.RegisterCallback((sender, decks) => listed = true, (sender, error) => { });
-                    deckList.Send(DeckType.NORMAL, false, true);
-                    run.Until(() => listed, "the deck list");
-
-                    // The battle entered as the host, as PvPBattleTests enters it.
+                    // The battle entered as the host, on board "3".
                     var rival = run.Rival;
-                    var ready = new PvPReady();
-                    ready.ConfirmDeckEvent += (sender, e) => ready.SetOwnDeck(new CardDeckModel(DeckType.NORMAL, 1, null));
-                    ready.ReadyCompleteEvent += (sender, args) => BattleNavigationHelper.MoveToPvPBattle(
-                        args.Play, args.ReadyType, args.OwnDeck, args.OpponentDeck, args.Opponent, args.IsHost,
-                        args.BoardId, args.MatchingTimeSeconds, new PvPReadyInfoModel());
-                    var opponent = new ImmutablePvPBattleOpponentModel(JSON.Parse(
-                        "{\"user_id\":\"2\",\"user_name\":\"Rival\",\"realtime\":true,\"play_server\":\"" + run.Match.Url + "\"}"));
-                    Assert.True(ready.Invite(opponent, PvPReadyType.FL, "3"), run.Describe());
-                    run.Until(() => run.Match.Messages.Any(m => m.Action == "create"), "the room");
-                    rival.Play.EnterRoom("1");
-                    run.Until(() => rival.Play.EnteredRoomAsGuest, "the rival in the room");
-                    int frames = 0;
-                    run.Until(() => ++frames > 10, "the rival's answer");
-                    rival.Game(CommandType.ACCEPT_INVITE, "{accept: true}");
-                    run.Until(() => rival.Heard.ContainsKey(CommandType.DECK_NO), "the game's deck");
+                    var ready = run.InviteAsHost("3");
                     // The host's draw of who moves first (Random.value >= .5): the engine's generator, seeded before
                     // each frame with a seed whose first draws all fall on the side asked for.
                     int seed = Enumerable.Range(0, 100000).First(i => {

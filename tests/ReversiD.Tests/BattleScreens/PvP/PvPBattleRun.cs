@@ -3,6 +3,10 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using BraleZo.ReversiD.Common;
+using BraleZo.ReversiD.Main.Helpers;
+using BraleZo.ReversiD.Main.Models;
+using BraleZo.ReversiD.Main.PvP;
 using BraleZo.ReversiD.Services;
 using SimpleJSON;
 using Stubs;
@@ -47,6 +51,36 @@ namespace ReversiD.Tests.BattleScreens.PvP
             {
                 throw new TimeoutException("no " + what + ":\n" + Describe());
             }
+        }
+
+        // The battle entered as the host, as the game enters one on the board: the deck screen lists the decks (their
+        // cards fill the card cache, whose save as the Main scene is left makes the user's folder for the battle's
+        // snapshots) and hands the chosen deck, the ready flow (Main/PvP's PvPReady, worked as its screens work it)
+        // invites the rival, and the navigation controller enters the battle. The rival enters the room the game
+        // made and accepts; runs until the game has sent its deck, which the rival is to answer with its own.
+        public PvPReady InviteAsHost(string board)
+        {
+            Scene.ListDecks();
+            var ready = new PvPReady();
+            ready.ConfirmDeckEvent += (sender, e) => ready.SetOwnDeck(new CardDeckModel(DeckType.NORMAL, 1, null));
+            ready.ReadyCompleteEvent += (sender, args) => BattleNavigationHelper.MoveToPvPBattle(
+                args.Play, args.ReadyType, args.OwnDeck, args.OpponentDeck, args.Opponent, args.IsHost,
+                args.BoardId, args.MatchingTimeSeconds, new PvPReadyInfoModel());
+            var opponent = new ImmutablePvPBattleOpponentModel(JSON.Parse(
+                "{\"user_id\":\"2\",\"user_name\":\"Rival\",\"realtime\":true,\"play_server\":\"" + Match.Url + "\"}"));
+            if (!ready.Invite(opponent, PvPReadyType.FL, board))
+            {
+                throw new Exception("no invitation:\n" + Describe());
+            }
+            Until(() => Match.Messages.Any(m => m.Action == "create"), "the room");
+            Rival.Play.EnterRoom("1");
+            Until(() => Rival.Play.EnteredRoomAsGuest, "the rival in the room");
+            // The rival's player takes a moment to accept, as the game's invitation alert waits for a tap.
+            int frames = 0;
+            Until(() => ++frames > 10, "the rival's answer");
+            Rival.Game(CommandType.ACCEPT_INVITE, "{accept: true}");
+            Until(() => Rival.Heard.ContainsKey(CommandType.DECK_NO), "the game's deck");
+            return ready;
         }
 
         // The messages the match server stand-in received, as "memid action[ cmd]".

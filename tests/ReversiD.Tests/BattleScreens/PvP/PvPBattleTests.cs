@@ -2,12 +2,8 @@ using System.Linq;
 using System.Reflection;
 using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Common;
-using BraleZo.ReversiD.Main.Helpers;
-using BraleZo.ReversiD.Main.Models;
-using BraleZo.ReversiD.Main.PvP;
 using BraleZo.ReversiD.Services;
 using BraleZo.ReversiD.Views;
-using SimpleJSON;
 using Xunit;
 
 namespace ReversiD.Tests.BattleScreens.PvP
@@ -41,28 +37,8 @@ namespace ReversiD.Tests.BattleScreens.PvP
             using (var run = new PvPBattleRun(ids))
             {
                 var rival = run.Rival;
-                var ready = new PvPReady();
-                // The deck screen lists the decks (their cards fill the card cache, whose save as the Main scene
-                // is left makes the user's folder for the battle's snapshots) and hands the chosen deck; the
-                // navigation controller enters the battle.
-                run.Scene.ListDecks();
-                ready.ConfirmDeckEvent += (sender, e) => ready.SetOwnDeck(new CardDeckModel(DeckType.NORMAL, 1, null));
-                ready.ReadyCompleteEvent += (sender, args) => BattleNavigationHelper.MoveToPvPBattle(
-                    args.Play, args.ReadyType, args.OwnDeck, args.OpponentDeck, args.Opponent, args.IsHost,
-                    args.BoardId, args.MatchingTimeSeconds, new PvPReadyInfoModel());
-                var opponent = new ImmutablePvPBattleOpponentModel(JSON.Parse(
-                    "{\"user_id\":\"2\",\"user_name\":\"Rival\",\"realtime\":true,\"play_server\":\"" + run.Match.Url + "\"}"));
-                Assert.True(ready.Invite(opponent, PvPReadyType.FL, "2"), run.Describe());
-
-                // The rival enters the room the game made, accepts, and answers the game's deck with its own.
-                run.Until(() => run.Match.Messages.Any(m => m.Action == "create"), "the room");
-                rival.Play.EnterRoom("1");
-                run.Until(() => rival.Play.EnteredRoomAsGuest, "the rival in the room");
-                // The rival's player takes a moment to accept, as the game's invitation alert waits for a tap.
-                int frames = 0;
-                run.Until(() => ++frames > 10, "the rival's answer");
-                rival.Game(CommandType.ACCEPT_INVITE, "{accept: true}");
-                run.Until(() => rival.Heard.ContainsKey(CommandType.DECK_NO), "the game's deck");
+                var ready = run.InviteAsHost("2");
+                // The rival answers the game's deck with its own.
                 rival.Game(CommandType.DECK_NO, "{deck_no: 2}");
 
                 run.Until(() => rival.Heard.ContainsKey(CommandType.STARTING), "the battle's start", 120);
