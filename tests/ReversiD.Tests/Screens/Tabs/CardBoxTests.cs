@@ -59,6 +59,27 @@ namespace ReversiD.Tests.Screens.Tabs
             }
         }
 
+        // A card's detail closed as soon as it shows (the stage unlocked, within its slide), then the back
+        // button: the card box's top shows again, and nothing was thrown.
+        [Fact]
+        public void ACardsDetailClosedWithinItsSlideThenBackShowsTheCardBoxTop()
+        {
+            using (var tabs = new TabsRun(TabContent.CARD_BOX))
+            {
+                tabs.Tap("possessionCard_btn");
+                tabs.Until(() => tabs.Shown<CardThumbnail>().Count > 0, "the owned cards");
+                TabsRun.Press(tabs.Shown<CardThumbnail>().Last(t => t.Card.Name_JP == "Aria").getChildAt(0));
+                tabs.Until(() => tabs.Shown().Any(o => o.name == "CardDetailView") && !TabsRun.Locked, "the detail");
+                TabsRun.Press(((pumpkin.display.DisplayObjectContainer)tabs.Art("CardDetailView")).getChildAt(0));
+                tabs.Settle();
+
+                tabs.Tap("left_mc");
+                Assert.IsType<BraleZo.ReversiD.Main.Controllers.CardBox.CardBoxTopViewController>(tabs.Current);
+                Assert.Contains(tabs.Shown(), o => o.name == "possessionCard_btn");
+                Assert.DoesNotContain(tabs.Errors, e => e.Contains("Exception"));
+            }
+        }
+
         // Power-up: a base card from the power-up box shows with the server's power-up check; a material
         // picked from the normal box is sent with it, and the result is shown.
         [Fact]

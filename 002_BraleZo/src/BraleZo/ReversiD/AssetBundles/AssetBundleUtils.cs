@@ -1539,6 +1539,10 @@ namespace BraleZo.ReversiD.AssetBundles
 
 		public static void UnloadCharaMaterial(string charaID, string type)
 		{
+			// A character view that never loaded (CharacterView.Show not run yet) has no type and nothing to unload.
+			if (type == null) {
+				return;
+			}
 			UnloadMaterial("chara/" + type.ToLower() + "/" + charaID, charaID);
 		}
 
