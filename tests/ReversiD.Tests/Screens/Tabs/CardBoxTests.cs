@@ -68,7 +68,7 @@ namespace ReversiD.Tests.Screens.Tabs
             {
                 tabs.Tap("possessionCard_btn");
                 tabs.Until(() => tabs.Shown<CardThumbnail>().Count > 0, "the owned cards");
-                TabsRun.Press(tabs.Shown<CardThumbnail>().Last(t => t.Card.Name_JP == "Aria").getChildAt(0));
+                TabsRun.Press(tabs.Card("Aria"));
                 tabs.Until(() => tabs.Shown().Any(o => o.name == "CardDetailView") && !TabsRun.Locked, "the detail");
                 TabsRun.Press(((pumpkin.display.DisplayObjectContainer)tabs.Art("CardDetailView")).getChildAt(0));
                 tabs.Settle();

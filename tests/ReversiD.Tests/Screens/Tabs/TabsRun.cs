@@ -176,11 +176,17 @@ namespace ReversiD.Tests.Screens.Tabs
             return Shown<TextField>().Select(t => t.text).ToList();
         }
 
-        // A tap on the card's thumbnail (the card box's, where a screen shows the card twice).
+        // A tap on the card's thumbnail.
         public void TapCard(string name)
         {
+            Tap(Card(name));
+        }
+
+        // The card's thumbnail art (the card box's, where a screen shows the card twice).
+        public DisplayObject Card(string name)
+        {
             var thumbs = Shown<BraleZo.ReversiD.Main.Views.CardThumbnail>().Where(t => t.Card != null && t.Card.Name_JP == name).ToList();
-            Tap((thumbs.LastOrDefault(InCardBox) ?? thumbs.Last()).getChildAt(0));
+            return (thumbs.LastOrDefault(InCardBox) ?? thumbs.Last()).getChildAt(0);
         }
 
         static bool InCardBox(DisplayObject shown)
