@@ -27,20 +27,7 @@ namespace ReversiD.Tests.Screens.Menu
                 return Enumerable.Empty<DisplayObject>();
             }
             return new[] { CameraHelper.Back2DStage, CameraHelper.Front2DStage, CameraHelper.Foreground2DStage }
-                .Where(s => s != null).SelectMany(Tree);
-        }
-
-        static IEnumerable<DisplayObject> Tree(DisplayObject shown)
-        {
-            yield return shown;
-            var container = shown as DisplayObjectContainer;
-            for (int i = 0; container != null && shown.visible && i < container.numChildren; i++)
-            {
-                foreach (var child in Tree(container.getChildAt(i)))
-                {
-                    yield return child;
-                }
-            }
+                .Where(s => s != null).SelectMany(BattleScreens.BattleSceneRun.Tree);
         }
 
         // Past the intro the questions come; the skip button logs the question skipped at and leads to

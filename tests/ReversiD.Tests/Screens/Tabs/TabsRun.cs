@@ -90,23 +90,7 @@ namespace ReversiD.Tests.Screens.Tabs
         // What the Main scene's stages show, in drawing order.
         public IEnumerable<DisplayObject> Shown()
         {
-            return new[] { CameraHelper.Back2DStage, CameraHelper.Front2DStage, CameraHelper.Foreground2DStage }.SelectMany(Tree);
-        }
-
-        static IEnumerable<DisplayObject> Tree(DisplayObject shown)
-        {
-            yield return shown;
-            var container = shown as DisplayObjectContainer;
-            if (container != null && shown.visible)
-            {
-                for (int i = 0; i < container.numChildren; i++)
-                {
-                    foreach (var child in Tree(container.getChildAt(i)))
-                    {
-                        yield return child;
-                    }
-                }
-            }
+            return new[] { CameraHelper.Back2DStage, CameraHelper.Front2DStage, CameraHelper.Foreground2DStage }.SelectMany(BattleScreens.BattleSceneRun.Tree);
         }
 
         public List<T> Shown<T>() where T : DisplayObject
