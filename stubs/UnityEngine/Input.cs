@@ -71,6 +71,11 @@ namespace UnityEngine
             return false;
         }
 
+        public static bool GetKeyDown(KeyCode key)
+        {
+            return false;
+        }
+
         public static bool GetButtonDown(string buttonName)
         {
             return false;

@@ -58,6 +58,7 @@ namespace Ixdalor.Core.Base.Bridge {
     protected string gameObjName;
     protected CommandResult cmdResult;
     protected string commandKey;
+    private static int lastBackPressFrame = -1;
 
 
     /// <summary>
@@ -75,6 +76,10 @@ namespace Ixdalor.Core.Base.Bridge {
               return true;
             }
           }
+        } else if (Input.GetKeyDown(KeyCode.Escape) && lastBackPressFrame != Time.frameCount) {
+          lastBackPressFrame = Time.frameCount;
+          ViewLayerManager.HandleOnBackPressed();
+          return true;
         }
       }
       
