@@ -161,8 +161,25 @@ namespace Ixdalor.Core.Base.Util
             try
             {
                 var proc = System.Diagnostics.Process.Start(serverProcInfo);
+                var stderrBuilder = new System.Text.StringBuilder();
+                proc.ErrorDataReceived += (sender, ev) =>
+                {
+                    if (ev.Data != null)
+                    {
+                        lock (stderrBuilder)
+                        {
+                            stderrBuilder.AppendLine(ev.Data);
+                        }
+                    }
+                };
+                proc.BeginErrorReadLine();
                 string stdout = proc.StandardOutput.ReadToEnd();
-                string stderr = proc.StandardError.ReadToEnd();
+                proc.WaitForExit();
+                string stderr;
+                lock (stderrBuilder)
+                {
+                    stderr = stderrBuilder.ToString();
+                }
                 Common.MLog.i("STDOUT : " + stdout);
                 Common.MLog.i("STDERR : " + stderr);
                 Common.MLog.i("CURRENT DIR" + System.IO.Directory.GetCurrentDirectory());
