@@ -47,7 +47,10 @@ namespace Ixdalor.Core.Base.Util
         /// </summary>
         public object Deserialize()
         {
-            var type = Type.GetType(this.TypeName);
+            var type = Type.GetType(this.TypeName)
+                ?? AppDomain.CurrentDomain.GetAssemblies()
+                    .Select(a => a.GetType(this.TypeName))
+                    .FirstOrDefault(t => t != null);
             return SerializeXmlUtil.LoadFromXML(this.serializedXML, type);
         }
     }
@@ -171,6 +174,9 @@ namespace Ixdalor.Core.Base.Util
         public void ReadXml(System.Xml.XmlReader reader)
         {
             reader.Read();
+            // An empty container is written as one empty element, with no end element to read.
+            reader.MoveToContent();
+            bool emptyContainer = reader.IsEmptyElement;
             // Move past container
             reader.ReadStartElement("dictionary");
             while (reader.NodeType != System.Xml.XmlNodeType.EndElement)
@@ -184,6 +190,11 @@ namespace Ixdalor.Core.Base.Util
                 this.Add(key, value);
             }
             // Move past container.
+            if (!emptyContainer)
+            {
+                reader.ReadEndElement();
+            }
+            // Move past wrapper element.
             reader.ReadEndElement();
         }
 
