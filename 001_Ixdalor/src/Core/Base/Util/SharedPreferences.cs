@@ -117,7 +117,7 @@ namespace Ixdalor.Core.Base.Util
         {
             this.updateParams.Remove(name);
             this.allPreferences.Remove(name);
-            this.removeParams.Add(name, String.Empty);
+            this.removeParams[name] = String.Empty;
         }
 
         public bool RemoveAll()
