@@ -88,7 +88,10 @@ namespace Ixdalor.Core.SDK
                 // in the body go unreported as well.
                 if (this.OnSuccess != null)
                 {
-                    Dictionary<string, object> result = this.covertDic(content);
+                    bool malformed;
+                    Dictionary<string, object> result = this.covertDic(content, out malformed);
+                    // Malformed JSON has already been reported through OnError.
+                    if (malformed) return;
 
                     // エラーレスポンスの確認.
                     IDictionary errDic = DicUtil.GetDic(result, "error");
@@ -97,7 +100,7 @@ namespace Ixdalor.Core.SDK
                     if (errDic != null)
                     {
                         MLog.d("IxdalorJsonRPC HasError.");
-                        this.OnError(new HttpError(400, DicUtil.GetStr(errDic, "message", string.Empty)));
+                        if (this.OnError != null) this.OnError(new HttpError(400, DicUtil.GetStr(errDic, "message", string.Empty)));
                         return;
                     }
 
@@ -108,7 +111,7 @@ namespace Ixdalor.Core.SDK
                     if (isSuccess == "false")
                     {
                         MLog.d("IxdalorJsonRPC HasError.");
-                        this.OnError(new HttpError(400, content));
+                        if (this.OnError != null) this.OnError(new HttpError(400, content));
                         return;
                     }
 
@@ -138,8 +141,9 @@ namespace Ixdalor.Core.SDK
         /// On malformed JSON this raises OnError with a null argument and returns null, so handlers
         /// must accept null.
         /// </summary>
-        private Dictionary<string,object> covertDic(string content)
+        private Dictionary<string,object> covertDic(string content, out bool malformed)
         {
+            malformed = false;
             // JSONを変換する.
             Dictionary<string, object> dic;
             try
@@ -149,6 +153,7 @@ namespace Ixdalor.Core.SDK
             catch (Exception deserializeException)
             {
                 MLog.ex(deserializeException);
+                malformed = true;
                 if (this.OnError != null)
                 {
                     this.OnError(null);
