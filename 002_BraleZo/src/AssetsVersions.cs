@@ -276,7 +276,7 @@ public class AssetsVersions
 	{
 		// Battle icons are looked up in the ev_item preset, so their bundle names must be listed
 		// under that category.
-		return this.GetBundleVersion(this.PRESET_EVITEM, string.Format("battleicon/{0}/battleicon_{1}", UnityUtils.OSTypeString, skillID), true);
+		return this.GetBundleVersion(this.PRESET_EVITEM, string.Format("ev_item/{0}/battleicon_{1}", UnityUtils.OSTypeString, skillID), true);
 	}
 
 	public AssetVersion PRESET_BATTLE_PARTICLES_BUNDLE(string particleName)
