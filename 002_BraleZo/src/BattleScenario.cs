@@ -258,6 +258,9 @@ public static class BattleScenario
 				cardList.Remove (cardA);
 			if (cardList.Contains (cardB))
 				cardList.Remove (cardB);
+			cardList.Remove (cardC);
+			deck.RestCards.Remove (cardA);
+			deck.RestCards.Remove (cardB);
 			// Card A is inserted at index 1 and card B at index 2, so B's slot is counted after A
 			// is in place. The backstage's first entry (index 0) is left where it is.
 			cardList.Insert (1, cardA);
@@ -276,6 +279,13 @@ public static class BattleScenario
 				var card = cardList.Last ();
 				cardList.Remove (card);
 				deck.RestCards.Add (card);
+			}
+			// If card C came out of the backstage along with A and B, the list is refilled from the
+			// bottom of the rest pile, so C stays on top.
+			while (cardList.Count < 4) {
+				var card = deck.RestCards.Last ();
+				deck.RestCards.Remove (card);
+				cardList.Add (card);
 			}
 		} else if (battleId == 2) {
 			var cardD = GetEntriCard_D (deck.AllCards);
