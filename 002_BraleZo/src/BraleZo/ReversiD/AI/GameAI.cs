@@ -63,8 +63,8 @@ namespace BraleZo.ReversiD.AI
         }
 
         static IEnumerator WaitWorker( Worker worker, Thread workerThread, IPlaceCommand cmd, Action<IPlaceCommand> callback ) {
-            // Spins one frame at a time. If DoWork throws before setting IsComp, this loop never
-            // ends and the callback never fires.
+            // Spins one frame at a time. If DoWork throws, it still sets IsComp, so the loop ends
+            // and the callback fires.
             while ( !worker.IsComp ) {
                 yield return null;
             }
@@ -134,8 +134,12 @@ namespace BraleZo.ReversiD.AI
                         try {
                             // とりあえず手札選択時までのバフは適用
                             BuffRegistry.SnapShot();
-                            rvisitor = clonedStateMachine.Traverse( visitor, null, from, to, true );
-                            BuffRegistry.RevertToSnapShot();
+                            try {
+                                rvisitor = clonedStateMachine.Traverse( visitor, null, from, to, true );
+                            }
+                            finally {
+                                BuffRegistry.RevertToSnapShot();
+                            }
                         }
                         catch ( Exception e ) {
                             UnityEngine.Debug.LogError( $"AIでエラー発生:\n{e}" );
@@ -174,8 +178,8 @@ namespace BraleZo.ReversiD.AI
                 var keepCandidates = useKeepCell ? keepCorners : placeCells;
 
                 var random = new System.Random();
-                // With no puttable cells the list is empty and indexing throws, so IsComp stays
-                // false.
+                // With no puttable cells the list is empty and indexing throws, so the command
+                // gets no placement.
                 var index = random.Next( keepCandidates.Count );
 
                 var cell = keepCandidates[index];
@@ -185,6 +189,7 @@ namespace BraleZo.ReversiD.AI
             }
             catch ( System.Exception e ) {
                 UnityEngine.Debug.LogError( e );
+                IsComp = true;
             }
         }
     }
