@@ -132,14 +132,16 @@ namespace BraleZo.ReversiD.Alerts
 				mBg_mc.Destroy ();
 				mBg_mc = null;
 			}
-			// Pops the top entry whatever it holds; this assumes the alert being destroyed was the
-			// last one shown.
-			if (mStack.Count > 0) {
+			// Removes this alert from the stack, even when a newer alert was shown above it.
+			bool wasTop = mStack.Count > 0 && ReferenceEquals (mStack.Peek (), this);
+			if (wasTop) {
 				mStack.Pop();
-			} 
+			} else if (mStack.Contains (this)) {
+				mStack = new Stack<IAlert> (mStack.Where (a => !ReferenceEquals (a, this)).Reverse ());
+			}
 			// The alert that is now on top was hidden by ShowAt, so it is shown again with its own
 			// slide-in and sound.
-			if (mStack.Count > 0) {
+			if (wasTop && mStack.Count > 0) {
 				var top = mStack.First ();
 				(top as AbstractAlert).Show();
 			}
