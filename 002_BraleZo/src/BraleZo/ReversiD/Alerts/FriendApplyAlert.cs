@@ -58,7 +58,9 @@ namespace BraleZo.ReversiD.Alerts {
 
 			// mThumb_mc is still null here; the thumbnail actually added to the container is the
 			// one created in AddCard.
-			mUser_mc.addChild(mThumb_mc);
+			if (mThumb_mc != null) {
+				mUser_mc.addChild(mThumb_mc);
+			}
 
 			AddCard();
 			AddDetailText();
