@@ -26,9 +26,10 @@ namespace BraleZo.ReversiD.AreaMap
                 BackgroundCenter prev = i > 0 ? m_BgCenters[i - 1] : null;
                 BackgroundCenter next = i < ii - 1 ? m_BgCenters[i + 1] : null;
 
-                // A background is shown while the center lies between the previous and next
-                // centers, each shifted down by one. Only one background stays enabled at a time.
-                bool curr = (prev == null || m_Center >= prev.center - 1) && (next == null || m_Center < next.center - 1);
+                // A background is shown while the center lies between the previous center shifted
+                // down by one and the next center, so the next background is already enabled
+                // beneath it while it fades out.
+                bool curr = (prev == null || m_Center >= prev.center - 1) && (next == null || m_Center < next.center);
                 hoge.bg.enabled = curr;
 
                 if (curr && next != null)
