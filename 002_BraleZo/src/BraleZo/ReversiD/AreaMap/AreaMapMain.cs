@@ -73,6 +73,8 @@ namespace BraleZo.ReversiD.AreaMap
                 if (areaReq.error != null)
                 {
                     //エラー
+                    Debug.LogError("AreaMap layout load failed for area " + (i + 1) + ": " + areaReq.error);
+                    AssetBundleUtils.UnloadAreaMap();
                     yield break;
                 }
                 else
