@@ -60,8 +60,9 @@ namespace BraleZo.ReversiD.AssetBundles {
 							error_callback (errorStr);
 						} else {
 							// Without an error callback, a failed download throws. The queue entry
-							// then stays in loadingBundles, and later requests for the same bundle
-							// will wait on it forever.
+							// is freed first so a later request can try again.
+							loadCompQueue.Clear();
+							loadingBundles.Remove(loadCompQueue);
 							throw new Exception(errorStr);
 						}
 					}
