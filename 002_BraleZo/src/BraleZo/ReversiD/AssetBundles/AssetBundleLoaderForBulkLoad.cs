@@ -116,8 +116,9 @@ namespace BraleZo.ReversiD.AssetBundles
 		/// </summary>
 		public void Destroy()
 		{
-			// Throws if no download was started, since www stays null then.
-			this.www.Dispose();
+			// www stays null if no download was started.
+			if (this.www != null)
+				this.www.Dispose();
 			this.www = null;
 		}
 	}
