@@ -185,6 +185,8 @@ namespace BraleZo.ReversiD.Assets
                 var name = AssetBundleCacheManager.GetFileName(assetBundleName, 0);
                 var path = AssetBundleCacheManager.GetCacheFilePath(name);
                 assetBundle = AssetBundle.LoadFromFile(path);
+                if(assetBundle == null)
+                    m_Error = string.Format("{0} is not a valid asset bundle.", assetBundleName);
             }
             else
             {
