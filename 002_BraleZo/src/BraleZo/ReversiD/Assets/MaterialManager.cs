@@ -112,6 +112,7 @@ namespace BraleZo.ReversiD.Assets {
             }
             else
             {
+                m_DownloadingErrors.Remove( materialName );
                 request = new LoadMaterialFromWebOperation( materialName, new WWW( url ) );
                 m_DownloadingMaterials.Add( materialName );
                 m_ReferencedCounts[ materialName ] = 1;
