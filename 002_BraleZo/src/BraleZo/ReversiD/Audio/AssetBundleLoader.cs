@@ -33,11 +33,12 @@ namespace BraleZo.ReversiD.Audio {
 			// Checked before the download so callers learn whether this version was absent from
 			// the cache, which drives whether files get re-copied.
 			bool newVersion = !Caching.IsVersionCached(bundleURL, assetVersion);
-			// A request that joins a pending entry gets only its complete callback queued; its
-			// start and error callbacks are never called.
+			// A request that joins a pending entry gets its complete and error callbacks queued;
+			// its start callback is never called.
 			var queue = loadingBundles.FirstOrDefault(lcq => lcq.Id == bundleName);
 			if (queue != null) {
 				queue.AddListener(complete_callback);
+				queue.AddErrorListener(error_callback);
 				yield break;
 			}
 			queue = new LoadCompQueue(bundleName);
@@ -66,14 +67,18 @@ namespace BraleZo.ReversiD.Audio {
 						error_callback(errorStr);
 					} else {
 						// With no error callback the download error is thrown from inside the
-						// coroutine, and the queue entry is left in the list.
+						// coroutine, after joined callers are told and the queue entry is removed.
+						queue.BroadcastError(errorStr);
+						queue.Clear();
+						loadingBundles.Remove(queue);
 						throw new Exception(errorStr);
 					}
 				}
 			}
 			if (bundle == null) {
-				// On failure the joined listeners are dropped without being called, so callers
-				// waiting on them must have their own way out.
+				// On failure the joined complete listeners are dropped without being called; their
+				// error callbacks are called instead.
+				queue.BroadcastError("[Bundle] bundle retrieving was failed!\n" + bundleURL);
 				queue.Clear();
 				loadingBundles.Remove(queue);
 				Debug.LogWarning("[Bundle] bundle retrieving was failed!\n" + bundleURL);
@@ -120,6 +125,23 @@ namespace BraleZo.ReversiD.Audio {
 	}
 	class LoadCompQueue {
 		private List<Action<bool, AssetBundle>> callbacks = new List<Action<bool, AssetBundle>> ();
+		private List<Action<string>> errorCallbacks = new List<Action<string>> ();
+		
+		internal void AddErrorListener(Action<string> callback) {
+			errorCallbacks.Add(callback);
+		}
+		
+		internal void BroadcastError(string error) {
+			if (errorCallbacks == null) {
+				return;
+			}
+			var list = errorCallbacks;
+			errorCallbacks = null;
+			list.ForEach((callback) => {
+				if (callback != null)
+					callback(error);
+			});
+		}
 		
 		internal LoadCompQueue(string id) {
 			Id = id;
