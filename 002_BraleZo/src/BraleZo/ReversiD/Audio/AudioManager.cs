@@ -153,6 +153,7 @@ public class AudioManager : MonoBehaviour {
 		// been stopped.
 		mCurrentBGM = newBGM;
 		if ( mBGMAudioEvent != null ) { mBGMAudioEvent.Stop(); }
+		mBGMAudioEvent = null;
 		var data = AudioConfig.Data( mCurrentBGM );
 		if ( data == null ) {
 			Debug.LogError( "[Audio] " + mCurrentBGM + " not defined.\n" );
