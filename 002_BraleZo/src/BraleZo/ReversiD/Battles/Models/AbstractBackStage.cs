@@ -115,13 +115,14 @@ namespace BraleZo.ReversiD.Battles.Models
         public ICard Add(ICard card)
         {
             //最後にSubmitした場所に追加する
-            int index = LastSubmitIndex == -1 ? AllEntries.Count : LastSubmitIndex;
+            int slot = LastSubmitIndex == -1 ? AllEntries.Count : LastSubmitIndex;
+            int index = LastSubmitIndex == -1 ? slot : Slots.Take(slot).Count(s => s);
             // With no discard yet the piece is appended; otherwise it fills the discarded
-            // position, e.g. LastSubmitIndex 2 inserts at index 2.
+            // physical slot, inserted at the list position of the occupied slots before it.
             AllEntries.Insert(index, card);
             LastAdded = card;
             // Marks the physical slot occupied so Remove can map list positions back to slots.
-            Slots[index] = true;
+            Slots[slot] = true;
             return card;
         }
 
