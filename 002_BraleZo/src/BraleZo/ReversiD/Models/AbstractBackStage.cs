@@ -155,7 +155,7 @@ namespace BraleZo.ReversiD.Models{
 		public JSONArray ToJSON_simple() {
 			JSONArray entry = new JSONArray();
 
-			AllEntries.ForEach(card => {
+			AllEntries.Where(card => card != null).ToList().ForEach(card => {
 				entry.Add(null, card.ToJSON_simple());
 			});
 			return entry;

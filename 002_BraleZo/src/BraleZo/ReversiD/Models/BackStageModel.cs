@@ -34,7 +34,7 @@ namespace BraleZo.ReversiD.Models{
 			if ( AllEntries.Any( card => card == null ) ) {
 				Debug.LogWarning ("WHY null ????????");
 			}
-			return AllEntries.Select( card => card.ToJSON_simple() ).ToList();
+			return AllEntries.Where( card => card != null ).Select( card => card.ToJSON_simple() ).ToList();
 		}
 
 

@@ -230,7 +230,7 @@ namespace BraleZo.ReversiD.Battles.Models
 
         public JSONArray ToJSON_simple() {
             var entry = new JSONArray();
-            AllEntries.ForEach(card => {
+            AllEntries.Where(card => card != null).ToList().ForEach(card => {
                 entry.Add(null, card.ToJSON_simple());
             });
             return entry;

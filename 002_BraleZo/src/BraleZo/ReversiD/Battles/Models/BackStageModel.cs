@@ -36,7 +36,7 @@ namespace BraleZo.ReversiD.Battles.Models
         /// </summary>
         public List<JSONClass> ToJSON_simple() {
             if (AllEntries.Any(card => card == null)) Debug.LogWarning("WHY null ????????");
-            return AllEntries.Select(card => card.ToJSON_simple()).ToList();
+            return AllEntries.Where(card => card != null).Select(card => card.ToJSON_simple()).ToList();
         }
 
         public void DumpEntries(string mes = "")
@@ -57,7 +57,7 @@ namespace BraleZo.ReversiD.Battles.Models
             // LastAdded points into the cloned list, matched by UqId, so it stays the same object
             // as the clone's entry; LastSubmit is cloned separately because it is no longer in the
             // list.
-            if (LastAdded != null) backStage.LastAdded = backStage.AllEntries.FirstOrDefault(card => card.UqId == LastAdded.UqId);
+            if (LastAdded != null) backStage.LastAdded = backStage.AllEntries.FirstOrDefault(card => card != null && card.UqId == LastAdded.UqId);
             // Shallow copy: locked cards still reference the original cards, not the clones.
             if (LockedCards != null) backStage.LockedCards = new List<ICard>(LockedCards);
             backStage.Slots = new bool[ENTRY_SIZE];
