@@ -82,14 +82,14 @@ namespace BraleZo.ReversiD.Models
 			List<BattleCardRecord> result = new List<BattleCardRecord>();
 			foreach (ICard card in cards)
 			{
-				if (card.Skill_Primary.Summon != null)
+				if (card.Skill_Primary?.Summon != null)
 				{
 					if (result.Count(c => c.CharaId == card.Skill_Primary.Summon.Id) == 0)
 					{
 						result.Add(new BattleCardRecord(card.Skill_Primary.Summon));
 					}
 				}
-				else if (card.Skill_Secondary.Summon != null)
+				else if (card.Skill_Secondary?.Summon != null)
 				{
 					if (result.Count(c => c.CharaId == card.Skill_Secondary.Summon.Id) == 0)
 					{

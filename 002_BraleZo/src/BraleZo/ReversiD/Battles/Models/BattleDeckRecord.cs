@@ -77,13 +77,13 @@ namespace BraleZo.ReversiD.Battles.Models {
 		private BattleCardRecord[] CollectSummonCardRecords( List<ICard> cards ) {
 			var summonCards = new List<BattleCardRecord>();
 			foreach ( var card in cards ) {
-				if ( card.Skill_Primary.Summon != null ) {
+				if ( card.Skill_Primary?.Summon != null ) {
 					var sameSummons = summonCards.Count( ( c ) => ( c.CharaId == card.Skill_Primary.Summon.Id ) );
 					if ( sameSummons == 0 ) { 
 						summonCards.Add( new BattleCardRecord( card.Skill_Primary.Summon ) );
 					}
 				} 
-				else if ( card.Skill_Secondary.Summon != null ) {
+				else if ( card.Skill_Secondary?.Summon != null ) {
 					var sameSummons = summonCards.Count( ( c ) => ( c.CharaId == card.Skill_Secondary.Summon.Id ) );
 					if ( sameSummons == 0 ) {
 						summonCards.Add( new BattleCardRecord( card.Skill_Secondary.Summon ) );
