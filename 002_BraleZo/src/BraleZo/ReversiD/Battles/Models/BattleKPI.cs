@@ -108,9 +108,9 @@ namespace BraleZo.ReversiD.Battles.Models
         public BattleKPI Clone()
         {
             // The parameterless constructor fills AllCharaStats with two placeholder entries,
-            // which the assignment below replaces. LeaderCardId is not copied and stays empty in
-            // the clone.
+            // which the assignment below replaces. LeaderCardId is copied from the source.
             var clone = new BattleKPI();
+            clone.LeaderCardId = LeaderCardId;
             // The CharaStats values are copied by reference, so later damage added to the live KPI
             // also changes the snapshot's per-character numbers.
             clone.AllCharaStats = AllCharaStats.ToDictionary(kvp => kvp.Key, kvp => kvp.Value);
@@ -378,10 +378,9 @@ namespace BraleZo.ReversiD.Battles.Models
 
         internal void AddComboTriggerDamage(float comboTriggerDamage)
         {
-            // This assigns rather than accumulates, so ComboTriggerDamage holds only the latest
-            // trigger's damage while ComboTriggerCount keeps counting, and TotalDamage includes
-            // just that last value.
-            ComboTriggerDamage = comboTriggerDamage;
+            // This accumulates, so ComboTriggerDamage holds the sum of every trigger's damage
+            // while ComboTriggerCount keeps counting, and TotalDamage includes that sum.
+            ComboTriggerDamage += comboTriggerDamage;
             ComboTriggerCount += 1;
         }
 
