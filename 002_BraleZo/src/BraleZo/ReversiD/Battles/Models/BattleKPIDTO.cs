@@ -25,10 +25,10 @@ namespace BraleZo.ReversiD.Battles.Models
             FinisherID = string.Empty;
             SkillTimes = string.Empty;
             ComboTimes = string.Empty;
+            PiecePlacedCellCounts = new Dictionary<PiecePlacedCellType, int>();
 
             // A null or empty KPI returns early, leaving _kpi null. ToString and DebugDump then
-            // throw, and PiecePlacedCellCounts stays null, so InjectSpecialCellPlacedCount throws
-            // too.
+            // throw, and PiecePlacedCellCounts stays empty.
             if (kpi == null)
             {
                 return;
