@@ -294,10 +294,21 @@ namespace BraleZo.ReversiD.Models
         {
             AppVersion = "1.12.1";
 
-            var saver = new SerializeWorker(this, path, alsoSave);
-            // Serialization runs on a pool thread; the callback is delivered on the main thread by
-            // the coroutine below.
-            ThreadPool.QueueUserWorkItem((obj) => saver.DoWork());
+            var saver = new SerializeWorker(this, path, false);
+            // Serialization runs on the main thread, so the JSON matches the state at the call;
+            // only the file write runs on a pool thread while the main thread keeps playing.
+            saver.DoWork();
+            ThreadPool.QueueUserWorkItem((obj) =>
+            {
+                try
+                {
+                    if (alsoSave && !string.IsNullOrEmpty(saver.Serialized)) saver.WriteToFite(path, saver.Serialized);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogError(string.Format("[Recovery] History Failed to Save:\n\t{0}", e));
+                }
+            });
 
             UnityUtils.StartCoroutine(WaitWorker(saver, callback));
         }

@@ -138,9 +138,9 @@ namespace BraleZo.ReversiD.Battles.Models
             }
 
             RecoveryState = recoveryState;
-            // Always writes to the quest file, synchronously, even when GameMode is PVP, and keeps
-            // the history already held.
-            Record (Path_Quest, false, true);
+            // Writes to the file that matches GameMode, synchronously, and keeps the history
+            // already held.
+            Record (Path, false, true);
         }
 
         public void RecordSnapshoot (State battleState
@@ -164,7 +164,7 @@ namespace BraleZo.ReversiD.Battles.Models
                 this.PvPOpponent = MainBattleBridge.PvPOpponent;
             }
 
-            // Unlike the one-argument overload, the file here follows GameMode.
+            // As in the one-argument overload, the file here follows GameMode.
             Record (Path, isAsync, alsoSave);
         }
 
@@ -210,13 +210,19 @@ namespace BraleZo.ReversiD.Battles.Models
         {
             AppVersion = "2.3.1";
 
-            var worker = new SerializeWorker (this, path, alsoSave);
+            var worker = new SerializeWorker (this, path, false);
 
-            // Serialization runs on a pool thread while the main thread keeps playing; the object
-            // keeps changing meanwhile, so the written JSON may mix states from before and after
-            // the call.
+            // Serialization runs on the main thread, so the JSON matches the state at the call;
+            // only the file write runs on a pool thread while the main thread keeps playing.
+            worker.DoWork ();
             ThreadPool.QueueUserWorkItem (obj => {
-                worker.DoWork ();
+                try {
+                    if (alsoSave && !string.IsNullOrEmpty (worker.Serialized)) {
+                        worker.WriteToFite (path, worker.Serialized);
+                    }
+                } catch (Exception e) {
+                    UnityEngine.Debug.LogError (string.Format ("[Recovery] History Failed to Save:\n\t{0}", e));
+                }
             });
 
             // Polls once per frame until the worker finishes; the worker's result is only checked,
