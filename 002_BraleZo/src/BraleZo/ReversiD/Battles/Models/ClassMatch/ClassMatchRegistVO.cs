@@ -121,6 +121,7 @@ namespace BraleZo.ReversiD.Battles.Models.ClassMatch {
 		/// <summary>
 		/// 過去の最高ランク識別子
 		/// </summary>
+		[JsonProperty]
 		public ClassMatchId CurrentHighestClassId {
 			get;
 			private set;
@@ -128,6 +129,7 @@ namespace BraleZo.ReversiD.Battles.Models.ClassMatch {
 		/// <summary>
 		/// 過去の最高ランク名
 		/// </summary>
+		[JsonProperty]
 		public string CurrentHighestClassName {
 			get;
 			private set;
