@@ -25,7 +25,7 @@ namespace BraleZo.ReversiD.Battles.Models
 		{
 			global::BraleZo.ReversiD.Common.RandomSeed randomSeed = new global::BraleZo.ReversiD.Common.RandomSeed (battleNo, skillUqId, isSkillPrimary, turnCount);
 			global::System.Random random = new global::System.Random (randomSeed.Seed);
-			int index = random.Next (0, puttableCells.Count - 1);
+			int index = random.Next (0, puttableCells.Count);
 			return puttableCells [index];
 		}
 		public void Register (string cardUqId)
