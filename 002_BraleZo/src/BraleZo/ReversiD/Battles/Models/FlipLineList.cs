@@ -172,19 +172,19 @@ namespace BraleZo.ReversiD.Battles.Models
         }
 
         /// <summary>
-        /// Lines holding the region's cards come first. When both lines match, this still returns
-        /// -1 rather than 0.
+        /// Lines holding the region's cards come first. When both lines match, or neither does, this
+        /// returns 0.
         /// </summary>
         public int Compare(FlipLine a, FlipLine b)
         {
             var aAct = a.ContainesFigure(region);
             var bAct = b.ContainesFigure(region);
 
-            if (aAct)
+            if (aAct && !bAct)
             {
                 return -1;
             }
-            else if (bAct)
+            else if (bAct && !aAct)
             {
                 return 1;
             }
