@@ -136,7 +136,7 @@ namespace BraleZo.ReversiD.Battles.Models
         {
         	var ret = new SimpleJSON.JSONClass();
         	// Only current HP and card uids-bearing entries are written; Replace reads "hp" back
-        	// and checks it against TotalHP.
+        	// and checks it against CurrentHP.
         	ret["hp"].AsInt = CurrentHP;
         	var rest = new SimpleJSON.JSONArray();
         	ret["rest"] = rest;
@@ -212,11 +212,10 @@ namespace BraleZo.ReversiD.Battles.Models
         /// jsonの内容に入れ替える
         public void Replace(SimpleJSON.JSONNode data)
         {
-            if (TotalHP != data["hp"].AsInt)
+            if (CurrentHP != data["hp"].AsInt)
             {
-                // The "hp" value is compared with TotalHP, not CurrentHP, so restoring from
-                // ToJSON_simple passes only when the deck was at full HP.
-                throw new Exception(string.Format("total HP should be {0}, but {1}", TotalHP, data["hp"].AsInt));
+                // The "hp" value is compared with CurrentHP, matching what ToJSON_simple writes.
+                throw new Exception(string.Format("current HP should be {0}, but {1}", CurrentHP, data["hp"].AsInt));
             }
             var restUIds = data["rest"].AsArray.Childs.Select((node) => node["uid"].Value);
             // Each uid is looked up in AllCards; an unknown uid becomes a null entry in the pile.
