@@ -222,18 +222,16 @@ namespace BraleZo.ReversiD.Battles.Models
     {
       // + 物理属性の解除
       _protectionCounters = (from pcdo in _protectionCounters
-                             where (region == Region.BOTH || pcdo.Skill.Region == region)
-                             where pcdo.Type == ProtectionType.SKILL
+                             where !(region == Region.BOTH || pcdo.Skill.Region == region) || pcdo.Type == ProtectionType.SKILL
                              select pcdo).ToList();
     }
 
     public void ResetSkillCounter(Region region, bool isSimulation)
     {
-      // Keeps only ATK-type entries, and only for the given region unless region is BOTH, so
-      // entries of the other region are dropped as well as skill ones.
+      // Removes non-ATK entries of the given region (every region when region is BOTH); entries
+      // of the other region are kept.
       _protectionCounters = (from pcdo in _protectionCounters
-                             where (region == Region.BOTH || pcdo.Skill.Region == region)
-                             where pcdo.Type == ProtectionType.ATK
+                             where !(region == Region.BOTH || pcdo.Skill.Region == region) || pcdo.Type == ProtectionType.ATK
                              select pcdo).ToList();
     }
 
