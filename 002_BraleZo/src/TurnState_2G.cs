@@ -22,7 +22,7 @@ internal class TurnState_2G : TurnState
                                     : new List<ICard>();
         visitor.Invoked_2G = entries.Count > 1
                                     ? InvokingSkills
-                                        .Where(skill => skill.IsStarted)
+                                        .Where(skill => skill.IsStarted && !skill.IsDead)
                                         .Where(skill => skill.CanInvoke(mVisitor, visitor))
                                         .ToList()
                                     : new List<ISkill>();

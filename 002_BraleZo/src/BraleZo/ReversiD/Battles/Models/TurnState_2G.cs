@@ -24,7 +24,7 @@ namespace BraleZo.ReversiD.Battles.Models
             // invoked.
             visitor.Invoked_2G = backStages.Count > 1 ?
                 InvokingSkills
-                    .Where(skill => skill.IsStarted && skill.CanInvoke(mVisitor, visitor))
+                    .Where(skill => skill.IsStarted && !skill.IsDead && skill.CanInvoke(mVisitor, visitor))
                     .ToList()
                     : new List<ISkill>();
             return visitor.Invoked_2G.Count > 0;
