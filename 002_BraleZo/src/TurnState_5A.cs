@@ -60,14 +60,15 @@ internal class TurnState_5A : TurnState
 		var flip = visitor.Flipped.Last();
 		// Zero-based index of this shot, e.g. the third flipped cell gives 2.
 		var fcount = visitor.Flipped.Count - 1;
+		var shootEnd = visitor.ShootEnd;
 
 		// Deferred so the counter check reads damage totals as they stand when the animation
 		// starts, not when it is queued.
-		return Routine2.Lazy(() => LazyPresentation(visitor, modelVisitor, pVisitor, flip, fcount));
+		return Routine2.Lazy(() => LazyPresentation(visitor, modelVisitor, pVisitor, flip, fcount, shootEnd));
 	}
 
 	// ショット演出の遅延演出
-	private IEnumerator LazyPresentation(RoutingVisitor visitor, ModelVisitor modelVisitor, PresentationVisitor pVisitor, ICell cell, int flipCount)
+	private IEnumerator LazyPresentation(RoutingVisitor visitor, ModelVisitor modelVisitor, PresentationVisitor pVisitor, ICell cell, int flipCount, bool shootEnd)
 	{
 		// 攻撃対象が駒カウンターである事を確認する
 		ISkill invoked_pieceCounter = null;
@@ -109,7 +110,6 @@ internal class TurnState_5A : TurnState
 		}
 
 		// shoot演出を追加
-		var shootEnd = visitor.ShootEnd;
 		var shoot = BattlePresentation.ShootAndFlip(pVisitor, modelVisitor, visitor, cell, flipCount, pieceCounterHit, shootEnd) as Routine2;
 
 		// 駒カウンターが発動していない場合は、shoot演出のみ実施する

@@ -46,21 +46,23 @@ namespace BraleZo.ReversiD.Battles.Models
             // lazy routine may run. For three flips the third pass gives index 2.
             var flip = visitor.Flipped.Last();
             var fcount = visitor.Flipped.Count - 1;
-            return Routine2.Lazy(() => LazyPresentation(visitor, modelVisitor, pVisitor, flip, fcount));
+            var shootEnd = visitor.ShootEnd;
+            return Routine2.Lazy(() => LazyPresentation(visitor, modelVisitor, pVisitor, flip, fcount, shootEnd));
         }
 
         IEnumerator LazyPresentation(RoutingVisitor visitor,
             ModelVisitor modelVisitor,
             PresentationVisitor pVisitor,
             ICell cell,
-            int flipCount)
+            int flipCount,
+            bool shootEnd)
         {
             // A piece counts as a counter when any counter skill sits on the same location as the
             // flipped cell.
             var isCounter = visitor.PieceCounters != null &&
                             visitor.PieceCounters.Count(skill => skill.Location.Equals(cell.Location)) > 0;
             return BattlePresentation.ShootAndFlip(pVisitor, modelVisitor, visitor, cell, flipCount, isCounter,
-                visitor.ShootEnd);
+                shootEnd);
         }
 
         public override TurnState Clone()
