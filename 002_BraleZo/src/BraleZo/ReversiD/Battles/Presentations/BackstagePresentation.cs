@@ -128,7 +128,7 @@ namespace BraleZo.ReversiD.Battles.Presentations
         {
             if(this == PlayerBS){
                 int i = 0;
-                _backStage.AllEntries.ForEach( card => {
+                entry.ToList().ForEach( card => {
                     // Detail views use the same skip as the pieces: the index of the last
                     // submitted card is passed over, so each detail registration lines up with the
                     // slot its piece occupies.
