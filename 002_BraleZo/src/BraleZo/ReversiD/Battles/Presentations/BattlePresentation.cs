@@ -350,15 +350,15 @@ namespace BraleZo.ReversiD.Battles.Presentations
 					card.Name_JP,
 					card_imutable.CardType,
 					card.Tribe,
-					skill_pri.Type,
-					skill_pri.Id,
-					skill_pri.Level,
-					skill_pri.MaxLevel,
+					skill_pri == null ? SkillType.UNKNOWN : skill_pri.Type,
+					skill_pri == null ? string.Empty : skill_pri.Id,
+					skill_pri == null ? 0 : skill_pri.Level,
+					skill_pri == null ? 0 : skill_pri.MaxLevel,
 					skill_pri == null ? string.Empty : skill_pri.CompleteDescription,
-					skill_sec.Type,
-					skill_sec.Id,
-					skill_sec.Level,
-					skill_sec.MaxLevel,
+					skill_sec == null ? SkillType.UNKNOWN : skill_sec.Type,
+					skill_sec == null ? string.Empty : skill_sec.Id,
+					skill_sec == null ? 0 : skill_sec.Level,
+					skill_sec == null ? 0 : skill_sec.MaxLevel,
 					skill_sec == null ? string.Empty : skill_sec.CompleteDescription);
 			} catch (Exception e) {
 				Debug.LogError (string.Format ("failed create CharaDetail since {0}", e.Message));
