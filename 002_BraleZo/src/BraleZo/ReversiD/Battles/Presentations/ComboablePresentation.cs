@@ -71,7 +71,7 @@ namespace BraleZo.ReversiD.Battles.Presentations
                 yield break;
             }
 
-            while (!worker.IsComp)
+            while (worker != null && !worker.IsComp)
             {
                 yield return null;
             }
@@ -115,6 +115,12 @@ namespace BraleZo.ReversiD.Battles.Presentations
                 WaitWorker(),
                 Routine2.Func(() =>
                 {
+                    if (worker == null)
+                    {
+                        isUpdatingCellColor = false;
+                        return;
+                    }
+
                     var cache = worker.Cache;
 
                     if (cache == null)
