@@ -73,9 +73,9 @@ namespace BraleZo.ReversiD.Views
 				// every pooled object is in use, the case this branch handles.
 				return AddPool(_factoryMethod(_nextAvailableIndex));
 			} else if (_asyncFactoryMethod != null) {
-				// The object enters the pool and counts as in use only when the callback runs, and
-				// New returns null here.
-				_asyncFactoryMethod(_nextAvailableIndex, (t) => AddPool(t));
+				// The object enters the pool as free only when the callback runs, and New returns
+				// null here; a later New hands it out.
+				_asyncFactoryMethod(_nextAvailableIndex, (t) => { AddPool(t); _nextAvailableIndex--; });
 			}
 			return null;
 		}

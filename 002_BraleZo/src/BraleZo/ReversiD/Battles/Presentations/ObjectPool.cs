@@ -108,7 +108,7 @@ namespace BraleZo.ReversiD.Battles.Presentations
 				{
 					// The item joins the pool only when the callback fires, so this call returns
 					// null and a later New hands it out.
-					_asyncFactoryMethod(_nextAvailableIndex, t => AddPool(t));
+					_asyncFactoryMethod(_nextAvailableIndex, t => { AddPool(t); _nextAvailableIndex--; });
 					return null;
 				}
 
