@@ -113,9 +113,11 @@ namespace BraleZo.ReversiD.Battles.Presentations
                     }
                 });
             });
-            // Old entries that nobody claimed are dropped here, so their cells are no longer
-            // tracked.
-            EnemyAtlasTable = reuseTable.Concat(newTable).ToDictionary(x => x.Key, x => x.Value);
+            // Old entries that nobody claimed are kept here, so their cells stay available to
+            // later battles.
+            EnemyAtlasTable = reuseTable.Concat(newTable)
+                .Concat(EnemyAtlasTable.Where(x => !reuseTable.ContainsKey(x.Key) && !newTable.ContainsKey(x.Key)))
+                .ToDictionary(x => x.Key, x => x.Value);
             return newTable;
         }
 
