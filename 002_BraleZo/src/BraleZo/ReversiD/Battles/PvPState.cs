@@ -173,9 +173,9 @@ namespace BraleZo.ReversiD.Battles
 			
 			// The host's stable ID stays the owner and the guest's stays self, whichever side this
 			// client is on.
-			var ownerStableID = pvp.IsHost ? pvp.OpponentID : pvp.PlayerID;
+			var ownerStableID = pvp.IsHost ? pvp.PlayerID : pvp.OpponentID;
 
-			var selfStableID = pvp.IsHost ? pvp.PlayerID : pvp.OpponentID;
+			var selfStableID = pvp.IsHost ? pvp.OpponentID : pvp.PlayerID;
 
 			MainBattleBridge.CallPvPRecovery( ownerStableID, selfStableID, 
 				(startModel) => {
