@@ -516,7 +516,7 @@ namespace BraleZo.ReversiD.Battles.Views
                 bonusDispLeft.visible = false;
                 nDisp_bonus_right.visible = false;
                 nDisp_bonus_left.visible = false;
-                BonusViewSetting(bonusDispLeft, nDisp_penalty_right, _debuffBonus);
+                BonusViewSetting(bonusDispRight, nDisp_penalty_right, _debuffBonus);
             }
             else
             {
