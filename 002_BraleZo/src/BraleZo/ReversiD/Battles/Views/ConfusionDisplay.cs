@@ -100,7 +100,7 @@ namespace BraleZo.ReversiD.Battles.Views {
 			if (_locSync == null) _locSync = _confuse.confusion.AddComponent<ConfusionLocationSync>();
 			_locSync.Target = _target;
 			_locSync.Offset = _offset;
-			// Registered for Visible and DestroyAll, and unregistered in
+			// Registered for Visible and DestroyAll, and unregistered in Hide or in
 			// ConfusionLocationSync.OnDestroy.
 			allConfusions.Add(_locSync);
 			_locSync2 = _confuse.transition.GetComponent<ConfusionLocationSync>();
@@ -113,9 +113,11 @@ namespace BraleZo.ReversiD.Battles.Views {
 			transitionParticles.ToList().ForEach(p => ParticleManager.PlayParticle(p));
 			// Waits 55 frames, which depends on the frame rate, so the transition plays before the
 			// looping confusion effect starts.
+			var shown = _confuse;
 			for(int frm = 0; frm < 55; frm++) {
 				yield return null;
 			}
+			if (_confuse != shown) yield break;
 			_confuse.confusion.SetActive(true);
 			var confusionParticles = _confuse.confusion.GetComponentsInChildren<ParticleSystem>();
 			confusionParticles.ToList().ForEach(p => ParticleManager.PlayParticle(p));
@@ -128,6 +130,10 @@ namespace BraleZo.ReversiD.Battles.Views {
 			} else {
 				if(BattleObjectPool.ConfusionPool != null) BattleObjectPool.ConfusionPool.Return(_confuse);	
 			}
+			allConfusions.Remove(_locSync);
+			allConfusions.Remove(_locSync2);
+			_locSync = null;
+			_locSync2 = null;
 			_confuse = null;
 		}
 	}
