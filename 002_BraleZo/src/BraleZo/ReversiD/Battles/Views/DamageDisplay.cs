@@ -288,9 +288,16 @@ namespace BraleZo.ReversiD.Battles.Views
                         {
                             changed = true;
                             // Replaces the old number exactly once per flip. The old display is
-                            // destroyed here, not added to _styleCache.
+                            // destroyed here and taken out of _styleCache.
                             if (this.DmgNum != null)
                             {
+                                if (_styleCache != null)
+                                {
+                                    foreach (var key in _styleCache.Where(kvp => kvp.Value == this.DmgNum).Select(kvp => kvp.Key).ToList())
+                                    {
+                                        _styleCache.Remove(key);
+                                    }
+                                }
                                 this.DmgNum.Destroy();
                                 this.DmgNum = null;
                             }
@@ -410,6 +417,8 @@ namespace BraleZo.ReversiD.Battles.Views
         public virtual void Sleep()
         {
             RemoveLabel();
+
+            UnityEngine.Object.Destroy(Sync);
 
             if (Expressions != null)
             {
