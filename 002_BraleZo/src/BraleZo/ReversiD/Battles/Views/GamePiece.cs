@@ -84,6 +84,7 @@ namespace BraleZo.ReversiD.Battles.Views
             VoiceId = null;
             isSecret = false;
             IsPrevent = false;
+            isTrapPiece = false;
             Tribe = Tribe.UNKNOWN;
             region = Region.UNKNOWN;
             RemoveVoice();
