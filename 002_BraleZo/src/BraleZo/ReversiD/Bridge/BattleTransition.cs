@@ -96,6 +96,7 @@ namespace BraleZo.ReversiD.Bridge
             // Each check starts from a fresh TransitionTemporary so values from an earlier run do
             // not carry over.
             Temp = new TransitionTemporary();
+            Snapshoot = null;
             CheckPenalty();
         }
 
