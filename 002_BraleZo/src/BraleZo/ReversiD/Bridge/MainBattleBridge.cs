@@ -175,11 +175,11 @@ namespace BraleZo.ReversiD.Bridge
                 false,
                 playersDeck.TrialDeckId,
                 opponentDeck.TrialDeckId,
-                readyInfo.TargetSeason,
-                readyInfo.TargetDate,
+                readyInfo != null ? readyInfo.TargetSeason : null,
+                readyInfo != null ? readyInfo.TargetDate : null,
                 UserManager.Instance.User.ClassMatch.LastClassRankId,
                 opponent.LastClassRankId,
-                readyInfo.TargetBattleArea == null ? 0 : readyInfo.TargetBattleArea.Num,
+                readyInfo == null || readyInfo.TargetBattleArea == null ? 0 : readyInfo.TargetBattleArea.Num,
                 battleTerm
             );
 
@@ -873,7 +873,7 @@ namespace BraleZo.ReversiD.Bridge
         private static IEnumerator WaitWorker(BattleRecordSendWorker worker, Thread workerThread)
         {
             // スレッドがまだ生成完了しない時は処理ができないので待つ
-            while (!workerThread.IsAlive)
+            while (!workerThread.IsAlive && !worker.IsComp)
                 yield return null;
 
             // Json生成完了まで待つ
@@ -993,7 +993,7 @@ namespace BraleZo.ReversiD.Bridge
             list.Add(Reward.Create(RewardType.GOLD, rewardModel.Gold.ToString(), Rarity.UNKNOWN, RarityType.UNKNOWN));
             list.AddRange(CreateEvItemRewards(rewardModel.EvolutionItems));
             var cards_after = new List<ImmutableCardModel>();
-            foreach (var c in rewardModel.Cards)
+            foreach (var c in rewardModel.Cards ?? new List<ImmutableCardModel>())
                 cards_after.Add(c);
 
             list.AddRange(cards_after.Select(item => Reward.Create(RewardType.CARD, item.Id, item.Rarity, item.RarityType, item.IsFirstGet, item.UqId)).ToList());
@@ -1508,7 +1508,7 @@ namespace BraleZo.ReversiD.Bridge
                         StaticData.Instance.RegisterStaticData(json);
                     callback(StaticData.Instance.AssetBundleVersionURL, json["card_asset_version"].Childs);
                     waitingAPI = false;
-                }, (sender, error) => { Debug.LogError(error); });
+                }, (sender, error) => { Debug.LogError(error); waitingAPI = false; });
                 api.Send();
 
                 while (waitingAPI)
