@@ -405,7 +405,7 @@ namespace BraleZo.ReversiD.Cache
             // THREAD_COUNT-th name from index id-1, so four workers cover 0,4,8.. / 1,5,9.. /
             // 2,6,10.. / 3,7,11.. with no overlap; the id also picks that worker's own MD5
             // instance.
-            int id = ++threadId;
+            int id = Interlocked.Increment(ref threadId);
             var cachedAssetList = new List<string>();
             var workingBuffer = new byte[1024 * 512];
             try
@@ -680,7 +680,7 @@ namespace BraleZo.ReversiD.Cache
         {
             // Shares threadId with CheckCrcWorker; RefreshIndex never resets it, so ids keep
             // growing, and CalcMD5 takes them modulo THREAD_COUNT to pick an MD5 instance.
-            int id = ++threadId;
+            int id = Interlocked.Increment(ref threadId);
             var name = string.Empty;
             var cachePath = string.Empty;
 
@@ -854,9 +854,9 @@ namespace BraleZo.ReversiD.Cache
             {
                 m_AssetBundleCacheVersions.RemoveVersion(removeName);
             }
-            // Sets the flag from this pass only, so it also clears a dirty flag set earlier; that
-            // earlier change is then not written by the save below.
-            m_AssetBundleCacheVersionsDirty = (removeList.Count > 0);
+            // Marks the index dirty when this pass removed entries, keeping any dirty flag set
+            // earlier so that change is also written by the save below.
+            m_AssetBundleCacheVersionsDirty = m_AssetBundleCacheVersionsDirty || (removeList.Count > 0);
 
             SaveAssetBundleCacheVersions();
         }
