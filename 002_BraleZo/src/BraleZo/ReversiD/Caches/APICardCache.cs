@@ -31,12 +31,14 @@ namespace BraleZo.ReversiD.Caches
 		private static Dictionary<string, JSONNode> mTempCachedParamsTable 
 																	= new Dictionary<string, JSONNode>();
 		private static bool mUpdateFlag;
+		private static readonly object mSaveLock					= new object();
 		/// <summary>
 		/// UserPrefsで保持しているユーザーIDと異なる場合に呼び出してファイルを更新する.
 		/// </summary>
 		public static void InitWithUserId( ulong userId )
 		{
 			// Calling again with the same id keeps memory as is and does not reload the file.
+			lock( mSaveLock )
 			if( mUserId != userId )
 			{
 				mUserId = userId;
@@ -116,6 +118,8 @@ namespace BraleZo.ReversiD.Caches
 		{
 			string time			= retrievedServerTime.ToString();
 			JSONArray ary		= new JSONArray();
+			lock( mSaveLock )
+			{
 			foreach( JSONNode newCard in cards )
 			{
 				string uqid		= ( string )newCard[ "card_uqid" ];
@@ -154,6 +158,7 @@ namespace BraleZo.ReversiD.Caches
 			mCachedCardBox = ary;
 
 			mTempCachedParamsTable	= new Dictionary<string, JSONNode>();
+			}
 			
 			return ary;
 		}
@@ -193,9 +198,8 @@ namespace BraleZo.ReversiD.Caches
 		//----------------------------------------------------
 		private static void SaveAsync()
 		{
-			// Locks the array that is current at this moment; a later replacement is not covered
-			// by this lock.
-			JSONArray a	= mCachedCardBox;
+			// Holds the lock shared with the code that changes the cards or the user.
+			object a	= mSaveLock;
 			Monitor.Enter( a ); 
 			try
 			{
