@@ -71,8 +71,8 @@ namespace BraleZo.ReversiD.Chat
 			NPCChatProxy.Initialize(IsNPCStampEnable(gameMaster), gameMaster);
 			IsChatOpened = false;
 
-			// Without opponent stamps, _stampProxy stays unset, so ShowEnemyChat must not be
-			// reached in that case.
+			// Without opponent stamps, _stampProxy stays unset, and ShowEnemyChat then shows
+			// nothing.
 			if (!IsOpponentStampEnable(gameMaster)) return;
 
 			_battleKPI = gameMaster.BattleKPI;
@@ -421,6 +421,7 @@ namespace BraleZo.ReversiD.Chat
 
 
 		private IEnumerator receiving;
+		private bool destroyed;
 
 		/// <summary>
 		/// Each listener takes one message. After a chat arrives, a new receiver is started to
@@ -436,7 +437,12 @@ namespace BraleZo.ReversiD.Chat
 				int.MaxValue
 			);
 
-			while (receivedChat == null) yield return null;
+			while (receivedChat == null)
+			{
+				if (destroyed) yield break;
+				yield return null;
+			}
+			if (destroyed) yield break;
 			
 			UnityUtils.StartCoroutine(ShowEnemyChat(receivedChat));
 
@@ -463,7 +469,7 @@ namespace BraleZo.ReversiD.Chat
 		/// </summary>
 		public IEnumerator ShowEnemyChat(string chatId)
 		{
-			if (!IsEnemyStampVisible || chatId == null) return Routine2.Empty();
+			if (!IsEnemyStampVisible || chatId == null || _stampProxy == null) return Routine2.Empty();
 
 			IStamp stamp = _stampProxy.GetStamp(chatId);
 
@@ -488,6 +494,7 @@ namespace BraleZo.ReversiD.Chat
 
 
 			_stampProxy = null;
+			destroyed = true;
 
 			if (_stampSetView != null)
 			{
