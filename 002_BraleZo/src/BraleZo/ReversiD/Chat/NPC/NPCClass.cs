@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
+using System.Globalization;
 using BraleZo.ReversiD.Utils;
 using UnityEngine;
 
@@ -97,11 +98,11 @@ namespace BraleZo.ReversiD.Chat.NPC
       {
         // A "type" value that does not name a SpeechCenterType makes Enum.Parse throw inside the
         // static constructor, so the class fails to initialize. Rates are comma-separated and
-        // parsed with float.Parse in the current culture. A later row with the same type replaces
+        // parsed with float.Parse in the invariant culture. A later row with the same type replaces
         // an earlier one.
         for (int i = 0; i < Models.StaticData.Instance.NPCChat.Count; i++)
           reactionRateDic [(SpeechCenterType)Enum.Parse (typeof(SpeechCenterType), Models.StaticData.Instance.NPCChat[i]["type"].Value.ToUpper ())] = Models.StaticData.Instance.NPCChat [i]
-            ["invocation_rate"].Value.Split (',').Select (x => float.Parse (x)).ToArray ();
+            ["invocation_rate"].Value.Split (',').Select (x => float.Parse (x, CultureInfo.InvariantCulture)).ToArray ();
       }
       else
       {
