@@ -432,7 +432,7 @@ namespace BraleZo.ReversiD.Chat
 
     public override Chat.NPC.NPCActionID ActionID {
       get {
-        return NPC.NPCActionID.ID3;
+        return NPC.NPCActionID.ID13;
       }
     }
 

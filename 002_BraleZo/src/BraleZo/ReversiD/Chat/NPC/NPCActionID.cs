@@ -29,6 +29,8 @@ namespace BraleZo.ReversiD.Chat.NPC {
 		/// <summary>封印マスにFLIP</summary>
 		ID10 = 10,
 		/// <summary>毒マスにFLIP</summary>
-		ID11 = 11
+		ID11 = 11,
+		/// <summary>o05・o06・o07への返信</summary>
+		ID13 = 13
 	}
 }
