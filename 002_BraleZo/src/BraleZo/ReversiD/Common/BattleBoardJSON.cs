@@ -63,8 +63,11 @@ namespace BraleZo.ReversiD.Common {
 
         static string GetRandomPvPBoardId (List<JSONNode> data) {
             // An empty area list falls back to the parameterless overload, which uses all PvP
-            // boards. If that list is also empty, the two calls recurse with no end.
+            // boards. If that list is also empty, no board id is available and null is returned.
             if (data == null || data.Count == 0) {
+                if (PvPBoardJSONList == null || PvPBoardJSONList.Count == 0) {
+                    return null;
+                }
                 return GetRandomPvPBoardId ();
             }
 
