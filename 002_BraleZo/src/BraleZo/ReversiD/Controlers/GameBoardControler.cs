@@ -58,13 +58,14 @@ namespace BraleZo.ReversiD.Controlers
         }
 
         /// <summary>
-        /// Only the event subscription moves to the new board; boardModel still points at the old
-        /// one, so a later UnListenEvents or Destroy detaches from the old board.
+        /// The event subscription and boardModel both move to the new board, so a later
+        /// UnListenEvents or Destroy detaches from the new board.
         /// </summary>
         public void ReplaceGameBoard(GameBoardModel newGameBoard)
         {
             boardModel.GameBoardInitHandler -= GameBoardInitHandler;
             newGameBoard.GameBoardInitHandler += GameBoardInitHandler;
+            boardModel = newGameBoard;
         }
 
         #region event
