@@ -139,7 +139,7 @@ namespace BraleZo.ReversiD.Dev
 
             var api = new GetStaticDataAPI();
 
-            // Waits only for the success callback. The failure handler leaves isDone unset.
+            // Waits for either the success or the failure callback.
             api.RegisterCallback((sender, node) =>
             {
                 StaticData.Instance.RegisterStaticData(node);
@@ -147,7 +147,8 @@ namespace BraleZo.ReversiD.Dev
             },
             ((sender, APIError) =>
             {
-
+                Debug.LogError(APIError);
+                isDone = true;
             }));
             api.Send();
 
