@@ -258,12 +258,14 @@ namespace BraleZo.ReversiD.LandScape
         {
             if (titan != null)
                 titan.Dispose();
+            titan = null;
 
             if (thunder != null)
             {
                 thunder.stop();
                 thunder.parent.removeChild(thunder);
                 UniSWFUtils.DisposeSWF(AssetsVersions.Instance.GetAssetVersion(AssetType.SWF, "areamap@lightening.swf"));
+                thunder = null;
             }
         }
 
