@@ -65,9 +65,10 @@ namespace BraleZo.ReversiD.LandScape
 		}
 		internal override Routine ApplyTexture (GameObject go)
 		{
-			// Applying while the load is still in flight is rejected. Callers must go through
-			// READY, whose ApplyTexture waits for the preload to finish.
-			throw new System.Exception(Ownner.Name);
+			// Applying while the load is still in flight waits for the load to finish, then goes
+			// to the new state's handler.
+			Routine r = Routine.Serial();
+			return Routine.Serial(Task, Routine.Func(()=>{r.Add(Ownner.ApplyTexture(go));}), r);
 		}
 		internal override void Dispose()
 		{
