@@ -36,7 +36,8 @@ namespace BraleZo.ReversiD.LandScape
 		public static void Dispose()
 		{
 			foreach(var kvp in cache)
-				UnityUtils.StartCoroutine( kvp.Value.DisposeTexture(true) );
+				if(!(kvp.Value.status is Status_Caching))
+					UnityUtils.StartCoroutine( kvp.Value.DisposeTexture(true) );
 
 			// Release runs as coroutines on the old entries; the map is replaced at once so new
 			// Create calls start again.
