@@ -89,9 +89,8 @@ namespace BraleZo.ReversiD.Login.Views
 
         public override void Destroy()
         {
-            // Only the first pass of each floating loop is stopped here. Each restart in
-            // FloatingIsland starts a new coroutine whose handle is never kept, so these fields
-            // point at the first pass only.
+            // Each restart in FloatingIsland stores its new coroutine handle in these fields, so
+            // they always point at the current pass of each floating loop.
             UnityUtils.StopCoroutine(FloatingCoroutineMain);
             UnityUtils.StopCoroutine(FloatingCoroutineLeft);
             UnityUtils.StopCoroutine(FloatingCoroutineRight);
@@ -224,7 +223,10 @@ namespace BraleZo.ReversiD.Login.Views
                         }).ToRoutine()),
                     Routine2.Func(() =>
                     {
-                        FloatingIsland(mc, toX, toY, duration);
+                        Coroutine next = FloatingIsland(mc, toX, toY, duration);
+                        if (mc == mIslandMain_mc) { FloatingCoroutineMain = next; }
+                        else if (mc == mIslandLeft_mc) { FloatingCoroutineLeft = next; }
+                        else if (mc == mIslandRight_mc) { FloatingCoroutineRight = next; }
                 })
 
             ));
