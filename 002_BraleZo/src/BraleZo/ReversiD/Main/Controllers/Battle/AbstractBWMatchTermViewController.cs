@@ -182,11 +182,13 @@ namespace BraleZo.ReversiD.Main.Controllers.Battle
             if (mContent_mc != null)
             {
                 mContent_mc.Destroy();
+                mContent_mc = null;
             }
             if (mScrollView_mc != null)
             {
                 mScrollView_mc.Destroy();
                 mView_mc.removeChild(mScrollView_mc);
+                mScrollView_mc = null;
             }
         }
 
