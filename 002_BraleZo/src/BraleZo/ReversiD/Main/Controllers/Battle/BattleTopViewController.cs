@@ -235,12 +235,12 @@ namespace BraleZo.ReversiD.Main.Controllers.Battle
             DateTime currentTimeDT = DateTimeUtils.FromUnixTime(unixtime).AddHours(9);
             Dictionary<DayOfWeek, List<int>> dictShowTime = StaticData.Instance.ReversiChRegularShowTime;
 
-            // Offsetting by 7 keeps (indexOf - dif) non-negative for dif 0..6, so the modulo
+            // Offsetting by 7 keeps (indexOf - dif) non-negative for dif 0..7, so the modulo
             // yields a valid DayOfWeek; e.g. Sunday (0) with dif 3 gives (7-3)%7 = 4, Thursday.
             int indexOf = (int)currentTimeDT.DayOfWeek + 7;
             int showTime = -1;
             int differenceDay = -1;
-            for (int dif = 0; dif < 7; ++dif)
+            for (int dif = 0; dif <= 7; ++dif)
             {
                 // 現在の曜日から過去に遡って探索
                 DayOfWeek dayOfWeek = (DayOfWeek)((indexOf - dif) % 7);
@@ -250,9 +250,9 @@ namespace BraleZo.ReversiD.Main.Controllers.Battle
                 }
 
                 // On the current day only hours already reached count; if none has been reached,
-                // the search moves to earlier days, so a day whose only slot is later today is
-                // checked again at dif 7 only if the loop reached it, which it does not.
-                if (currentTimeDT.DayOfWeek == dayOfWeek)
+                // the search moves to earlier days, and the same weekday one week back is
+                // checked at dif 7.
+                if (dif == 0)
                 {
                     // 現在時刻以前の表示時刻があれば、最新の値とする
                     // 無い場合は前のデータを探索
@@ -975,8 +975,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Battle
         {
             MainScene.Instance.Lock(true);
 
-            // On error only an alert is shown and retrieving stays true, so the sequence stays
-            // here until stopped.
+            // On error an alert is shown and closing it restarts the sequence.
             bool retrieving = true;
 
             TopInfoAPICache api = new TopInfoAPICache();
@@ -991,7 +990,9 @@ namespace BraleZo.ReversiD.Main.Controllers.Battle
                 },
                 delegate(APIError apiError) {
                     MainScene.Instance.Unlock();
-                    AlertsFactory.CreateAPIError(CameraHelper.AlertLayer, apiError, null, "閉じる");
+                    AlertsFactory.CreateAPIError(CameraHelper.AlertLayer, apiError, delegate(IAlert alert, int index) {
+                        Retry();
+                    }, "リトライ");
                 });
 
             // apiによるデータ取得が終わるまで待つ
