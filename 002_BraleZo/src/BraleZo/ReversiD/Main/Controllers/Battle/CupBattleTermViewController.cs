@@ -96,7 +96,10 @@ namespace BraleZo.ReversiD.Main.Controllers.Battle
 							int viaDays = mCupInfo.BattleArea.ScheduleList.GetViaDaysFromFirstBattleTerm(APIClock.Instance.Now);
 							int todayLimitCount = mCupInfo.GetTodayBattleRestCount();
 							var schedule = BattleAreaHelper.GetScheduleNow(mCupInfo.BattleArea);
-							mCupTermView_mc.ShowBattleCountBaloon(viaDays, todayLimitCount, schedule.Term);
+							if (schedule != null)
+							{
+								mCupTermView_mc.ShowBattleCountBaloon(viaDays, todayLimitCount, schedule.Term);
+							}
 						}
 						
 						mCupTermView_mc.SetDeckCallback(() => {
