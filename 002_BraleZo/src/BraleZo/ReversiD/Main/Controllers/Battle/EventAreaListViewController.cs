@@ -277,7 +277,9 @@ namespace BraleZo.ReversiD.Main.Controllers.Battle
             ImmutableBattleScheduleModel schedule = EventBattleHelper.GetScheduleNow(cupInfo.BattleArea);
             if (schedule == null)
             {
+                MainScene.Instance.Unlock();
                 ShowCupDeactiveAlert(cupInfo.BattleArea);
+                AddAreaListViewIfRequired();
                 return;
             }
 
@@ -289,6 +291,8 @@ namespace BraleZo.ReversiD.Main.Controllers.Battle
             else
             {
                 Debug.LogError("Invalid cupinfo:" + cupInfo);
+                MainScene.Instance.Unlock();
+                AddAreaListViewIfRequired();
             }
         }
 
