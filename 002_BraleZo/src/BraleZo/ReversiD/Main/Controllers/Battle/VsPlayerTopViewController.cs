@@ -310,11 +310,12 @@ public class VsPlayerTopViewController : AbstractBattleListViewController, ISwip
 
 	private void RetrieveCupInfo()
 	{
-		// The Lock taken here is released only in OnAPIError; the success path pushes the next
-		// screen without unlocking.
+		// The Lock taken here is released in the success callback before the next screen is
+		// pushed, and in OnAPIError on failure.
 		MainScene.Instance.Lock();
 		var api = new CupInfoAPI(UserManager.Instance.Session);
 		api.RegisterCallback((AppAPI sender, CupInfoModel cupInfo)=> {
+			MainScene.Instance.Unlock();
 			PushCupTermViewController(cupInfo);
 		}, (AppAPI sender, APIError apiError)=> {
 			OnAPIError(apiError);
