@@ -173,6 +173,8 @@ namespace BraleZo.ReversiD.Main.Controllers.CardBox
       mTmpEditingDeck.ClearAll();
       // The view is cleared along with the deck so that both keep the same cards.
       mEditView_mc.ClearAll();
+      UpdateVisibleThumbnails();
+      UpdateDeckStatus();
 
       CheckTutorial();
     }
