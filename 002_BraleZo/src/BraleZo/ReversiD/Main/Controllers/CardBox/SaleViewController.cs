@@ -199,6 +199,9 @@ namespace BraleZo.ReversiD.Main.Controllers.CardBox {
       mView_mc.addChild(mSaleView_mc);
       mSaleView_mc.Delegate = this;
       mSaleView_mc.BuildTable(mCardBox, CardFilter.ALL);
+      foreach (ImmutableCardModel card in mSaleCards) {
+        mSaleView_mc.AddSaleCard(card);
+      }
     }
 
     /* セールビュー削除 */
