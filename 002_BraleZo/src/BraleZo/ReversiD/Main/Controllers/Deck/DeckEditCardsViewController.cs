@@ -251,6 +251,10 @@ namespace BraleZo.ReversiD.Main.Controllers.Deck
 
 			this.mEditView_mc.ClearAll ();
 
+			UpdateVisibleThumbnails ();
+
+			UpdateDeckStatus ();
+
 			CheckTutorial ();
 		}
 
