@@ -233,7 +233,7 @@ namespace BraleZo.ReversiD.Main.Controllers
 
 				mSelectedAssistDeckCost = mDeckAssistMenuViewController.ActiveCost;
 				mSelectedAssistDeckMaster = mDeckAssistMenuViewController.ActiveDeckMaster;
-				if (mSelectedAssistDeckCost > 0 || mSelectedAssistDeckMaster != DeckMaster.NONE) {
+				if (mSelectedAssistDeckCost > 0 || (mSelectedAssistDeckMaster != DeckMaster.NONE && mSelectedAssistDeckMaster != DeckMaster.UNKNOWN)) {
 					// A cost of 0 means no cost was chosen, so the user's default cap is kept;
 					// e.g. only a master chosen gives the user's max cost plus that master.
 					int cost = mSelectedAssistDeckCost > 0 ? mSelectedAssistDeckCost : mActiveDeckAssist.AssistCost;
