@@ -136,7 +136,10 @@ namespace BraleZo.ReversiD.Main.Controllers
                 Routine.Func(() =>
                 {
                     MainScene.Instance.Unlock();
-                    AddChildren();
+                    if (mDeckValidator != null)
+                    {
+                        AddChildren();
+                    }
                 })
             );
             UnityUtils.StartCoroutine(mAppearTask);
@@ -258,12 +261,14 @@ namespace BraleZo.ReversiD.Main.Controllers
                 yield break;
             }
 
+            bool failed = false;
             DeckListAPI api = new DeckListAPI(UserManager.Instance.Session);
             api.RegisterCallback(delegate(AppAPI sender, DeckValidator deckValidator)
             {
                 mDeckValidator = deckValidator;
             }, delegate (AppAPI sender, APIError apiError)
             {
+                failed = true;
                 MainScene.Instance.Unlock();
                 AlertsFactory.CreateAPIError(CameraHelper.AlertLayer, apiError);
             });
@@ -271,7 +276,7 @@ namespace BraleZo.ReversiD.Main.Controllers
             // The lock taken here is released by the final step of the appear task or by the error
             // callback.
             api.Send(mTargetDeckType, false, true);
-            while (mDeckValidator == null)
+            while (mDeckValidator == null && !failed)
             {
                 yield return null;
             }
