@@ -152,9 +152,9 @@ namespace BraleZo.ReversiD.Main.Controllers
             thumb.IsFavoriteCard = mEdittingList.Any( ( ImmutableCardModel card ) => ( card.UqId == thumb.Card.UqId ) );
             thumb.Checked        = mEdittingList.Any( ( ImmutableCardModel card ) => ( card.UqId == thumb.Card.UqId ) );
 
-            // Once the limit is reached every thumbnail is marked MAX_SELECTED, checked ones too;
+            // Once the limit is reached every unchecked thumbnail is marked MAX_SELECTED;
             // Check() still blocks the seventh pick.
-            if( IsMaxSelected() )
+            if( IsMaxSelected() && !thumb.Checked )
             {
                 thumb.DisableReason = CardDisableReason.MAX_SELECTED;
             }
