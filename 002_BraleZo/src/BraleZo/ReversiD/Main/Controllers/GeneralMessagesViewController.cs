@@ -58,7 +58,10 @@ namespace BraleZo.ReversiD.Main.Controllers
             if (messageList == null || messageList.MessageCount == 0)
             {
 				// 空白の場合、お知らせを表示させない
-                callback(Content.UNKNOWN);
+                if (callback != null)
+                {
+                    callback(Content.UNKNOWN);
+                }
                 Debug.LogWarning("`messageList`は空です");
                 return null;
             }
