@@ -68,6 +68,8 @@ namespace BraleZo.ReversiD.Main.Controllers.Menu {
       if (result.isSuccess && GooglePlayManager.instance.achievements.Count > 0) {
         List < GPAchievement> achievements = new List<GPAchievement>(GooglePlayManager.instance.achievements.Values);
         AddAchievementListView(achievements);
+      } else {
+        MainScene.Instance.Unlock();
       }
     }
 
@@ -80,8 +82,8 @@ namespace BraleZo.ReversiD.Main.Controllers.Menu {
       BattleListAPICache cache = new BattleListAPICache();
       cache.Retrieve(delegate(MutableBattleListModel battles) {
         MainScene.Instance.Unlock();
-        int maxCount = battles.QuestList.MaxAreaCount;
-        // GetRange throws when the area count is larger than the number of loaded achievements.
+        int maxCount = Mathf.Min(battles.QuestList.MaxAreaCount, achievementList.Count);
+        // The area count is capped at the number of loaded achievements.
         List<GPAchievement> subAchievementList = achievementList.GetRange(0, maxCount);
         mAchievementListView_mc = new GooglePlayAchievementsView(subAchievementList);
         mAchievementListView_mc.Delegate = this;
