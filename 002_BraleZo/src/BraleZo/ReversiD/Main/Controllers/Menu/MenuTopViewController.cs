@@ -46,6 +46,9 @@ namespace BraleZo.ReversiD.Main.Controllers.Menu {
 		public override void Appear(bool animated, Content destinationContent = Content.UNKNOWN, INavigationOptions navigationOptions = null) {
 			base.Appear(animated, destinationContent, navigationOptions);
 
+			UserManager.Instance.UpdateUserDataEvent -= OnUpdateUserData;
+			UserManager.Instance.UpdateUserDataEvent += OnUpdateUserData;
+
 			Content content = (destinationContent != Content.UNKNOWN)? destinationContent : Content;
 			NavigationController.NavigationBar.Hidden = false;
 			ReadyToContent(content);
