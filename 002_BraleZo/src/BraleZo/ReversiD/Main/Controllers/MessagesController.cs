@@ -154,9 +154,9 @@ namespace BraleZo.ReversiD.Main.Controllers
 					break;
 				default:
 				{
-					// An unknown type neither calls NextMessage nor Complete, so the pass stops at
-					// this message.
+					// An unknown type is skipped and the pass moves on to the next message.
 					Debug.LogError("Invalid message type.Check json.");
+					NextMessage();
 				}
 					break;
 			}
