@@ -27,6 +27,7 @@ namespace BraleZo.ReversiD.Main.Controllers.TribeTest
 		private SelectTribeViewController mSelectTribeViewController;
 		private IEnumerator mDownloadTask;
 		private bool mIsDownloadComplete;
+		private ICardDeck mSelectedDeck;
 
 		public TribeTestNavigationController(DisplayObjectContainer container, Action<ICardDeck> completeCallback) : base(container)
 		{
@@ -143,6 +144,7 @@ namespace BraleZo.ReversiD.Main.Controllers.TribeTest
 				}
 				else
 				{
+					mSelectedDeck = deck;
 					CompleteAll();
 				}
 			});
@@ -159,9 +161,8 @@ namespace BraleZo.ReversiD.Main.Controllers.TribeTest
 		{
 			if (mCompleteCallback != null)
 			{
-				// The deck built in SelectTribeViewController is not forwarded. The callback
-				// always receives null.
-				mCompleteCallback(null);
+				// The deck built in SelectTribeViewController is forwarded to the callback.
+				mCompleteCallback(mSelectedDeck);
 			}
 		}
 		
