@@ -83,8 +83,8 @@ namespace BraleZo.ReversiD.Main.Controllers
     {
       UnityUtils.StopCoroutine(mInitRoutine);
       // A restart reuses the cached list and mIsConfirmed, so the user is not asked to confirm
-      // again. The progress callback is not passed on.
-      StartUseItem(mVCItemList, mItemId, mCompleteCallback);
+      // again. The progress callback is passed on.
+      StartUseItem(mVCItemList, mItemId, mCompleteCallback, mProgressCallback);
     }
     
     private IEnumerator RetrieveVCItemList()
