@@ -52,9 +52,9 @@ namespace BraleZo.ReversiD.Main.Helpers
         /// <returns></returns>
         public static float GetStrengthPerCost(ImmutableCardModel card)
         {
-            // This multiplies strength by cost rather than dividing. A cost-2 card with strength
-            // 170 rates 340, so costlier cards rank higher.
-            return AutoDeckHelper.GetStrength(card) * card.Cost;
+            // This divides strength by cost. A cost-2 card with strength 170 rates 85, so for the
+            // same strength cheaper cards rank higher.
+            return AutoDeckHelper.GetStrength(card) / card.Cost;
         }
 
         private static void Print(List<ImmutableCardModel> deck, List<ImmutableCardModel> selectedDeck)
@@ -428,6 +428,7 @@ namespace BraleZo.ReversiD.Main.Helpers
                                 if (isFourAllowed && !isContinue)
                                 {
                                     resultDeck.Add(changeTargetCard);
+                                    usableCardData.usableCard.Remove(changeTargetCard);
                                     index++;
                                     break;
                                 }
@@ -595,7 +596,9 @@ namespace BraleZo.ReversiD.Main.Helpers
                                 // A swap needs more target-tribe cards in the incoming pair and a
                                 // total cost no higher than the outgoing pair. That way the budget
                                 // reached in phase two is never exceeded.
-                                if (changeFromPairs[i].count[target] < changeToPairs[j].count[target] &&
+                                if (resultDeck.Contains(changeFromPairs[i].card1) &&
+                                    resultDeck.Contains(changeFromPairs[i].card2) &&
+                                    changeFromPairs[i].count[target] < changeToPairs[j].count[target] &&
                                     changeFromPairs[i].totalCost >= changeToPairs[j].totalCost)
                                 {
                                     resultDeck.Remove(changeFromPairs[i].card1);
@@ -605,6 +608,7 @@ namespace BraleZo.ReversiD.Main.Helpers
 
                                     // 入れ替えたカードを同じデッキに入れない
                                     RemoveFromChangeToPairs(changeToPairs, changeToPairs[j].card1, changeToPairs[j].card2);
+                                    max = 100 <= changeToPairs.Count ? 100 : changeToPairs.Count;
 
                                     targetCounterResult = new TribeCounter(resultDeck, selectedDeck);
                                     isChangeComplete = targetCounterResult.IsDeckMasterEnough(deckAssist.AssistDecKMaster);
@@ -624,6 +628,7 @@ namespace BraleZo.ReversiD.Main.Helpers
                                             isContinue = true;
                                         }
                                     }
+                                    break;
                                 }
                             }
 
