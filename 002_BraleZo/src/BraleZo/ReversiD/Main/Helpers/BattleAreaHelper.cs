@@ -311,10 +311,9 @@ namespace BraleZo.ReversiD.Main.Helpers
       if (area != null) {
         // 今が結果確認中かどうか
         var schedule = BattleAreaHelper.GetScheduleNow(area);
-        // The schedule is used without a null check, so a cup area must have a current schedule
-        // here. isResult is true when the term is anything other than RESULT, and that selects
-        // "mus017".
-        isResult = schedule.Term != BattleScheduleTerm.RESULT;
+        // With no current schedule, isResult stays false. isResult is true when the term is
+        // anything other than RESULT, and that selects "mus017".
+        isResult = schedule != null && schedule.Term != BattleScheduleTerm.RESULT;
       }
       return isResult ? "mus017" : "mus014";
     }
