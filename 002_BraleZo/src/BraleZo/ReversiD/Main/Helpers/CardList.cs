@@ -235,8 +235,8 @@ namespace BraleZo.ReversiD.Main.Helpers
       var xStrength = AutoDeckHelper.GetStrength(x.card1) + AutoDeckHelper.GetStrength(x.card2);
       var yStrength = AutoDeckHelper.GetStrength(y.card1) + AutoDeckHelper.GetStrength(y.card2);
 
-      // Never returns 0, even for equal strengths, so pairs are not kept in any set order when
-      // they tie. isUp false reverses the order to descending.
+      // Returns 0 when the strengths are equal. isUp false reverses the order to descending.
+      if (xStrength == yStrength) return 0;
       return ((xStrength - yStrength > 0) ? 1 : -1) * ((this.isUp == false) ? -1 : 1);
     }
   }
