@@ -377,7 +377,7 @@ namespace BraleZo.ReversiD.Main.Helpers
 			var cupArea = list.FirstOrDefault (area => area.IsCup);
 			if (cupArea != null) {
 				var schedule = GetScheduleNow(cupArea);
-				result = schedule.Term != BattleScheduleTerm.RESULT;
+				result = schedule != null && schedule.Term != BattleScheduleTerm.RESULT;
 			}
 			
 			return  (result) ? "mus017" : "mus014";
