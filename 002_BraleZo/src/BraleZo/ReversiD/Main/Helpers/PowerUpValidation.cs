@@ -243,13 +243,12 @@ namespace BraleZo.ReversiD.Main.Helpers
         /// </summary>
         public static bool IsNotNullAndSameSkill(ISkillDef skill_1, ISkillDef skill_2)
         {
-            // NullSkillDef stands for an absent skill and never matches; a plain null argument
-            // would reach the Id access below.
-            if (skill_1 is NullSkillDef)
+            // NullSkillDef and a plain null both stand for an absent skill and never match.
+            if (skill_1 == null || skill_1 is NullSkillDef)
             {
                 return false;
             }
-            if (skill_2 is NullSkillDef)
+            if (skill_2 == null || skill_2 is NullSkillDef)
             {
                 return false;
             }

@@ -256,18 +256,18 @@ namespace BraleZo.ReversiD.Main.Helpers
         }
 
         /// <summary>
-        /// スキルのnullチェックを行わず、スキルが同じかを返すので。直接呼び出すのはNG
+        /// スキルのnullチェックを行い、スキルが同じかを返す
         /// </summary>
         public static bool IsNotNullAndSameSkill(ISkillDef skill_1, ISkillDef skill_2)
         {
             // 片方がnullスキルなら弾く
-            if (IsNullSkill(skill_1))
+            if (skill_1 == null || IsNullSkill(skill_1))
             {
                 return false;
             }
 
             // もう片方がnullスキルなら弾く
-            if (IsNullSkill(skill_2))
+            if (skill_2 == null || IsNullSkill(skill_2))
             {
                 return false;
             }
