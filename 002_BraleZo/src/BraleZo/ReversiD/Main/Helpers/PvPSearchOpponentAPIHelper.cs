@@ -30,6 +30,7 @@ namespace BraleZo.ReversiD.Main.Helpers
 
         private bool mIsDestroy;
         private CoroutineTask mSearchTask;
+        private int mSearchId;
 
         public PvPSearchOpponentAPIHelper()
         {
@@ -54,9 +55,10 @@ namespace BraleZo.ReversiD.Main.Helpers
             if (mSearchTask != null)
             {
                 // Stops the wait and poll loops of any running search; an API request already sent
-                // may still answer, and its callback then runs the retry decision as usual.
+                // may still answer, and its callback is then ignored.
                 mSearchTask.StopAllCoroutines();
             }
+            mSearchId++;
         }
 
         public void LeaveTicket(PvPReadyType readyType)
@@ -175,9 +177,10 @@ namespace BraleZo.ReversiD.Main.Helpers
             // The ticket is kept on the helper so LeaveTicket can hand the server the most recent
             // one while retries keep replacing it.
             Ticket = ticket;
+            int searchId = mSearchId;
             mSearchTask.StartCoroutine(SearchNear(session, Ticket, delay, delegate (ImmutablePvPBattleOpponentListModel opponents, APIError apiError)
             {
-                if (mIsDestroy)
+                if (mIsDestroy || searchId != mSearchId)
                 {
                     return;
                 }
@@ -239,9 +242,10 @@ namespace BraleZo.ReversiD.Main.Helpers
             Cancel();
 
             Ticket = ticket;
+            int searchId = mSearchId;
             mSearchTask.StartCoroutine(RetrieveClassMatch(session, Ticket, deckNo, season, date, delay, delegate (ImmutablePvPBattleOpponentModel opponent, APIError apiError, string newTicket)
             {
-                if (mIsDestroy)
+                if (mIsDestroy || searchId != mSearchId)
                 {
                     return;
                 }
@@ -277,17 +281,17 @@ namespace BraleZo.ReversiD.Main.Helpers
             Cancel();
 
             Ticket = ticket;
+            int searchId = mSearchId;
             mSearchTask.StartCoroutine(RetrieveQuickBattle(session, Ticket, delay, deck, delegate (ImmutablePvPBattleOpponentModel opponent, APIError error, string newTicket)
             {
-                if (mIsDestroy)
+                if (mIsDestroy || searchId != mSearchId)
                 {
                     return;
                 }
 
-                // Unlike the other modes this check ignores the error; after a failed request
-                // opponent is null, so the search retries with a null ticket and failure is never
-                // reached while the helper is alive.
-                if (CanRetry && opponent == null)
+                // Only a reply with no error and no opponent counts as still waiting; an error is
+                // passed to failure.
+                if (error == null && CanRetry && opponent == null)
                 {
                     SearchQuick(session, newTicket, RETRY_INTERVAL, deck, success, failure);
                     return;
@@ -323,9 +327,10 @@ namespace BraleZo.ReversiD.Main.Helpers
             Cancel();
 
             Ticket = ticket;
+            int searchId = mSearchId;
             mSearchTask.StartCoroutine(RetrieveColosseum(session, colosseumId, Ticket, deckNo, delay, delegate (ImmutablePvPBattleOpponentModel opponent, APIError apiError, string newTicket)
             {
-                if (mIsDestroy)
+                if (mIsDestroy || searchId != mSearchId)
                 {
                     return;
                 }
@@ -368,9 +373,10 @@ namespace BraleZo.ReversiD.Main.Helpers
             Cancel();
 
             Ticket = ticket;
+            int searchId = mSearchId;
             mSearchTask.StartCoroutine(RetrieveCup(session, cupId, Ticket, deckNo, delay, delegate (ImmutablePvPBattleOpponentModel opponent, APIError error, string newTicket)
             {
-                if (mIsDestroy)
+                if (mIsDestroy || searchId != mSearchId)
                 {
                     return;
                 }
@@ -411,9 +417,10 @@ namespace BraleZo.ReversiD.Main.Helpers
             Cancel();
 
             Ticket = ticket;
+            int searchId = mSearchId;
             mSearchTask.StartCoroutine(RetrieveBWMatch(session, bwMatchId, Ticket, deckNo, delay, delegate (ImmutablePvPBattleOpponentModel opponent, APIError error, string newTicket)
             {
-                if (mIsDestroy)
+                if (mIsDestroy || searchId != mSearchId)
                 {
                     return;
                 }
