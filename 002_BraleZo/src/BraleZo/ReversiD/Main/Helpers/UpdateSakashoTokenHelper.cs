@@ -81,12 +81,13 @@ namespace BraleZo.ReversiD.Main.Helpers
 
         static void Callback(APIError error = null)
         {
-            if (mCallback != null) {
-                mCallback(error);
-            }
-            // Stop runs after the callback, so a callback that starts a new Update has that new
-            // run cancelled.
+            var callback = mCallback;
+            // Stop runs before the callback, so a callback that starts a new Update keeps that
+            // new run.
             Stop();
+            if (callback != null) {
+                callback(error);
+            }
         }
     }
 }
