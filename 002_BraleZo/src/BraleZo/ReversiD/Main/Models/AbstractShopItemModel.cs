@@ -84,8 +84,8 @@ namespace BraleZo.ReversiD.Main.Models
 		}
 
 		public bool IsSaleNow{
-			// Checks the clock each call; needs mSaleList, which is set only when goods_id parsed
-			// as non-zero.
+			// Checks the clock each call; false when mSaleList is unset, which happens when goods_id
+			// parsed as zero.
 			get{ return GetLatestSaleModel () != null;}
 		}
 		public virtual bool Purchasable(double unixtime) {
@@ -154,6 +154,9 @@ namespace BraleZo.ReversiD.Main.Models
 		/// Returns the first active sale in server order, not the newest.
 		/// </summary>
 		private ImmutableShopSaleModel GetLatestSaleModel(){
+			if (mSaleList == null) {
+				return null;
+			}
 			for (int i = 0; i < mSaleList.Count; i++) {
 				if (CheckIsSale (APIClock.Instance.Now, mSaleList [i])) {
 					return mSaleList [i];
