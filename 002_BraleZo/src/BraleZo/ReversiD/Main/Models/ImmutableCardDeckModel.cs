@@ -189,9 +189,9 @@ namespace BraleZo.ReversiD.Main.Models
         /// <returns>The attack average.</returns>
         public float GetAttackAverage()
         {
-            // Integer division by the full capacity: a total of 50 gives 3, not 3.125, and a short
+            // Division by the full capacity: a total of 50 gives 3.125, and a short
             // deck still divides by 16.
-            return GetAttackTotal() / CAPACITY;
+            return GetAttackTotal() / (float)CAPACITY;
         }
 
         public int GetAttackTotal()
