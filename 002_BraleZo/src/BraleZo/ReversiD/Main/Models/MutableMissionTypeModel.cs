@@ -29,7 +29,7 @@ namespace BraleZo.ReversiD.Main.Models
 
             foreach (IMission mission in mAllMissions)
             {
-                if (HasGroup() && (int)Group - (int)mission.Group > 0)
+                if (HasGroup() && (int)mission.Group - (int)Group > 0)
                 {
                     continue;
                 }
