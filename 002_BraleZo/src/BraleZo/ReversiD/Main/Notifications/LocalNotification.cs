@@ -29,13 +29,17 @@ namespace BraleZo.ReversiD.Main.Notifications
             public void OnBeforeSerialize()
             {
                 // DateTime is not serializable by JsonUtility, so it is stored as a string.
-                // Parsing it back depends on the current culture's date format.
+                // Parsing it back depends on the current culture's date format; a string that no
+                // longer parses counts as not yet fired.
                 mFireDate = fireDate.ToString();
             }
 
             public void OnAfterDeserialize()
             {
-                fireDate = DateTime.Parse(mFireDate);
+                if (!DateTime.TryParse(mFireDate, out fireDate))
+                {
+                    fireDate = DateTime.MaxValue;
+                }
             }
             #endregion
         }
