@@ -358,6 +358,11 @@ public class PvPReady
     {
         // No connection or room is used here; the opponent's deck comes from
         // WaitOpponentDeckToNPC, and the same completion event is raised.
+        if (mDestroy)
+        {
+            return;
+        }
+        StopHostRoutine();
         RunningReadyProccess = true;
         mHostRoutine = Routine.Serial(
             Routine.Func(() => {
