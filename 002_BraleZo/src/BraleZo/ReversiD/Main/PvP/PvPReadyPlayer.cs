@@ -160,8 +160,8 @@ namespace BraleZo.ReversiD.Main.PvP {
 		}
 
 		/// <summary>
-		/// Waits only for a non-null opponent. The error callback is empty, so on an API error or a
-		/// null result this loop never ends.
+		/// Waits until the opponent lookup finishes. An API error is reported through the error
+		/// callback, and the loop ends either way.
 		/// </summary>
 		public IEnumerator RetrieveOpponent()
 		{
@@ -171,12 +171,13 @@ namespace BraleZo.ReversiD.Main.PvP {
 			api.RegisterCallback(
 				(AppAPI sender, ImmutablePvPBattleOpponentModel opponent) => {
 					Opponent = opponent;
-					if(Opponent != null) {
-						wating = false;
-					}
+					wating = false;
 				},
 
-				(AppAPI sender, APIError apiError) => {}
+				(AppAPI sender, APIError apiError) => {
+					OnAPIError(apiError);
+					wating = false;
+				}
 			);
 			api.Send(this.OpponentId, IsOpponentNPC);
 
