@@ -220,7 +220,7 @@ namespace BraleZo.ReversiD.Main.Utils
             {
                 // Size is scaled by every ancestor's scale so the rect matches on-screen pixels;
                 // e.g. width 200 under scales 0.5 and 2 gives 200.
-                Vector2 p = SwipeArea.localToGlobal(new Vector2(SwipeArea.x, SwipeArea.y));
+                Vector2 p = SwipeArea.localToGlobal(Vector2.zero);
                 mRect.x = p.x;
                 mRect.y = p.y;
                 mRect.width = SwipeArea.width * rootScaleX(SwipeArea, SwipeArea.scaleX);
