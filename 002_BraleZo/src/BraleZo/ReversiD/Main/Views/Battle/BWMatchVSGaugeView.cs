@@ -343,6 +343,18 @@ namespace BraleZo.ReversiD.Main.Views.Battle
 		/// <param name="blackWinCount">黒陣営の勝利数</param>
 		private void StartGaugeAnimation(int whiteWinCount, int blackWinCount)
 		{
+			if (mGaugeAnimTween != null)
+			{
+				mGaugeAnimTween.Stop();
+				mGaugeAnimTween = null;
+			}
+
+			if (mPlayEffectTask != null)
+			{
+				UnityUtils.StopCoroutine(mPlayEffectTask);
+				mPlayEffectTask = null;
+			}
+
 			// The effect and both gauges stay hidden until the tween's OnStart, so the delay of
 			// 0.2 shows no leftover state.
 			mEffect_mc.visible = false;
