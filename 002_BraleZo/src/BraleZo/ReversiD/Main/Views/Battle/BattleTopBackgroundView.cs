@@ -611,6 +611,7 @@ namespace BraleZo.ReversiD.Main.Views.Battle
 			if(tapState == TapState.Tap)
 			{
 				// mCurrentCardIndex is -1 until the first slide has picked a card.
+				if(mCurrentCardIndex < 0 || mCurrentCardIndex >= mCards.Count) return;
 				var card = mCards[mCurrentCardIndex];
 				// Taps during a slide are ignored so the voice of the outgoing card is not
 				// started.
