@@ -57,6 +57,8 @@ namespace BraleZo.ReversiD.Main.Views.Battle
 		{
 			base.Layout();
 
+			if (mBanner_mc == null) { return; }
+
 			mBanner_mc.x = -293;
 			mBanner_mc.y = -335;
 		}
