@@ -78,6 +78,11 @@ namespace BraleZo.ReversiD.Main.Views
             DestroyButton();
             RemoveBanner();
             RemoveBannerEffect();
+            if (mDurationView_mc != null)
+            {
+                mDurationView_mc.Destroy();
+                mDurationView_mc = null;
+            }
             RemoveFlagIcon();
             RemoveRuleLabel();
             base.Destroy();
