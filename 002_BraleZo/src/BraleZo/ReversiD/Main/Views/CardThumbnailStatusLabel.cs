@@ -162,6 +162,7 @@ namespace BraleZo.ReversiD.Main.Views
             else if (isRemoveLabel)
             {
                 this.mValue_1_mc.visible = false;
+                this.mMaxLevel_mc.visible = false;
             }
             else if (isAddCombo)
             {
