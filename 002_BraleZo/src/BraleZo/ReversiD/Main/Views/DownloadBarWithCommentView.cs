@@ -124,9 +124,12 @@ namespace BraleZo.ReversiD.Main.Views
     public void ShowAt(DisplayObjectContainer target_mc)
     {
       mTarget_mc = target_mc;
-      // The notice is added before this view, so this view draws above it. It is added even when
-      // not opening, where it is null.
-      mTarget_mc.addChild(mAudioNotice);
+      // The notice is added before this view, so this view draws above it. It is added only when
+      // opening, where it was created.
+      if (mIsOpening)
+      {
+        mTarget_mc.addChild(mAudioNotice);
+      }
       mTarget_mc.addChild(this);
       // Layout left y at the asset height, so this tween slides the bar up from below into place.
       MoveTo(this, 0f, 0f, 0.3f, 0f, true, "easeInOutExpo");
