@@ -130,7 +130,7 @@ namespace BraleZo.ReversiD.Main.Views
       }
       // A zero width or height means the texture's own size on that side. With width 600 and
       // height 0, a 640 by 200 texture is clipped to 600 by 200.
-      if (mWidth != 0 || mHeight != 0)
+      if ((mWidth != 0 || mHeight != 0) && (mat != null || (mWidth != 0 && mHeight != 0)))
       {
         var w = (mWidth == 0) ? mat.mainTexture.width : mWidth;
         var h = (mHeight == 0) ? mat.mainTexture.height : mHeight;
@@ -159,9 +159,9 @@ namespace BraleZo.ReversiD.Main.Views
       if (mIndicator_mc != null)
       {
         mIndicator_mc.Destroy();
-        // The field keeps its reference after removal, so a later call destroys and removes the
-        // same spinner again.
+        // The field is cleared after removal, so a later call does nothing.
         mAsset_mc.removeChild(mIndicator_mc);
+        mIndicator_mc = null;
       }
     }
   }
