@@ -94,8 +94,12 @@ namespace BraleZo.ReversiD.Main.Views
             var request = AssetBundleUtils.LoadEvItemMaterial(itemId, false);
             yield return request;
             Material evItemMat = request.GetMaterial();
-            // Draws with no check that this thumbnail still shows the same item, so a slow load
-            // can land after a later Update or after Destroy.
+            // Draws only if this thumbnail still shows the same item, so a slow load that lands
+            // after a later Update or after Destroy is dropped.
+            if (this.EvoItem == null || this.EvoItem.Id != itemId)
+            {
+                yield break;
+            }
             UniSWFUtils.DrawMaterial(evItemMat, this.mImage_mc);
         }
 
