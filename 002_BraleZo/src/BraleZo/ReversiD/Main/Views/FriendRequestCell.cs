@@ -80,12 +80,12 @@ namespace BraleZo.ReversiD.Main.Views
         protected override void AddButton()
         {
             var yesButton_mc = mAsset_mc.AsMovieClip("yes_btn");
-            // Both buttons call mSelectCallback without a null check, so a cell built through the
-            // parameterless constructor must not receive button taps.
-            mYesButton = new UIShiftDownButton(yesButton_mc, sender => mSelectCallback(this, true));
+            // mSelectCallback is null with the parameterless constructor, in which case a tap on
+            // either button does nothing.
+            mYesButton = new UIShiftDownButton(yesButton_mc, sender => { if (mSelectCallback != null) mSelectCallback(this, true); });
 
             var noButton_mc = mAsset_mc.AsMovieClip("no_btn");
-            mNoButton = new UIShiftDownButton(noButton_mc, sender => mSelectCallback(this, false));
+            mNoButton = new UIShiftDownButton(noButton_mc, sender => { if (mSelectCallback != null) mSelectCallback(this, false); });
         }
     }
 }

@@ -143,9 +143,9 @@ namespace BraleZo.ReversiD.Main.Views
         private void InitButton()
         {
             var asset = mAsset_mc.AsMovieClip("base_mc");
-            // mBaseCallback is called without a null check, so the parameterless constructor
-            // leaves a background tap with no handler to call.
-            mButton = new UIButton(asset, sender => mBaseCallback(this));
+            // mBaseCallback is null with the parameterless constructor, in which case a
+            // background tap does nothing.
+            mButton = new UIButton(asset, sender => { if (mBaseCallback != null) mBaseCallback(this); });
         }
 
         /// <summary>
@@ -190,7 +190,7 @@ namespace BraleZo.ReversiD.Main.Views
         private void AddReward()
         {
             mReward_mc = new RewardThumbnail(true, false, false,
-                () => mCardCallback(this));
+                () => { if (mCardCallback != null) mCardCallback(this); });
             mReward_mc.x = 48;
             mReward_mc.y = 0;
             mAsset_mc.addChild(mReward_mc);
