@@ -87,6 +87,7 @@ namespace BraleZo.ReversiD.Main.Views
             mTableView_mc.DelegateCellRect = DelegateCellRect;
             mTableView_mc.DelegateCreateCell = DelegateAppearCell;
             mAsset_mc.addChild(mTableView_mc);
+            UpdateCellCount(mCellCount);
         }
 
         private void RemoveTable()
