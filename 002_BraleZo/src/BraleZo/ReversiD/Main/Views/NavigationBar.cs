@@ -176,8 +176,8 @@ namespace BraleZo.ReversiD.Main.Views
         }
         public bool HiddenDetail {
             get {
-                // This getter returns visibility, the opposite of what the setter takes.
-                return mDetail_mc.visible;
+                // This getter returns the hidden state, the same as what the setter takes.
+                return !mDetail_mc.visible;
             }
 
             set {
