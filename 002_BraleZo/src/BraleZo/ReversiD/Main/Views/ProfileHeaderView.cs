@@ -276,7 +276,7 @@ namespace BraleZo.ReversiD.Main.Views
 			}
 			else {
 				string span = DateTimeUtils.Span(APIClock.Instance.Now, UserManager.Instance.NextStaminaRecoveryTime);
-				// A null span hides the countdown. Nothing on this path makes it visible again.
+				// A null span hides the countdown. A non-null span shows it again through Update.
 				if(span == null) {
 					mRecoveryRestTime_mc.visible = false;
 				}
