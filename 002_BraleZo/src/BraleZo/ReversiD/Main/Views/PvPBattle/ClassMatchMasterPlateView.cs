@@ -99,7 +99,7 @@ namespace BraleZo.ReversiD.Main.Views.PvPBattle
 			// Hidden until Show's scale tween starts, so nothing flashes at full size before it.
 			_mContainer_mc.visible = false;
 
-			this.scaleX = this.scaleY = 0;
+			_mContainer_mc.scaleX = _mContainer_mc.scaleY = 0;
 		}
 
 		public IEnumerator Show(ClassMatchRegistDTO classup)
