@@ -98,11 +98,11 @@ namespace BraleZo.ReversiD.Main.Views.PvPBattle
         
         public bool PlateHidden
         {
-        	// The getter returns the plate's visibility, so it returns true when the plate is
-        	// shown. The setter takes true to hide the plate.
+        	// The getter returns true when the plate is hidden. The setter takes true to hide
+        	// the plate.
         	get
         	{
-        		return mPlate_mc.visible;
+        		return (mPlate_mc.visible == false);
         	}
         	set
         	{
