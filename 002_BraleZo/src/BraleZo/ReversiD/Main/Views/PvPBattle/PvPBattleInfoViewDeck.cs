@@ -34,7 +34,10 @@ namespace BraleZo.ReversiD.Main.Views.PvPBattle
         {
         	base.Lock(isLock);
         	mChangeButton.Enabled = (isLock == false);
-        	mBaseButton.Enabled = (isLock == false);
+        	if (mBaseButton != null)
+        	{
+        		mBaseButton.Enabled = (isLock == false);
+        	}
         }
         
         public override void Destroy ()
@@ -69,7 +72,7 @@ namespace BraleZo.ReversiD.Main.Views.PvPBattle
         	mDeckView_mc.y = 92;
         	mDeckView_mc.LockPlate(true);
         	// The tap button is created only once a deck is shown. Before the first ChangeDeck,
-        	// mBaseButton is null, and Lock dereferences it.
+        	// mBaseButton is null, and Lock skips it.
         	mBaseButton = new UIButton(mBase_mc
         		,delegate(UIButton sender) {
         			mChangeCallback();
