@@ -46,6 +46,9 @@ namespace BraleZo.ReversiD.Main.Views
 
 			Reward = reward;
 
+			if ( null != mName_txt ) {
+				mAsset_mc.removeChild( mName_txt );
+			}
 			mName_txt = CreateName( Reward.DetailName, nameFontSize, nameWidth );
 			mName_txt.x = 200;
 			mName_txt.y = 12;
