@@ -237,6 +237,8 @@ namespace BraleZo.ReversiD.Main.Views
 					item_mc.Day_mc.scaleY = item_mc.Day_mc.scaleX = 1.18f;
 				}
 				
+				if (item_mc == null) continue;
+
 				if (i == 6)
 				{
 					item_mc.scaleY = item_mc.scaleX = 1.12f;
