@@ -236,6 +236,8 @@ namespace BraleZo.ReversiD.Main.Views
 					}
 				}
 
+				if (item_mc == null) continue;
+
 				// Band base y values: morning 439, noon 767, night 1095.
 				item_mc.y = model.LoginBonusType == LoginBonusModelType.MORNING ? 374 + 65 : model.LoginBonusType == LoginBonusModelType.NOON ? 672 + 95 : 970 + 125;
 
