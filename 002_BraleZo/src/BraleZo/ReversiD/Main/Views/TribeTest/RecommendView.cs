@@ -42,6 +42,7 @@ namespace BraleZo.ReversiD.Main.Views.TribeTest
 		/// </summary>
 		public override void Destroy()
 		{
+			UnityUtils.StopCoroutine(mAnimatonRoutine);
 			base.Destroy();
 
 			StopVoice();
