@@ -200,9 +200,9 @@ namespace BraleZo.ReversiD.Meta {
 		{
 			if(exp < 0) { throw new System.Exception("invalid value"); }
 
-			// At or above the last threshold, this returns the table length, which is not offset
-			// by Rank_Before like the loop result is.
-			if(exp >= expTable[expTable.Length - 1]) { return expTable.Length; }
+			// At or above the last threshold, this returns the rank that the last threshold leads
+			// to, offset by Rank_Before like the loop result is; RankToNextExp takes that rank.
+			if(exp >= expTable[expTable.Length - 1]) { return RankupInfo.Rank_Before + expTable.Length - 1; }
 
 			var count = 0;
 			// Scanning starts at entry 1, so a table with fewer than two entries throws here
