@@ -189,6 +189,7 @@ namespace BraleZo.ReversiD.Models{
 			int i = 0;
 
 			return (backStage != null
+				&& backStage.AllEntries.Count == this.AllEntries.Count
 				&& backStage.AllEntries.All( card => card.Equals_ForTest( this.AllEntries[ i++ ] ) )
 				&& backStage.EmptySlot == this.EmptySlot);
 		}
