@@ -59,7 +59,7 @@ namespace BraleZo.ReversiD.Models{
 				// Points LastAdded at the cloned entry with the same UqId rather than a separate
 				// copy, so it stays one of AllEntries; null if that card is no longer entered.
 				backStage.LastAdded = backStage.AllEntries.FirstOrDefault(
-					card => card.UqId == LastAdded.UqId
+					card => card != null && card.UqId == LastAdded.UqId
 				);
 			}
 			if ( LockedCards != null ) {
