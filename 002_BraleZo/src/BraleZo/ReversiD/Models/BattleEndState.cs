@@ -212,13 +212,13 @@ namespace BraleZo.ReversiD.Models
                                 WaitTapClearView(),
                                 Routine2.Lazy(() =>
                                 {
-                                    // Evaluated after the tap, when IsRetry is known. Clear with
-                                    // retry enabled already registered through CallAPI, so only a
-                                    // loss or a stage without retry registers here.
+                                    // Evaluated after the tap, when IsRetry is known. Clear
+                                    // already registered through CallAPI, so only a loss
+                                    // registers here.
                                     return (IsRetry) ?
                                     RetryProcess() :
                                     (Routine2.Serial(
-                                    _gameMaster.Battle.IsLose || !_gameMaster.Battle.IsRetryEnable ? CallRegist() : Routine2.Empty(),
+                                    _gameMaster.Battle.IsLose ? CallRegist() : Routine2.Empty(),
                                     QuestEndProcess()));
                                 })
                             )

@@ -213,7 +213,7 @@ namespace BraleZo.ReversiD.Battles.Models
 				ShowClearView(),
 				WaitTapClearView(),
 				Lazy(()=> IsRetry ? RetryProcess() : Serial(
-					(_gameMaster.Battle.IsLose || !_gameMaster.Battle.IsRetryEnable ) ? CallRegist() : Empty(),
+					_gameMaster.Battle.IsLose ? CallRegist() : Empty(),
 					QuestEndProcess()
 				))
 			);
