@@ -93,9 +93,8 @@ namespace BraleZo.ReversiD.Models
             IsExtremeBattle = isExtremeBattle;
             SpecBossIndex = specBossIndex;
             StampProxy = stampProxy;
-            // Keeps the SE already held; at this point ExtraBattle is still its default, so the SE
-            // comes from that default and not from the serialized value.
-            SetExtraBattle (extraBattle);
+            // Takes the serialized value whole, SE included.
+            ExtraBattle = extraBattle;
         }
 
         #endregion
