@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Newtonsoft.Json;
 using BraleZo.ReversiD.Common;
@@ -82,16 +83,23 @@ namespace BraleZo.ReversiD.Models
 
         public BattleKPI Clone()
         {
-            // Keeps the placeholder LeaderCardId of null; the source's leader id is not carried
-            // over.
+            // The source's leader id is carried over to the clone.
             var cloned = new BattleKPI(null);
-            // Copies the dictionary but not the CharaStats objects, so the two KPIs share and
-            // update the same stats. FlipCount is the same list as well.
-            cloned._allCharaStats = this._allCharaStats.ToDictionary(kvp => kvp.Key, kvp => kvp.Value);
-            cloned.FlipCount = this.FlipCount;
+            cloned.LeaderCardId = this.LeaderCardId;
+            // Copies the dictionary and the CharaStats objects, so the two KPIs update separate
+            // stats. FlipCount is copied as well.
+            cloned._allCharaStats = this._allCharaStats.ToDictionary(kvp => kvp.Key, kvp => CopyStats(kvp.Value));
+            cloned.FlipCount = this.FlipCount == null ? null : this.FlipCount.Select(vo => vo == null ? null : new FlipCountVO(vo.TurnCount, vo.FlipCount, vo.PlayerType)).ToList();
             cloned.AquiredCornerCount = this.AquiredCornerCount;
             cloned.StampCount = this.StampCount;
             return cloned;
+        }
+
+        private static CharaStats CopyStats(CharaStats stats)
+        {
+            if (stats == null) return null;
+            var memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+            return (CharaStats)memberwiseClone.Invoke(stats, null);
         }
 
         public override string ToString()
@@ -243,7 +251,7 @@ namespace BraleZo.ReversiD.Models
         {
             Chara               = chara;
             TurnCount           = turnCount;
-            // The JSON name comboCount maps to ComboTriggerCount.
+            // ComboTriggerCount is also written from its own JSON key after construction.
             ComboTriggerCount   = comboCount;
             ElapsedTime         = elapsedTime;
             PhysicDamage        = baseDamage;
@@ -261,12 +269,14 @@ namespace BraleZo.ReversiD.Models
         public int TurnCount { get; private set; }
 
         /// <summary>コンボを発生させた数 </summary>
+        [JsonProperty]
         public int ComboTriggerCount { get; private set; }
         
         /// <summary>出場時間 </summary>
         public int ElapsedTime { get; private set; }
 
         /// <summary>物理攻撃によるダメージ </summary>
+        [JsonProperty]
         public float PhysicDamage { get; private set; }
         
         /// <summary>必殺技によるダメージ </summary>
