@@ -216,8 +216,8 @@ namespace BraleZo.ReversiD.Models
             if (!ApplicationSettings.IsGameModeQuest && !ApplicationSettings.IsGameModePvP) return;
 
             RecoveryState = recoveryState;
-            // Always writes synchronously to the quest path, even in PvP mode.
-            Record(BattleSnapShoot.Path_Quest, false, true, GameMaster);
+            // Always writes synchronously, to the file for the current game mode.
+            Record(this.Path, false, true, GameMaster);
         }
 
         /// <summary>戦闘途中経過の記録 </summary>
