@@ -609,8 +609,8 @@ namespace BraleZo.ReversiD.Models
 			// The card's UqId and both skills' UqIds are set to the same value, matching how
 			// ParseSkills passes the card UqId to each skill.
 			ret.UqId = newUqID;
-			ret.Skill_Primary.Override_UqId(newUqID);
-			ret.Skill_Secondary.Override_UqId(newUqID);
+			if (ret.Skill_Primary != null) ret.Skill_Primary.Override_UqId(newUqID);
+			if (ret.Skill_Secondary != null) ret.Skill_Secondary.Override_UqId(newUqID);
 			return ret;
 		}
 
@@ -760,13 +760,13 @@ namespace BraleZo.ReversiD.Models
 			ATK = (json["attack"] != null) ? json["attack"].AsInt : 0;
 			HP = (json["hp"] != null) ? json["hp"].AsInt : 0;
 			// long.Parse and float.Parse throw on a present but non-numeric value; only a missing
-			// key falls back to "0". float.Parse uses the current culture.
+			// key falls back to "0". float.Parse uses the invariant culture.
 			SpecialEXP = long.Parse((json["special_exp"] != null) ? json["special_exp"].Value : "0");
 			GetTime = (json["get_time"] != null) ? json["get_time"].AsDouble : 0;
 			// EXP is read through AsInt, so values beyond int range cannot arrive here even though
 			// the property is a long.
 			EXP = (json["exp"] != null) ? json["exp"].AsInt : 0;
-			EXPProgress = float.Parse((json["exp_progress"] != null) ? json["exp_progress"].Value : "0");
+			EXPProgress = float.Parse((json["exp_progress"] != null) ? json["exp_progress"].Value : "0", System.Globalization.CultureInfo.InvariantCulture);
 			CurrentLevelEXP = long.Parse((json["curr_level_exp"] != null) ? json["curr_level_exp"].Value : "0");
 			NextLevelEXP = long.Parse((json["next_level_exp"] != null) ? json["next_level_exp"].Value : "0");
 			IsBusy = (json["is_busy"] != null) ? json["is_busy"].AsBool : false;
