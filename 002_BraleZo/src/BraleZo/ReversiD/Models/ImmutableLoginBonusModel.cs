@@ -178,25 +178,25 @@ namespace BraleZo.ReversiD.Models
 		public ImmutableTimelyLoginBonusModel NightLoginBonusModel { get; private set; }
 
 		/// <summary>
-		/// This assumes all three models are non-null. Timely bonuses that were missing from the
-		/// JSON leave nulls, and the getter would then throw. Morning is checked first, then noon,
+		/// Timely bonuses that were missing from the JSON leave nulls, and the getter skips
+		/// them. Morning is checked first, then noon,
 		/// then night.
 		/// </summary>
 		public ImmutableTimelyLoginBonusModel TargetLoginBonusModel
 		{
 			get
 			{
-				if (MorningLoginBonusModel.DistReward != null)
+				if (MorningLoginBonusModel != null && MorningLoginBonusModel.DistReward != null)
 				{
 					return MorningLoginBonusModel;
 				}
 
-				if (NoonLoginBonusModel.DistReward != null)
+				if (NoonLoginBonusModel != null && NoonLoginBonusModel.DistReward != null)
 				{
 					return NoonLoginBonusModel;
 				}
 
-				if (NightLoginBonusModel.DistReward != null)
+				if (NightLoginBonusModel != null && NightLoginBonusModel.DistReward != null)
 				{
 					return NightLoginBonusModel;
 				}

@@ -191,6 +191,8 @@ namespace BraleZo.ReversiD.Main.Views
 		
 		private void AddRewards(ImmutableTimelyLoginBonusModel model)
 		{
+			if (model == null) return;
+
 			var count = model.Rewards.Count;
 			// Sets are matched by LoginBonusType, so only the target set can supply
 			// mActiveThumb_mc.
