@@ -21,8 +21,8 @@ namespace BraleZo.ReversiD.Models
         }
 
         /// <summary>
-        /// The stored UUID is loaded first so that a response without "uuid" keeps it. Salt has no
-        /// such fallback, because the JSON parse resets it to null when the key is missing.
+        /// The stored UUID and salt are loaded first so that a response without "uuid" or "salt"
+        /// keeps them.
         /// </summary>
         public ImmutableSessionModel(JSONNode node)
         {
@@ -31,8 +31,7 @@ namespace BraleZo.ReversiD.Models
 
             ParseJSON(node);
 
-            // Nothing is persisted in account-less mode. Otherwise, a response without "salt"
-            // causes a null salt to be stored.
+            // Nothing is persisted in account-less mode. Otherwise, the UUID and salt are stored.
             if (ApplicationSettings.AppMode != AppMode.WITHOUT_ACCOUNT)
             {
                 UnityEngine.PlayerPrefs.SetString(UUID_KEY, this.UUID);
@@ -149,7 +148,7 @@ namespace BraleZo.ReversiD.Models
             UserId = ParseJSONValue<ulong>(node, "user_id", 0UL);
             RegistTime = ParseJSONValue<long>(node, "regist_time", 0L);
             IsNewMember = ParseJSONValue<bool>(node, "is_new_member", false);
-            Salt = ParseJSONValue<string>(node, "salt", null);
+            Salt = ParseJSONValue<string>(node, "salt", Salt);
             LiveServer = ParseJSONValue<string>(node, "live_server", null);
             SakashoPassphrase = ParseJSONValue<string>(node, "sakasho_passphrase", null);
             // -1 means the server sent no "remain_times".
