@@ -605,6 +605,11 @@ namespace BraleZo.ReversiD.Models
 		{
             Level = newLevel;
 			Param["param"] = value;
+			if(Type == SkillType.SUMMON)
+			{
+				Param["param"]["summon"] = this.Summon != null ? this.Summon.Name_JP : "自分の分身";
+			}
+			ParamStr = Param.ToString();
 			CompleteDescription = SkillDescription.GenerateCompText(this.Description, this.Param);
         }
 
