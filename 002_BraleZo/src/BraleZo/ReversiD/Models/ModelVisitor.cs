@@ -76,7 +76,7 @@ namespace BraleZo.ReversiD.Models
             // Flip bonus compounds once per flip beyond the first: with n flips it is
             // FLIP_BONUS^(n-1), so a single flip gives 1. With no flip lines or no flips it stays
             // 1.
-            Flip_Bonus = fLines == null || fLines.Flips == null ? 1f : Mathf.Pow (Models.Battle.FLIP_BONUS, fLines.Flips.Count - 1);
+            Flip_Bonus = fLines == null || fLines.Flips == null ? 1f : Mathf.Pow (Models.Battle.FLIP_BONUS, Mathf.Max (0, fLines.Flips.Count - 1));
 			Cell_Bonus = 1f;
             EffectToValue = new Dictionary<string, float> ();
             InvokedComboLoc = new List<ILocation>();

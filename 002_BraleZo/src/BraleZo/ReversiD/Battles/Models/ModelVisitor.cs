@@ -428,7 +428,7 @@ namespace BraleZo.ReversiD.Battles.Models
 
 			// Each flip after the first multiplies by FLIP_BONUS. Example: 3 flips gives
 			// FLIP_BONUS². A single flip, no lines or no flips give 1.
-			this.Flip_Bonus = (fLines == null || fLines.Flips == null) ? 1.0f : Mathf.Pow(Battle.FLIP_BONUS, (fLines.Flips.Count - 1));
+			this.Flip_Bonus = (fLines == null || fLines.Flips == null) ? 1.0f : Mathf.Pow(Battle.FLIP_BONUS, Mathf.Max(0, fLines.Flips.Count - 1));
 			this.Cell_Bonus = 1;
 
 			this.EffectToValue = new Dictionary<string, float>();
