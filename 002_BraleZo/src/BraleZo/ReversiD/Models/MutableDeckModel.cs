@@ -202,11 +202,11 @@ namespace BraleZo.ReversiD.Models
 
 		public void Replace(JSONNode data)
 		{
-			// The saved "hp" is compared with TotalHP, not CurrentHP, and a mismatch throws before
-			// any state is replaced.
-			if (TotalHP != data["hp"].AsInt)
+			// The saved "hp" is the current HP written by ToJSON_simple, so it is compared with
+			// CurrentHP, and a mismatch throws before any state is replaced.
+			if (CurrentHP != data["hp"].AsInt)
 			{
-				throw new Exception(string.Format("total HP should be {0}, but {1}", TotalHP, data["hp"].AsInt));
+				throw new Exception(string.Format("current HP should be {0}, but {1}", CurrentHP, data["hp"].AsInt));
 			}
 			var rests = data["rest"].AsArray.Childs.Select(node => node["uid"].Value);
 			// Uids are resolved against AllCards, so an unknown uid puts a null card into
