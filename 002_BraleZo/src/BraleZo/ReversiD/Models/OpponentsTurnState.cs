@@ -405,6 +405,7 @@ namespace BraleZo.ReversiD.Models
 
 			} catch (System.Exception e) {
 				UnityEngine.Debug.LogError(e);
+				Disconnect();
 			}
 		}
 

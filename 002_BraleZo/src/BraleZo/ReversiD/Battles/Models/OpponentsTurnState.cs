@@ -452,13 +452,14 @@ namespace BraleZo.ReversiD.Battles.Models
                         true
                     );
 
-                // If PutPiece or recording throws, the error is only logged. No presentation
-                // starts, and the state stays in this turn.
+                // If PutPiece or recording throws, the error is logged and the battle is
+                // disconnected, so the turn does not hang.
                 StartPresentation(presentation);
             }
             catch (Exception e)
             {
                 UnityEngine.Debug.LogError(e);
+                Disconnect();
             }
         }
 
