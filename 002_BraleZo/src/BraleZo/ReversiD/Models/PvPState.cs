@@ -111,10 +111,15 @@ namespace BraleZo.ReversiD.Models
 
 		private void StartGame()
 		{
-			// A simulation match moves to the SIMULATION state, and the rest of the chain still
-			// runs.
+			// A simulation match moves to the SIMULATION state, and the rest of the chain is
+			// stopped, so the indicator that the chain would hide is hidden here.
 			if (PvP.Instance.IsSimulation)
 			{
+				if (task != null)
+				{
+					task.Stop();
+				}
+				NativeIndicatorUtils.Disappear();
 				ChangeState(State.SIMULATION);
 				return;
 			}
