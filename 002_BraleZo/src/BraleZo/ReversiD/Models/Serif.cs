@@ -13,7 +13,7 @@ namespace BraleZo.ReversiD.Models
 	/// </summary>
 	public struct Serif
 	{
-		public Serif(string value, string action = null, string result = null)
+		public Serif(string value, string action = null, string result = null) : this()
 		{
 			// Empty text leaves every member at its default: null value, action 0 and result 0.
 			if (string.IsNullOrEmpty(value)) return;
@@ -33,7 +33,7 @@ namespace BraleZo.ReversiD.Models
 		/// without checking that it exists in the enum.
 		/// </summary>
 		[Newtonsoft.Json.JsonConstructor]
-		public Serif(string value, int action, BattleResult result)
+		public Serif(string value, int action, BattleResult result) : this()
 		{
 			if (string.IsNullOrEmpty(value)) return;
 			Value  = value;
