@@ -128,6 +128,7 @@ namespace BraleZo.ReversiD.Battles
 			catch (Exception ex)
 			{
 				Debug.LogError(ex);
+				Pass();
 			}
 		}
 

@@ -98,17 +98,18 @@ namespace BraleZo.ReversiD.Models
             MutableDeckModel deck = currentRegion == gameMaster.PlayersRegion ? gameMaster.PlayersDeck : gameMaster.OpponentsDeck;
             var card = deck.BackStage.GetCardByUqId(placeCommand.UqId);
 
-            // If PutPiece throws, the error is only logged and no state change happens, so the
-            // simulation stays in this state.
+            // If PutPiece throws, the error is logged and the turn passes, so the simulation
+            // moves on.
             try
             {
                 gameMaster.PutPiece(currentRegion, card, placeCommand.Col, placeCommand.Row, true);
-                NextState();
             }
             catch (Exception e)
             {
                 Debug.LogError(e);
+                gameMaster.Pass();
             }
+            NextState();
         }
 
         void NextState()
