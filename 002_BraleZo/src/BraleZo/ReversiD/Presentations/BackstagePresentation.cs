@@ -147,7 +147,7 @@ namespace BraleZo.ReversiD.Presentations
             if (this == PlayerBS)
             {
                 var i = 0;
-                _backStage.AllEntries.ForEach(
+                entry.ToList().ForEach(
                     card =>
                         {
                             if (this._backStage.EmptySlot == i)
