@@ -195,7 +195,7 @@ namespace BraleZo.ReversiD.Presentations
                 ParticleFactory(particle_dmg, "DMG"),
                 dmg => dmg.gameObject.SetActive(false),
                 dmg => {},
-                UnityEngine.GameObject.Destroy
+                dmg => UnityEngine.GameObject.Destroy(dmg.gameObject)
             );
 
             Enumerable.Range(1, LENGTH_DMG).Select(i => DmgPool.New()).ToList();
@@ -292,7 +292,7 @@ namespace BraleZo.ReversiD.Presentations
                 deadly => {
                     // The ParticleSystem component is removed before its GameObject is destroyed.
                     UnityEngine.GameObject.Destroy(deadly.GetComponent<UnityEngine.ParticleSystem>());
-                    UnityEngine.GameObject.Destroy(deadly);
+                    UnityEngine.GameObject.Destroy(deadly.gameObject);
                 }
             );
 
