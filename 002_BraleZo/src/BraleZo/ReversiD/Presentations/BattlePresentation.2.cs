@@ -78,17 +78,17 @@ namespace BraleZo.ReversiD.Presentations
 					ic.CardType,
 					card.Tribe,
 					
-					skill.Type,
-					skill.Id,
-					skill.Level,
-					skill.MaxLevel,
+					SkillValue(skill, s => s.Type),
+					SkillValue(skill, s => s.Id),
+					SkillValue(skill, s => s.Level),
+					SkillValue(skill, s => s.MaxLevel),
                 
 					skill == null ? string.Empty : skill.CompleteDescription,
 					
-					skill2.Type,
-					skill2.Id,
-					skill2.Level,
-					skill2.MaxLevel,
+					SkillValue(skill2, s => s.Type),
+					SkillValue(skill2, s => s.Id),
+					SkillValue(skill2, s => s.Level),
+					SkillValue(skill2, s => s.MaxLevel),
 					skill2 == null ? string.Empty : skill2.CompleteDescription
 				);
 			}
@@ -96,6 +96,11 @@ namespace BraleZo.ReversiD.Presentations
 			{
 				Debug.LogError(string.Format("failed create CharaDetail since {0}", ex.Message));
 			}
+		}
+
+		private static T SkillValue<T>(ISkillDef skill, Func<ISkillDef, T> getter)
+		{
+			return skill == null ? default(T) : getter(skill);
 		}
 		
 		private static IEnumerator LastShootVoice(ModelVisitor mVisitor, PresentationVisitor visitor, string charaId, string voiceId)
