@@ -16,7 +16,7 @@ using UnityEngine;
 
 namespace BraleZo.ReversiD.Presentations
 {
-  public static class BattlePresentation
+  public static partial class BattlePresentation
   {
     public static IEnumerator ShootAndFlip(PresentationVisitor visitor, ModelVisitor mVisitor, RoutingVisitor rVisitor, ICell cell, int idx, bool hasCounterTrap, bool isLastShoot)
     {

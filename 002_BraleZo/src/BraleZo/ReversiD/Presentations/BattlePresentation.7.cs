@@ -7,7 +7,7 @@ using BraleZo.ReversiD.Views;
 
 namespace BraleZo.ReversiD.Presentations
 {
-    public static class BattlePresentation
+    public static partial class BattlePresentation
     {
         /// <summary>
         /// Rユニットの毒スキルを発動させるナメてんのか何なのかわかんねぇやつ
