@@ -226,6 +226,7 @@ namespace BraleZo.ReversiD.Presentations {
             var atlas = PieceAtlas.GetAtlasByName(address.AtlasName);
             if (atlas == null) {
                 UnityEngine.Debug.LogError(string.Format("アトラスの取得に失敗 address.AtlasName:{0}", address.AtlasName));
+                yield break;
             }
             var dst = atlas.gameobject.GetComponent<Renderer>().material.mainTexture as Texture2D;
             // The cell index comes from the card's atlas address. Bake writes the source texture
