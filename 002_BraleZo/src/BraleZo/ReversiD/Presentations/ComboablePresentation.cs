@@ -184,7 +184,7 @@ namespace BraleZo.ReversiD.Presentations
             {
                 yield break;
             }
-            while (!worker.IsComp)
+            while (worker != null && !worker.IsComp)
             {
                 yield return null;
             }
@@ -227,6 +227,11 @@ namespace BraleZo.ReversiD.Presentations
                     Routine2.Func(
                         () =>
                         {
+                            if (worker == null)
+                            {
+                                isUpdatingCellColor = false;
+                                return;
+                            }
                             var cache = worker.Cache;
                             if (cache == null)
                             {
@@ -311,7 +316,7 @@ namespace BraleZo.ReversiD.Presentations
         /// </summary>
         private static void StopAllComboSkillIconBlink()
         {
-            if (gameMaster == null)
+            if (gameMaster == null || GameBoardView.Instance == null)
             {
                 return;
             }
