@@ -183,6 +183,7 @@ namespace BraleZo.ReversiD.PvPs
              Debug.Log("[PvP] 相手が切断しバトル準備完了の送信に失敗したのでAIに切り替える");
              DisconnectOpponent(playServer);
            }
+           waiting = false;
          },
          null,
          int.MaxValue,
@@ -317,6 +318,7 @@ namespace BraleZo.ReversiD.PvPs
             Debug.Log("[PvP] 相手が切断し駒配置の送信に失敗したのでAIに切り替える");
             DisconnectOpponent(playServer);
           }
+          waiting = false;
         },
         null,
         int.MaxValue,
