@@ -44,7 +44,7 @@ namespace BraleZo.ReversiD.PvPs
 			}else{
 				// Seconds spent in the background; e.g. 15 s exceeds 10 s and triggers the
 				// disconnect callback.
-				long time = UnixTime - _resumeTime;
+				long time = _resumeTime == 0 ? 0 : UnixTime - _resumeTime;
 				if(time > SUSPEND_LIMIT_TIME)
 				{
 					pvp.PlayServer.InvokeDisconnectPlayerCallBack(null);
