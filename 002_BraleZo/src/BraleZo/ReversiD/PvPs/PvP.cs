@@ -36,7 +36,7 @@ namespace BraleZo.ReversiD.PvPs
 		[JsonConstructor]
 		public PvP(bool isHost, PvPPlayConnection playServer, 
 				   string playerID, string opponentID, string playerName, string opponentName, PvPType pvPType, PvPReadyType pvPTypeDetail, double matchingTimeSeconds, bool isOpponentNPC, 
-				   string colosseumId, ImmutableBonusListModel allBonusList, bool isCupLastDay, ClassMatchRegistProxy classMatchRegistProxy,
+				   [JsonProperty("PvPEventBattleId")] string colosseumId, ImmutableBonusListModel allBonusList, bool isCupLastDay, ClassMatchRegistProxy classMatchRegistProxy,
 			       string playerClassRankId, string opponentClassRankId, BWMatchTeam bwOwnerTeam, BWMatchTeam bwOpponentTeam, string blackTeamName, string whiteTeamName)
 		{
 			this.IsHost = isHost;
