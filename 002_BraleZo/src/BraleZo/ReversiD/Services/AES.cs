@@ -119,7 +119,7 @@ namespace BraleZo.ReversiD.Services
                     Array.Copy(dataBytes, temp, dataBytes.Length);
                     dataBytes = temp;
                     
-                    copyPoint += 1024;
+                    copyPoint += readBytes.Length;
 
                     // 1024byteずつ読み取り、取り出せなくなるまでループ
                     while (readBytes.Length > 0)
@@ -131,11 +131,12 @@ namespace BraleZo.ReversiD.Services
                         Array.Copy(dataBytes, temp, dataBytes.Length);
                         dataBytes = temp;
 
-                        copyPoint += 1024;
+                        copyPoint += readBytes.Length;
                     }
                 }
             }
             
+            Array.Resize(ref dataBytes, copyPoint);
             return dataBytes;
         }
 
