@@ -156,10 +156,10 @@ namespace BraleZo.ReversiD.Skills
                 GetCardByIndex(entries.ToList(), result);
 
 			// additional filter
-			if (_atk_minmax != MinOrMax.NONE)
+			if (_atk_minmax != MinOrMax.NONE && result.Any())
 			{
-				// Attack is compared with the card's back-stage buff total included. On an empty
-				// result Max/Min throw rather than return null.
+				// Attack is compared with the card's back-stage buff total included. An empty
+				// result is left as it is.
 				var atkComparables = result.Select(card => new ICardATKComparable(card, turnModel.GetBackStageBuffTotal(card.UqId)));
 				var picked = (_atk_minmax == MinOrMax.MAX) ? atkComparables.Max().Card : (_atk_minmax == MinOrMax.MIN) ? atkComparables.Min().Card : null;
 				// The picked card replaces the whole result, so any later piece count works on a
