@@ -225,12 +225,12 @@ namespace BraleZo.ReversiD.Skills
         }
 
         /// <summary>
-        /// Only the outer table is copied, so the live state shares inner tables with the snapshot
-        /// and a second revert sees any changes made after the first.
+        /// Deep-copies one level, so the live state shares no inner table with the snapshot and a
+        /// second revert restores the saved state.
         /// </summary>
         public static void RevertToSnapShot()
         {
-            cardUqIdToDic = new Dictionary<string, Dictionary<ISkill, float>>(_tmp_cardUqIdToDic);
+            cardUqIdToDic = _tmp_cardUqIdToDic.ToDictionary(kvp => kvp.Key, kvp => kvp.Value.ToDictionary(kvp2 => kvp2.Key, kvp2 => kvp2.Value));
             KeepSkills = new List<ISkill>(_tmp_auras);
         }
 
