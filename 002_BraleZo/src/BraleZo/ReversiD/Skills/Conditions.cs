@@ -68,8 +68,7 @@ namespace BraleZo.ReversiD.Skills
         }
 
         /// <summary>
-        /// Equal to any DefaultCondition, subclasses included, so Equals here ignores the subtype
-        /// and TargetTurn's target.
+        /// Equal to any condition of the same concrete type; TargetTurn also compares its target.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -78,7 +77,7 @@ namespace BraleZo.ReversiD.Skills
                 return false;
             }
             var d = obj as DefaultCondition;
-            if (d == null)
+            if (d == null || d.GetType() != this.GetType())
             {
                 return false;
             }
@@ -228,6 +227,16 @@ namespace BraleZo.ReversiD.Skills
             return _target == SkillTarget.SELF ? skillRegion
                  : _target == SkillTarget.ENEMY ? BattleUtils.InvertRegion(skillRegion)
                  : _target == SkillTarget.BOTH ? Region.BOTH : Region.UNKNOWN;
+        }
+
+        public override bool Equals(object obj)
+        {
+            return base.Equals(obj) && ((TargetTurn)obj)._target == _target;
+        }
+
+        public override int GetHashCode()
+        {
+            return base.GetHashCode() ^ _target.GetHashCode();
         }
     }
 }
