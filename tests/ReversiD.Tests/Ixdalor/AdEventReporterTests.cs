@@ -126,5 +126,17 @@ namespace ReversiD.Tests.Ixdalor
             Assert.True(saved.Save());
             Assert.Equal(value, new global::Ixdalor.Core.Base.Util.SharedPreferences("Tests").GetString("saved"));
         }
+
+        [Fact]
+        public void AKeyRemovedAgainAfterASaveStaysRemoved()
+        {
+            var prefs = new global::Ixdalor.Core.Base.Util.SharedPreferences("Tests");
+            prefs.SetString("removed", "1");
+            prefs.Remove("removed");
+            Assert.True(prefs.Save());
+            prefs.Remove("removed");
+            Assert.True(prefs.Save());
+            Assert.Equal(string.Empty, new global::Ixdalor.Core.Base.Util.SharedPreferences("Tests").GetString("removed"));
+        }
     }
 }
