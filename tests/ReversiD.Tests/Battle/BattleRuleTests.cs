@@ -58,6 +58,25 @@ namespace ReversiD.Tests.Battle
         }
 
         [Fact]
+        public void ReserveRefillTakesTheSlotOfTheLastOfTwoDiscardsInARow()
+        {
+            var gameMaster = BattleSetup.Start("even", "1");
+            gameMaster.Draw(gameMaster.PlayersRegion, BattleContext.PVP_AUTO_BATTLE);
+            var deck = gameMaster.PlayersDeck;
+            var reserve = deck.BackStage;
+            var first = reserve.AllEntries[0];
+            var third = reserve.AllEntries[2];
+
+            // Slot 1 goes, then, with three left, slot 3 (the last in the list); the refill fills slot 3.
+            reserve.Submit(reserve.AllEntries[1]);
+            reserve.Submit(reserve.AllEntries[2]);
+            var drawn = deck.RemoveThenDrawOne();
+
+            Assert.Equal(new[] { first, third, drawn }, reserve.AllEntries);
+            Assert.Equal(new[] { true, false, true, true }, reserve.Slots);
+        }
+
+        [Fact]
         public void BattleEndsOnEmptyHpOrWhenNeitherSideCanMove()
         {
             // Board "full": no empty cell, 19 black and 17 white.
