@@ -1,6 +1,8 @@
 using System.Linq;
 using BraleZo.ReversiD.Battles.Models;
+using BraleZo.ReversiD.Battles.Presentations;
 using BraleZo.ReversiD.Common;
+using BraleZo.ReversiD.Models;
 using ReversiD.Tests.Server;
 using Xunit;
 
@@ -80,6 +82,26 @@ namespace ReversiD.Tests.Battle
             // The pass cost black nothing; white's one flip cost it 10.
             Assert.Equal(790, gameMaster.PlayersDeck.CurrentHP);
             Assert.Equal(800, gameMaster.OpponentsDeck.CurrentHP);
+        }
+
+        [Fact]
+        public void OpponentCardsOfAWaveGetTheirOwnAtlasCellsAfterAWaveWithFewerCards()
+        {
+            // A quest's opponent cards, of other ids each wave: three, then one, then three again.
+            var atlas = new PieceAtlasDifference();
+            atlas.InitializeAtlasMap(PlayerType.OPPONENT, Cards("a", 3));
+            atlas.UpdateEnemyPieceAtlasList(Cards("b", 1));
+            var third = Cards("c", 3);
+            atlas.UpdateEnemyPieceAtlasList(third);
+
+            var cells = third.Select(card => atlas.GetAtlasAddressByCardUqId(card.UqId)).ToList();
+            Assert.DoesNotContain(cells, cell => cell.AtlasName == AtlasName.UNKNOWN);
+            Assert.Equal(3, cells.Distinct().Count());
+        }
+
+        static System.Collections.Generic.List<ICard> Cards(string id, int count)
+        {
+            return Enumerable.Range(1, count).Select(i => (ICard)new ImmutableCardModel(id + i, id + i, Tribe.DEMON, null, null)).ToList();
         }
     }
 }
