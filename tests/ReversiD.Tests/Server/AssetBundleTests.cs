@@ -45,6 +45,33 @@ namespace ReversiD.Tests.Server
             }
         }
 
+        // The player clears the unused cache, the bundles come in, and the player clears it again: each time a file
+        // that no bundle names goes, and the cache index, as the second clearing leaves it on the device, holds the
+        // versions downloaded between the two.
+        [Fact]
+        public void ClearingTheUnusedCacheKeepsTheVersionsDownloadedSinceTheLastClearingInTheIndex()
+        {
+            using (var start = new StartRun(Path.Combine(AppContext.BaseDirectory, "Data", "Server", "Bundles")))
+            {
+                var run = start.Run;
+                LinkageSWF.ForceUnloadSwfs(LinkageSWF.DECK, LinkageSWF.MENU);
+                Assert.True(start.RunToTheSecurityCheck());
+                start.StartBehindTheCheck();
+                var login = typeof(BraleZo.ReversiD.ApplicationMain).GetField("mLoginViewController", BindingFlags.NonPublic | BindingFlags.Instance);
+                Assert.True(run.RunUntil(() => start.Failure != null || login.GetValue(BraleZo.ReversiD.ApplicationMain.Instance) != null), start.Describe());
+
+                var unused = Path.Combine(AssetBundleCacheManager.CacheFileBasePath, "unused.dat");
+                File.WriteAllText(unused, "");
+                run.RunRoutine(AssetBundleCacheManager.CleanUnusedCache(progress => { }));
+                run.RunRoutine(Wait(LinkageSWF.LoadSwfs(LinkageSWF.DECK, LinkageSWF.MENU)));
+                File.WriteAllText(unused, "");
+                run.RunRoutine(AssetBundleCacheManager.CleanUnusedCache(progress => { }));
+                Assert.False(File.Exists(unused));
+                var index = File.ReadAllText(Path.Combine(AssetBundleCacheManager.CacheFileBasePath, "..", "versions"));
+                Assert.Contains("5d3e0c1a9b2f4e6d8c7b6a5948372615", index);
+            }
+        }
+
         private static System.Collections.IEnumerator Wait(UnityEngine.CustomYieldInstruction operation)
         {
             yield return operation;
