@@ -102,6 +102,17 @@ namespace ReversiD.Tests.Screens.BattleTab
             }
         }
 
+        // A message of a type this version doesn't know is passed over: the login still leaves the home shown.
+        [Fact]
+        public void AMessageOfAnUnknownTypeStillLeavesTheHomeShown()
+        {
+            using (var run = new BattleTabRun(null, "UnknownMessage"))
+            {
+                run.Tabs.Until(() => run.HomeMenu != null && !TabsRun.Locked, "the home");
+                Assert.Contains(run.Tabs.Start.Run.Server.Requests, r => r.Path == "/api/top/info");
+            }
+        }
+
         static DisplayObject Named(DisplayObjectContainer container, string name)
         {
             for (int i = 0; i < container.numChildren; i++)
