@@ -113,6 +113,22 @@ namespace ReversiD.Tests.Screens.BattleTab
             }
         }
 
+        // A beginner's login bonus of three days (the server's, Data/Screens/LoginBonus) shows its days over the
+        // home; a tap closes it, and today's reward shows.
+        [Fact]
+        public void ALoginBonusOfFewerDaysThanSevenShowsOverTheHome()
+        {
+            using (var run = new BattleTabRun(null, "BattleTop", "LoginBonus"))
+            {
+                run.Tabs.Until(() => run.Tabs.Shown<SevenDaysLoginBonusView>().Any(), "the login bonus");
+                Assert.Equal(3, run.Tabs.Shown<LoginBonusThumbnail>().Count);
+                run.Tabs.Settle();
+                run.Tabs.Tap(run.Tabs.Shown<SevenDaysLoginBonusView>().Single().getChildAt(0));
+                run.Tabs.Until(() => run.Tabs.Shown<AlertButton>().Any(), "the reward");
+                Assert.Empty(run.Tabs.Errors);
+            }
+        }
+
         static DisplayObject Named(DisplayObjectContainer container, string name)
         {
             for (int i = 0; i < container.numChildren; i++)
