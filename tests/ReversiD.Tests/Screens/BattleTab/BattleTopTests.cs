@@ -129,6 +129,22 @@ namespace ReversiD.Tests.Screens.BattleTab
             }
         }
 
+        // The morning, noon and night login bonus of two rewards each (Data/Screens/TimelyLoginBonus) shows its
+        // rewards over the home; a tap closes it, and the morning's reward shows.
+        [Fact]
+        public void ATimelyLoginBonusOfFewerRewardsThanFiveShowsOverTheHome()
+        {
+            using (var run = new BattleTabRun(null, "BattleTop", "TimelyLoginBonus"))
+            {
+                run.Tabs.Until(() => run.Tabs.Shown<TimelyLoginBonusView>().Any(), "the login bonus");
+                Assert.Equal(6, run.Tabs.Shown<LoginBonusThumbnail>().Count);
+                run.Tabs.Settle();
+                run.Tabs.Tap(run.Tabs.Shown<TimelyLoginBonusView>().Single().getChildAt(0));
+                run.Tabs.Until(() => run.Tabs.Shown<AlertButton>().Any(), "the reward");
+                Assert.Empty(run.Tabs.Errors);
+            }
+        }
+
         static DisplayObject Named(DisplayObjectContainer container, string name)
         {
             for (int i = 0; i < container.numChildren; i++)
