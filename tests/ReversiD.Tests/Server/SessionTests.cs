@@ -45,5 +45,34 @@ namespace ReversiD.Tests.Server
                 Assert.Equal(System.Convert.ToHexString(hash).ToLowerInvariant(), (string)sent["cs"]);
             }
         }
+
+        // A login whose reply leaves out the salt keeps the device's salt: the next login's checksum is made
+        // with it.
+        [Fact]
+        public void ALoginReplyWithoutSaltKeepsTheDevicesSaltForTheNextLogin()
+        {
+            using (var run = new GameServerRun("Session"))
+            {
+                var reply = System.IO.Path.Combine(run.Replies, "api", "auth", "session.json");
+                System.IO.File.WriteAllText(reply, System.IO.File.ReadAllText(reply).Replace("\"salt\":\"pepper\",", ""));
+                ImmutableSessionModel first = null;
+                var uuidApi = new UuidAPI();
+                uuidApi.RegisterCallback((sender, session) => first = session, (sender, error) => { });
+                uuidApi.Send("1", "linkage-1", null);
+                Assert.True(run.RunUntil(() => first != null));
+
+                for (int login = 1; login <= 2; login++)
+                {
+                    ImmutableSessionModel next = null;
+                    var stored = new ImmutableSessionModel();
+                    var sessionApi = new SessionAPI();
+                    sessionApi.RegisterCallback((sender, session) => next = session, (sender, error) => { });
+                    sessionApi.Send(stored.UUID, stored.Salt, null);
+                    Assert.True(run.RunUntil(() => next != null));
+                }
+                var hash = MD5.HashData(Encoding.UTF8.GetBytes("u-7f3apepper"));
+                Assert.Equal(System.Convert.ToHexString(hash).ToLowerInvariant(), (string)run.SentData(2)["cs"]);
+            }
+        }
     }
 }
