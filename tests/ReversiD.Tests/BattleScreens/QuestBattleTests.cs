@@ -68,6 +68,27 @@ namespace ReversiD.Tests.BattleScreens
         }
 
         [Fact]
+        public void AClearOfAStageWithoutRetryIsRegisteredOnce()
+        {
+            // The stage's start reply allows no retry.
+            using (var run = new BattleSceneRun(new[] { "Quest" }, Cards(), replies => {
+                var start = System.IO.Path.Combine(replies, "api", "battle", "start.json");
+                System.IO.File.WriteAllText(start, System.IO.File.ReadAllText(start).Replace("\"retry_enable\":true", "\"retry_enable\":false"));
+            }))
+            {
+                run.EnterQuestBattle();
+                Assert.True(run.RunUntil(() => run.Shown().OfType<BattleClearView>().Any(v => v.visible), 120), run.Describe());
+                Assert.False(run.Battle.GameMaster.Battle.IsRetryEnable);
+
+                // The clear is registered before its screen shows; the button back to the top leaves
+                // without registering it again.
+                Assert.True(run.TapUntil(run.Art<MovieClip>("btn_top"), () => !(BattleState.CurrentState is BattleEndState) || MainScene.Instance != null), run.Describe());
+                Assert.True(run.RunUntil(() => MainScene.Instance != null), run.Describe());
+                Assert.Single(run.Run.Server.Requests, r => r.Path == "/api/battle/regist");
+            }
+        }
+
+        [Fact]
         public void GivingUpFromTheBattleMenuEndsTheQuestAsGivenUp()
         {
             using (var run = new BattleSceneRun("Quest", Cards()))
