@@ -145,6 +145,22 @@ namespace ReversiD.Tests.Screens.BattleTab
             }
         }
 
+        // A timely login bonus of the night alone (Data/Screens/NightLoginBonus: no morning, no noon) shows its
+        // rewards over the home; a tap closes it, and the night's reward shows.
+        [Fact]
+        public void ATimelyLoginBonusOfTheNightAloneShowsOverTheHome()
+        {
+            using (var run = new BattleTabRun(null, "BattleTop", "NightLoginBonus"))
+            {
+                run.Tabs.Until(() => run.Tabs.Shown<TimelyLoginBonusView>().Any(), "the login bonus");
+                Assert.Equal(2, run.Tabs.Shown<LoginBonusThumbnail>().Count);
+                run.Tabs.Settle();
+                run.Tabs.Tap(run.Tabs.Shown<TimelyLoginBonusView>().Single().getChildAt(0));
+                run.Tabs.Until(() => run.Tabs.Shown<AlertButton>().Any(), "the reward");
+                Assert.Empty(run.Tabs.Errors);
+            }
+        }
+
         static DisplayObject Named(DisplayObjectContainer container, string name)
         {
             for (int i = 0; i < container.numChildren; i++)
