@@ -129,24 +129,9 @@ namespace ReversiD.Tests.Screens.BattleTab
             }
         }
 
-        // The morning, noon and night login bonus of two rewards each (Data/Screens/TimelyLoginBonus) shows its
-        // rewards over the home; a tap closes it, and the morning's reward shows.
-        [Fact]
-        public void ATimelyLoginBonusOfFewerRewardsThanFiveShowsOverTheHome()
-        {
-            using (var run = new BattleTabRun(null, "BattleTop", "TimelyLoginBonus"))
-            {
-                run.Tabs.Until(() => run.Tabs.Shown<TimelyLoginBonusView>().Any(), "the login bonus");
-                Assert.Equal(6, run.Tabs.Shown<LoginBonusThumbnail>().Count);
-                run.Tabs.Settle();
-                run.Tabs.Tap(run.Tabs.Shown<TimelyLoginBonusView>().Single().getChildAt(0));
-                run.Tabs.Until(() => run.Tabs.Shown<AlertButton>().Any(), "the reward");
-                Assert.Empty(run.Tabs.Errors);
-            }
-        }
-
-        // A timely login bonus of the night alone (Data/Screens/NightLoginBonus: no morning, no noon) shows its
-        // rewards over the home; a tap closes it, and the night's reward shows.
+        // A timely login bonus of the night alone, of two rewards (Data/Screens/NightLoginBonus: no morning, no
+        // noon, fewer rewards than the five slots), shows its rewards over the home; a tap closes it, and the
+        // night's reward shows.
         [Fact]
         public void ATimelyLoginBonusOfTheNightAloneShowsOverTheHome()
         {
