@@ -123,21 +123,7 @@ namespace BraleZo.ReversiD.Main.Views.Battle
 				mRanking_btn.Destroy();
 			}
 
-            if (mGaugeAnimTween != null)
-            {
-                // The tween is stopped and cleared first; OnComplete checks this field so it will
-                // not start effects after Destroy.
-                mGaugeAnimTween.Stop();
-                mGaugeAnimTween = null;
-            }
-
-            if (mPlayEffectTask != null)
-            {
-                // PlayEffect loops forever, so it has to be stopped here or it keeps driving a
-                // destroyed clip.
-                UnityUtils.StopCoroutine(mPlayEffectTask);
-                mPlayEffectTask = null;
-            }
+			StopGaugeAnimation();
 
 			RemoveLeaders();
 			RemoveWinCounts();
@@ -337,23 +323,35 @@ namespace BraleZo.ReversiD.Main.Views.Battle
 		}
 
 		/// <summary>
-		/// ゲージアニメーション開始
+		/// ゲージアニメーションと演出の停止
 		/// </summary>
-		/// <param name="whiteWinCount">白陣営の勝利数</param>
-		/// <param name="blackWinCount">黒陣営の勝利数</param>
-		private void StartGaugeAnimation(int whiteWinCount, int blackWinCount)
+		private void StopGaugeAnimation()
 		{
 			if (mGaugeAnimTween != null)
 			{
+				// The tween is stopped and cleared first; OnComplete checks this field so it will
+				// not start effects after Destroy or a restart.
 				mGaugeAnimTween.Stop();
 				mGaugeAnimTween = null;
 			}
 
 			if (mPlayEffectTask != null)
 			{
+				// PlayEffect loops forever, so it has to be stopped here or it keeps driving a
+				// destroyed clip or a second loop.
 				UnityUtils.StopCoroutine(mPlayEffectTask);
 				mPlayEffectTask = null;
 			}
+		}
+
+		/// <summary>
+		/// ゲージアニメーション開始
+		/// </summary>
+		/// <param name="whiteWinCount">白陣営の勝利数</param>
+		/// <param name="blackWinCount">黒陣営の勝利数</param>
+		private void StartGaugeAnimation(int whiteWinCount, int blackWinCount)
+		{
+			StopGaugeAnimation();
 
 			// The effect and both gauges stay hidden until the tween's OnStart, so the delay of
 			// 0.2 shows no leftover state.
