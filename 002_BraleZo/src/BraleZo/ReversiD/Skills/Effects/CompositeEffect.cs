@@ -79,7 +79,7 @@ namespace BraleZo.ReversiD.Skills.Effects
                         keep: false,
                         icon: false,
                         lifeTime_Begin: _def.LifeTime_Begin,
-                        lifeTime_End: SkillUtils.ExtractMetaParam('#', Id, _def.LifeTime_Begin),
+                        lifeTime_End: SkillUtils.ExtractMetaParam('#', Id, _def.LifeTime_End),
                         exec: SkillUtils.ExtractMetaParam('#', Id, invokingStr),
                         method: SkillUtils.ExtractMetaParam('#', Id, _def.Method),
                         condition_start: _def.Condition_Start,
