@@ -433,10 +433,9 @@ namespace BraleZo.ReversiD.Skills.Effects
         public Recordable_SkillExtention(string param = null) : base(param) { }
     }
     /// <summary>
-    /// Derives from SkillExtention, not a StatusUp type, so it is built from the string param like
-    /// the other plain effects.
+    /// Derives from StatusUp and is built from the string param like the other plain effects.
     /// </summary>
-    class Recordable_StatusUp : SkillExtention
+    class Recordable_StatusUp : StatusUp
     {
         public Recordable_StatusUp(string param = null) : base(param) { }
     }
