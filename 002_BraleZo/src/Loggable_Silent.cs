@@ -21,6 +21,7 @@ internal class Loggable_Silent : Silent
 		TurnState state = stateMachine.GetState("4E");
 		// Picks from the skills invoking in state 4E whose region differs from the turn's region.
 		ISkill skill2 = method.Value<ISkill>(state.InvokingSkills.Where((ISkill s) => s.Region != visitor.TurnRegion).ToList<ISkill>());
+		if (skill2 == null) return;
 		visitor.SetLog(string.Format("{0}によりスキル「{1} {2}」を無効化！", arg, skill2.Name, skill2.UqId));
 	}
 }

@@ -20,8 +20,9 @@ namespace BraleZo.ReversiD.Skills.Effects
       // Cancels one combo skill from the opposing region; selection is left to the calc method.
       TurnState combo = stateMachine.GetState("4E");
       List<ISkill> allCombos = combo.InvokingSkills.Where((skill) => skill.Region != turnModel.TurnRegion).ToList();
-      // If the method returns null, as with an empty list, the next line throws.
+      // The method returns null for an empty list, in which case nothing is cancelled.
       ISkill selected = method.Value<ISkill>(allCombos);
+      if (selected == null) return;
       selected.Privent(true);
     }
 
