@@ -15,11 +15,13 @@ namespace BraleZo.ReversiD.Skills
             if (paramArray != null)
             {
                 // When "param" is an array, the first child that has "message" is used; that child
-                // is looked up on param itself, not on param["param"].
-                param = ((JSONArray)param).Childs.FirstOrDefault(n => n["message"] != null);
+                // is looked up on param["param"].
+                this._value = (string)paramArray.Childs.FirstOrDefault(n => n["message"] != null)["message"];
             }
-
-            this._value = (string)param["param"]["message"];
+            else
+            {
+                this._value = (string)param["param"]["message"];
+            }
         }
 
         [JsonConstructor]
