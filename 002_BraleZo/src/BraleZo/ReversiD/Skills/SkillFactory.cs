@@ -140,9 +140,9 @@ namespace BraleZo.ReversiD.Skills {
 			var param = def.Param;
 			
 			// Names joined with '&' are built one at a time and wrapped in a CompositeEffect. The
-			// marker removed is the whole combined name.
+			// marker removed is each single effect name.
 			if (className.Contains ('&')) {
-				return new CompositeEffect (def, className.Split ('&').Select (effectStr => SkillElement<ISkillEffect>(effectStr, "Effects.", (param != null) ? TrimExtendMeta(param.ToString (), className) : string.Empty)).ToArray ());
+				return new CompositeEffect (def, className.Split ('&').Select (effectStr => SkillElement<ISkillEffect>(effectStr, "Effects.", (param != null) ? TrimExtendMeta(param.ToString (), effectStr) : string.Empty)).ToArray ());
 			}
 			
 			return SkillElement<ISkillEffect > (className, "Effects.", (param != null) ? TrimExtendMeta (param.ToString (), className) : string.Empty);
