@@ -57,9 +57,8 @@ namespace BraleZo.ReversiD.Skills
         public override bool Equals(object obj)
         {
             var other = obj as SpecificPicker;
-            // Objects are compared with ==, so this is reference equality: two boxed copies of the
-            // same value compare unequal.
-            return other != null && other._somethig == _somethig;
+            // Objects are compared by value, so two boxed copies of the same value compare equal.
+            return other != null && object.Equals(other._somethig, _somethig);
         }
     }
 }
