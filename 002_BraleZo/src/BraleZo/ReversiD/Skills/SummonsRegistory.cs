@@ -58,8 +58,7 @@ namespace BraleZo.ReversiD.Skills
 
         public static ICard GetSummonedBySummonerUqId(string summonerUqId)
         {
-            // Returns null when the summoner has no entry, or when its entry was built with a null
-            // Summon.
+            // Returns null when the summoner has no entry.
             return _summonsCache.FirstOrDefault(i => i.Summoner.UqId == summonerUqId)?.Summoned;
         }
 
@@ -117,10 +116,13 @@ namespace BraleZo.ReversiD.Skills
                             : null;
 
                     var summoned = skillDef.Summon;
-                    // A summon skill with no Summon card is only logged; the entry is still built
-                    // with a null summoned card, and later reads of Summoned.Id on it would throw.
+                    // A summon skill with no Summon card is logged, and the entry is built with the
+                    // summoner summoning itself.
                     if (summoned == null)
+                    {
                         Debug.LogError($"[{skillDef.Id}/{skillDef.Type}] is summon skill but Summon is null.");
+                        summoned = summoner;
+                    }
 
                     return new SummonCache(summoner, summoned);
                 })

@@ -1,3 +1,4 @@
+using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
 using BraleZo.ReversiD.PvPs;
 using Newtonsoft.Json;
@@ -88,6 +89,11 @@ namespace BraleZo.ReversiD.Battles.Models {
 					if ( sameSummons == 0 ) {
 						summonCards.Add( new BattleCardRecord( card.Skill_Secondary.Summon ) );
 					}
+				}
+				// A summon skill with no Summon card summons the card itself, as in SummonsRegistory.
+				else if ( ( card.Skill_Primary?.Type == SkillType.SUMMON || card.Skill_Secondary?.Type == SkillType.SUMMON )
+				          && summonCards.Count( ( c ) => ( c.CharaId == card.Id ) ) == 0 ) {
+					summonCards.Add( new BattleCardRecord( card ) );
 				}
 			}
 			return summonCards.ToArray();
