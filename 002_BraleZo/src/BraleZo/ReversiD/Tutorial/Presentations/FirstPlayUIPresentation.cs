@@ -247,13 +247,10 @@ namespace BraleZo.ReversiD.Tutorial.Presentations {
 			RingPointer pointer = null;
 			return Routine2.Serial(new IEnumerator[]
 			{
+				// すでに表示されている場合一度消す
+				RemovePointer(),
 				Routine2.Func(() =>
 				{
-					// すでに表示されている場合一度消す
-					if (pointers.Count > 0)
-					{
-						RemovePointer();
-					}
 					pointer = RingPointer.Create(type);
 					pointer.x = targetPos.x;
 					pointer.y = targetPos.y;
@@ -273,13 +270,10 @@ namespace BraleZo.ReversiD.Tutorial.Presentations {
 			// position. An empty status list gives no rings.
 			IEnumerator[] procedure = new IEnumerator[]
 			{
+				// すでに表示されている場合一度消す
+				RemovePointer(),
 				Routine2.Func(() =>
 				{
-					// すでに表示されている場合一度消す
-					if (pointers.Count > 0)
-					{
-						RemovePointer();
-					}
 					List<BackStageStatusDisplay> statuses = PlayerUI.Instance.StatusDisplays;
 					statuses.ForEach((status) =>
 					{
