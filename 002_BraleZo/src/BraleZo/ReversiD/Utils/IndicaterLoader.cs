@@ -10,8 +10,12 @@ namespace BraleZo.ReversiD.Utils
         /// <returns></returns>
         public static IIndicator Load()
         {
-            // Always the Android implementation, whatever the platform.
-            return new AndroidNativeIndicator();
+            // The Android implementation on Android, an empty one elsewhere.
+            if (Application.platform == RuntimePlatform.Android)
+            {
+                return new AndroidNativeIndicator();
+            }
+            return new EmptyIndicator();
         }
     }
 
