@@ -115,10 +115,10 @@ namespace BraleZo.ReversiD.Utils
         }
       }
 
-      _isRunning = result;
+      _isRunning = result && _children != null;
       if (!_isRunning) _children = null;
 
-      return result;
+      return _isRunning;
     }
 
     public override object Current
