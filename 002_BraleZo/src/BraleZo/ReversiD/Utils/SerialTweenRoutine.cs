@@ -27,7 +27,7 @@ namespace BraleZo.ReversiD.Utils
         {
           // This mutates the caller's tween, so reusing a converted tween adds the offset again.
           tween.delay += offset;
-          offset += tween.delay + tween.time;
+          offset = tween.delay + tween.time;
           list.Add(Tween(tween));
         } 
       }
