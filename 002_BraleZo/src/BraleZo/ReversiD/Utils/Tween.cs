@@ -132,7 +132,7 @@ namespace BraleZo.ReversiD.Utils
       var fn = EaseType.GetEasing(easing);
       var diff = to - from;
       _Update = new System.Action<float>(v =>
-        action_update(from + fn(0f, 1f, v) * diff)
+        { if (action_update != null) action_update(from + fn(0f, 1f, v) * diff); }
       );
     }
 
