@@ -69,6 +69,7 @@ namespace BraleZo.ReversiD.Views
 
 			if (cell != null)
 			{
+	            if (Sync != null)   Object.Destroy(Sync);
 	            Sync = cell.AddComponent<SyncLocation2D>();
 	            Sync.Display = this;
 			}
@@ -404,7 +405,7 @@ namespace BraleZo.ReversiD.Views
 
         /// <summary>
         /// Unlike Destroy, Sleep keeps the number cache and Sync, so the object can be initialised
-        /// again and reuse them.
+        /// again and reuse the cache; Initialize with a cell replaces Sync.
         /// </summary>
         public virtual void Sleep()
         {
