@@ -77,6 +77,7 @@ namespace BraleZo.ReversiD.Views
 			VoiceId = null;
 			isSecret = false;
 			IsPrevent = false;
+			isTrapPiece = false;
 			Tribe = Tribe.UNKNOWN;
 			region = Region.UNKNOWN;
 			RemoveVoice();
