@@ -102,8 +102,10 @@ namespace BraleZo.ReversiD.Views
 			this.mDestroy = true;
 			this.mInput_txt.removeEventListener(FocusEvent.FOCUS_OUT, this.OnFocusOut);
 			this.removeEventListener(CEvent.ENTER_FRAME, this.OnChangedInTouchDevice);
-			// stage must be non-null here, which CloseKeyboard checks but this line does not.
-			this.stage.focus = null;
+			// stage may be null here, as CloseKeyboard also allows.
+			if (this.stage != null) {
+				this.stage.focus = null;
+			}
 			this.CloseKeyboard();
 			base.Destroy();
 		}
