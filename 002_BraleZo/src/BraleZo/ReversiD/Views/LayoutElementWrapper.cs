@@ -27,9 +27,10 @@ namespace BraleZo.ReversiD.Views
 		{
 			get
 			{
-				// Vertices that share a world position throw on a duplicate dictionary key.
+				// Vertices that share a world position map to a single dictionary key.
 				return mesh.vertices
 					.Select(v => gameObject.transform.TransformPoint(v))
+					.Distinct()
 					.ToDictionary(v => v, v => UnityUtils.WorldToScreen(v));
 			}
 		}
