@@ -203,10 +203,12 @@ namespace BraleZo.ReversiD.Views {
 
 		private void AddTable ( float paddingTop, float paddingBottom, float paddingLeft ) {
 			RemoveTable();
+			mStartCellY = 0;
 
 			// The padding values are given in design units and are scaled here.
 			mTableView_mc = new TableView( mContentRect.width, mContentRect.height, paddingTop * mResizedScale, paddingBottom * mResizedScale, paddingLeft * mResizedScale );
 			mTableView_mc.MaskEnabled = mMaskEnabled;
+			mTableView_mc.ScrollBarHidden = mScrollBarHidden;
 			mTableView_mc.x = mContentRect.x;
 			mTableView_mc.y = mContentRect.y;
 			mTableView_mc.DelegateNumOfCells  = this.DelegateNumOfCells;
