@@ -591,7 +591,7 @@ namespace BraleZo.ReversiD.Views {
         /// </summary>
         public int Width {
             get {
-                return Mathf.RoundToInt(Mathf.Max(NumWidth, Label.width));
+                return Mathf.RoundToInt(Mathf.Max(Mathf.Abs(NumWidth), Label.width));
             }
         }
 

@@ -188,7 +188,7 @@ namespace BraleZo.ReversiD.Views
             {
                 // The label shares the container's origin, so the overall width is the wider of
                 // the digits and the label, not their sum.
-                return Mathf.RoundToInt(Mathf.Max(NumWidth, Label.width));
+                return Mathf.RoundToInt(Mathf.Max(Mathf.Abs(NumWidth), Label.width));
             }
         }
         /// <summary>
@@ -429,14 +429,14 @@ namespace BraleZo.ReversiD.Views
             float ix = 0;
             float down = 0;
             
-            // down is never reset, so a pair with no rule still adds the last applied adjustment
-            // again to ix.
+            // down is reset for every pair, so a pair with no rule adds nothing to ix.
             for (int i = 1; i < list.Count; ix -= down, i++)
             {
                 // This assumes every laid-out child is a MovieClip; anything else would cause a
                 // null dereference here.
                 prevMc = list[i - 1] as MovieClip;
                 mc = list[i] as MovieClip;
+                down = 0;
 
                 // For RIGHT alignment the list is reversed, so "prev" is the glyph to the right.
                 mc.x += ix;
