@@ -65,6 +65,8 @@ namespace BraleZo.ReversiD.Views
 			visible = false;
 			SetBonus(1f, ExpressionType.BONUS);
 			SetBonus(1f, ExpressionType.PENALTY);
+			_targetBuffBonus = 1f;
+			_targetDebuffBonus = 1f;
 			StopBlinkSkillIcon();
 			ResetSkillIcon();
 
