@@ -64,7 +64,7 @@ namespace BraleZo.ReversiD.Views
 			nDisp_bonus_right.visible = nDisp_bonus_left.visible = nDisp_penalty_right.visible = false;
 
 			rect = asset.getChildByName<MovieClip>("base");
-			rect.gotoAndStop(Tribe.GOD);
+			rect.gotoAndStop((int)Tribe.GOD);
 		}
 
 		internal int Lv
