@@ -90,8 +90,8 @@ namespace BraleZo.ReversiD.Views
 			{
 			case Style.HELPER:
 				// For HELPER the "/max" part is hidden once the skill is at max level. A null
-				// skill fails here before the null check in UpdateName.
-				mEnabledMaxLevel = !mSkill.IsMaxLevel;
+				// skill is left to the null check in UpdateName.
+				mEnabledMaxLevel = mSkill != null && !mSkill.IsMaxLevel;
 				break;
 			}
 			
