@@ -79,7 +79,10 @@ namespace BraleZo.ReversiD.Views
 		public override void Destroy()
 		{
 			mBase_mc.Destroy();
-			mIndicator_mc.Destroy();
+			if (mIndicator_mc != null)
+			{
+				mIndicator_mc.Destroy();
+			}
 			DestroyContactId();
 			
 			base.Destroy();
