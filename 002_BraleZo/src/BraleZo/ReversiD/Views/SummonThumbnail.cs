@@ -73,6 +73,7 @@ namespace BraleZo.ReversiD.Views
 
 			gameObject.layer = 14;
 			Tween.Create (0, 1, 0.8f, 0, Easing.easeInOutExpo).OnUpdate ((v) => {
+				if(renderer == null) return;
 				// Puts the temp material back every frame, in case something switched materials or
 				// hid the renderer mid-fade.
 				if(renderer.sharedMaterial != _currentTempMaterial) {
@@ -81,6 +82,7 @@ namespace BraleZo.ReversiD.Views
 				ActivateRenderer();
 				_currentTempMaterial.SetFloat("_Transparent", v);
 			}).OnComplete (() => {
+				if(renderer == null) return;
 				renderer.sharedMaterial = _currentSharedMaterial;
 			}).Play ();
 		}

@@ -79,12 +79,13 @@ namespace BraleZo.ReversiD.Battles.Views
             Tween.Create(0, 1, 0.8f, 0, Easing.easeInOutExpo)
             .OnUpdate(v =>
             {
+                if (renderer == null) return;
                 // SetTexture may swap the renderer's material mid-fade, so each step puts the temp
                 // copy back and re-enables the renderer.
                 if (renderer.sharedMaterial != _currentTempMaterial) renderer.sharedMaterial = _currentTempMaterial; 
                 ActivateRenderer();
                 _currentTempMaterial.SetFloat("_Transparent", v);
-            }).OnComplete(() => { renderer.sharedMaterial = _currentSharedMaterial; }).Play();
+            }).OnComplete(() => { if (renderer == null) return; renderer.sharedMaterial = _currentSharedMaterial; }).Play();
         }
 
         public void Sync(bool isInit)
