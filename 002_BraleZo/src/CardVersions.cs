@@ -41,7 +41,7 @@ public static class CardVersions {
 
     /// <summary>
     /// Returns the id at the given position in dictionary order. An index out of range falls back
-    /// to index 0. An empty map recurses with no end, and the method throws if InitWithJSON has not
+    /// to index 0. An empty map returns null, and the method throws if InitWithJSON has not
     /// run.
     /// </summary>
     public static string CardIdAt (int index) {
@@ -55,7 +55,7 @@ public static class CardVersions {
             count++;
             return false;
         });
-        if (getId != null) {
+        if (getId != null || mVersions.Count == 0) {
             return getId;
         }
         return CardIdAt (0);
