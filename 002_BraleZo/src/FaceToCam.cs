@@ -12,6 +12,6 @@ public class FaceToCam : MonoBehaviour {
 
 	/*一フレーム毎にオブジェクトにカメラを向かせる*/
 	void Update(){
-		transform.localRotation = Quaternion.LookRotation(cam.transform.position);
+		transform.rotation = Quaternion.LookRotation(cam.transform.position - transform.position);
 	}
 }
