@@ -110,10 +110,10 @@ public static class HistoryLoader
 		// Content that does not parse as JSON is reported as an error and nothing is saved.
 		if (json == null) { error = "Parsing error."; return; }
 
-		// A missing or non-numeric user_id makes long.Parse throw; only zero or negative values
-		// are caught here.
-		var userId = long.Parse(json["user_id"].Value);
-		if (userId <= 0) { error = "Illegal UserID!"; return; }
+		// A missing or non-numeric user_id is reported as an error, as are zero or negative
+		// values.
+		long userId;
+		if (!long.TryParse(json["user_id"].Value, out userId) || userId <= 0) { error = "Illegal UserID!"; return; }
 
 		// デバッグ時のBattleScene遷移に使われるユーザーIDを上書き保存する
 		PlayerPrefs.SetString("DebugUserId_" + ApplicationSettings.ServerType, userId.ToString());
