@@ -139,9 +139,9 @@ namespace MeldaNia.Sound
 			int read = 0;
 
 			// A zero handle means disposed; reads then yield silence.
-			if( handle.ToInt32() != 0 ){
-				// Read and Dispose share this lock so the handle is not closed during a decode.
-				lock( lockObject ) {
+			// Read and Dispose share this lock so the handle is not closed during a decode.
+			lock( lockObject ) {
+				if( handle != IntPtr.Zero ){
 					read = OggDecoderCaller.ReadResource( handle, data, count, readPosition, 0 );
 				}
 			}
@@ -195,7 +195,7 @@ namespace MeldaNia.Sound
 		public void Dispose()
 		{
 			// A handle already zeroed makes repeated Dispose calls do nothing.
-			if( handle.ToInt32() != 0 ){
+			if( handle != IntPtr.Zero ){
 				lock( lockObject ) {
 					OggDecoderCaller.CloseResource( handle );
 					handle = new IntPtr(0);
