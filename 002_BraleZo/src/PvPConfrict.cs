@@ -245,6 +245,7 @@ public class PvPConfrict : MonoBehaviour {
 				Debug.LogError(error);
 			}
 		);
+		api.Send(battleNo);
 
 		while (waiting) {
 			yield return null;
