@@ -201,8 +201,8 @@ public class PvPPlayerMock {
         while (waiting) yield return null;
     }
     public IEnumerator Regist () {
-        // Nothing below ever sets waiting to false, so this coroutine never finishes, even after
-        // the result callback has run.
+        // The result callback sets waiting to false, so this coroutine finishes once the result
+        // is accepted.
         bool waiting = true;
 
         if (session == null) throw new Exception("no session");
@@ -225,8 +225,9 @@ public class PvPPlayerMock {
                 UnityEngine.Debug.Log("[PvP] " + result);
                 UnityEngine.Debug.Log("[PvP] " + bResultModel);
                 // Closes the play connection once the result is accepted. Regist before
-                // StartBattle... leaves play null and throws here.
-                play.Destroy(null);
+                // StartBattle... leaves play null, so there is nothing to close.
+                if (play != null) play.Destroy(null);
+                waiting = false;
             },
             (sender, e) => {
                 UnityEngine.Debug.LogError(e);
