@@ -77,9 +77,9 @@ public class Scale9MovieClip : MovieClip
 		middleMiddleSprite = createRectTile(op, new Rect(offsetScale9Grid.x, offsetScale9Grid.y, offsetScale9Grid.xMax - offsetScale9Grid.x, offsetScale9Grid.yMax - offsetScale9Grid.y));
 		middleRightSprite  = createRectTile(op, new Rect(offsetScale9Grid.xMax, offsetScale9Grid.y, op.drawWidth - offsetScale9Grid.xMax, offsetScale9Grid.yMax - offsetScale9Grid.y));	
 	
-	    bottomLeftSprite = createRectTile(op, new Rect(0, offsetScale9Grid.yMax, offsetScale9Grid.x, offsetScale9Grid.y));
-		bottomMiddleSprite = createRectTile(op, new Rect(offsetScale9Grid.x, offsetScale9Grid.yMax, offsetScale9Grid.xMax-offsetScale9Grid.x, offsetScale9Grid.y));
-		bottomRightSprite  = createRectTile(op, new Rect(offsetScale9Grid.xMax, offsetScale9Grid.yMax, op.drawWidth-offsetScale9Grid.xMax, offsetScale9Grid.y));
+	    bottomLeftSprite = createRectTile(op, new Rect(0, offsetScale9Grid.yMax, offsetScale9Grid.x, op.drawHeight-offsetScale9Grid.yMax));
+		bottomMiddleSprite = createRectTile(op, new Rect(offsetScale9Grid.x, offsetScale9Grid.yMax, offsetScale9Grid.xMax-offsetScale9Grid.x, op.drawHeight-offsetScale9Grid.yMax));
+		bottomRightSprite  = createRectTile(op, new Rect(offsetScale9Grid.xMax, offsetScale9Grid.yMax, op.drawWidth-offsetScale9Grid.xMax, op.drawHeight-offsetScale9Grid.yMax));
 	
 		// Needs all nine tiles. The scale setters and updateFrame also call this, so they must not
 		// run before init.
@@ -139,7 +139,7 @@ public class Scale9MovieClip : MovieClip
 		float sY = scaleY;
 		
 		float scaledContentWidth = (drawSize.x - topRightSprite.width * sX);
-		float scaledContentHeight = (drawSize.y - topRightSprite.height * sY);
+		float scaledContentHeight = (drawSize.y - bottomRightSprite.height * sY);
 		
 		// Divided by the scale so the middle column starts at the same on-screen offset. For
 		// example, a grid x of 20 with sX 2 gives 10 locally, which shows as 20.
