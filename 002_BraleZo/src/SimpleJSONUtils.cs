@@ -1,3 +1,4 @@
+using System.Globalization;
 using SimpleJSON;
 
 /// <summary>
@@ -27,12 +28,12 @@ public class SimpleJSONUtils
     }
 
     /// <summary>
-    /// Reads the field as a string and parses it with the current culture. The default goes through
-    /// ToString and float.Parse, so 1.5f round-trips to 1.5 on a '.' culture. A present non-numeric
+    /// Reads the field as a string and parses it with the invariant culture. The default goes through
+    /// ToString and float.Parse, so 1.5f round-trips to 1.5 on any culture. A present non-numeric
     /// value makes float.Parse throw FormatException.
     /// </summary>
     public static float GetFloatByJSONNode(JSONNode json, string key, float nullValue)
     {
-        return float.Parse(SimpleJSONUtils.GetStringByJSONNode(json, key, nullValue.ToString()));
+        return float.Parse(SimpleJSONUtils.GetStringByJSONNode(json, key, nullValue.ToString(CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
     }
 }
