@@ -178,9 +178,9 @@ internal class TurnState_5D : TurnState
 		// already at zero HP; only the counter traps are skipped.
 		if(mVisitor.Opponent_CurrentHP <= 0) return;
 		
-		// The lists are always set, even when empty, so this flag is raised once HasToBeExec has
-		// run and the opponent's HP is above zero, whether or not a counter trap is present.
-		if(visitor.Invoked_5D_CounterTraps != null){
+		// The lists are always set, even when empty, so this flag is raised only when a counter
+		// trap is present and the opponent's HP is above zero.
+		if(visitor.Invoked_5D_CounterTraps != null && visitor.Invoked_5D_CounterTraps.Count > 0){
 			visitor.HasCounterTrapDMG = true;
 
 			visitor.Invoked_5D_CounterTraps.ForEach(skill => {
