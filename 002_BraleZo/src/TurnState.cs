@@ -43,6 +43,7 @@ public class TurnState
         this.CreatingSkill = creatingSkill ?? new List<ISkillDef>();
         this.InvokingSkills = invokingSkills ?? new List<ISkill>();
         this.KillingSkills = killingSkills ?? new List<ISkill>();
+        this.Children = new List<TurnState>();
     }
 
     /// <summary>

@@ -34,6 +34,7 @@ namespace BraleZo.ReversiD.Battles.Models {
 			this.CreatingSkill = creatingSkill ?? new List<ISkillDef>();
 			this.InvokingSkills = invokingSkills ?? new List<ISkill>();
 			this.KillingSkills = killingSkills ?? new List<ISkill>();
+			this.Children = new List<TurnState>();
 		}
 
 		[JsonIgnore]
