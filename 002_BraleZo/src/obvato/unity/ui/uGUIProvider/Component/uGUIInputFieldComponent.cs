@@ -406,9 +406,8 @@ namespace obvato.unity.ui.uGUIProvider.Component
             // of being parsed as markup.
             TextComponent.supportRichText = false;
 
-            // This changes the mainTexture of the material returned by the image, which may be a
-            // shared material, so other graphics using it can pick up the same texture.
-            Material.mainTexture = Resources.Load<Texture>(Skins.SpriteSkin);
+            // The skin is given to the image as its sprite, so only this field's background shows it.
+            Sprite = Resources.Load<Sprite>(Skins.SpriteSkin);
 
             // Sliced, so the skin texture can stretch without distorting its borders.
             Type = Image.Type.Sliced;
