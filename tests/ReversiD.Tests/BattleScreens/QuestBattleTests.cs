@@ -146,6 +146,27 @@ namespace ReversiD.Tests.BattleScreens
         }
 
         [Fact]
+        public void ACardWhoseSummonSkillNamesNoCardSummonsACopyOfItself()
+        {
+            // The leader p1 of Data/BattleScreens/summon.json has a summon skill with no "summon" card,
+            // which the skill's text calls the card's own double.
+            using (var run = new BattleSceneRun("Quest", Cards()))
+            {
+                run.UseBoard("1");
+                run.EnterQuestBattle("summon.json");
+                run.PlayersTurn();
+                var game = run.Battle.GameMaster;
+
+                // The leader, drawn first, placed by taps: its skill puts a copy of p1 on a piece of the player's.
+                BattleSceneRun.Place(game);
+                Assert.True(run.RunUntil(() => game.Board.FilledCells.Any(c => c.Card != null && c.Card.Id == "c_p1" && c.Card.UqId != "p1")), run.Describe());
+
+                run.GiveUp();
+                Assert.True(run.RunUntil(() => MainScene.Instance != null), run.Describe());
+            }
+        }
+
+        [Fact]
         public void LongPressingABoardPieceWithACardShowsTheCardsDetail()
         {
             using (var run = new BattleSceneRun("Quest", Cards()))
