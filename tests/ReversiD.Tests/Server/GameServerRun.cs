@@ -55,11 +55,13 @@ namespace ReversiD.Tests.Server
             {
                 ((IList)inFlight.GetValue(null)).Clear();
             }
-            // AppAPI's events and the alerts' as a new process has them, with only the empty handler that their
-            // static constructors give each (the first of its list): the handlers of an earlier run's ApplicationMain
-            // and views, on their destroyed objects, are let go. (Invoking the static constructor again does not run it.)
+            // AppAPI's events, the alerts' and the web pages' as a new process has them, with only the empty handler
+            // that their static constructors give each (the first of its list): the handlers of an earlier run's
+            // ApplicationMain and views, on their destroyed objects, are let go. (Invoking the static constructor
+            // again does not run it.)
             foreach (var field in typeof(AppAPI).GetFields(BindingFlags.NonPublic | BindingFlags.Static)
-                .Concat(typeof(BraleZo.ReversiD.Alerts.AbstractAlert).GetFields(BindingFlags.NonPublic | BindingFlags.Static)))
+                .Concat(typeof(BraleZo.ReversiD.Alerts.AbstractAlert).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+                .Concat(typeof(BraleZo.ReversiD.Main.Controllers.WebViewController).GetFields(BindingFlags.NonPublic | BindingFlags.Static)))
             {
                 if (typeof(Delegate).IsAssignableFrom(field.FieldType) && field.GetValue(null) is Delegate handlers)
                 {
