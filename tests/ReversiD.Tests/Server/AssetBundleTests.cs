@@ -21,12 +21,7 @@ namespace ReversiD.Tests.Server
             using (var start = new StartRun(Path.Combine(AppContext.BaseDirectory, "Data", "Server", "Bundles")))
             {
                 var run = start.Run;
-                LinkageSWF.ForceUnloadSwfs(LinkageSWF.DECK, LinkageSWF.MENU);
-                Assert.True(start.RunToTheSecurityCheck());
-                start.StartBehindTheCheck();
-                var login = typeof(BraleZo.ReversiD.ApplicationMain).GetField("mLoginViewController", BindingFlags.NonPublic | BindingFlags.Instance);
-                Assert.True(run.RunUntil(() => start.Failure != null || login.GetValue(BraleZo.ReversiD.ApplicationMain.Instance) != null), start.Describe());
-                Assert.Null(start.Failure);
+                RunToTheLoginScreen(start);
                 Assert.Equal(new[] { "swf/main/deck_1_13_0", "swf/main/menu" }, AssetBundleManager.GetAllAssetBundleNames().OrderBy(n => n));
 
                 run.RunRoutine(Wait(LinkageSWF.LoadSwfs(LinkageSWF.DECK, LinkageSWF.MENU)));
@@ -54,11 +49,7 @@ namespace ReversiD.Tests.Server
             using (var start = new StartRun(Path.Combine(AppContext.BaseDirectory, "Data", "Server", "Bundles")))
             {
                 var run = start.Run;
-                LinkageSWF.ForceUnloadSwfs(LinkageSWF.DECK, LinkageSWF.MENU);
-                Assert.True(start.RunToTheSecurityCheck());
-                start.StartBehindTheCheck();
-                var login = typeof(BraleZo.ReversiD.ApplicationMain).GetField("mLoginViewController", BindingFlags.NonPublic | BindingFlags.Instance);
-                Assert.True(run.RunUntil(() => start.Failure != null || login.GetValue(BraleZo.ReversiD.ApplicationMain.Instance) != null), start.Describe());
+                RunToTheLoginScreen(start);
 
                 var unused = Path.Combine(AssetBundleCacheManager.CacheFileBasePath, "unused.dat");
                 File.WriteAllText(unused, "");
@@ -70,6 +61,17 @@ namespace ReversiD.Tests.Server
                 var index = File.ReadAllText(Path.Combine(AssetBundleCacheManager.CacheFileBasePath, "..", "versions"));
                 Assert.Contains("5d3e0c1a9b2f4e6d8c7b6a5948372615", index);
             }
+        }
+
+        // The start as a player meets it, with no SWF loaded, to the login screen (behind the security check).
+        private static void RunToTheLoginScreen(StartRun start)
+        {
+            LinkageSWF.ForceUnloadSwfs(LinkageSWF.DECK, LinkageSWF.MENU);
+            Assert.True(start.RunToTheSecurityCheck());
+            start.StartBehindTheCheck();
+            var login = typeof(BraleZo.ReversiD.ApplicationMain).GetField("mLoginViewController", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.True(start.Run.RunUntil(() => start.Failure != null || login.GetValue(BraleZo.ReversiD.ApplicationMain.Instance) != null), start.Describe());
+            Assert.Null(start.Failure);
         }
 
         private static System.Collections.IEnumerator Wait(UnityEngine.CustomYieldInstruction operation)

@@ -118,15 +118,7 @@ namespace ReversiD.Tests.Screens.BattleTab
         [Fact]
         public void ALoginBonusOfFewerDaysThanSevenShowsOverTheHome()
         {
-            using (var run = new BattleTabRun(null, "BattleTop", "LoginBonus"))
-            {
-                run.Tabs.Until(() => run.Tabs.Shown<SevenDaysLoginBonusView>().Any(), "the login bonus");
-                Assert.Equal(3, run.Tabs.Shown<LoginBonusThumbnail>().Count);
-                run.Tabs.Settle();
-                run.Tabs.Tap(run.Tabs.Shown<SevenDaysLoginBonusView>().Single().getChildAt(0));
-                run.Tabs.Until(() => run.Tabs.Shown<AlertButton>().Any(), "the reward");
-                Assert.Empty(run.Tabs.Errors);
-            }
+            LoginBonusShowsOverTheHome<SevenDaysLoginBonusView>("LoginBonus", 3);
         }
 
         // A timely login bonus of the night alone, of two rewards (Data/Screens/NightLoginBonus: no morning, no
@@ -135,12 +127,19 @@ namespace ReversiD.Tests.Screens.BattleTab
         [Fact]
         public void ATimelyLoginBonusOfTheNightAloneShowsOverTheHome()
         {
-            using (var run = new BattleTabRun(null, "BattleTop", "NightLoginBonus"))
+            LoginBonusShowsOverTheHome<TimelyLoginBonusView>("NightLoginBonus", 2);
+        }
+
+        // The login bonus of the server's replies (a folder of Data/Screens) shows its rewards over the home, one
+        // thumbnail each; a tap on the view closes it, and today's reward shows.
+        static void LoginBonusShowsOverTheHome<TView>(string replies, int rewards) where TView : DisplayObjectContainer
+        {
+            using (var run = new BattleTabRun(null, "BattleTop", replies))
             {
-                run.Tabs.Until(() => run.Tabs.Shown<TimelyLoginBonusView>().Any(), "the login bonus");
-                Assert.Equal(2, run.Tabs.Shown<LoginBonusThumbnail>().Count);
+                run.Tabs.Until(() => run.Tabs.Shown<TView>().Any(), "the login bonus");
+                Assert.Equal(rewards, run.Tabs.Shown<LoginBonusThumbnail>().Count);
                 run.Tabs.Settle();
-                run.Tabs.Tap(run.Tabs.Shown<TimelyLoginBonusView>().Single().getChildAt(0));
+                run.Tabs.Tap(run.Tabs.Shown<TView>().Single().getChildAt(0));
                 run.Tabs.Until(() => run.Tabs.Shown<AlertButton>().Any(), "the reward");
                 Assert.Empty(run.Tabs.Errors);
             }
