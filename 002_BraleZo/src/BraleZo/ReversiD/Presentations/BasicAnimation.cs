@@ -44,13 +44,13 @@ namespace BraleZo.ReversiD.Presentations
 				Tween.Create(from, to, time1, 0f, Easing.easeInExpo)
 					.OnUpdate((float v) =>
 					{
-						d.y = (float)v;
+						d.y = v;
 					})
 					.ToRoutine(),
 				Tween.Create(to, from, time2, 0f, Easing.easeOutExpo)
 					.OnUpdate((float v) =>
 					{
-						d.y = (float)v;
+						d.y = v;
 					})
 					.OnComplete(() =>
 					{

@@ -48,7 +48,7 @@ public class GrowingByTurn : AbstractCalcMethod {
 		}
 		int diff = turnCount - _startTurn;
 		// Start turn 3 and turn 7: diff 4 gives level 3, and Value returns _append * 2.
-		int level = ( int ) diff / 2 + 1;
+		int level = diff / 2 + 1;
 		return level;
 	}
 }

@@ -87,7 +87,7 @@ namespace BraleZo.ReversiD.Skills
 		{
 			var hash = 23;
 			hash *= 37 + (int)_target;
-			hash *= 37 + (int)_piece_cond;
+			hash *= 37 + _piece_cond;
 			return hash;
 		}
 

@@ -142,12 +142,12 @@ namespace BraleZo.ReversiD.Battles.Presentations {
                 case SkillType.DAMAGE:
                     var isDamage = skill.Type == SkillType.DAMAGE;
                     if (calcMe != null) {
-                        var target = ((ByPiecesOnBoard)calcMe).Target;
+                        var target = calcMe.Target;
                         dispType = target == SkillTarget.SELF ?
                             (isDamage ? SkillDisplayType.DMG_COUNT_SELF : SkillDisplayType.HEAL_COUNT_SELF) :
                             (isDamage ? SkillDisplayType.DMG_COUNT_ENEMY : SkillDisplayType.HEAL_COUNT_ENEMY);
                     } else if (calcAll != null) {
-                        var target = ((ByTotalPieces)calcAll).Target;
+                        var target = calcAll.Target;
                         // For total-piece calculation, a target other than SELF, ENEMY or BOTH
                         // yields NO_VALUE. That display is not tracked.
                         dispType = target ==   SkillTarget.SELF ?

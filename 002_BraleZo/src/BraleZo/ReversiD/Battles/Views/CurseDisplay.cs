@@ -169,7 +169,7 @@ namespace BraleZo.ReversiD.Battles.Views
 			// The number starts 30 units above the target's origin, in screen space.
 			UnityEngine.Vector2 pos = target.localToGlobal(new UnityEngine.Vector2(0f, -30f));
 			_numDisp.x = pos.x;
-			_numDisp.y = (float)pos.y + (float)bottomOffset;
+			_numDisp.y = pos.y + (float)bottomOffset;
 			_numDisp.visible = false;
 			// Damage is shown as a negative number.
 			_numDisp.Num = -curseDmg;
@@ -187,7 +187,7 @@ namespace BraleZo.ReversiD.Battles.Views
 				{
 					_numDisp.alpha = v;
 					// Rises from 10 below its base to the base as it fades in.
-					_numDisp.y = (float)pos.y + (float)bottomOffset * (1f - v);
+					_numDisp.y = pos.y + (float)bottomOffset * (1f - v);
 				})
 					.ToRoutine(),
 				BraleZo.ReversiD.Utils.Routine2.Wait(1f),
@@ -197,7 +197,7 @@ namespace BraleZo.ReversiD.Battles.Views
 					_numDisp.alpha = 0f;
 				}).OnUpdate((System.Action<float>)delegate(float v)
 				{
-					_numDisp.y = (float)pos.y + (float)topOffset * (1f - v);
+					_numDisp.y = pos.y + (float)topOffset * (1f - v);
 					_numDisp.alpha = v;
 				}).OnComplete((System.Action)delegate
 				{
