@@ -286,7 +286,7 @@ public class PvPLoadingView : MovieClip, IDisplay
 				var rnd = UnityEngine.Random.value;
 				// Random.value can be 0, which gives frame 0 rather than a frame from 1 to
 				// totalFrames.
-				var frm = (int) Mathf.CeilToInt(rnd * message.totalFrames);
+				var frm = Mathf.CeilToInt(rnd * message.totalFrames);
 				message.gotoAndStop(frm);
 			}
 

@@ -389,7 +389,7 @@ namespace BraleZo.ReversiD.Views
       _globalContentTop = new Vector2(screenCenter_X, headerHeight);
       _globalContentCenter = new Vector2(screenCenter_X, headerHeight + (Screen.height - headerHeight) / 2.0f);
       // Margin never drops below 20 even when the content overflows.
-      _globalContentMargin = (float)Mathf.Max(20, (screenH - contentHeight) / 2.0f);
+      _globalContentMargin = Mathf.Max(20, (screenH - contentHeight) / 2.0f);
 
       return scale;
     }

@@ -80,8 +80,8 @@ namespace BraleZo.ReversiD.Views
 			// Coin layout begins at the hidden guide's position; coin_sx keeps the row start so
 			// CreateCoin can wrap back to it.
 			rewardGuide = asset.getChildByName<MovieClip>("rewardGuide");
-			coin_sx = cx = (int) Mathf.RoundToInt(rewardGuide.x);
-			cy = (int) Mathf.RoundToInt(rewardGuide.y);
+			coin_sx = cx = Mathf.RoundToInt(rewardGuide.x);
+			cy = Mathf.RoundToInt(rewardGuide.y);
 			rewardGuide.visible = false;
 			
 			// 初期状態では非表示
@@ -408,7 +408,7 @@ namespace BraleZo.ReversiD.Views
 		IEnumerator GoldTask(int amount, bool withAnim)
 		{
 			var task = Routine2.Serial(
-				withAnim ? Tween.Create(0.0f, amount, 0.6f).OnUpdate(v => goldNum.Num = (int)Mathf.RoundToInt(v)).ToRoutine() : Routine2.Empty()
+				withAnim ? Tween.Create(0.0f, amount, 0.6f).OnUpdate(v => goldNum.Num = Mathf.RoundToInt(v)).ToRoutine() : Routine2.Empty()
 				);
 			defaultSkipTask.Add(Routine2.Func(() =>
 			{

@@ -48,7 +48,7 @@ namespace BraleZo.ReversiD.Main.Views
                 mCardName_txt.visible = true;
                 mCardName_txt.Text = card.Name_JP;
                 mCardType_mc.visible = true;
-                mCardType_mc.gotoAndStop((int)card.CardType);
+                mCardType_mc.gotoAndStop(card.CardType);
             }
         }
 

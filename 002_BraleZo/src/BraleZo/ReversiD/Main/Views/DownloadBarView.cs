@@ -130,8 +130,8 @@ namespace BraleZo.ReversiD.Main.Views
             })
             .OnCompleteWithTarget((DisplayObject target)=>{
                 int cnt = 0;
-                int maxCount = Mathf.RoundToInt(12f / ((float)60f / (float)Application.targetFrameRate));
-                int threshold = Mathf.RoundToInt(2f / ((float)60f / (float)Application.targetFrameRate));
+                int maxCount = Mathf.RoundToInt(12f / (60f / (float)Application.targetFrameRate));
+                int threshold = Mathf.RoundToInt(2f / (60f / (float)Application.targetFrameRate));
                 target.addEventListener(CEvent.ENTER_FRAME,(CEvent e)=>{
                     if(cnt < maxCount && cnt % threshold == 0){
                         target.visible = !target.visible;

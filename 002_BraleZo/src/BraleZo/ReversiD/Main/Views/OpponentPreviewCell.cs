@@ -63,7 +63,7 @@ namespace BraleZo.ReversiD.Main.Views
         /// </summary>
         public void UpdateBattleHistory(int wonCount, int battleCount)
         {
-            mHistory_mc.Update(wonCount, (int)battleCount);
+            mHistory_mc.Update(wonCount, battleCount);
         }
 
         protected override MovieClip CreateAsset()

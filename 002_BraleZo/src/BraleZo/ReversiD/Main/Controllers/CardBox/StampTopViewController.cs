@@ -176,7 +176,7 @@ namespace BraleZo.ReversiD.Main.Controllers.CardBox
             // The tab is set before Update so the view fills in the remembered tab.
             mStampSetView_mc.TabIndex = LAST_TAB_INDEX;
             // SetCount is read at indices 0 and 1, so it must hold at least two entries.
-            mStampSetView_mc.Update(mStampSet.StampList.ConvertAll(stamp => (IStamp)stamp), (int)mStampSet.SetCount[0], (int)mStampSet.SetCount[1]);
+            mStampSetView_mc.Update(mStampSet.StampList.ConvertAll(stamp => (IStamp)stamp), mStampSet.SetCount[0], mStampSet.SetCount[1]);
         }
 
         private void AddViews()

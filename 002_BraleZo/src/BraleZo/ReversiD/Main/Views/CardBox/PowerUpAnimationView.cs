@@ -129,8 +129,8 @@ namespace BraleZo.ReversiD.Main.Views.CardBox
 			mMagicBg_mc = LinkageSWF.CreateMovieClip(LinkageSWF.CHARACTER, "MagicSquare");
 			CameraHelper.Back2DStage.addChild(mMagicBg_mc);
 			Scale(mMagicBg_mc, LayoutUtils.MAX_SCALE * 1.2f);
-			mMagicBg_mc.x = (float)LayoutUtils.STAGE_W * 0.5f;
-			mMagicBg_mc.y = (float)LayoutUtils.STAGE_H * 0.5f;
+			mMagicBg_mc.x = LayoutUtils.STAGE_W * 0.5f;
+			mMagicBg_mc.y = LayoutUtils.STAGE_H * 0.5f;
 			mMagicBg_mc.alpha = 0;
 		}
 
@@ -138,8 +138,8 @@ namespace BraleZo.ReversiD.Main.Views.CardBox
 		{
 			mBeforeCard_mc = new AppDisplayObjectContainer();
 			mAsset_mc.addChild(mBeforeCard_mc);
-			mBeforeCard_mc.x = (float)LayoutUtils.STAGE_W * 0.5f;
-			mBeforeCard_mc.y = (float)LayoutUtils.STAGE_H * 0.5f;
+			mBeforeCard_mc.x = LayoutUtils.STAGE_W * 0.5f;
+			mBeforeCard_mc.y = LayoutUtils.STAGE_H * 0.5f;
 
 			mCardThumb_mc = CardThumbnail.Create();
 			mCardThumb_mc.Update(mBeforeCard, CardSort.GETTIME);
@@ -203,7 +203,7 @@ namespace BraleZo.ReversiD.Main.Views.CardBox
 			UnityUtils.StartCoroutine(mCharacter_mc.Show(mBeforeCard.Id, false));
 			mAsset_mc.addChild(mCharacter_mc);
 			mCharacter_mc.ResizeToScreenSize(1f);
-			mCharacter_mc.y = (float)LayoutUtils.STAGE_H * 0.5f;
+			mCharacter_mc.y = LayoutUtils.STAGE_H * 0.5f;
 			mCharacter_mc.alpha = 0;
 		}
 
@@ -728,7 +728,7 @@ namespace BraleZo.ReversiD.Main.Views.CardBox
 			// Every card starts at -90° on a circle whose radius is half the stage height, and
 			// starts at twice its size. The staggered delays make the cards enter one after
 			// another.
-			Vector2 center = new Vector2((float)LayoutUtils.STAGE_W * 0.5f, (float)LayoutUtils.STAGE_H * 0.5f);
+			Vector2 center = new Vector2(LayoutUtils.STAGE_W * 0.5f, LayoutUtils.STAGE_H * 0.5f);
 			int index = 0;
 			float radius = center.y * 1.0f;
 			float scale = 2;
