@@ -25,13 +25,13 @@ public class SA_StatusBar : MonoBehaviour
 		get{
 			// Both accessors search the scene on every call; with no status bar present, get
 			// returns an empty string and set does nothing.
-			SA_StatusBar status = FindObjectOfType<SA_StatusBar>() as SA_StatusBar;
+			SA_StatusBar status = FindObjectOfType<SA_StatusBar>();
 			if(status == null) return string.Empty;
 
 			return status.title.text;
 		}
 		set{
-			SA_StatusBar status = FindObjectOfType<SA_StatusBar>() as SA_StatusBar;
+			SA_StatusBar status = FindObjectOfType<SA_StatusBar>();
 			if(status == null) return;
 		
 			status.SetText(value);

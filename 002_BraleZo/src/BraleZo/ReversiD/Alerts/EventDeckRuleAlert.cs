@@ -76,7 +76,7 @@ namespace BraleZo.ReversiD.Alerts
             InitLines();
 
             //title
-            string title = (string)AlertDefinition.EnumToTitle(AlertDefinition.Title.DECK_RULE);
+            string title = AlertDefinition.EnumToTitle(AlertDefinition.Title.DECK_RULE);
             AddTitle(title, 53);
 
             //message
@@ -104,7 +104,7 @@ namespace BraleZo.ReversiD.Alerts
         private void AddButtons()
         {
             // A single YES button; its callback index is POSITIVE_INDEX.
-            AlertButton posiBtn = AddAlertButton(POSITIVE_INDEX, (string)AlertDefinition.EnumToLabel(AlertDefinition.Label.YES), AlertButtonStyle.DARK_BROWN_2, null);
+            AlertButton posiBtn = AddAlertButton(POSITIVE_INDEX, AlertDefinition.EnumToLabel(AlertDefinition.Label.YES), AlertButtonStyle.DARK_BROWN_2, null);
             // Centres the button horizontally in the body.
             posiBtn.x = (mBody_mc.width - posiBtn.width) * 0.5f;
             posiBtn.y = 114f;

@@ -79,10 +79,10 @@ namespace BraleZo.ReversiD.Alerts
             InitLines();
 
             //title
-            AddTitle((string)AlertDefinition.EnumToTitle(AlertDefinition.Title.INPUT_USER_COMMENT), 53);
+            AddTitle(AlertDefinition.EnumToTitle(AlertDefinition.Title.INPUT_USER_COMMENT), 53);
 
             //message
-            AddMessage(String.Format((string)AlertDefinition.EnumToMessage(AlertDefinition.Message.INPUT_USER_COMMENT), MAX_LENGTH), 305f);
+            AddMessage(String.Format(AlertDefinition.EnumToMessage(AlertDefinition.Message.INPUT_USER_COMMENT), MAX_LENGTH), 305f);
 
             // Buttons are created first because AddInputField needs mComplete_btn already
             // assigned.
@@ -95,7 +95,7 @@ namespace BraleZo.ReversiD.Alerts
         {
             AddCloseButton(AlertButtonStyle.LIGHT_BROWN_2, AppDisplayObjectContainer.AsMovieClip(mBody_mc, "close_btn"), false, CLOSE_LABEL);
 
-            mComplete_btn = AddAlertButton(POSITIVE_INDEX, (string)AlertDefinition.EnumToLabel(AlertDefinition.Label.INPUT_COMPLETE), AlertButtonStyle.DARK_BROWN_1, AppDisplayObjectContainer.AsMovieClip(mBody_mc, "complete_btn"));
+            mComplete_btn = AddAlertButton(POSITIVE_INDEX, AlertDefinition.EnumToLabel(AlertDefinition.Label.INPUT_COMPLETE), AlertButtonStyle.DARK_BROWN_1, AppDisplayObjectContainer.AsMovieClip(mBody_mc, "complete_btn"));
         }
 
         private void AddInputField(AlertButton positive_btn)

@@ -55,7 +55,7 @@ namespace BraleZo.ReversiD.Main.Controllers
                 if (mNavigationOptions == null)
                 {
                     INavigationOptions nullOptions = NavigationOptions.NullOptions;
-                    return (INavigationOptions)nullOptions;
+                    return nullOptions;
                 }
                 else
                 {
@@ -760,7 +760,7 @@ namespace BraleZo.ReversiD.Main.Controllers
                 }
                 else
                 {
-                    var saledCard = sender.SaledCard as ImmutableCardModel;
+                    var saledCard = sender.SaledCard;
 
                     // The field is cleared inside the callback, which only runs when the
                     // controller was non-null.

@@ -39,7 +39,7 @@ namespace BraleZo.ReversiD.Main.Views.PvPBattle
       this._numDisplay = BitmapFontDisplay.Create(LinkageSWF.MAIN_NUMBERS, style, Align.CENTER);
       this._numDisplay.Size = 100f;
       // Pads to three digits, so 7 shows as "007" and 1234 still shows all four digits.
-      this._numDisplay.String = string.Format("{0:000}", (object)current);
+      this._numDisplay.String = string.Format("{0:000}", current);
       this._numDisplay.x = x;
       this._numDisplay.y = y;
     }
@@ -106,7 +106,7 @@ namespace BraleZo.ReversiD.Main.Views.PvPBattle
       }));
       // The new numbers are applied 0.1s in, while the 0.15s glow fade-in is still running, so the
       // swap happens under the glow.
-      yield return (object) new UnityEngine.WaitForSeconds(0.1f);
+      yield return new UnityEngine.WaitForSeconds(0.1f);
       this.SetLabel(newCurrent, newTotal);
       // Alpha is zeroed first so the new current value fades in from hidden instead of popping.
       this.mCurrent_txt.alpha = 0f;
