@@ -196,7 +196,7 @@ namespace BraleZo.ReversiD.Cache
 
             foreach (var item in removeList)
             {
-                this.entryMap.Remove(item as string);
+                this.entryMap.Remove(item);
             }
 
             return removeList;

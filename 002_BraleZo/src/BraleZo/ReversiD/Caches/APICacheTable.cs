@@ -18,7 +18,7 @@ namespace BraleZo.ReversiD.Caches
 		// Setter.
 		public static void Set( string key, double time, object data )
 		{
-			APICacheInfo info	= new APICacheInfo() as APICacheInfo;
+			APICacheInfo info	= new APICacheInfo();
 			info.Key			= key;
 			info.CachedTime		= time;
 			info.CachedData		= data;

@@ -303,8 +303,8 @@ namespace BraleZo.ReversiD.Utils
             // TotalHours is used so that spans over a day keep counting hours. For example, 26
             // hours shows as 26:00:00.
             int Hours = (int)sTs.TotalHours;
-            int Minutes = (int)sTs.Minutes;
-            int Seconds = (int)sTs.Seconds;
+            int Minutes = sTs.Minutes;
+            int Seconds = sTs.Seconds;
 
             string BaseTime = null;
             if (Hours > 0)
@@ -315,7 +315,7 @@ namespace BraleZo.ReversiD.Utils
             {
                 // Under an hour, whole minutes are shown, so 59m59s becomes 59:59.
                 Minutes = (int)sTs.TotalMinutes;
-                Seconds = (int)sTs.Seconds;
+                Seconds = sTs.Seconds;
                 BaseTime = string.Format("{0,0:D2}:{1,0:D2}", Minutes, Seconds);
             }
 

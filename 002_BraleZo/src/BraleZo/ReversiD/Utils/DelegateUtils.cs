@@ -26,11 +26,11 @@ namespace BraleZo.ReversiD.Utils
 			{
 				if( method.IsStatic )
 				{
-					return method.Invoke( null, methodParams ) as object;
+					return method.Invoke( null, methodParams );
 				}
 				else
 				{
-					return method.Invoke( delegateInstance, methodParams ) as object;
+					return method.Invoke( delegateInstance, methodParams );
 				}
 			}
 			return null;

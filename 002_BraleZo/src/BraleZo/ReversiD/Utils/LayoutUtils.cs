@@ -146,7 +146,7 @@ namespace BraleZo.ReversiD.Utils
 
             // Read after SetResolution, so this records the requested width; SetUp uses it for the
             // WebView scale and must run after this method.
-            STAGE_ORIGINAL_W = (int)Screen.width;
+            STAGE_ORIGINAL_W = Screen.width;
         }
 
         /// <summary>
