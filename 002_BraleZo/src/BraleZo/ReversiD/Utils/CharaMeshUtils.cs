@@ -108,8 +108,8 @@ namespace BraleZo.ReversiD.Utils
             {
                 // The casts are redundant, because 1.0f is already a float; the value is 1/4 =
                 // 0.25 per cell.
-                var singleMapSizeHor = (float)1.0f / HorizontalNumber;
-                var singleMapSizeVer = (float)1.0f / VerticalNumber;
+                var singleMapSizeHor = 1.0f / HorizontalNumber;
+                var singleMapSizeVer = 1.0f / VerticalNumber;
 
                 for (ushort i = 0; i < VerticalNumber; i++)
                 {
@@ -189,11 +189,11 @@ namespace BraleZo.ReversiD.Utils
 
                 // Step per mesh column is 1/4/1 = 0.25, so the U values span exactly one cell
                 // width starting at LB.x.
-                float texU = (float)1.0f / TextureMapHorizontalNumber / MeshMapHorizontalNumber;
+                float texU = 1.0f / TextureMapHorizontalNumber / MeshMapHorizontalNumber;
 
                 // Step per mesh row is 1/4/9 ≈ 0.0278, so ten rows (j = 0..9) cover 0.25 of V, one
                 // cell height, going upward from LB.y.
-                float texV = (float)1.0f / TextureMapVerticalNumber / MeshMapVerticalNumber;
+                float texV = 1.0f / TextureMapVerticalNumber / MeshMapVerticalNumber;
 
                 int k = 0;
                 for (int j = 0; j <= MeshMapVerticalNumber; j++)
