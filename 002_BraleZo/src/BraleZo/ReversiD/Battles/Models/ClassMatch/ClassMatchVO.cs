@@ -35,12 +35,12 @@ namespace BraleZo.ReversiD.Battles.Models.ClassMatch
 			this.ClassMatchRewards = new System.Collections.Generic.List<global::BraleZo.ReversiD.Models.ImmutableRewardModel> ();
 			// All four keys must be present, because the bonus getters index the dictionary
 			// directly and would throw on a missing key.
-			System.Collections.Generic.Dictionary<global::BraleZo.ReversiD.Main.Models.PointDetailEnum, int> dictionary = new System.Collections.Generic.Dictionary<global::BraleZo.ReversiD.Main.Models.PointDetailEnum, int> ();
-			dictionary.Add (global::BraleZo.ReversiD.Main.Models.PointDetailEnum.WIN, 0);
-			dictionary.Add (global::BraleZo.ReversiD.Main.Models.PointDetailEnum.LOSE, 0);
-			dictionary.Add (global::BraleZo.ReversiD.Main.Models.PointDetailEnum.CONTINUOUS_WIN_CNT, 0);
-			dictionary.Add (global::BraleZo.ReversiD.Main.Models.PointDetailEnum.FIRST_LOSE_OFFSET, 0);
-			this.PointDetail = dictionary;
+			System.Collections.Generic.Dictionary<global::BraleZo.ReversiD.Main.Models.PointDetailEnum, int> pointDetail = new System.Collections.Generic.Dictionary<global::BraleZo.ReversiD.Main.Models.PointDetailEnum, int> ();
+			pointDetail.Add (global::BraleZo.ReversiD.Main.Models.PointDetailEnum.WIN, 0);
+			pointDetail.Add (global::BraleZo.ReversiD.Main.Models.PointDetailEnum.LOSE, 0);
+			pointDetail.Add (global::BraleZo.ReversiD.Main.Models.PointDetailEnum.CONTINUOUS_WIN_CNT, 0);
+			pointDetail.Add (global::BraleZo.ReversiD.Main.Models.PointDetailEnum.FIRST_LOSE_OFFSET, 0);
+			this.PointDetail = pointDetail;
 		}
 		/// <summary>
 		/// Builds from a server JSON response. Missing "before" or "after" nodes fall back to empty
@@ -49,17 +49,17 @@ namespace BraleZo.ReversiD.Battles.Models.ClassMatch
 		public ClassMatchVO (global::SimpleJSON.JSONNode node)
 		{
 			if (global::BraleZo.ReversiD.Models.AppModel.ValidateJSONValue (node, "before")) {
-				global::SimpleJSON.JSONNode jSONNode = node ["before"];
+				global::SimpleJSON.JSONNode beforeNode = node ["before"];
 				// Keeps the raw JSON text of the node next to the parsed standing.
-				this.ClassMatch_Before = jSONNode.ToString ();
-				this.ClassMatchRegistBefore = new global::BraleZo.ReversiD.Battles.Models.ClassMatch.ClassMatchRegistVO (jSONNode);
+				this.ClassMatch_Before = beforeNode.ToString ();
+				this.ClassMatchRegistBefore = new global::BraleZo.ReversiD.Battles.Models.ClassMatch.ClassMatchRegistVO (beforeNode);
 			} else {
 				this.ClassMatchRegistBefore = new global::BraleZo.ReversiD.Battles.Models.ClassMatch.ClassMatchRegistVO ();
 			}
 			if (global::BraleZo.ReversiD.Models.AppModel.ValidateJSONValue (node, "after")) {
-				global::SimpleJSON.JSONNode jSONNode2 = node ["after"];
-				this.ClassMatch_After = jSONNode2.ToString ();
-				this.ClassMatchRegistAfter = new global::BraleZo.ReversiD.Battles.Models.ClassMatch.ClassMatchRegistVO (jSONNode2);
+				global::SimpleJSON.JSONNode afterNode = node ["after"];
+				this.ClassMatch_After = afterNode.ToString ();
+				this.ClassMatchRegistAfter = new global::BraleZo.ReversiD.Battles.Models.ClassMatch.ClassMatchRegistVO (afterNode);
 			} else {
 				this.ClassMatchRegistAfter = new global::BraleZo.ReversiD.Battles.Models.ClassMatch.ClassMatchRegistVO ();
 			}
@@ -74,12 +74,12 @@ namespace BraleZo.ReversiD.Battles.Models.ClassMatch
 			}
 			// The zero defaults must be in place before Parse, which only overwrites the keys the
 			// response names. A bonus the response leaves out therefore reads as 0.
-			System.Collections.Generic.Dictionary<global::BraleZo.ReversiD.Main.Models.PointDetailEnum, int> dictionary = new System.Collections.Generic.Dictionary<global::BraleZo.ReversiD.Main.Models.PointDetailEnum, int> ();
-			dictionary.Add (global::BraleZo.ReversiD.Main.Models.PointDetailEnum.WIN, 0);
-			dictionary.Add (global::BraleZo.ReversiD.Main.Models.PointDetailEnum.LOSE, 0);
-			dictionary.Add (global::BraleZo.ReversiD.Main.Models.PointDetailEnum.CONTINUOUS_WIN_CNT, 0);
-			dictionary.Add (global::BraleZo.ReversiD.Main.Models.PointDetailEnum.FIRST_LOSE_OFFSET, 0);
-			this.PointDetail = dictionary;
+			System.Collections.Generic.Dictionary<global::BraleZo.ReversiD.Main.Models.PointDetailEnum, int> pointDetail = new System.Collections.Generic.Dictionary<global::BraleZo.ReversiD.Main.Models.PointDetailEnum, int> ();
+			pointDetail.Add (global::BraleZo.ReversiD.Main.Models.PointDetailEnum.WIN, 0);
+			pointDetail.Add (global::BraleZo.ReversiD.Main.Models.PointDetailEnum.LOSE, 0);
+			pointDetail.Add (global::BraleZo.ReversiD.Main.Models.PointDetailEnum.CONTINUOUS_WIN_CNT, 0);
+			pointDetail.Add (global::BraleZo.ReversiD.Main.Models.PointDetailEnum.FIRST_LOSE_OFFSET, 0);
+			this.PointDetail = pointDetail;
 			this.Parse (node);
 		}
 		public global::BraleZo.ReversiD.Battles.Models.ClassMatch.ClassMatchRegistVO ClassMatchRegistBefore {
@@ -305,22 +305,22 @@ namespace BraleZo.ReversiD.Battles.Models.ClassMatch
 		{
 			// Works on a clone so that ClassMatchRegistBefore keeps its pre-match values for the
 			// Increased comparisons.
-			global::BraleZo.ReversiD.Battles.Models.ClassMatch.ClassMatchRegistVO classMatchRegistVO = this.ClassMatchRegistBefore.Clone ();
-			if (classMatchRegistVO.PromotionalBattle != null) {
+			global::BraleZo.ReversiD.Battles.Models.ClassMatch.ClassMatchRegistVO before = this.ClassMatchRegistBefore.Clone ();
+			if (before.PromotionalBattle != null) {
 				// This copy of the progress is used only to find the first unplayed slot. The
 				// update itself goes through the clone's PromotionalBattle.
-				System.Collections.Generic.List<PromotionalBattleResult> promotionalBattleResult = new System.Collections.Generic.List<PromotionalBattleResult> (classMatchRegistVO.PromotionalBattle.Clone ().Progress);
+				System.Collections.Generic.List<PromotionalBattleResult> progress = new System.Collections.Generic.List<PromotionalBattleResult> (before.PromotionalBattle.Clone ().Progress);
 				// Progress is filled in order, so the first NONE slot is the one for this match.
 				// If there is no NONE slot, the match is not recorded in the progress.
-				int num = promotionalBattleResult.FindIndex ((PromotionalBattleResult x) => x == PromotionalBattleResult.NONE);
-				if (num != -1) {
+				int slotIndex = progress.FindIndex ((PromotionalBattleResult x) => x == PromotionalBattleResult.NONE);
+				if (slotIndex != -1) {
 					// A draw is recorded as LOSE.
-					PromotionalBattleResult result2 = (result != global::BraleZo.ReversiD.Common.BattleResult.WIN) ? PromotionalBattleResult.LOSE : PromotionalBattleResult.WIN;
-					classMatchRegistVO.PromotionalBattle.UpdateProgress (result2, num);
+					PromotionalBattleResult progressResult = (result != global::BraleZo.ReversiD.Common.BattleResult.WIN) ? PromotionalBattleResult.LOSE : PromotionalBattleResult.WIN;
+					before.PromotionalBattle.UpdateProgress (progressResult, slotIndex);
 				}
 			}
-			global::BraleZo.ReversiD.Battles.Models.ClassMatch.ClassMatchRegistVO classMatchRegistVO2 = this.ClassMatchRegistAfter.Clone ();
-			this.ClassMatchRegistResult = new global::BraleZo.ReversiD.Battles.Models.ClassMatch.ClassMatchRegistVO (classMatchRegistVO.ClassID, classMatchRegistVO.ClassName, classMatchRegistVO2.ClassPoint, classMatchRegistVO.ClassFromPoint, classMatchRegistVO.NextClassFromPoint, classMatchRegistVO.PromotionalBattle, classMatchRegistVO2.ContinuousWinCount, classMatchRegistVO2.BeatDown, classMatchRegistVO2.MaxBeatDown, classMatchRegistVO2.Combo, classMatchRegistVO2.MaxCombo, classMatchRegistVO2.Control, classMatchRegistVO2.MaxControl, classMatchRegistVO2.Variety, classMatchRegistVO2.MaxVariety, classMatchRegistVO2.ClassRank, classMatchRegistVO2.ClassRankID);
+			global::BraleZo.ReversiD.Battles.Models.ClassMatch.ClassMatchRegistVO after = this.ClassMatchRegistAfter.Clone ();
+			this.ClassMatchRegistResult = new global::BraleZo.ReversiD.Battles.Models.ClassMatch.ClassMatchRegistVO (before.ClassID, before.ClassName, after.ClassPoint, before.ClassFromPoint, before.NextClassFromPoint, before.PromotionalBattle, after.ContinuousWinCount, after.BeatDown, after.MaxBeatDown, after.Combo, after.MaxCombo, after.Control, after.MaxControl, after.Variety, after.MaxVariety, after.ClassRank, after.ClassRankID);
 			// Both promotion flags keep their previous values when the result standing has no
 			// promotion battle.
 			if (this.ClassMatchRegistResult.IsPromotionalBattle) {
@@ -379,10 +379,10 @@ namespace BraleZo.ReversiD.Battles.Models.ClassMatch
 			if (global::BraleZo.ReversiD.Models.AppModel.ValidateJSONValue (node, "point_detail")) {
 				foreach (global::SimpleJSON.JSONNode current in node ["point_detail"].Childs) {
 					if (global::BraleZo.ReversiD.Models.AppModel.ValidateJSONValue (current, "type")) {
-						string text = current ["type"].Value.ToUpper ();
+						string typeName = current ["type"].Value.ToUpper ();
 						if (global::BraleZo.ReversiD.Models.AppModel.ValidateJSONValue (current, "point")) {
-							if (global::System.Enum.IsDefined (typeof(global::BraleZo.ReversiD.Main.Models.PointDetailEnum), text)) {
-								this.PointDetail [(global::BraleZo.ReversiD.Main.Models.PointDetailEnum)((int)global::System.Enum.Parse (typeof(global::BraleZo.ReversiD.Main.Models.PointDetailEnum), text))] = current ["point"].AsInt;
+							if (global::System.Enum.IsDefined (typeof(global::BraleZo.ReversiD.Main.Models.PointDetailEnum), typeName)) {
+								this.PointDetail [(global::BraleZo.ReversiD.Main.Models.PointDetailEnum)((int)global::System.Enum.Parse (typeof(global::BraleZo.ReversiD.Main.Models.PointDetailEnum), typeName))] = current ["point"].AsInt;
 							}
 						}
 					}
