@@ -35,9 +35,9 @@ namespace BraleZo.ReversiD.Battles.Views
 		{
 			get
 			{
-				System.Collections.Generic.List<global::UnityEngine.GameObject> list = new System.Collections.Generic.List<global::UnityEngine.GameObject>();
-				list.Add(_curseUI);
-				return list;
+				System.Collections.Generic.List<global::UnityEngine.GameObject> children = new System.Collections.Generic.List<global::UnityEngine.GameObject>();
+				children.Add(_curseUI);
+				return children;
 			}
 		}
 
@@ -49,16 +49,16 @@ namespace BraleZo.ReversiD.Battles.Views
 			_sync = (_curseUI.GetComponent<BraleZo.ReversiD.Presentations.SyncLocation3D>() ?? _curseUI.AddComponent<BraleZo.ReversiD.Presentations.SyncLocation3D>());
 			// The mini marker sits at a smaller offset from its target than the full-size one.
 			_sync.Offset = ((!isMini) ? new UnityEngine.Vector2(4f, -10f) : new UnityEngine.Vector2(1.5f, 0f));
-			global::UnityEngine.GameObject gameObject = _curseUI.transform.FindChild("ovrd").gameObject;
-			if (gameObject.GetComponent<ParticlePlaybackSync>() == null)
+			global::UnityEngine.GameObject overlay = _curseUI.transform.FindChild("ovrd").gameObject;
+			if (overlay.GetComponent<ParticlePlaybackSync>() == null)
 			{
-				gameObject.AddComponent<ParticlePlaybackSync>();
+				overlay.AddComponent<ParticlePlaybackSync>();
 			}
 			// Pushes the mini marker's overlay slightly toward the camera so it draws in front.
-			gameObject.transform.localPosition = ((!isMini) ? UnityEngine.Vector3.zero : new UnityEngine.Vector3(0f, 0f, -0.05f));
-			global::UnityEngine.Transform transform = gameObject.transform.FindChild("number");
-			global::UnityEngine.ParticleSystem component = transform.GetComponent<global::UnityEngine.ParticleSystem>();
-			_curseAmountDisp = component.textureSheetAnimation;
+			overlay.transform.localPosition = ((!isMini) ? UnityEngine.Vector3.zero : new UnityEngine.Vector3(0f, 0f, -0.05f));
+			global::UnityEngine.Transform numberTransform = overlay.transform.FindChild("number");
+			global::UnityEngine.ParticleSystem numberParticles = numberTransform.GetComponent<global::UnityEngine.ParticleSystem>();
+			_curseAmountDisp = numberParticles.textureSheetAnimation;
 			if (!_isMini)
 			{
 				// Only full-size markers create the damage number; _numDisp stays null for mini
@@ -77,16 +77,16 @@ namespace BraleZo.ReversiD.Battles.Views
 			}
 		}
 
-		private static global::UnityEngine.ParticleSystem.MinMaxCurve GetFrameOverTime(int num)
+		private static global::UnityEngine.ParticleSystem.MinMaxCurve GetFrameOverTime(int count)
 		{
 			// The sheet has 16 frames, so count n maps to n/16; e.g. 3 gives 0.1875.
-			float num2 = (float)num / 16f;
-			return new UnityEngine.ParticleSystem.MinMaxCurve(num2)
+			float sheetFrame = (float)count / 16f;
+			return new UnityEngine.ParticleSystem.MinMaxCurve(sheetFrame)
 			{
 				mode = ParticleSystemCurveMode.Constant,
-				constant = num2,
+				constant = sheetFrame,
 				constantMin = 0f,
-				constantMax = num2
+				constantMax = sheetFrame
 			};
 		}
 
