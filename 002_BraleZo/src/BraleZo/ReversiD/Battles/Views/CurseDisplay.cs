@@ -209,7 +209,7 @@ namespace BraleZo.ReversiD.Battles.Views
 		private BraleZo.ReversiD.Views.BitmapFontDisplay CreateNumDisp()
 		{
 			global::BraleZo.ReversiD.Views.BitmapFontDisplay bitmapFontDisplay = BraleZo.ReversiD.Views.BitmapFontDisplay.Create(BraleZo.ReversiD.Common.NumberStyle.PINK84, BraleZo.ReversiD.Common.Align.CENTER, 0.95f);
-			bitmapFontDisplay.Size = 60f;
+			bitmapFontDisplay.Size = NUMBER_SIZE;
 			bitmapFontDisplay.name = "curseValue";
 			// The damage number is added to the 2D overlay's content layer, not to the marker.
 			Overlay2DCamera.AddToDisplayList(bitmapFontDisplay, true, BraleZo.ReversiD.Utils.Layer.CONTENT);
