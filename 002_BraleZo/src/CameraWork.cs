@@ -168,7 +168,7 @@ public class CameraWork : MonoBehaviour
         // component is tracked in dzoom.
         return Routine2.Serial(RemoveDollyZoom(),
                                AddDollyZoom(secondary, 45f, 0f, 0.05f),
-                               UpdateTo(null, null, Dir, center, 0.6f) );
+                               UpdateTo(null, null, Dir, center, COMBO_TIME) );
     }
 
     /// <summary>
