@@ -8,7 +8,7 @@ namespace BraleZo.ReversiD.Views
 
 		public const int VALID_MIN_COUNT = 1;
 
-		public InputDeckNameView(MovieClip asset) : base(asset, false, 57, 10)
+		public InputDeckNameView(MovieClip asset) : base(asset, false, 57, VALID_MAX_COUNT)
 		{
 			// Moves the field from the base default of 28 to fit the deck name asset.
 			this.mInput_txt.y = 33;

@@ -25,7 +25,7 @@ namespace BraleZo.ReversiD.Views
 		/// <summary>
 		/// コンストラクタ
 		/// </summary>
-		public InputUserIdView(MovieClip asset) : base(asset, false, 65, 12)
+		public InputUserIdView(MovieClip asset) : base(asset, false, 65, VALID_USER_ID_COUNT)
 		{
 			// 12 digits plus two two-character delimiters, giving a maxChars of 16.
 			this.mInput_txt.maxChars = VALID_USER_ID_COUNT + DELIMITER.Length * 2;

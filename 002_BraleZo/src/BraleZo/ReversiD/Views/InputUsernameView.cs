@@ -21,7 +21,7 @@ namespace BraleZo.ReversiD.Views
 		/// <summary>
 		/// コンストラクタ
 		/// </summary>
-		public InputUsernameView(MovieClip asset) : base(asset, false, 68, 8)
+		public InputUsernameView(MovieClip asset) : base(asset, false, 68, VALID_MAX_COUNT)
 		{
 		}
 		
