@@ -449,7 +449,7 @@ namespace BraleZo.ReversiD.Battles.Models
         {
             var col = location.Col;
             var row = location.Row;
-            var num = 0;
+            var count = 0;
             var dirs = new[] {
                 new[] { -1, -1 }, new[] { 0, -1 }, new[] { 1, -1 },
                 new[] { -1, 0 }, new[] { 1, 0 },
@@ -479,11 +479,11 @@ namespace BraleZo.ReversiD.Battles.Models
 
                 if (around.CardTribe == targetTribe)
                 {
-                    num++;
+                    count++;
                 }
             }
 
-            return num;
+            return count;
         }
 
         public IFlipLines PutPiece(Region region, ICard card, int col, int row)

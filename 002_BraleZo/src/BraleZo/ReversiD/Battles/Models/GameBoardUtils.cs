@@ -66,10 +66,10 @@ namespace BraleZo.ReversiD.Battles.Models
         {
             // True only for a non-corner border cell whose whole border line (including corners)
             // is empty.
-            var flag = IsEdge(col, row);
-            if (!flag)
+            var isEmptyEdge = IsEdge(col, row);
+            if (!isEmptyEdge)
             {
-                return flag;
+                return isEmptyEdge;
             }
 
             // A side cell checks its column; a top or bottom cell checks its row, and both must be
@@ -78,7 +78,7 @@ namespace BraleZo.ReversiD.Battles.Models
             {
                 for (var r = 0; r < GameBoardModel.ROWS; r++)
                 {
-                    flag = flag && gameBoard[col, r].IsEmpty;
+                    isEmptyEdge = isEmptyEdge && gameBoard[col, r].IsEmpty;
                 }
             }
 
@@ -86,11 +86,11 @@ namespace BraleZo.ReversiD.Battles.Models
             {
                 for (var c = 0; c < GameBoardModel.COLS; c++)
                 {
-                    flag = flag && gameBoard[c, row].IsEmpty;
+                    isEmptyEdge = isEmptyEdge && gameBoard[c, row].IsEmpty;
                 }
             }
 
-            return flag;
+            return isEmptyEdge;
         }
 
         /// <summary>

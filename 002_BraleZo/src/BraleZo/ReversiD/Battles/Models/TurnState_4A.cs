@@ -17,9 +17,9 @@ namespace BraleZo.ReversiD.Battles.Models
         {
             ISkill skill = modelVisitor.PlacedSkill;
             // A NullSkill or a dead skill means no skill zoom.
-            bool flag = !(skill is NullSkill) && !skill.IsDead;
-            visitor.InvokedPlacedSkill = flag;
-            return BattlePresentation.CameraZoom(pVisitor, flag);
+            bool invokedPlacedSkill = !(skill is NullSkill) && !skill.IsDead;
+            visitor.InvokedPlacedSkill = invokedPlacedSkill;
+            return BattlePresentation.CameraZoom(pVisitor, invokedPlacedSkill);
         }
 
         public override TurnState Clone()
