@@ -1030,11 +1030,11 @@ namespace BraleZo.ReversiD.Bridge
         {
             return evItems.SelectMany((item) =>
             {
-                int num;
+                int gained;
                 if (item.RewardCount == null)
                 {
                     // Without before/after counts, the item's own Count is used.
-                    num = item.Count;
+                    gained = item.Count;
                 }
                 else
                 {
@@ -1042,9 +1042,9 @@ namespace BraleZo.ReversiD.Bridge
                     var after = item.RewardCount.After;
                     // The number gained is the difference between the counts. For example, Before
                     // 3 and After 5 gives 2 rewards.
-                    num = after - before;
+                    gained = after - before;
                 }
-                return Enumerable.Range(0, num).Select(i =>
+                return Enumerable.Range(0, gained).Select(i =>
                 {
                     var evname = item.Name;
                     Reward award = Reward.Create(RewardType.EVOITEM, item.Id, (Rarity) item.Rarity,
