@@ -111,22 +111,22 @@ namespace BraleZo.ReversiD.Views
 
 		protected global::pumpkin.display.DisplayObject OpponentRankBonus(int value, BraleZo.ReversiD.Common.Align align = BraleZo.ReversiD.Common.Align.LEFT, float scale = 1f, float letterSpace = 1f)
 		{
-			global::BraleZo.ReversiD.Views.BitmapFontDisplay bitmapFontDisplay = BitmapFontDisplay.Create(BraleZo.ReversiD.Assets.LinkageSWF.MAIN_NUMBERS, BraleZo.ReversiD.Common.NumberStyle.ORANGE100i, align, letterSpace);
+			global::BraleZo.ReversiD.Views.BitmapFontDisplay rankDisplay = BitmapFontDisplay.Create(BraleZo.ReversiD.Assets.LinkageSWF.MAIN_NUMBERS, BraleZo.ReversiD.Common.NumberStyle.ORANGE100i, align, letterSpace);
 			// A rank of 0 shows "-" instead of a number.
-			bitmapFontDisplay.String = ((value != 0) ? value.ToString() : "-");
-			global::BraleZo.ReversiD.Views.BitmapFontDisplay bitmapFontDisplay2 = BitmapFontDisplay.Create(BraleZo.ReversiD.Assets.LinkageSWF.MAIN_NUMBERS, BraleZo.ReversiD.Common.NumberStyle.ORANGE100i, BraleZo.ReversiD.Common.Align.LEFT, 1f);
-			bitmapFontDisplay2.String = BraleZo.ReversiD.Common.NumberDisplayLabel.RANKING.ToString().ToLower();
-			bitmapFontDisplay.AddLabel(bitmapFontDisplay2);
-			bitmapFontDisplay2.x = 10f;
-			bitmapFontDisplay2.y += 2f;
+			rankDisplay.String = ((value != 0) ? value.ToString() : "-");
+			global::BraleZo.ReversiD.Views.BitmapFontDisplay rankLabel = BitmapFontDisplay.Create(BraleZo.ReversiD.Assets.LinkageSWF.MAIN_NUMBERS, BraleZo.ReversiD.Common.NumberStyle.ORANGE100i, BraleZo.ReversiD.Common.Align.LEFT, 1f);
+			rankLabel.String = BraleZo.ReversiD.Common.NumberDisplayLabel.RANKING.ToString().ToLower();
+			rankDisplay.AddLabel(rankLabel);
+			rankLabel.x = 10f;
+			rankLabel.y += 2f;
 			// The same scale is applied to both axes; the label added above scales with it as a
 			// child.
-			scale = (bitmapFontDisplay.scaleX = (bitmapFontDisplay.scaleY = scale));
+			scale = (rankDisplay.scaleX = (rankDisplay.scaleY = scale));
 			int digit = BraleZo.ReversiD.Utils.MathUtils.GetDigit(value);
 			// Shifts right by 30 per digit, so the number stays anchored on its right side; e.g. a
 			// 3-digit rank gives x = -160 + 90 = -70.
-			bitmapFontDisplay.x = -160 + digit * 30;
-			return bitmapFontDisplay;
+			rankDisplay.x = -160 + digit * 30;
+			return rankDisplay;
 		}
 	}
 }
