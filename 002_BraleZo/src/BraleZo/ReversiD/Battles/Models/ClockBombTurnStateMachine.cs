@@ -188,13 +188,13 @@ namespace BraleZo.ReversiD.Battles.Models
 		{
 			this.OriginalTSM = stm;
 			// Every name listed here must exist in both machines.
-			System.Collections.Generic.List<string> list = new System.Collections.Generic.List<string> {
+			System.Collections.Generic.List<string> stateNames = new System.Collections.Generic.List<string> {
 				"3F",
 				"5D",
 				"5E",
 				"7D"
 			};
-			list.ForEach (delegate(string state) {
+			stateNames.ForEach (delegate(string state) {
 				System.Collections.Generic.List<global::BraleZo.ReversiD.Skills.ISkill> invokingSkills = stm.GetState (state).InvokingSkills;
 				this.GetState (state).InvokingSkills = invokingSkills;
 				invokingSkills.ForEach (delegate(global::BraleZo.ReversiD.Skills.ISkill s) {

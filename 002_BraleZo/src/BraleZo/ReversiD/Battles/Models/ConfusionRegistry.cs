@@ -52,10 +52,10 @@ namespace BraleZo.ReversiD.Battles.Models
 		}
 		public global::BraleZo.ReversiD.Battles.Models.ConfusionRegistry Clone ()
 		{
-			global::BraleZo.ReversiD.Battles.Models.ConfusionRegistry confusionRegistry = new global::BraleZo.ReversiD.Battles.Models.ConfusionRegistry ();
+			global::BraleZo.ReversiD.Battles.Models.ConfusionRegistry clone = new global::BraleZo.ReversiD.Battles.Models.ConfusionRegistry ();
 			// Copying through Register gives the clone its own list and drops any duplicates.
-			this._confusionCards.ForEach (new System.Action<string> (confusionRegistry.Register));
-			return confusionRegistry;
+			this._confusionCards.ForEach (new System.Action<string> (clone.Register));
+			return clone;
 		}
 		public System.Collections.Generic.List<string> GetAllConfusedCards ()
 		{
