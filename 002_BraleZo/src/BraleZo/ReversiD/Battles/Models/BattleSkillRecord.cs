@@ -213,10 +213,10 @@ namespace BraleZo.ReversiD.Battles.Models
 		{
 			if (this.SummonSet != null)
 			{
-				BattleSummonRecord[] array = this.SummonSet;
-				for (int i = 0; i < array.Length; i++)
+				BattleSummonRecord[] summonSet = this.SummonSet;
+				for (int i = 0; i < summonSet.Length; i++)
 				{
-					BattleSummonRecord summonRecord = array[i];
+					BattleSummonRecord summonRecord = summonSet[i];
 					if (summonRecord.FindAndSetSummonedSkillRecord(uqId, skillRecord))
 					{
 						return true;
