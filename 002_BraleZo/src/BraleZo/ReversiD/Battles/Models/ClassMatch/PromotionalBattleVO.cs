@@ -110,9 +110,9 @@ namespace BraleZo.ReversiD.Battles.Models.ClassMatch
 		{
 			// A memberwise copy plus its own Progress list, so UpdateProgress on the copy leaves
 			// the original's list alone.
-			global::BraleZo.ReversiD.Battles.Models.ClassMatch.PromotionalBattleVO promotionalBattleVO = (global::BraleZo.ReversiD.Battles.Models.ClassMatch.PromotionalBattleVO)base.MemberwiseClone ();
-			promotionalBattleVO.Progress = new List<PromotionalBattleResult> (this.Progress);
-			return promotionalBattleVO;
+			global::BraleZo.ReversiD.Battles.Models.ClassMatch.PromotionalBattleVO vo = (global::BraleZo.ReversiD.Battles.Models.ClassMatch.PromotionalBattleVO)base.MemberwiseClone ();
+			vo.Progress = new List<PromotionalBattleResult> (this.Progress);
+			return vo;
 		}
 		/// <summary>
 		/// The index must lie inside Progress. Writing the same slot twice adds to the counts
