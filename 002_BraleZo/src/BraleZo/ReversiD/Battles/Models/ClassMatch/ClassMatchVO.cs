@@ -68,8 +68,8 @@ namespace BraleZo.ReversiD.Battles.Models.ClassMatch
 			this.ClassMatchRegistResult = new global::BraleZo.ReversiD.Battles.Models.ClassMatch.ClassMatchRegistVO ();
 			this.ClassMatchRewards = new System.Collections.Generic.List<global::BraleZo.ReversiD.Models.ImmutableRewardModel> ();
 			if (global::BraleZo.ReversiD.Models.AppModel.ValidateJSONValue (node, "reward")) {
-				foreach (global::SimpleJSON.JSONNode current in node ["reward"].AsArray) {
-					this.ClassMatchRewards.Add (new global::BraleZo.ReversiD.Models.ImmutableRewardModel (current as global::SimpleJSON.JSONNode));
+				foreach (global::SimpleJSON.JSONNode rewardNode in node ["reward"].AsArray) {
+					this.ClassMatchRewards.Add (new global::BraleZo.ReversiD.Models.ImmutableRewardModel (rewardNode as global::SimpleJSON.JSONNode));
 				}
 			}
 			// The zero defaults must be in place before Parse, which only overwrites the keys the
@@ -377,12 +377,12 @@ namespace BraleZo.ReversiD.Battles.Models.ClassMatch
 		private void Parse (global::SimpleJSON.JSONNode node)
 		{
 			if (global::BraleZo.ReversiD.Models.AppModel.ValidateJSONValue (node, "point_detail")) {
-				foreach (global::SimpleJSON.JSONNode current in node ["point_detail"].Childs) {
-					if (global::BraleZo.ReversiD.Models.AppModel.ValidateJSONValue (current, "type")) {
-						string typeName = current ["type"].Value.ToUpper ();
-						if (global::BraleZo.ReversiD.Models.AppModel.ValidateJSONValue (current, "point")) {
+				foreach (global::SimpleJSON.JSONNode detailNode in node ["point_detail"].Childs) {
+					if (global::BraleZo.ReversiD.Models.AppModel.ValidateJSONValue (detailNode, "type")) {
+						string typeName = detailNode ["type"].Value.ToUpper ();
+						if (global::BraleZo.ReversiD.Models.AppModel.ValidateJSONValue (detailNode, "point")) {
 							if (global::System.Enum.IsDefined (typeof(global::BraleZo.ReversiD.Main.Models.PointDetailEnum), typeName)) {
-								this.PointDetail [(global::BraleZo.ReversiD.Main.Models.PointDetailEnum)((int)global::System.Enum.Parse (typeof(global::BraleZo.ReversiD.Main.Models.PointDetailEnum), typeName))] = current ["point"].AsInt;
+								this.PointDetail [(global::BraleZo.ReversiD.Main.Models.PointDetailEnum)((int)global::System.Enum.Parse (typeof(global::BraleZo.ReversiD.Main.Models.PointDetailEnum), typeName))] = detailNode ["point"].AsInt;
 							}
 						}
 					}
