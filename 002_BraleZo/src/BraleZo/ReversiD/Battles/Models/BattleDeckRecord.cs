@@ -53,17 +53,17 @@ namespace BraleZo.ReversiD.Battles.Models {
 
 			// The counter is shared across the selector calls and reset before each map, so
 			// indices follow array order starting at zero, e.g. a 3-card deck gives "0", "1", "2".
-			var num = 0;
+			var index = 0;
 			// ToDictionary throws on a duplicate key, so every UqId in a deck must be unique.
-			this.playerCardIndexMap = playerCards.ToDictionary( ( card ) => card.UqId , card => ( num ++ ).ToString() ); 
-			num = 0;
-			this.enemyCardIndexMap = opponentCards.ToDictionary( ( card ) => card.UqId , card => ( num ++ ).ToString() ); 
+			this.playerCardIndexMap = playerCards.ToDictionary( ( card ) => card.UqId , card => ( index ++ ).ToString() ); 
+			index = 0;
+			this.enemyCardIndexMap = opponentCards.ToDictionary( ( card ) => card.UqId , card => ( index ++ ).ToString() ); 
 
-			num = 0;
+			index = 0;
 			// Summon maps are keyed by CharaId, which CollectSummonCardRecords keeps unique.
-			this.playerSummonCardIndexMap = playerSummonCards.ToDictionary( ( card ) => card.CharaId , card => ( num ++ ).ToString() ); 
-			num = 0;
-			this.enemySummonCardIndexMap = opponentsSummonCards.ToDictionary( ( card ) => card.CharaId, ( card ) => ( num ++ ).ToString() );
+			this.playerSummonCardIndexMap = playerSummonCards.ToDictionary( ( card ) => card.CharaId , card => ( index ++ ).ToString() ); 
+			index = 0;
+			this.enemySummonCardIndexMap = opponentsSummonCards.ToDictionary( ( card ) => card.CharaId, ( card ) => ( index ++ ).ToString() );
 
 			// Counts start at zero and grow per summon, giving suffixes "-0", "-1", ... for that
 			// summon kind.
