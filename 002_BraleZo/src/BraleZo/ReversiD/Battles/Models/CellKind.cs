@@ -403,8 +403,7 @@ namespace BraleZo.ReversiD.Battles.Models
                 // one-in-three chance.
                 if (owner == false)
                 {
-                    var num = random.Next(0, 3);
-                    switch (num)
+                    switch (random.Next(0, 3))
                     {
                         case 0:
                             regionstr = "_self";
