@@ -128,17 +128,17 @@ namespace BraleZo.ReversiD.Main.Views {
 		private void AddAchivementLabel()
 		{
 			// Like the streak label, this is offset 10 per digit of ContinuousLoginCount.
-			int num = MathUtils.GetDigit(mContinuousLoginBonus.ContinuousLoginCount) * 10;
+			int countOffsetX = MathUtils.GetDigit(mContinuousLoginBonus.ContinuousLoginCount) * 10;
 			TextFormat format = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_PINK, 42, TextFieldAlign.RIGHT);
 			UnityTTFBitmapTextField unityTTFBitmapTextField = ReversidText.CreateField(format);
 			unityTTFBitmapTextField.width = 500f;
-			unityTTFBitmapTextField.x = num + 7;
+			unityTTFBitmapTextField.x = countOffsetX + 7;
 			unityTTFBitmapTextField.y = 880f;
 			unityTTFBitmapTextField.text = string.Format("{0}日", mContinuousLoginBonus.ContinuousLoginCount);
 			TextFormat format2 = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_BROWN_DARK, 42);
 			UnityTTFBitmapTextField unityTTFBitmapTextField2 = ReversidText.CreateField(format2);
 			unityTTFBitmapTextField2.width = 500f;
-			unityTTFBitmapTextField2.x = num + 510;
+			unityTTFBitmapTextField2.x = countOffsetX + 510;
 			unityTTFBitmapTextField2.y = 880f;
 			unityTTFBitmapTextField2.text = "連続ログイン達成！";
 			TextFormat format3 = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_BROWN_DARK, 34, TextFieldAlign.CENTER);
@@ -156,25 +156,25 @@ namespace BraleZo.ReversiD.Main.Views {
 		{
 			// Right-aligned in a 500-wide field, so each extra digit of the count moves it 10
 			// right. For example, a count of 12 gives x = 20 + 2*10 + 5 = 45.
-			int num = 20 + MathUtils.GetDigit(mContinuousLoginBonus.ContinuousLoginCount) * 10;
-			int num2 = 874;
+			int countOffsetX = 20 + MathUtils.GetDigit(mContinuousLoginBonus.ContinuousLoginCount) * 10;
+			int countLineY = 874;
 			TextFormat format = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_PINK, 40, TextFieldAlign.RIGHT);
 			UnityTTFBitmapTextField unityTTFBitmapTextField = ReversidText.CreateField(format);
 			unityTTFBitmapTextField.width = 500f;
-			unityTTFBitmapTextField.x = num + 5;
-			unityTTFBitmapTextField.y = num2 - 5;
+			unityTTFBitmapTextField.x = countOffsetX + 5;
+			unityTTFBitmapTextField.y = countLineY - 5;
 			unityTTFBitmapTextField.text = string.Format("{0}", mContinuousLoginBonus.ContinuousLoginCount);
 			TextFormat format2 = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_PINK, 34, TextFieldAlign.RIGHT);
 			UnityTTFBitmapTextField unityTTFBitmapTextField2 = ReversidText.CreateField(format2);
 			unityTTFBitmapTextField2.width = 500f;
 			unityTTFBitmapTextField2.x = unityTTFBitmapTextField.x + 35f;
-			unityTTFBitmapTextField2.y = num2;
+			unityTTFBitmapTextField2.y = countLineY;
 			unityTTFBitmapTextField2.text = "日";
 			TextFormat format3 = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_BROWN_DARK, 34);
 			UnityTTFBitmapTextField unityTTFBitmapTextField3 = ReversidText.CreateField(format3);
 			unityTTFBitmapTextField3.width = 500f;
 			unityTTFBitmapTextField3.x = unityTTFBitmapTextField2.x + 503f;
-			unityTTFBitmapTextField3.y = num2;
+			unityTTFBitmapTextField3.y = countLineY;
 			unityTTFBitmapTextField3.text = "連続ログイン中！";
 			mAsset_mc.addChild(unityTTFBitmapTextField);
 			mAsset_mc.addChild(unityTTFBitmapTextField2);
@@ -182,31 +182,31 @@ namespace BraleZo.ReversiD.Main.Views {
 			// Shifts the "あと、" line 10 left for each digit of Remain beyond the first, and widens
 			// the gap before "日" by 26 per extra digit. This keeps the number from overlapping the
 			// text that follows it. A one-digit Remain gives x 440.
-			int num3 = 0 - (MathUtils.GetDigit(mContinuousLoginBonus.Remain) - 1) * 10;
-			int num4 = 925;
+			int remainOffsetX = 0 - (MathUtils.GetDigit(mContinuousLoginBonus.Remain) - 1) * 10;
+			int remainLineY = 925;
 			TextFormat format4 = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_BROWN_DARK, 34);
 			UnityTTFBitmapTextField unityTTFBitmapTextField4 = ReversidText.CreateField(format4);
 			unityTTFBitmapTextField4.width = 500f;
-			unityTTFBitmapTextField4.x = num3 + 440;
-			unityTTFBitmapTextField4.y = num4;
+			unityTTFBitmapTextField4.x = remainOffsetX + 440;
+			unityTTFBitmapTextField4.y = remainLineY;
 			unityTTFBitmapTextField4.text = "あと、";
 			TextFormat format5 = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_LIGHT_GREEN, 40);
 			UnityTTFBitmapTextField unityTTFBitmapTextField5 = ReversidText.CreateField(format5);
 			unityTTFBitmapTextField5.width = 490f;
 			unityTTFBitmapTextField5.x = unityTTFBitmapTextField4.x + 97f;
-			unityTTFBitmapTextField5.y = num4 - 4;
+			unityTTFBitmapTextField5.y = remainLineY - 4;
 			unityTTFBitmapTextField5.text = string.Format("{0}", mContinuousLoginBonus.Remain);
 			TextFormat format6 = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_LIGHT_GREEN, 34);
 			UnityTTFBitmapTextField unityTTFBitmapTextField6 = ReversidText.CreateField(format6);
 			unityTTFBitmapTextField6.width = 490f;
 			unityTTFBitmapTextField6.x = unityTTFBitmapTextField5.x + 34f + (MathUtils.GetDigit(mContinuousLoginBonus.Remain) - 1) * 26;
-			unityTTFBitmapTextField6.y = num4;
+			unityTTFBitmapTextField6.y = remainLineY;
 			unityTTFBitmapTextField6.text = "日";
 			TextFormat format7 = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_BROWN_DARK, 34);
 			UnityTTFBitmapTextField unityTTFBitmapTextField7 = ReversidText.CreateField(format7);
 			unityTTFBitmapTextField7.width = 500f;
 			unityTTFBitmapTextField7.x = unityTTFBitmapTextField6.x + 38f;
-			unityTTFBitmapTextField7.y = num4;
+			unityTTFBitmapTextField7.y = remainLineY;
 			unityTTFBitmapTextField7.text = "連続ログインで";
 			mAsset_mc.addChild(unityTTFBitmapTextField4);
 			mAsset_mc.addChild(unityTTFBitmapTextField5);
@@ -276,7 +276,7 @@ namespace BraleZo.ReversiD.Main.Views {
 					ImmutableRewardModel reward = mLoginBonus.Rewards[i];
 					LoginBonusThumbnail loginBonusThumbnail2 = new LoginBonusThumbnail(false);
 					loginBonusThumbnail = loginBonusThumbnail2;
-					bool flag = mLoginBonus.Progress == i;
+					bool isActive = mLoginBonus.Progress == i;
 					LoginBonusItemStatus status = LoginBonusItemStatus.UNKNOWN;
 					if (mLoginBonus.Progress > i)
 					{
@@ -291,7 +291,7 @@ namespace BraleZo.ReversiD.Main.Views {
 						status = LoginBonusItemStatus.STILL;
 					}
 					loginBonusThumbnail2.Update(reward, status);
-					if (flag)
+					if (isActive)
 					{
 						// Only the thumbnail whose index equals Progress is kept. Show plays
 						// Attention on it, and if Progress is outside 0 to 4 none is kept.
@@ -365,8 +365,8 @@ namespace BraleZo.ReversiD.Main.Views {
 			if (!(mSpecialBanner_mc == null) && !(newMaterial == null))
 			{
 				mSpecialBanner_mc.SetMaterial(newMaterial);
-				mSpecialBanner_mc.width = 908f;
-				mSpecialBanner_mc.height = 203f;
+				mSpecialBanner_mc.width = SPECIAL_BANNER_SIZE_W;
+				mSpecialBanner_mc.height = SPECIAL_BANNER_SIZE_H;
 				if (newMaterial != null)
 				{
 					ImageStore.Instance.ImageStoreEvent -= OnImageStore;
