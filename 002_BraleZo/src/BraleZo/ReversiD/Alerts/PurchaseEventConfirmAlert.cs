@@ -48,8 +48,8 @@ namespace BraleZo.ReversiD.Alerts
       mReverseCoin_mc.y = mMessage_mc.y + mMessage_mc.TextHeight + 60f;
       // Row width approximates each digit as 32 wide; for a 55-wide icon and "1200" this gives 55
       // + 4*32 = 183, centred in the inner width.
-      float num = mReverseCoin_mc.width + mReverseCoin_txt.text.Length * 32;
-      mReverseCoin_mc.x = InnerLeft + (InnerWidth - num) * 0.5f;
+      float rowWidth = mReverseCoin_mc.width + mReverseCoin_txt.text.Length * 32;
+      mReverseCoin_mc.x = InnerLeft + (InnerWidth - rowWidth) * 0.5f;
       mHLine_2_mc.y = mReverseCoin_mc.y + mReverseCoin_mc.height + 70f;
       AlignFooter(mHLine_2_mc);
     }

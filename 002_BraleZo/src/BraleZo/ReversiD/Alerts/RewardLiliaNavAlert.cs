@@ -54,11 +54,11 @@ namespace BraleZo.ReversiD.Alerts
       AlignTitleLine();
       mLine_mc.y = mReward_mc.y + mReward_mc.height + 15f;
       mText_txt.y = mLine_mc.y + 40f;
-      float num = mText_txt.getTextContainer().height + 60f;
+      float paddedTextHeight = mText_txt.getTextContainer().height + 60f;
       // The text height plus 60 is capped at 250: a note measuring 300 still puts the footer line
       // 250 below the text top, so long text can run past it.
-      float num2 = ((!(num < 250f)) ? num : 250f);
-      mHLine_2_mc.y = num2 + mText_txt.y;
+      float lineOffset = ((!(paddedTextHeight < 250f)) ? paddedTextHeight : 250f);
+      mHLine_2_mc.y = lineOffset + mText_txt.y;
       TextFormat textFormat = mText_txt.textFormat;
       // Alignment is switched to left at layout time although the field is created centred, so the
       // final text is shown left-aligned.

@@ -56,12 +56,12 @@ namespace BraleZo.ReversiD.Alerts
       mGold_mc.y = mMessage_mc.y + mMessage_mc.TextHeight + 70f;
       // Each row is centred by estimating 32 per digit: a 58-wide icon with "500" gives 58 + 3*32
       // = 154.
-      float num = mGold_mc.width + mGoldCount_txt.text.Length * 32;
-      mGold_mc.x = InnerLeft + (InnerWidth - num) * 0.5f;
+      float rowWidth = mGold_mc.width + mGoldCount_txt.text.Length * 32;
+      mGold_mc.x = InnerLeft + (InnerWidth - rowWidth) * 0.5f;
       // The coin row sits a fixed 70 below the gold row's offset, regardless of icon height.
       mReverseCoin_mc.y = mMessage_mc.y + mMessage_mc.TextHeight + 140f;
-      num = mReverseCoin_mc.width + mReverseCoinCount_txt.text.Length * 32;
-      mReverseCoin_mc.x = InnerLeft + (InnerWidth - num) * 0.5f;
+      rowWidth = mReverseCoin_mc.width + mReverseCoinCount_txt.text.Length * 32;
+      mReverseCoin_mc.x = InnerLeft + (InnerWidth - rowWidth) * 0.5f;
       mHLine_2_mc.y = mReverseCoin_mc.y + mReverseCoin_mc.height + 70f;
       AlignFooter(mHLine_2_mc);
     }
