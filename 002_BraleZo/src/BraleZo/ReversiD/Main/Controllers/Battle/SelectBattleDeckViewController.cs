@@ -272,17 +272,17 @@ namespace BraleZo.ReversiD.Main.Controllers.Battle
 			// top of ContentDisplayRect and loses twice that from its height, which leaves equal
 			// space at the top and bottom. For example, with a page control height of 20, it
 			// starts 65 down and is 130 shorter.
-			int num = 15;
+			int margin = 15;
 			float pageControlHeight = GetPageControlHeight();
-			float num2 = pageControlHeight + (float)(num * 3);
+			float deckViewOffsetY = pageControlHeight + (float)(margin * 3);
 			Rect contentDisplayRect = ContentDisplayRect;
-			contentDisplayRect.y += num2;
-			contentDisplayRect.height -= num2 * 2f;
+			contentDisplayRect.y += deckViewOffsetY;
+			contentDisplayRect.height -= deckViewOffsetY * 2f;
 			// Room is kept under the deck view for the switch button, or none when there is no
 			// button.
-			float num3 = (mSwitchDeckList_btn != null) ? ((DisplayObject)mSwitchDeckList_btn).height : 0f;
-			mDeckView_mc.ContainInRect(contentDisplayRect, num3);
-			SetPageControlY(((DisplayObject)mDeckView_mc).y, num);
+			float switchButtonHeight = (mSwitchDeckList_btn != null) ? ((DisplayObject)mSwitchDeckList_btn).height : 0f;
+			mDeckView_mc.ContainInRect(contentDisplayRect, switchButtonHeight);
+			SetPageControlY(((DisplayObject)mDeckView_mc).y, margin);
 			if (mSwitchDeckList_btn != null)
 			{
 				mView_mc.Scale(mSwitchDeckList_btn, LayoutUtils.MIN_SCALE);
@@ -311,21 +311,21 @@ namespace BraleZo.ReversiD.Main.Controllers.Battle
 			}
 			DeckType type = mCurrentDeckList.Type;
 			DeckType switchDeckType = ((type != DeckType.TRIAL_DECK) ? DeckType.TRIAL_DECK : DeckType.UNKNOWN);
-			string text = null;
+			string buttonClipName = null;
 			switch (switchDeckType)
 			{
 			default:
-				text = "SwitchMyDeckButton";
+				buttonClipName = "SwitchMyDeckButton";
 				break;
 			case DeckType.TRIAL_DECK:
-				text = "SwitchTrialDeckButton";
+				buttonClipName = "SwitchTrialDeckButton";
 				break;
 			}
-			if (text == null)
+			if (buttonClipName == null)
 			{
 				return;
 			}
-			mSwitchDeckList_btn = LinkageSWF.CreateMovieClip(LinkageSWF.DECK, text);
+			mSwitchDeckList_btn = LinkageSWF.CreateMovieClip(LinkageSWF.DECK, buttonClipName);
 			AddPageContent(mSwitchDeckList_btn);
 			new UIButton(mSwitchDeckList_btn, delegate
 			{
@@ -364,12 +364,12 @@ namespace BraleZo.ReversiD.Main.Controllers.Battle
 			// located by its unique id.
 			int index = currentDeck.SearchIndexByUqId(selectedCard.UqId);
 			MutableCardModel mutableCardModel = currentDeck[index] as MutableCardModel;
-			bool flag = global::BraleZo.ReversiD.Main.Helpers.DeckHelper.EditableDeckType(currentDeck.Type);
+			bool isEditable = global::BraleZo.ReversiD.Main.Helpers.DeckHelper.EditableDeckType(currentDeck.Type);
 			// Swiping and the deck view stay locked until the detail screen closes. Each close
 			// callback undoes both and redraws the deck through ChangeDeck.
 			mIsSwipable = false;
 			mDeckView_mc.Lock(true);
-			if (flag)
+			if (isEditable)
 			{
 				// Only editable deck types open the owned-card detail with special info. Other
 				// types get the read-only view.
