@@ -191,8 +191,7 @@ namespace BraleZo.ReversiD.Main.Controllers.Battle
 		{
 			// When the half-stamina bonus ends, the visible costs are redrawn once and ticking
 			// stops. The cells are not refreshed while the bonus is still active.
-			bool flag = BattleAreaHelper.ExistHalfStaminaBonusNow(mArea.BonusList);
-			if (!flag)
+			if (!BattleAreaHelper.ExistHalfStaminaBonusNow(mArea.BonusList))
 			{
 				APIClock.Instance.UnregisterTickEvent(OnTick);
 				UpdateVisibleCells();
