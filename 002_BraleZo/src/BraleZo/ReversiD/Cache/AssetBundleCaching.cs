@@ -123,9 +123,9 @@ namespace BraleZo.ReversiD.Cache
 
             // If the lists differ in length, the extra items are ignored; a duplicate name makes
             // Add throw.
-            int num = Mathf.Min(this.names.Count, this.entries.Count);
+            int pairCount = Mathf.Min(this.names.Count, this.entries.Count);
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < pairCount; i++)
             {
                 this.entryMap.Add(this.names[i], this.entries[i]);
             }
