@@ -44,17 +44,17 @@ namespace BraleZo.ReversiD.Main.Models
 				return null;
 			}
 
-			bool flag = false;
+			bool passedCurrent = false;
 			// Assumes the list exists; after parsing it is never null.
 			foreach (var e in mList)
 			{
-				if (flag)
+				if (passedCurrent)
 				{
 					return e;
 				}
 				if (e == current)
 				{
-					flag = true;
+					passedCurrent = true;
 				}
 			}
 			return null;
@@ -128,7 +128,7 @@ namespace BraleZo.ReversiD.Main.Models
 				return null;
 			}
 			// 現在中の判定
-			bool flag = false;
+			bool passedNow = false;
 			// 毎日２回ある場合は必要
 			ImmutableBattleScheduleModel battleFirst = GetFirstBattleTerm();
 			// Day count of the current term, compared below to find a later day.
@@ -142,14 +142,14 @@ namespace BraleZo.ReversiD.Main.Models
 			{
 				// Only battle terms after the current one and on a later day qualify; preparation
 				// terms are skipped.
-				if (flag && e.Term == BattleScheduleTerm.BATTLE && GetViaDaysFromFirstBattleTerm(e.FromTime) > day)
+				if (passedNow && e.Term == BattleScheduleTerm.BATTLE && GetViaDaysFromFirstBattleTerm(e.FromTime) > day)
 				{
 					return e;
 				}
 
 				if (e == now)
 				{
-					flag = true;
+					passedNow = true;
 				}
 			}
 			return null;
