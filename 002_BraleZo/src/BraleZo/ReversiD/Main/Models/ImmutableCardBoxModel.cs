@@ -90,14 +90,14 @@ namespace BraleZo.ReversiD.Main.Models
         /// </summary>
         public int SearchIndexByUqId(string uqId)
         {
-            int num = 0;
+            int index = 0;
             foreach (ImmutableCardModel model in this.mCards)
             {
                 if ((model != null) && (model.UqId == uqId))
                 {
-                    return num;
+                    return index;
                 }
-                num++;
+                index++;
             }
             return -1;
         }
@@ -125,11 +125,11 @@ namespace BraleZo.ReversiD.Main.Models
         {
             get
             {
-                int num = 5;
+                int aRankRarity = 5;
                 foreach (ImmutableCardModel model in this)
                 {
                     int rarityType = (int) model.RarityType;
-                    if (rarityType >= num)
+                    if (rarityType >= aRankRarity)
                     {
                         return true;
                     }
@@ -177,15 +177,15 @@ namespace BraleZo.ReversiD.Main.Models
         {
             get
             {
-                float num = 0f;
+                float total = 0f;
                 foreach (ImmutableCardModel model in this.mCards)
                 {
                     if (model != null)
                     {
-                        num += model.SalePrice;
+                        total += model.SalePrice;
                     }
                 }
-                return num;
+                return total;
             }
         }
     }
