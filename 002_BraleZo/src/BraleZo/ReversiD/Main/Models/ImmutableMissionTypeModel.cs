@@ -175,8 +175,8 @@ namespace BraleZo.ReversiD.Main.Models
         return missions;
       }
 
-      var num = arr.Count;
-      for (int i = 0; i < num; i++)
+      var count = arr.Count;
+      for (int i = 0; i < count; i++)
       {
         var mission = CreateMission(Type, group, arr[i]);
 

@@ -196,13 +196,13 @@ namespace BraleZo.ReversiD.Main.Models
             foreach (var material in materials)
             {
                 // 属性の一致の確認
-                var flag = material.Tribe == card.Tribe;
+                var sameTribe = material.Tribe == card.Tribe;
 
                 // 素材カードの合成経験値を取得
                 if (material.SpecialEXP > 0)
                 {
                     // 経験値制限キャンペーンの対象カードの場合は別途経験値を付与する
-                    exp += material.SpecialEXP * (flag ? EXPElementBonusRate : 1.0);
+                    exp += material.SpecialEXP * (sameTribe ? EXPElementBonusRate : 1.0);
                 }
                 else
                 {
@@ -212,7 +212,7 @@ namespace BraleZo.ReversiD.Main.Models
                     // instead and skip the max-level rate.
                     exp += (material.BaseEXP + material.EXP * EXPMultiplyRate)
                             * (material.IsMaxLevel ? EXPMaxLevelRate : 1.0)
-                            * (flag ? EXPElementBonusRate : 1.0);
+                            * (sameTribe ? EXPElementBonusRate : 1.0);
                 }
 
             }

@@ -103,12 +103,12 @@ namespace BraleZo.ReversiD.Main.Models
 		/// </summary>
 		public ImmutablePvPCupResultModel(SimpleJSON.JSONNode node)
 		{
-			Dictionary<PointDetailEnum, int> dictionary = new Dictionary<PointDetailEnum, int>();
-			dictionary.Add(PointDetailEnum.WIN, 0);
-			dictionary.Add(PointDetailEnum.LOSE, 0);
-			dictionary.Add(PointDetailEnum.CONTINUOUS_WIN_CNT, 0);
-			dictionary.Add(PointDetailEnum.RANKING_DIFF, 0);
-			this.PointDetail = dictionary;
+			Dictionary<PointDetailEnum, int> pointDetail = new Dictionary<PointDetailEnum, int>();
+			pointDetail.Add(PointDetailEnum.WIN, 0);
+			pointDetail.Add(PointDetailEnum.LOSE, 0);
+			pointDetail.Add(PointDetailEnum.CONTINUOUS_WIN_CNT, 0);
+			pointDetail.Add(PointDetailEnum.RANKING_DIFF, 0);
+			this.PointDetail = pointDetail;
 			this.Parse(node);
 		}
 
@@ -135,14 +135,14 @@ namespace BraleZo.ReversiD.Main.Models
 					{
 						// The type is upper-cased so that, for example, "continuous_win_cnt"
 						// matches the enum name CONTINUOUS_WIN_CNT.
-						string text = jsonnode["type"].Value.ToUpper();
+						string typeName = jsonnode["type"].Value.ToUpper();
 						if (AppModel.ValidateJSONValue(jsonnode, "point"))
 						{
 							// Unknown types are skipped instead of making Enum.Parse throw.
 							// Duplicate types overwrite, so the last one wins.
-							if (Enum.IsDefined(typeof(PointDetailEnum), text))
+							if (Enum.IsDefined(typeof(PointDetailEnum), typeName))
 							{
-								this.PointDetail[(PointDetailEnum)((int)Enum.Parse(typeof(PointDetailEnum), text))] = jsonnode["point"].AsInt;
+								this.PointDetail[(PointDetailEnum)((int)Enum.Parse(typeof(PointDetailEnum), typeName))] = jsonnode["point"].AsInt;
 							}
 						}
 					}
