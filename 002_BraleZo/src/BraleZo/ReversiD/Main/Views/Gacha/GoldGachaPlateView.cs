@@ -62,18 +62,18 @@ namespace BraleZo.ReversiD.Main.Views.Gacha
 
 		private void InitPlate()
 		{
-			int num = 1;
-			int num2 = 10;
-			bool available = mGacha.AvailableGoldGacha(num);
-			bool available2 = mGacha.AvailableGoldGacha(num2);
-			MovieClip mc = AppDisplayObjectContainer.AsMovieClip(mFooter_mc, "exec_1_btn");
-			MovieClip mc2 = AppDisplayObjectContainer.AsMovieClip(mFooter_mc, "exec_2_btn");
+			int singleTimes = 1;
+			int multiTimes = 10;
+			bool singleAvailable = mGacha.AvailableGoldGacha(singleTimes);
+			bool multiAvailable = mGacha.AvailableGoldGacha(multiTimes);
+			MovieClip singleButton_mc = AppDisplayObjectContainer.AsMovieClip(mFooter_mc, "exec_1_btn");
+			MovieClip multiButton_mc = AppDisplayObjectContainer.AsMovieClip(mFooter_mc, "exec_2_btn");
 			// Buttons are never shown as on sale. The returned buttons are not stored, so
 			// DestroyButtons in the base does not reach them.
-			InitButtonAt(mc, num, mGacha.GetRequiredGold(num), false, available);
-			InitButtonAt(mc2, num2, mGacha.GetRequiredGold(num2), false, available2);
+			InitButtonAt(singleButton_mc, singleTimes, mGacha.GetRequiredGold(singleTimes), false, singleAvailable);
+			InitButtonAt(multiButton_mc, multiTimes, mGacha.GetRequiredGold(multiTimes), false, multiAvailable);
 			LoadSlideBanners();
-			AddMessage(available, available2);
+			AddMessage(singleAvailable, multiAvailable);
 		}
 
 		private void LoadSlideBanners()
