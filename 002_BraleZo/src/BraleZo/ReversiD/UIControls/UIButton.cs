@@ -216,8 +216,8 @@ namespace BraleZo.ReversiD.UIControls {
                 return;
             }
             Vector2 a = new Vector2((float)this.Asset.stage.mouseX, (float)this.Asset.stage.mouseY);
-            float num = Vector2.Distance(a, this.mMouseDownPosition);
-            if (num > DRAG_DISTANCE) {
+            float distance = Vector2.Distance(a, this.mMouseDownPosition);
+            if (distance > DRAG_DISTANCE) {
                 this.OnCancelOrDrag(null);
             }
         }

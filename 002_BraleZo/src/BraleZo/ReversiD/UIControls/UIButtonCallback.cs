@@ -88,8 +88,8 @@ namespace BraleZo.ReversiD.UIControls {
         private bool CheckDrag() {
             if (this.IsTouching) {
                 this.m_currentPosition = this.GetTouchPosition();
-                float num = Vector2.Distance(this.m_currentPosition, this.m_startPosition);
-                if (UIButtonCallback.DRAG_DISTANCE <= num) {
+                float distance = Vector2.Distance(this.m_currentPosition, this.m_startPosition);
+                if (UIButtonCallback.DRAG_DISTANCE <= distance) {
                     this.Cancel();
                     return true;
                 }
