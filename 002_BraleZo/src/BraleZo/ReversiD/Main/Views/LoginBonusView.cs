@@ -183,7 +183,7 @@ namespace BraleZo.ReversiD.Main.Views
         /// </summary>
         private void AddRewards()
         {
-            int num = LoginBonus.Rewards.Count;
+            int count = LoginBonus.Rewards.Count;
             for (int i = 0; i < 4 * 4; ++i)
             {
                 // Row-major order: for example, i = 6 gives column 2, row 1.
@@ -191,7 +191,7 @@ namespace BraleZo.ReversiD.Main.Views
                 int row = Mathf.FloorToInt(i / 4);
                 //
                 DisplayObjectContainer view = null;
-                if (i < num)
+                if (i < count)
                 {
                     ImmutableRewardModel reward = LoginBonus.Rewards[i];
                     //

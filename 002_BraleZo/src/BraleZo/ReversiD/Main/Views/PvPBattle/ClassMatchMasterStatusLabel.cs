@@ -70,18 +70,18 @@ namespace BraleZo.ReversiD.Main.Views.PvPBattle
 
     private void AddChildren()
     {
-      float num = 100f;
+      float maxWidth = 100f;
       this.AddAsset(LinkageSWF.CreateMovieClip(LinkageSWF.PVP_BATTLE, "ClassMatchStatusLabel"));
       pumpkin.display.MovieClip movieClip = AppDisplayObjectContainer.AsMovieClip(this.mAsset_mc, "delimiter_mc");
 
-      this.mCurrent_txt = new ClassMatchStatusText(num, this.mColor);
+      this.mCurrent_txt = new ClassMatchStatusText(maxWidth, this.mColor);
       this.mCurrent_txt.Text = this.mCurrent.ToString();
       this.mAsset_mc.addChild(this.mCurrent_txt);
 
-      movieClip.x = num + 10f;
+      movieClip.x = maxWidth + 10f;
       movieClip.y = 15f;
 
-      this.mTotal_txt = new ClassMatchStatusText(num, this.mColor);
+      this.mTotal_txt = new ClassMatchStatusText(maxWidth, this.mColor);
       this.mTotal_txt.x = movieClip.x + movieClip.width;
       this.mTotal_txt.Text = this.mTotal.ToString();
       this.mAsset_mc.addChild(this.mTotal_txt);
