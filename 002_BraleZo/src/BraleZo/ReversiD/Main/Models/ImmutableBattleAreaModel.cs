@@ -42,8 +42,8 @@ namespace BraleZo.ReversiD.Main.Models
 
         private void Parse(JSONNode node)
         {
-            string str = ParseJSONValue<string>(node, "type", string.Empty);
-            switch (str)
+            string typeName = ParseJSONValue<string>(node, "type", string.Empty);
+            switch (typeName)
             {
                 case TYPE_NAME_COLOSSEUM:
                     this.IsColosseum = true;
@@ -184,9 +184,9 @@ namespace BraleZo.ReversiD.Main.Models
             this.Rewards = new List<ImmutableRewardModel>();
             if (ary.Count != 0)
             {
-                foreach (JSONNode node2 in ary)
+                foreach (JSONNode rewardNode in ary)
                 {
-                    ImmutableRewardModel item = new ImmutableRewardModel(node2);
+                    ImmutableRewardModel item = new ImmutableRewardModel(rewardNode);
                     this.Rewards.Add(item);
                 }
                 // A colosseum counts as cleared once WinCount reaches the last reward's
@@ -208,9 +208,9 @@ namespace BraleZo.ReversiD.Main.Models
             if (node != null)
             {
                 JSONArray array = node["stage"].AsArray;
-                foreach (JSONNode node2 in array)
+                foreach (JSONNode stageNode in array)
                 {
-                    ImmutableBattleStageModel item = new ImmutableBattleStageModel(this.AreaType, this.No, this.Env, node2);
+                    ImmutableBattleStageModel item = new ImmutableBattleStageModel(this.AreaType, this.No, this.Env, stageNode);
                     this.mStages.Add(item);
                 }
             }

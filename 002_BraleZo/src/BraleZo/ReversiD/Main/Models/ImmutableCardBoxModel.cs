@@ -77,9 +77,9 @@ namespace BraleZo.ReversiD.Main.Models
             if (node != null)
             {
                 JSONArray array = node.AsArray;
-                foreach (JSONNode node2 in array)
+                foreach (JSONNode cardNode in array)
                 {
-                    ImmutableCardModel item = new ImmutableCardModel(node2);
+                    ImmutableCardModel item = new ImmutableCardModel(cardNode);
                     this.mCards.Add(item);
                 }
             }
