@@ -80,10 +80,10 @@ namespace BraleZo.ReversiD.Main.Views.Gacha
 		{
 			base.AddScrollItems();
 			mPlates = new List<AppDisplayObjectContainer>();
-			MiracleGachaPlateView viewModel = CreateMiraclePlate(mGachaList.GetMiracleGachas());
-			AddGachaPlate(viewModel);
-			CountdownGachaPlateView viewModel2 = CreateCountdownPlate(mGachaList.GetCountdownGachas());
-			AddGachaPlate(viewModel2);
+			MiracleGachaPlateView miraclePlate = CreateMiraclePlate(mGachaList.GetMiracleGachas());
+			AddGachaPlate(miraclePlate);
+			CountdownGachaPlateView countdownPlate = CreateCountdownPlate(mGachaList.GetCountdownGachas());
+			AddGachaPlate(countdownPlate);
 			// Special draws return null from CreateGachaPlate and are skipped here, because the
 			// special plate above already covers them.
 			foreach (ImmutableGachaModel gachaList in this.mGachaList)
@@ -95,7 +95,7 @@ namespace BraleZo.ReversiD.Main.Views.Gacha
 			// Content is built at unscaled size and scaled once at the end. Example: with width
 			// 1200 and scale 1, x = (1200 - 1017) * 0.5 = 91.5.
 			Scale(this.mScrollItem_mc, base.mResizedScale);
-			((DisplayObject)this.mScrollItem_mc).x = (this.mResizedRect.width - 1017f * base.mResizedScale) * 0.5f;
+			((DisplayObject)this.mScrollItem_mc).x = (this.mResizedRect.width - PSD_PLATES_WIDTH * base.mResizedScale) * 0.5f;
 		}
 
 		/// <summary>
@@ -132,8 +132,8 @@ namespace BraleZo.ReversiD.Main.Views.Gacha
 		{
 			if (!(plate_mc == null))
 			{
-				float num = (mPlates.Count == 0) ? 0f : (30f * LayoutUtils.MIN_SCALE);
-				((DisplayObject)plate_mc).y = ((DisplayObject)this.mScrollItem_mc).height + num;
+				float gap = (mPlates.Count == 0) ? 0f : (30f * LayoutUtils.MIN_SCALE);
+				((DisplayObject)plate_mc).y = ((DisplayObject)this.mScrollItem_mc).height + gap;
 				((DisplayObjectContainer)this.mScrollItem_mc).addChild((DisplayObject)plate_mc);
 				mPlates.Add(plate_mc);
 			}
@@ -234,7 +234,7 @@ namespace BraleZo.ReversiD.Main.Views.Gacha
 			// The button is centred within the unscaled width because the scroll container is
 			// scaled as a whole afterwards.
 			MovieClip movieClip = LinkageSWF.CreateMovieClip(LinkageSWF.GACHA, "GachaTopViewLawButton");
-            ((DisplayObject)movieClip).x = (1017 - ((DisplayObject)movieClip).width) * 0.5f;
+            ((DisplayObject)movieClip).x = (PSD_PLATES_WIDTH - ((DisplayObject)movieClip).width) * 0.5f;
             ((DisplayObject)movieClip).y = ((DisplayObject)mScrollItem_mc).height + 50f * base.mResizedScale;
             ((DisplayObjectContainer)mScrollItem_mc).addChild((DisplayObject)movieClip);
 			mLawButton = new UIShiftDownButton(movieClip, delegate(UIButton sender)
