@@ -18,18 +18,18 @@ namespace BraleZo.ReversiD.Main.Models
 			cardFilterInfoList.AddFilterInfo(new CardFilterInfoTribe(persistantGroup));
 			CardFilterFactory.AddCardTypeIfRequired(cardFilterInfoList, persistantGroup, cardBoxState);
 			// The normal deck list is always added; a null here makes CardFilterInfoDeck throw.
-			CardDeckListModel deckListModel = deckValidator.GetDeckListModel(DeckType.NORMAL);
-			cardFilterInfoList.AddFilterInfo(new CardFilterInfoDeck(persistantGroup, deckListModel));
-			CardDeckListModel deckListModel2 = deckValidator.GetDeckListModel(DeckType.CLASS_MATCH);
+			CardDeckListModel normalDeckList = deckValidator.GetDeckListModel(DeckType.NORMAL);
+			cardFilterInfoList.AddFilterInfo(new CardFilterInfoDeck(persistantGroup, normalDeckList));
+			CardDeckListModel classMatchDeckList = deckValidator.GetDeckListModel(DeckType.CLASS_MATCH);
 			// Class match and cup decks are optional and only added when present.
-			if (deckListModel2 != null)
+			if (classMatchDeckList != null)
 			{
-				cardFilterInfoList.AddFilterInfo(new CardFilterInfoDeck(persistantGroup, deckListModel2));
+				cardFilterInfoList.AddFilterInfo(new CardFilterInfoDeck(persistantGroup, classMatchDeckList));
 			}
-			CardDeckListModel deckListModel3 = deckValidator.GetDeckListModel(DeckType.CUP);
-			if (deckListModel3 != null)
+			CardDeckListModel cupDeckList = deckValidator.GetDeckListModel(DeckType.CUP);
+			if (cupDeckList != null)
 			{
-				cardFilterInfoList.AddFilterInfo(new CardFilterInfoDeck(persistantGroup, deckListModel3));
+				cardFilterInfoList.AddFilterInfo(new CardFilterInfoDeck(persistantGroup, cupDeckList));
 			}
 			CardFilterFactory.AddEvolutionTypeIfRequired(cardFilterInfoList, persistantGroup, cardBoxState);
 			cardFilterInfoList.RestoreByCheckedList(checkedList);
@@ -42,17 +42,17 @@ namespace BraleZo.ReversiD.Main.Models
 			CardFilterInfoList cardFilterInfoList = new CardFilterInfoList();
 			cardFilterInfoList.AddFilterInfo(new CardFilterInfoTribe(persistantGroup));
 			CardFilterFactory.AddCardTypeIfRequired(cardFilterInfoList, persistantGroup, cardBoxState);
-			CardDeckListModel deckListModel = deckValidator.GetDeckListModel(DeckType.NORMAL);
-			cardFilterInfoList.AddFilterInfo(new CardFilterInfoDeck(persistantGroup, deckListModel));
-			CardDeckListModel deckListModel2 = deckValidator.GetDeckListModel(DeckType.CLASS_MATCH);
-			if (deckListModel2 != null)
+			CardDeckListModel normalDeckList = deckValidator.GetDeckListModel(DeckType.NORMAL);
+			cardFilterInfoList.AddFilterInfo(new CardFilterInfoDeck(persistantGroup, normalDeckList));
+			CardDeckListModel classMatchDeckList = deckValidator.GetDeckListModel(DeckType.CLASS_MATCH);
+			if (classMatchDeckList != null)
 			{
-				cardFilterInfoList.AddFilterInfo(new CardFilterInfoDeck(persistantGroup, deckListModel2));
+				cardFilterInfoList.AddFilterInfo(new CardFilterInfoDeck(persistantGroup, classMatchDeckList));
 			}
-			CardDeckListModel deckListModel3 = deckValidator.GetDeckListModel(DeckType.CUP);
-			if (deckListModel3 != null)
+			CardDeckListModel cupDeckList = deckValidator.GetDeckListModel(DeckType.CUP);
+			if (cupDeckList != null)
 			{
-				cardFilterInfoList.AddFilterInfo(new CardFilterInfoDeck(persistantGroup, deckListModel3));
+				cardFilterInfoList.AddFilterInfo(new CardFilterInfoDeck(persistantGroup, cupDeckList));
 			}
 			// In SAME_SKILL state the skill filter is left out, so the groups after it shift up by
 			// one index.
@@ -82,17 +82,17 @@ namespace BraleZo.ReversiD.Main.Models
 			string persistantGroup = UserManager.Instance.User.UserId + "_helper_edit_filter_";
 			CardFilterInfoList cardFilterInfoList = new CardFilterInfoList();
 			CardFilterFactory.AddCardTypeIfRequired(cardFilterInfoList, persistantGroup, cardBoxState);
-			CardDeckListModel deckListModel = deckValidator.GetDeckListModel(DeckType.NORMAL);
-			cardFilterInfoList.AddFilterInfo(new CardFilterInfoDeck(persistantGroup, deckListModel));
-			CardDeckListModel deckListModel2 = deckValidator.GetDeckListModel(DeckType.CLASS_MATCH);
-			if (deckListModel2 != null)
+			CardDeckListModel normalDeckList = deckValidator.GetDeckListModel(DeckType.NORMAL);
+			cardFilterInfoList.AddFilterInfo(new CardFilterInfoDeck(persistantGroup, normalDeckList));
+			CardDeckListModel classMatchDeckList = deckValidator.GetDeckListModel(DeckType.CLASS_MATCH);
+			if (classMatchDeckList != null)
 			{
-				cardFilterInfoList.AddFilterInfo(new CardFilterInfoDeck(persistantGroup, deckListModel2));
+				cardFilterInfoList.AddFilterInfo(new CardFilterInfoDeck(persistantGroup, classMatchDeckList));
 			}
-			CardDeckListModel deckListModel3 = deckValidator.GetDeckListModel(DeckType.CUP);
-			if (deckListModel3 != null)
+			CardDeckListModel cupDeckList = deckValidator.GetDeckListModel(DeckType.CUP);
+			if (cupDeckList != null)
 			{
-				cardFilterInfoList.AddFilterInfo(new CardFilterInfoDeck(persistantGroup, deckListModel3));
+				cardFilterInfoList.AddFilterInfo(new CardFilterInfoDeck(persistantGroup, cupDeckList));
 			}
 			CardFilterFactory.AddEvolutionTypeIfRequired(cardFilterInfoList, persistantGroup, cardBoxState);
 			cardFilterInfoList.RestoreByCheckedList(checkedList);
