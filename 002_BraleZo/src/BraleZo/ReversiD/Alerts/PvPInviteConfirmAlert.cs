@@ -104,13 +104,13 @@ namespace BraleZo.ReversiD.Alerts
 
     private void AddButtons()
     {
-      MovieClip mc = AppDisplayObjectContainer.AsMovieClip(mFooter_mc, "no_btn");
-      mNoButton = new UIShiftDownButton(mc, delegate
+      MovieClip noButton_mc = AppDisplayObjectContainer.AsMovieClip(mFooter_mc, "no_btn");
+      mNoButton = new UIShiftDownButton(noButton_mc, delegate
       {
         Select(NEGATIVE_INDEX);
       });
-      MovieClip mc2 = AppDisplayObjectContainer.AsMovieClip(mFooter_mc, "yes_btn");
-      mYesButton = new UIShiftDownButton(mc2, delegate
+      MovieClip yesButton_mc = AppDisplayObjectContainer.AsMovieClip(mFooter_mc, "yes_btn");
+      mYesButton = new UIShiftDownButton(yesButton_mc, delegate
       {
         Select(POSITIVE_INDEX);
       });
