@@ -280,8 +280,8 @@ namespace BraleZo.ReversiD.Main.Views
             }
             //
             mSpecialBanner_mc.SetMaterial(newMaterial);
-            mSpecialBanner_mc.width = 908;
-            mSpecialBanner_mc.height = 203;
+            mSpecialBanner_mc.width = SPECIAL_BANNER_SIZE_W;
+            mSpecialBanner_mc.height = SPECIAL_BANNER_SIZE_H;
             //
             if (newMaterial != null)
             {
