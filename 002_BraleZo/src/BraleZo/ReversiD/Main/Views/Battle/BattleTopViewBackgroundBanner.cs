@@ -147,7 +147,7 @@ namespace BraleZo.ReversiD.Main.Views.Battle
 			// Inactive views and lists of zero or one banner never start the timer.
 			if (!mIsActive || mBannerList.Count <= 1) return;
 
-			mRotationTimerId = Timer.SetTimeout(5000, () => { ReadyRotation (); });
+			mRotationTimerId = Timer.SetTimeout(INTERVAL, () => { ReadyRotation (); });
 		}
 
 		private void StopRotationTimer()
