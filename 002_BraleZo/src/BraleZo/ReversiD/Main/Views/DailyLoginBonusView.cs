@@ -129,27 +129,27 @@ namespace BraleZo.ReversiD.Main.Views {
 		{
 			// Like the streak label, this is offset 10 per digit of ContinuousLoginCount.
 			int countOffsetX = MathUtils.GetDigit(mContinuousLoginBonus.ContinuousLoginCount) * 10;
-			TextFormat format = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_PINK, 42, TextFieldAlign.RIGHT);
-			UnityTTFBitmapTextField unityTTFBitmapTextField = ReversidText.CreateField(format);
-			unityTTFBitmapTextField.width = 500f;
-			unityTTFBitmapTextField.x = countOffsetX + 7;
-			unityTTFBitmapTextField.y = 880f;
-			unityTTFBitmapTextField.text = string.Format("{0}日", mContinuousLoginBonus.ContinuousLoginCount);
-			TextFormat format2 = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_BROWN_DARK, 42);
-			UnityTTFBitmapTextField unityTTFBitmapTextField2 = ReversidText.CreateField(format2);
-			unityTTFBitmapTextField2.width = 500f;
-			unityTTFBitmapTextField2.x = countOffsetX + 510;
-			unityTTFBitmapTextField2.y = 880f;
-			unityTTFBitmapTextField2.text = "連続ログイン達成！";
-			TextFormat format3 = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_BROWN_DARK, 34, TextFieldAlign.CENTER);
-			UnityTTFBitmapTextField unityTTFBitmapTextField3 = ReversidText.CreateField(format3);
-			unityTTFBitmapTextField3.width = 100f;
-			unityTTFBitmapTextField3.x = 610f;
-			unityTTFBitmapTextField3.y = 950f;
-			unityTTFBitmapTextField3.text = "明日からまたはじまるよ！";
-			mAsset_mc.addChild(unityTTFBitmapTextField);
-			mAsset_mc.addChild(unityTTFBitmapTextField2);
-			mAsset_mc.addChild(unityTTFBitmapTextField3);
+			TextFormat daysFormat = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_PINK, 42, TextFieldAlign.RIGHT);
+			UnityTTFBitmapTextField daysField = ReversidText.CreateField(daysFormat);
+			daysField.width = 500f;
+			daysField.x = countOffsetX + 7;
+			daysField.y = 880f;
+			daysField.text = string.Format("{0}日", mContinuousLoginBonus.ContinuousLoginCount);
+			TextFormat achievedFormat = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_BROWN_DARK, 42);
+			UnityTTFBitmapTextField achievedField = ReversidText.CreateField(achievedFormat);
+			achievedField.width = 500f;
+			achievedField.x = countOffsetX + 510;
+			achievedField.y = 880f;
+			achievedField.text = "連続ログイン達成！";
+			TextFormat restartFormat = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_BROWN_DARK, 34, TextFieldAlign.CENTER);
+			UnityTTFBitmapTextField restartField = ReversidText.CreateField(restartFormat);
+			restartField.width = 100f;
+			restartField.x = 610f;
+			restartField.y = 950f;
+			restartField.text = "明日からまたはじまるよ！";
+			mAsset_mc.addChild(daysField);
+			mAsset_mc.addChild(achievedField);
+			mAsset_mc.addChild(restartField);
 		}
 
 		private void AddContinuousLabel()
@@ -158,67 +158,67 @@ namespace BraleZo.ReversiD.Main.Views {
 			// right. For example, a count of 12 gives x = 20 + 2*10 + 5 = 45.
 			int countOffsetX = 20 + MathUtils.GetDigit(mContinuousLoginBonus.ContinuousLoginCount) * 10;
 			int countLineY = 874;
-			TextFormat format = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_PINK, 40, TextFieldAlign.RIGHT);
-			UnityTTFBitmapTextField unityTTFBitmapTextField = ReversidText.CreateField(format);
-			unityTTFBitmapTextField.width = 500f;
-			unityTTFBitmapTextField.x = countOffsetX + 5;
-			unityTTFBitmapTextField.y = countLineY - 5;
-			unityTTFBitmapTextField.text = string.Format("{0}", mContinuousLoginBonus.ContinuousLoginCount);
-			TextFormat format2 = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_PINK, 34, TextFieldAlign.RIGHT);
-			UnityTTFBitmapTextField unityTTFBitmapTextField2 = ReversidText.CreateField(format2);
-			unityTTFBitmapTextField2.width = 500f;
-			unityTTFBitmapTextField2.x = unityTTFBitmapTextField.x + 35f;
-			unityTTFBitmapTextField2.y = countLineY;
-			unityTTFBitmapTextField2.text = "日";
-			TextFormat format3 = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_BROWN_DARK, 34);
-			UnityTTFBitmapTextField unityTTFBitmapTextField3 = ReversidText.CreateField(format3);
-			unityTTFBitmapTextField3.width = 500f;
-			unityTTFBitmapTextField3.x = unityTTFBitmapTextField2.x + 503f;
-			unityTTFBitmapTextField3.y = countLineY;
-			unityTTFBitmapTextField3.text = "連続ログイン中！";
-			mAsset_mc.addChild(unityTTFBitmapTextField);
-			mAsset_mc.addChild(unityTTFBitmapTextField2);
-			mAsset_mc.addChild(unityTTFBitmapTextField3);
+			TextFormat countFormat = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_PINK, 40, TextFieldAlign.RIGHT);
+			UnityTTFBitmapTextField countField = ReversidText.CreateField(countFormat);
+			countField.width = 500f;
+			countField.x = countOffsetX + 5;
+			countField.y = countLineY - 5;
+			countField.text = string.Format("{0}", mContinuousLoginBonus.ContinuousLoginCount);
+			TextFormat dayUnitFormat = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_PINK, 34, TextFieldAlign.RIGHT);
+			UnityTTFBitmapTextField dayUnitField = ReversidText.CreateField(dayUnitFormat);
+			dayUnitField.width = 500f;
+			dayUnitField.x = countField.x + 35f;
+			dayUnitField.y = countLineY;
+			dayUnitField.text = "日";
+			TextFormat streakFormat = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_BROWN_DARK, 34);
+			UnityTTFBitmapTextField streakField = ReversidText.CreateField(streakFormat);
+			streakField.width = 500f;
+			streakField.x = dayUnitField.x + 503f;
+			streakField.y = countLineY;
+			streakField.text = "連続ログイン中！";
+			mAsset_mc.addChild(countField);
+			mAsset_mc.addChild(dayUnitField);
+			mAsset_mc.addChild(streakField);
 			// Shifts the "あと、" line 10 left for each digit of Remain beyond the first, and widens
 			// the gap before "日" by 26 per extra digit. This keeps the number from overlapping the
 			// text that follows it. A one-digit Remain gives x 440.
 			int remainOffsetX = 0 - (MathUtils.GetDigit(mContinuousLoginBonus.Remain) - 1) * 10;
 			int remainLineY = 925;
-			TextFormat format4 = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_BROWN_DARK, 34);
-			UnityTTFBitmapTextField unityTTFBitmapTextField4 = ReversidText.CreateField(format4);
-			unityTTFBitmapTextField4.width = 500f;
-			unityTTFBitmapTextField4.x = remainOffsetX + 440;
-			unityTTFBitmapTextField4.y = remainLineY;
-			unityTTFBitmapTextField4.text = "あと、";
-			TextFormat format5 = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_LIGHT_GREEN, 40);
-			UnityTTFBitmapTextField unityTTFBitmapTextField5 = ReversidText.CreateField(format5);
-			unityTTFBitmapTextField5.width = 490f;
-			unityTTFBitmapTextField5.x = unityTTFBitmapTextField4.x + 97f;
-			unityTTFBitmapTextField5.y = remainLineY - 4;
-			unityTTFBitmapTextField5.text = string.Format("{0}", mContinuousLoginBonus.Remain);
-			TextFormat format6 = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_LIGHT_GREEN, 34);
-			UnityTTFBitmapTextField unityTTFBitmapTextField6 = ReversidText.CreateField(format6);
-			unityTTFBitmapTextField6.width = 490f;
-			unityTTFBitmapTextField6.x = unityTTFBitmapTextField5.x + 34f + (MathUtils.GetDigit(mContinuousLoginBonus.Remain) - 1) * 26;
-			unityTTFBitmapTextField6.y = remainLineY;
-			unityTTFBitmapTextField6.text = "日";
-			TextFormat format7 = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_BROWN_DARK, 34);
-			UnityTTFBitmapTextField unityTTFBitmapTextField7 = ReversidText.CreateField(format7);
-			unityTTFBitmapTextField7.width = 500f;
-			unityTTFBitmapTextField7.x = unityTTFBitmapTextField6.x + 38f;
-			unityTTFBitmapTextField7.y = remainLineY;
-			unityTTFBitmapTextField7.text = "連続ログインで";
-			mAsset_mc.addChild(unityTTFBitmapTextField4);
-			mAsset_mc.addChild(unityTTFBitmapTextField5);
-			mAsset_mc.addChild(unityTTFBitmapTextField6);
-			mAsset_mc.addChild(unityTTFBitmapTextField7);
-			TextFormat format8 = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_BROWN_DARK, 34, TextFieldAlign.CENTER);
-			UnityTTFBitmapTextField unityTTFBitmapTextField8 = ReversidText.CreateField(format8);
-			unityTTFBitmapTextField8.width = 500f;
-			unityTTFBitmapTextField8.x = 400f;
-			unityTTFBitmapTextField8.y = 977f;
-			unityTTFBitmapTextField8.text = "ボーナスをGET!!";
-			mAsset_mc.addChild(unityTTFBitmapTextField8);
+			TextFormat remainLabelFormat = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_BROWN_DARK, 34);
+			UnityTTFBitmapTextField remainLabelField = ReversidText.CreateField(remainLabelFormat);
+			remainLabelField.width = 500f;
+			remainLabelField.x = remainOffsetX + 440;
+			remainLabelField.y = remainLineY;
+			remainLabelField.text = "あと、";
+			TextFormat remainFormat = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_LIGHT_GREEN, 40);
+			UnityTTFBitmapTextField remainField = ReversidText.CreateField(remainFormat);
+			remainField.width = 490f;
+			remainField.x = remainLabelField.x + 97f;
+			remainField.y = remainLineY - 4;
+			remainField.text = string.Format("{0}", mContinuousLoginBonus.Remain);
+			TextFormat remainUnitFormat = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_LIGHT_GREEN, 34);
+			UnityTTFBitmapTextField remainUnitField = ReversidText.CreateField(remainUnitFormat);
+			remainUnitField.width = 490f;
+			remainUnitField.x = remainField.x + 34f + (MathUtils.GetDigit(mContinuousLoginBonus.Remain) - 1) * 26;
+			remainUnitField.y = remainLineY;
+			remainUnitField.text = "日";
+			TextFormat remainStreakFormat = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_BROWN_DARK, 34);
+			UnityTTFBitmapTextField remainStreakField = ReversidText.CreateField(remainStreakFormat);
+			remainStreakField.width = 500f;
+			remainStreakField.x = remainUnitField.x + 38f;
+			remainStreakField.y = remainLineY;
+			remainStreakField.text = "連続ログインで";
+			mAsset_mc.addChild(remainLabelField);
+			mAsset_mc.addChild(remainField);
+			mAsset_mc.addChild(remainUnitField);
+			mAsset_mc.addChild(remainStreakField);
+			TextFormat bonusFormat = ReversidText.CreateFormat(ReversidText.FONT_MINCYO, ReversidText.COLOR_BROWN_DARK, 34, TextFieldAlign.CENTER);
+			UnityTTFBitmapTextField bonusField = ReversidText.CreateField(bonusFormat);
+			bonusField.width = 500f;
+			bonusField.x = 400f;
+			bonusField.y = 977f;
+			bonusField.text = "ボーナスをGET!!";
+			mAsset_mc.addChild(bonusField);
 		}
 
 		/// <summary>
@@ -274,8 +274,7 @@ namespace BraleZo.ReversiD.Main.Views {
 				if (i < count)
 				{
 					ImmutableRewardModel reward = mLoginBonus.Rewards[i];
-					LoginBonusThumbnail loginBonusThumbnail2 = new LoginBonusThumbnail(false);
-					loginBonusThumbnail = loginBonusThumbnail2;
+					loginBonusThumbnail = new LoginBonusThumbnail(false);
 					bool isActive = mLoginBonus.Progress == i;
 					LoginBonusItemStatus status = LoginBonusItemStatus.UNKNOWN;
 					if (mLoginBonus.Progress > i)
@@ -290,12 +289,12 @@ namespace BraleZo.ReversiD.Main.Views {
 					{
 						status = LoginBonusItemStatus.STILL;
 					}
-					loginBonusThumbnail2.Update(reward, status);
+					loginBonusThumbnail.Update(reward, status);
 					if (isActive)
 					{
 						// Only the thumbnail whose index equals Progress is kept. Show plays
 						// Attention on it, and if Progress is outside 0 to 4 none is kept.
-						mActiveThumb_mc = loginBonusThumbnail2;
+						mActiveThumb_mc = loginBonusThumbnail;
 					}
 					// Indices 0 to 3 share a row at 0.84 scale, spaced 167 apart from x 85. For
 					// example, index 3 sits at 3*167+85 = 586. Index 4 is the larger final-day
