@@ -114,10 +114,10 @@ namespace BraleZo.ReversiD.Main.Views.Gacha
 			((DisplayObject)mMessage_txt).y = 40f;
 			if (available_1 || available_2)
 			{
-				string text = "今日はあと";
-				string text2 = mGacha.GoldGachaTodayRestTimes + "回";
-				((TextField)mMessage_txt).text = text + text2 + "引けます" + mGacha.RestTimeDesc;
-				((BitmapTextField)mMessage_txt).addCharColor(text.Length, text.Length + text2.Length - 1, ReversidText.COLOR_GOLD);
+				string restPrefix = "今日はあと";
+				string restTimesText = mGacha.GoldGachaTodayRestTimes + "回";
+				((TextField)mMessage_txt).text = restPrefix + restTimesText + "引けます" + mGacha.RestTimeDesc;
+				((BitmapTextField)mMessage_txt).addCharColor(restPrefix.Length, restPrefix.Length + restTimesText.Length - 1, ReversidText.COLOR_GOLD);
 			}
 			else
 			{
