@@ -60,8 +60,8 @@ namespace BraleZo.ReversiD.Audio
 		{
 			int battleTotal = battleEnv.BattleTotal;
 			// The last battle counts as a boss battle unless the run has only one battle.
-			bool flag = cur == battleTotal && cur != 1;
-			if (flag)
+			bool isBossBattle = cur == battleTotal && cur != 1;
+			if (isBossBattle)
 			{
 				switch (battleEnv.AreaEnv)
 				{
