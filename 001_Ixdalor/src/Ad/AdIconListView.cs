@@ -136,12 +136,12 @@ namespace Ixdalor.Ad
             // Bottom.
             if (bannerPosition == BannerPosition.Top)
             {
-                this.webView.SetSize(-1, 48);
+                this.webView.SetSize(UiSize.MATCH_SCREEN, BANNER_HEIGHT);
                 this.webView.SetGravity(48);
             }
             else
             {
-                this.webView.SetSize(-1, 48);
+                this.webView.SetSize(UiSize.MATCH_SCREEN, BANNER_HEIGHT);
                 this.webView.SetGravity(80);
             }
             this.webView.SetVisible(true);
