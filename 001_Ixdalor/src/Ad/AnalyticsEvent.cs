@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Ixdalor.Core.Base.Common;
 using Ixdalor.Core.Base.Util;
 using Ixdalor.Core.SDK;
 using System.Xml.Serialization;
@@ -77,7 +78,7 @@ namespace Ixdalor.Ad
 			dict.Add ("uiid"         , platform.DUID);
 			dict.Add ("bundle_id"    , platform.BundleId);
 			dict.Add ("sdk_type"     , platform.SDKType);
-			dict.Add ("sdk_ver"      , "0.7.0");
+			dict.Add ("sdk_ver"      , Const.SDKVersion);
 			dict.Add ("carrier"      , platform.Carrier);
 			dict.Add ("event_id"     , StringUtil.RemoveNewline (EventId));
 			dict.Add ("launched"     , isFirstLaunch ? "0" : "1");

@@ -150,13 +150,13 @@ namespace Ixdalor.Core.SDK
                 SDKType = Const.SDKName + (Runtime.IsIOS() ? "-ios" : "-android");
                 DeviceType = Runtime.IsIOS() ? "iosNative" : "androidNative";
                 MLog.ifo("ServerType:{0}, AppId:{1}, SDKType:{2}, SDKVersion:{3}, BUILD_HASH:{4}, BUILD_TIME:{5} ",
-                    CurrentServerType, AppId, SDKType, "0.7.0", "6f5feb3", "20170222_1952");
+                    CurrentServerType, AppId, SDKType, Const.SDKVersion, Const.BUILD_HASH, Const.BUILD_TIME);
                 URLConfig.initialize(CurrentServerType, 1);
 
                 //Androidの場合　useragentセットする
                 if (!Runtime.IsWindowsUnityEditorOrPCPlayer())
                 {
-                    UserAgent = SDKType + "/0.7.0";
+                    UserAgent = SDKType + "/" + Const.SDKVersion;
                     HttpClient.DefaultUserAgent = UserAgent;
                     MLog.df("DefaultUserAgent :{0}", HttpClient.DefaultUserAgent);
                 }
@@ -203,7 +203,7 @@ namespace Ixdalor.Core.SDK
                 {
                     { "SP_" + type + "SDK_TYPE",    SDKType },
                     { "SP_" + type + "SDK_GAME_ID", config.appId },
-                    { "SP_" + type + "SDK_VERSION", "0.7.0" },
+                    { "SP_" + type + "SDK_VERSION", Const.SDKVersion },
                     { "SP_"    + "SDK_DUID",        SdkDuid }
                 };
                 if (Runtime.IsIOS())
@@ -264,7 +264,7 @@ namespace Ixdalor.Core.SDK
         /// </summary>
         private static bool EnableDebugMode()
         {
-            UnityEngine.TextAsset EnableDebugModeFilbe = UnityEngine.Resources.Load("Settings/ENABLE_DEBUG_LOG") as UnityEngine.TextAsset;
+            UnityEngine.TextAsset EnableDebugModeFilbe = UnityEngine.Resources.Load(Const.ENABLE_DEBUG_LOG) as UnityEngine.TextAsset;
             if (EnableDebugModeFilbe != null)
             {
                 return true;
