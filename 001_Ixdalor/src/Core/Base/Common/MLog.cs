@@ -38,8 +38,7 @@ namespace  Ixdalor.Core.Base.Common{
       {
         return;
       }
-      string string_message2 = "[VERBOSE] " + message;
-      Debug.Log(string_message2);
+      Debug.Log("[VERBOSE] " + message);
       
     }
     
@@ -64,8 +63,7 @@ namespace  Ixdalor.Core.Base.Common{
         return;
       }
       
-      string string_message = "[DEBUG] " + message;
-      Debug.Log(string_message);
+      Debug.Log("[DEBUG] " + message);
     }
     
     public static void df(string message, params object[] args)
@@ -99,8 +97,7 @@ namespace  Ixdalor.Core.Base.Common{
       {
         return;
       }
-      string string_message2 = "[INFO]  " + message;
-      Debug.Log(string_message2);
+      Debug.Log("[INFO]  " + message);
     }
     
     /// <summary>
@@ -118,8 +115,7 @@ namespace  Ixdalor.Core.Base.Common{
       {
         return;
       }
-      string string_message = "[WARN] " + message;
-      Debug.LogWarning(string_message);
+      Debug.LogWarning("[WARN] " + message);
     }
     
     public static void e(object message)
@@ -128,8 +124,7 @@ namespace  Ixdalor.Core.Base.Common{
       {
         return;
       }
-      string string_message = "[ERROR] " + message;
-      Debug.LogError(string_message);
+      Debug.LogError("[ERROR] " + message);
     }
     
     public static void ef(string message, params object[] args)
