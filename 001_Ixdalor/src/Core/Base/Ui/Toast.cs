@@ -150,8 +150,7 @@ namespace Ixdalor.Core.Base.Ui
 	            float x_position;
 	            float y_position;
 
-	            Vector2 temp = this.TextPosition;
-	            x_position = temp.x;
+	            x_position = this.TextPosition.x;
 	            if (x_position == 0)
 	            {
 	                x_position = (Screen.width - tmpToastRect.width) / 2;
