@@ -105,11 +105,11 @@ namespace Ixdalor.Core.Base.Ui
             Dictionary<string, int> labels = new Dictionary<string, int>(2) { { LABEL, 0 }, { CLEAR_LINE, 0 } };
             foreach ( TestCase a in actions ) {
                 try {
-                    int dmm;
+                    int labelValue;
                     string name = a.name;
                     if ( name != null ) {
-                        if ( labels.TryGetValue ( name, out dmm ) ) {
-                            if ( dmm == 0 ) {
+                        if ( labels.TryGetValue ( name, out labelValue ) ) {
+                            if ( labelValue == 0 ) {
                                 a.action();
                             }
                         } else {
