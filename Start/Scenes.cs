@@ -10,7 +10,6 @@ using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Main;
 using BraleZo.ReversiD.Main.Utils;
 using BraleZo.ReversiD.Services;
-using pumpkin.display;
 
 namespace Start
 {
