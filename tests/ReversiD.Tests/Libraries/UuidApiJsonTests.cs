@@ -8,7 +8,7 @@ using Xunit;
 
 namespace ReversiD.Tests.Libraries
 {
-    // Login step (2): UuidAPI writes the Sakasho player id and token into its request (SimpleJSON's writer)
+    // A step of the login: UuidAPI writes the Sakasho player id and token into its request (SimpleJSON's writer)
     // and reads the server's session reply (SimpleJSON's parser) into an ImmutableSessionModel. In the
     // game's offline mode (AppMode.WITHOUT_ACCOUNT) AppAPI reads the reply from StreamingAssets.
     public class UuidApiJsonTests
