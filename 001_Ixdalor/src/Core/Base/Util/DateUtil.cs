@@ -15,7 +15,7 @@ namespace Ixdalor.Core.Base.Util
         {
             var ts = DateTime.UtcNow - new DateTime( 1970, 1, 1, 0, 0, 0, DateTimeKind.Utc );
             var mTimestamp = (long)ts.TotalMilliseconds;
-            return ( mTimestamp / 1000 );
+            return mTimestamp / 1000;
         }
 
         public static long GetCurrentMilliseconds()

@@ -350,7 +350,7 @@ namespace BraleZo.ReversiD.Battles.Views
       ((PvPStartView3Layers)Instance).x = Screen.width / 2;
       ((PvPStartView3Layers)Instance).y = Screen.height / 2;
 
-      return (Instance);
+      return Instance;
     }
 
     /// <summary>
