@@ -104,7 +104,6 @@ namespace BraleZo.ReversiD.Main.Views.Gacha
 		/// </summary>
 		private AppDisplayObjectContainer CreateGachaPlate(ImmutableGachaModel gacha)
 		{
-			AppDisplayObjectContainer appDisplayObjectContainer = null;
 			if (gacha.IsSpecialGacha)
 			{
 				return null;
@@ -121,7 +120,7 @@ namespace BraleZo.ReversiD.Main.Views.Gacha
 			{
 				return CreateGoldPlate(gacha);
 			}
-			return appDisplayObjectContainer;
+			return null;
 		}
 
 		/// <summary>
