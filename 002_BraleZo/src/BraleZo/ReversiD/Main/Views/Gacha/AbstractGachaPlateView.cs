@@ -46,32 +46,32 @@ namespace BraleZo.ReversiD.Main.Views.Gacha
 		/// </summary>
 		protected UIShiftDownButton InitButtonAt(MovieClip mc, int times, int price, bool isSale, bool available)
 		{
-			UIShiftDownButton uIShiftDownButton = new UIShiftDownButton(mc, delegate
+			UIShiftDownButton button = new UIShiftDownButton(mc, delegate
 			{
 				// times is captured per button, so each button reports its own pull count; for
 				// Miracle plates it is an index instead.
 				mSelectedCallback(times);
 			});
 			// Disabled buttons keep their artwork frame; only the input state follows available.
-			uIShiftDownButton.EnabledFrame = false;
-			uIShiftDownButton.Enabled = available;
+			button.EnabledFrame = false;
+			button.Enabled = available;
 			if (price == -1)
 			{
-				return uIShiftDownButton;
+				return button;
 			}
 			NumberStyle numberStyle = (mGacha.Type != GachaType.GOLD) ? NumberStyle.BROWN100 : NumberStyle.GOLD100;
 			if (isSale)
 			{
 				numberStyle = NumberStyle.PINK100;
-				uIShiftDownButton.GenerateHighlight();
+				button.GenerateHighlight();
 			}
-			BitmapFontDisplay bitmapFontDisplay = BitmapFontDisplay.Create(LinkageSWF.MAIN_NUMBERS, numberStyle, Align.RIGHT);
-			bitmapFontDisplay.String = "x " + price;
-            ((DisplayObject)bitmapFontDisplay).x = 435;
-            ((DisplayObject)bitmapFontDisplay).y = 133;
-            bitmapFontDisplay.Size = 40f;
-			((DisplayObjectContainer)mc).addChild((DisplayObject)bitmapFontDisplay);
-			return uIShiftDownButton;
+			BitmapFontDisplay priceDisplay = BitmapFontDisplay.Create(LinkageSWF.MAIN_NUMBERS, numberStyle, Align.RIGHT);
+			priceDisplay.String = "x " + price;
+            ((DisplayObject)priceDisplay).x = 435;
+            ((DisplayObject)priceDisplay).y = 133;
+            priceDisplay.Size = 40f;
+			((DisplayObjectContainer)mc).addChild((DisplayObject)priceDisplay);
+			return button;
 		}
 
 		private void DestroyButtons()
