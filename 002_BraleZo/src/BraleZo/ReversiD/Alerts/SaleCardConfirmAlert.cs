@@ -97,13 +97,13 @@ namespace BraleZo.ReversiD.Alerts
     private UnityTTFBitmapTextField CreateText(MovieClip mc, Color color, string text, float positionX, float positionY)
     {
       TextFormat format = ReversidText.CreateFormat(ReversidText.FONT_GOTHIC, color, 48, TextFieldAlign.LEFT, false, 1.2f);
-      UnityTTFBitmapTextField unityTTFBitmapTextField = ReversidText.CreateField(format);
-      unityTTFBitmapTextField.text = text;
+      UnityTTFBitmapTextField field = ReversidText.CreateField(format);
+      field.text = text;
       // The text starts after the icon width plus the given gap, so the icon must already be sized
       // when this is called.
-      unityTTFBitmapTextField.x = mc.width + positionX;
-      unityTTFBitmapTextField.y = positionY;
-      return unityTTFBitmapTextField;
+      field.x = mc.width + positionX;
+      field.y = positionY;
+      return field;
     }
   }
 }
