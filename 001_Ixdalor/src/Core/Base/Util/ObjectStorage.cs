@@ -9,7 +9,8 @@ namespace Ixdalor.Core.Base.Util
 {
     /// <summary>
     /// A named store of [Serializable] objects by key, kept in one file under
-    /// persistentDataPath through SerializeBinUtil. Changes stay in memory until Commit.
+    /// persistentDataPath through SerializeBinUtil, which reads back only the SDK's events and
+    /// billing products. Changes stay in memory until Commit.
     /// </summary>
     public class ObjectStorage
     {

@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using Ixdalor.Core.Base.Common;
 
@@ -36,6 +38,7 @@ namespace Ixdalor.Core.Base.Util
                     using (FileStream s = new FileStream(path, FileMode.Open, FileAccess.Read))
                     {
                         BinaryFormatter f = new BinaryFormatter();
+                        f.Binder = new StoredTypesBinder();
                         object obj = f.Deserialize(s);
                         s.Close();
                         return obj;
@@ -90,6 +93,24 @@ namespace Ixdalor.Core.Base.Util
                     MLog.ex(e);
                     return false;
                 }
+            }
+        }
+
+        /// <summary>
+        /// Binds only the types that are stored here (ObjectStorage's table of the SDK's events and
+        /// billing products); a file naming any other type is not read.
+        /// </summary>
+        private sealed class StoredTypesBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = typeName == typeof(Hashtable).FullName ? typeof(Hashtable) : typeof(SerializeBinUtil).Assembly.GetType(typeName);
+                if (type == typeof(Hashtable) || type == typeof(SerializableHashtable)
+                    || typeof(Ixdalor.Ad.AdEvent).IsAssignableFrom(type) || typeof(Ixdalor.Ad.BillingProduct).IsAssignableFrom(type))
+                {
+                    return type;
+                }
+                throw new SerializationException("Unable to read type " + typeName);
             }
         }
     }
