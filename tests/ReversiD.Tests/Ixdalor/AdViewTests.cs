@@ -43,6 +43,18 @@ namespace ReversiD.Tests.Ixdalor
         }
 
         [Fact]
+        public void IconList_DismissedByTheNativeSide_IsNoLongerShowing()
+        {
+            var icons = new AdIconListView(FrameId.A);
+            icons.OnReceiveAd += ad => icons.Show(AdIconListView.BannerPosition.Top);
+            icons.LoadAd();
+            PageSends("AdIconListView", "ngcore:/promotion_did_finish_loading#should_open_dialog=1");
+            Assert.True(icons.IsShowing());
+            Sdk.View<WebViewObj>("AdIconListView").gameObject.SendMessage("HandleOnDismis", "");
+            Assert.False(icons.IsShowing());
+        }
+
+        [Fact]
         public void WallAndOfferwall_ShowAndCloseOnThePagesCommand_OfferwallCountsItsAds()
         {
             var wall = new AdWall(FrameId.C);

@@ -177,12 +177,12 @@ namespace Ixdalor.Core.Base.Bridge{
         MLog.vf ("HandleOnDismis:");
       }
       
-      // Visible is cleared only when a listener exists, so with none the view stays on the
-      // back-key stack.
+      // Visible is cleared with or without a listener, so a dismissed view leaves the back-key
+      // stack.
       if (dismissDel != null) {
         dismissDel ();
-        Visible = false;
       }
+      Visible = false;
     }
   }
 }
