@@ -338,6 +338,9 @@ public class AssetsVersions
 		case "tips":
 			this.RegisterTIPSAssets(childs, path);
 			break;
+		case "titan_area":
+			this.RegisterTitanAreaAssets(childs, path);
+			break;
 		case "event_banner":
 			this.RegisterEventBannerAssets(childs, path);
 			break;
@@ -470,6 +473,11 @@ public class AssetsVersions
 	private void RegisterStageAssets(IEnumerable<JSONNode> source, string path)
 	{
 		this.PRESET_STAGE = new AssetsVersionInfo(source, path, AssetType.STAGE);
+	}
+
+	private void RegisterTitanAreaAssets(IEnumerable<JSONNode> source, string path)
+	{
+		this.PRESET_TITAN_AREA = new AssetsVersionInfo(source, path, AssetType.TITAN_AREA);
 	}
 
 	private void RegisterEventBannerAssets(IEnumerable<JSONNode> source, string path)

@@ -33,6 +33,7 @@ namespace ReversiD.Tests.Server
                     Assert.Equal(7, versions.CHARA_BUNDLE("g101").Version);
                     Assert.Equal(9, versions.GetAssetVersion(AssetType.SWF, "main@deck.swf").Version);
                     Assert.False(versions.GetAssetVersion(AssetType.SWF, "main@gone.swf").HasValue);
+                    Assert.Equal(5, versions.TITAN_AREA_BUNDLE("1").Version);
 
                     var board = versions.BundleInfo_GameBoard;
                     Assert.Equal(3, board.Version);

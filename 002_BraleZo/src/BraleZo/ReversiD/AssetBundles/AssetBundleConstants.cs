@@ -18,7 +18,8 @@ public enum AssetType {
     EV_ITEM_NAME,
     STAGE,
     EVENT_BANNER,
-    GACHA
+    GACHA,
+    TITAN_AREA
 };
 
 namespace BraleZo.ReversiD.AssetBundles
