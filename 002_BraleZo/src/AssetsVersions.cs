@@ -341,6 +341,9 @@ public class AssetsVersions
 		case "titan_area":
 			this.RegisterTitanAreaAssets(childs, path);
 			break;
+		case "titan_chara":
+			this.RegisterTitanCharaAssets(childs, path);
+			break;
 		case "event_banner":
 			this.RegisterEventBannerAssets(childs, path);
 			break;
@@ -478,6 +481,11 @@ public class AssetsVersions
 	private void RegisterTitanAreaAssets(IEnumerable<JSONNode> source, string path)
 	{
 		this.PRESET_TITAN_AREA = new AssetsVersionInfo(source, path, AssetType.TITAN_AREA);
+	}
+
+	private void RegisterTitanCharaAssets(IEnumerable<JSONNode> source, string path)
+	{
+		this.PRESET_TITAN_CHARA = new AssetsVersionInfo(source, path, AssetType.TITAN_CHARA);
 	}
 
 	private void RegisterEventBannerAssets(IEnumerable<JSONNode> source, string path)

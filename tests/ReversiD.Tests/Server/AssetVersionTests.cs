@@ -34,6 +34,7 @@ namespace ReversiD.Tests.Server
                     Assert.Equal(9, versions.GetAssetVersion(AssetType.SWF, "main@deck.swf").Version);
                     Assert.False(versions.GetAssetVersion(AssetType.SWF, "main@gone.swf").HasValue);
                     Assert.Equal(5, versions.TITAN_AREA_BUNDLE("1").Version);
+                    Assert.Equal(8, versions.TITAN_CHARA_BUNDLE("t01").Version);
 
                     var board = versions.BundleInfo_GameBoard;
                     Assert.Equal(3, board.Version);

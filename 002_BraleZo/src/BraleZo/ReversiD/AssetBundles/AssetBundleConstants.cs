@@ -19,7 +19,8 @@ public enum AssetType {
     STAGE,
     EVENT_BANNER,
     GACHA,
-    TITAN_AREA
+    TITAN_AREA,
+    TITAN_CHARA
 };
 
 namespace BraleZo.ReversiD.AssetBundles
