@@ -1,5 +1,10 @@
+using System.IO;
+using System.Reflection;
 using BraleZo.ReversiD.Caches;
+using BraleZo.ReversiD.Main;
 using BraleZo.ReversiD.Models;
+using BraleZo.ReversiD.Services;
+using UnityEngine;
 using Xunit;
 
 namespace ReversiD.Tests.Server
@@ -31,6 +36,32 @@ namespace ReversiD.Tests.Server
                 Assert.True(run.RunUntil(() => third != null));
                 Assert.NotSame(first, third);
                 Assert.Equal(2, run.Server.Requests.Count);
+            }
+        }
+
+        // ImageStore keeps the images it loaded until the view caches are reset; a second store (the first
+        // scene loaded again) destroys itself at once and leaves the first one clearing them.
+        [Fact]
+        public void LoadedImagesAreClearedAfterASecondImageStoreDestroyedItself()
+        {
+            using (var run = new GameServerRun("Cache"))
+            {
+                // As a new process has it: no store has quit (the engine's reset destroyed an earlier run's).
+                typeof(ImageStore).GetField("mIsQuit", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+                new GameObject("Services").AddComponent<ImageStore>();
+                var second = new GameObject("Services").AddComponent<ImageStore>();
+                Assert.True(run.RunUntil(() => second == null));
+
+                File.WriteAllBytes(Path.Combine(run.Replies, "banner.png"), new byte[] { 1, 2, 3 });
+                string url = run.Server.Url + "/banner.png";
+                Material loaded = null;
+                ImageStore.Instance.ImageStoreEvent += (sender, args) => loaded = args.Mat;
+                ImageStore.Instance.GetImage(url);
+                Assert.True(run.RunUntil(() => loaded != null));
+                Assert.Same(loaded, ImageStore.Instance.GetImage(url));
+
+                MainCaches.ResetViewCache();
+                Assert.Null(ImageStore.Instance.GetImage(url));
             }
         }
     }

@@ -69,7 +69,7 @@ namespace BraleZo.ReversiD.Services
 
 		protected void OnDestroy()
 		{
-			mIsQuit = true;
+			if (mInstance == this) mIsQuit = true;
 		}
 
 		public Material GetImage(string url)
