@@ -74,6 +74,9 @@ namespace ReversiD.Tests.BattleScreens.PvP
                 Assert.Equal(2, start["opponent_user_id"].AsInt);
                 Assert.Equal(1, start["roomid"].AsInt);
                 Assert.Equal(2, start["opponent_deck_no"].AsInt);
+                // The rival's deck: 16 cards of attack 10 and HP 50.
+                Assert.Equal(16 * 50, start["opponent_total_hp"].AsInt);
+                Assert.Equal(16 * 10, start["opponent_total_attack"].AsInt);
                 var regist = run.Scene.Sent("/api/pvpbattle/regist");
                 Assert.Equal("pb-1", (string)regist["pvp_battle_no"]);
                 Assert.Equal(playerFirst ? "win" : "lose", (string)regist["result"]);

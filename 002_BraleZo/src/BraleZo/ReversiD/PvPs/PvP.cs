@@ -126,7 +126,7 @@ namespace BraleZo.ReversiD.PvPs
         [JsonIgnore]
         public int Opponent_TotalHP { get { return OpponentsDeck.TotalHP; } }
         [JsonIgnore]
-        public int Opponent_TotalATK { get { return OpponentsDeck.TotalHP; } }
+        public int Opponent_TotalATK { get { return OpponentsDeck.TotalATK; } }
 
 		[JsonIgnore]
 		public SimpleJSON.JSONNode ShuffledDeck_Host { get; set; }
