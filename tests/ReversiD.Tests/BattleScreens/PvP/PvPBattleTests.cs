@@ -95,5 +95,48 @@ namespace ReversiD.Tests.BattleScreens.PvP
                 ready.Destroy();
             }
         }
+
+        // A deck sent through the game's DeckSender from one member of a room on the match server stand-in
+        // to the other: its serialized form in chunks of at most 500 characters, in index order, the last
+        // one flagged.
+        [Fact]
+        public void DeckSenderSendsTheDeckInChunksToTheRoom()
+        {
+            UnityEngine.FrameLoop.Reset();
+            var match = new Stubs.MatchServerStandIn(PvPBattleRun.MatchKey);
+            match.Start();
+            var host = new PvPPlayConnection("Play_UserId_1");
+            var guest = new PvPPlayConnection("Play_UserId_2");
+            try
+            {
+                host.Connect(match.Url, "s-host", 1);
+                guest.Connect(match.Url, "s-guest", 2);
+                Assert.True(Server.GameServerRun.RunFramesUntil(() => host.AuthSucceed && guest.AuthSucceed));
+                host.CreateRoom("2", "FL", "2");
+                Assert.True(Server.GameServerRun.RunFramesUntil(() => host.EnteredRoomAsHost));
+                guest.EnterRoom(host.RoomId);
+                Assert.True(Server.GameServerRun.RunFramesUntil(() => guest.EnteredRoomAsGuest));
+
+                var deck = Enumerable.Range(1, 100).Select(i => "card" + i).ToList();
+                var serialized = ReversidUtils.Serialize(deck);
+                bool sent = false;
+                new DeckSender().Send(host, deck, () => sent = true, error => Assert.Fail(error));
+                System.Func<System.Collections.Generic.List<SimpleJSON.JSONNode>> chunks = () =>
+                    match.Messages.Where(m => m.MemId == "1" && m.Command == "DECK_NO").Select(m => m.Data["content"]).ToList();
+                int count = (serialized.Length + 499) / 500;
+                Assert.True(Server.GameServerRun.RunFramesUntil(() => sent && chunks().Count == count));
+
+                Assert.True(count > 1);
+                Assert.Equal(Enumerable.Range(0, count), chunks().Select(c => c["index"].AsInt));
+                Assert.Equal(Enumerable.Range(0, count).Select(i => i == count - 1), chunks().Select(c => c["eof"].AsBool));
+                Assert.Equal(serialized, string.Concat(chunks().Select(c => (string)c["data"])));
+            }
+            finally
+            {
+                host.Destroy();
+                guest.Destroy();
+                match.Dispose();
+            }
+        }
     }
 }

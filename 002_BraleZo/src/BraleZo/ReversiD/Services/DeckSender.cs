@@ -92,7 +92,7 @@ namespace BraleZo.ReversiD.Services
 			// The next chunk is sent only from the completion callback, so chunks go out one at a
 			// time and in index order. Any failure ends the chain through the error callback, and
 			// success is never called.
-			con.Game(CommandType.DECK_NO, () =>
+			con.Game(CommandType.DECK_NO, json, () =>
 			{
 				if (splitted.Count > 0) {
 					_SendSplitData(con, splitted, success, error, ++index);
