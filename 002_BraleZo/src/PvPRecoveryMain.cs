@@ -164,8 +164,7 @@ public class PvPPlayerMock {
     }
 
     IEnumerator BattleStart () {
-        // The API is never sent here, so waiting clears only if RegisterCallback itself triggers
-        // the request.
+        // waiting clears when the start request sent below succeeds.
         bool waiting = true;
 
         PvPBattleStartAPI api = new PvPBattleStartAPI(session);
@@ -174,6 +173,9 @@ public class PvPPlayerMock {
         }, (api_, error) => {
             UnityEngine.Debug.LogError(error);
         });
+        // The mock holds no deck: both sides start with deck 1, with no totals, trial decks or bonuses.
+        api.Send((PvPReadyType)Enum.Parse(typeof(PvPReadyType), pvptype), 1, (int)opponentId, int.Parse(play.RoomId), 0,
+                 1, 1, 0, 0, 0, 0, false, null, null, null, null, null, null, null, StaticData.Instance.AssetLastModified);
         
         while (waiting) yield return null;
     }
