@@ -146,6 +146,32 @@ namespace ReversiD.Tests.BattleScreens
         }
 
         [Fact]
+        public void AnotherCardSelectedKeepsTheCellsThatBlinkAsBefore()
+        {
+            using (var run = new BattleSceneRun("Quest", Cards()))
+            {
+                run.UseBoard("1");
+                run.EnterQuestBattle();
+                run.PlayersTurn();
+                var cells = run.Battle.GameMaster.PlayerPuttableCells.Select(c => GameBoardView.Instance[c.Col, c.Row]).ToList();
+                var select = typeof(GameBoardCellView).GetField("select", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+
+                // Two backstage pieces tapped in turn: a cell that blinks as it did for the first card keeps its
+                // blink (the same object), which is not made again.
+                BattleSceneRun.Select(GameObject.Find("Plane0"));
+                var first = cells.Select(c => (GameObject)select.GetValue(c)).ToList();
+                BattleSceneRun.Select(GameObject.Find("Plane1"));
+                var after = cells.Select(c => (GameObject)select.GetValue(c)).ToList();
+                var same = Enumerable.Range(0, cells.Count).Where(i => after[i].name == first[i].name).ToList();
+                Assert.NotEmpty(same);
+                Assert.All(same, i => Assert.Same(first[i], after[i]));
+
+                run.GiveUp();
+                Assert.True(run.RunUntil(() => MainScene.Instance != null), run.Describe());
+            }
+        }
+
+        [Fact]
         public void ACardWhoseSummonSkillNamesNoCardSummonsACopyOfItself()
         {
             // The leader p1 of Data/BattleScreens/summon.json has a summon skill with no "summon" card,

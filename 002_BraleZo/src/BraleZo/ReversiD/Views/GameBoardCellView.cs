@@ -329,12 +329,11 @@ namespace BraleZo.ReversiD.Views
                 return;
             }
 
-            // This must come after the early return above and before RemoveHighlight, which resets
-            // currentHighlight to UNKNOWN.
-            this.currentHighlight = cellHighlight;
-
             // 一回削除
             RemoveHighlight();
+
+            // This must come after RemoveHighlight, which resets currentHighlight to UNKNOWN.
+            this.currentHighlight = cellHighlight;
 
             // 流し込んでいく
             this.select = ResourceLoader.Instantiate<GameObject>(id);

@@ -387,10 +387,9 @@ namespace BraleZo.ReversiD.Battles.Views
                 // 以降で変更する処理が不要だったら何しない
                 return;
             }
-            // The type is stored before RemoveHighlight, which resets it to UNKNOWN, so it must be
-            // set again after the new effect is created.
-            this.currentHighlight = cellHighlight;
+            // The type is stored after RemoveHighlight, which resets it to UNKNOWN.
             RemoveHighlight();
+            this.currentHighlight = cellHighlight;
 
             select = BattleEmbededResourceLoader.Instantiate<GameObject>(cellResouceId);
             select.transform.parent = this.transform;
