@@ -292,9 +292,9 @@ namespace BraleZo.ReversiD.Views
 			sDisp.BaseATK = atk;
 			sDisp.SetBonus(buffBonus, ExpressionType.BONUS);
 			sDisp.SetBonus(debuffBonus, ExpressionType.PENALTY);
-			// The target bonuses start at 1 after SetBonus has set the displayed values.
-			sDisp._targetBuffBonus = 1f;
-			sDisp._targetDebuffBonus = 1f;
+			// The target bonuses start at the values SetBonus has just shown.
+			sDisp._targetBuffBonus = buffBonus;
+			sDisp._targetDebuffBonus = debuffBonus;
 			sDisp.UqID = uqid;
 			sDisp.visible = false;
 			// The status panel stays hidden until ShowPiece fades it in.

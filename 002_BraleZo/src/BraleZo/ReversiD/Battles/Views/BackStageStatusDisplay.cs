@@ -105,10 +105,10 @@ namespace BraleZo.ReversiD.Battles.Views
             SetBonus(buffBonus, ExpressionType.BONUS);
             SetBonus(debuffBonus, ExpressionType.PENALTY);
 
-            // Targets are set to 1 here even when the initial bonuses differ, so the first
-            // IsATKBonusChanged call reports any bonus other than 1 as a change.
-            _targetBuffBonus = 1;
-            _targetDebuffBonus = 1;
+            // Targets start at the initial bonuses, so IsATKBonusChanged reports a later return
+            // to 1 as a change.
+            _targetBuffBonus = buffBonus;
+            _targetDebuffBonus = debuffBonus;
 
             visible = false;
             alpha = 0;
