@@ -269,8 +269,8 @@ namespace BraleZo.ReversiD.Views
 		}
 		
 		/// <summary>
-		/// Stays hidden until both attack and level numbers exist; a max-level label leaves
-		/// nDisp_lv null, so it is never shown.
+		/// Stays hidden until the attack number and the level (its number, or the max-level
+		/// graphic that level 0 shows) exist.
 		/// </summary>
 		internal void Show()
 		{
@@ -279,7 +279,7 @@ namespace BraleZo.ReversiD.Views
 				return;
 			}
 
-			if (nDisp_lv == null)
+			if (nDisp_lv == null && label_max == null)
 			{
 				return;
 			}

@@ -574,13 +574,13 @@ namespace BraleZo.ReversiD.Battles.Views
 
         internal void Show()
         {
-            // The label stays hidden until both the attack and the level numbers exist. After
-            // Reset, Show does nothing until they are set again.
+            // The label stays hidden until the attack number and the level (its number, or the
+            // max-level clip) exist. After Reset, Show does nothing until they are set again.
             if(nDisp_atk == null)
             {
                 return;
             }
-            if(nDisp_lv == null)
+            if(nDisp_lv == null && label_max == null)
             {
                 return;
             }
