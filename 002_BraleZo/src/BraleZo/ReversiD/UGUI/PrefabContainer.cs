@@ -41,7 +41,7 @@ namespace BraleZo.ReversiD.UGUI
 			instanceTf.SetParent(thisTf, false);
 			instanceTf.localPosition = Vector3.zero;
 			
-			var transforms = instanceTf.GetComponentsInChildren<Transform>();
+			var transforms = instanceTf.GetComponentsInChildren<Transform>(true);
 			foreach(var childrenTf in transforms)
 			{
 				childrenTf.gameObject.layer = gameObject.layer;
