@@ -49,8 +49,8 @@ namespace BraleZo.ReversiD.UGUI {
 			Vector3[] vertices = m_WorldMesh.sharedMesh.vertices;
 			float meshHeight = Mathf.Abs(vertices[1].y - vertices[0].y);
 	
-			float tanHalfOfFOV = Mathf.Tan(meshHeight / Mathf.Abs(m_CameraTf.localPosition.z));
-			m_Camera.fieldOfView = tanHalfOfFOV * Mathf.Rad2Deg  * rectUnitSize;
+			float tanHalfOfFOV = meshHeight / Mathf.Abs(m_CameraTf.localPosition.z);
+			m_Camera.fieldOfView = Mathf.Atan(tanHalfOfFOV) * Mathf.Rad2Deg  * rectUnitSize;
 	
 			Vector3 middleTopScreen = Vector3.Lerp(bottomLeft, topRight, 0.5f);
 			middleTopScreen.z = -m_CameraTf.localPosition.z;
