@@ -1,6 +1,7 @@
 using System.Linq;
 using BraleZo.ReversiD.Battles.Models;
 using BraleZo.ReversiD.Battles.Presentations;
+using BraleZo.ReversiD.Chat.NPC;
 using BraleZo.ReversiD.Common;
 using BraleZo.ReversiD.Models;
 using ReversiD.Tests.Server;
@@ -97,6 +98,17 @@ namespace ReversiD.Tests.Battle
             var cells = third.Select(card => atlas.GetAtlasAddressByCardUqId(card.UqId)).ToList();
             Assert.DoesNotContain(cells, cell => cell.AtlasName == AtlasName.UNKNOWN);
             Assert.Equal(3, cells.Distinct().Count());
+        }
+
+        [Fact]
+        public void NpcReactionRatesTakeTheTableEntryOfEachActionInOrder()
+        {
+            // The built-in tables (no npc_chat in the static data): ID1 takes the first entry, ID11 the
+            // eleventh, the last of the NORMAL table.
+            var talkative = ReactionRate.GetReactionRate(SpeechCenterType.TALKATIVE);
+            var normal = ReactionRate.GetReactionRate(SpeechCenterType.NORMAL);
+            Assert.Equal(1.00f, talkative.Single(r => r.NPCActionID == NPCActionID.ID1).Rate);
+            Assert.Equal(0.02f, normal.Single(r => r.NPCActionID == NPCActionID.ID11).Rate);
         }
 
         static System.Collections.Generic.List<ICard> Cards(string id, int count)

@@ -86,7 +86,7 @@ namespace BraleZo.ReversiD.Chat.NPC
   #region ReactionRate
   /// <summary>
   /// Rate tables per talkativeness type. Array index i is the rate for the NPCActionID whose
-  /// integer value is i.
+  /// integer value is i + 1.
   /// </summary>
   public static class ReactionRate
   {
@@ -127,10 +127,10 @@ namespace BraleZo.ReversiD.Chat.NPC
 
       foreach(NPCActionID npcId in Enum.GetValues(typeof(NPCActionID)))
       {
-        // If the ID's integer value is past the array end, GetValue throws. The catch turns that
-        // into a rate of 0 rather than failing.
+        // IDs start at 1 and the tables at index 0. If the ID's index is past the array end,
+        // GetValue throws. The catch turns that into a rate of 0 rather than failing.
         try{
-          result.Add (new ReactionRateValueObject (npcId, (float)reactionRateDic [type].GetValue ((int)npcId)));
+          result.Add (new ReactionRateValueObject (npcId, (float)reactionRateDic [type].GetValue ((int)npcId - 1)));
         }
         catch{
           result.Add (new ReactionRateValueObject (npcId, 0));
