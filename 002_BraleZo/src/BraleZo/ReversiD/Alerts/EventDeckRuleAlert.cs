@@ -98,7 +98,7 @@ namespace BraleZo.ReversiD.Alerts
             mNote_txt.width = InnerWidth;
             mNote_txt.text = "上記デッキルールに沿ったデッキを組む必要があります。 ";
 
-            mBody_mc.addChild(mNote_txt);
+            mFooter_mc.addChild(mNote_txt);
         }
 
         private void AddButtons()
