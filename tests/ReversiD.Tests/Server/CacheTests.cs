@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using BraleZo.ReversiD.Caches;
 using BraleZo.ReversiD.Main;
 using BraleZo.ReversiD.Models;
@@ -46,8 +45,6 @@ namespace ReversiD.Tests.Server
         {
             using (var run = new GameServerRun("Cache"))
             {
-                // As a new process has it: no store has quit (the engine's reset destroyed an earlier run's).
-                typeof(ImageStore).GetField("mIsQuit", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
                 new GameObject("Services").AddComponent<ImageStore>();
                 var second = new GameObject("Services").AddComponent<ImageStore>();
                 Assert.True(run.RunUntil(() => second == null));

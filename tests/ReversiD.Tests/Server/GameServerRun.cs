@@ -101,6 +101,8 @@ namespace ReversiD.Tests.Server
             typeof(BraleZo.ReversiD.Caches.APICardCache).GetField("mUserId", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0UL);
             // The PvP connections try the match server's first port again (an earlier run's error switched them to the other).
             typeof(BraleZo.ReversiD.Services.PvPConnection).GetField("tryReservedPort", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            // No image store has quit (the engine's reset destroyed an earlier run's store, which marked it so).
+            typeof(BraleZo.ReversiD.Services.ImageStore).GetField("mIsQuit", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 
             Replies = Path.Combine(mData, "replies");
             Copy(Path.Combine(AppContext.BaseDirectory, "Data", "Server", replies), Replies);
