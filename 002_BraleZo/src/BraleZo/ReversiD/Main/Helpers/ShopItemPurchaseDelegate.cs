@@ -299,8 +299,9 @@ namespace BraleZo.ReversiD.Main.Helpers
 
         void PurchaseEvoItem (ImmutableEvolutionItemModel evoItem, int purchaseCount)
         {
-            // Now the real total is checked, e.g. price 50 x count 4 needs 200 coins.
-            if (!ValidateRequiredCoinCount(evoItem.CurrentPrice * purchaseCount)) {
+            // Now the real total is checked, e.g. price 50 x count 4 needs 200 coins; it is taken in long, as
+            // a typed count can be up to int.MaxValue.
+            if (!ValidateRequiredCoinCount((long)evoItem.CurrentPrice * purchaseCount)) {
                 return;
             }
 
