@@ -318,7 +318,13 @@ namespace BraleZo.ReversiD.Bridge
                 DeckRegistry.Instance.RegisterPlayersDecks(2, ModelConvertor.ConvertDeckModel(deck), false, null);
 
                 if (callback != null) callback();
-            }, (sender, error) => { Debug.Log(error); });
+            }, (sender, error) =>
+            {
+                Debug.Log(error);
+                // The alert's retry asks for the list again, so callback still runs once it comes.
+                Main.MainScene.Instance.Unlock();
+                AlertsFactory.CreateAPIError(CameraHelper.AlertLayer, error, (alert, i) => { SetHowToBattle(deck, callback); }, "リトライ");
+            });
             api.Send();
         }
 
