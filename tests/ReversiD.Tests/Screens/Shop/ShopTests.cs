@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using BraleZo.ReversiD.Main.Controllers.Shop;
 using BraleZo.ReversiD.Main.Models;
 using BraleZo.ReversiD.Main.Views;
@@ -93,6 +94,28 @@ namespace ReversiD.Tests.Screens.Shop
                 Assert.Equal("21 x1", Goods(tabs.Sent("/api/reversecoinshop/buyevoitem")["evoitem"][0]));
                 Assert.Equal(850L, UserManager.Instance.User.ReverseCoin);
                 Assert.Contains("Ember Stoneを1個、合計50逆転コインで交換しました。", tabs.Texts());
+            }
+        }
+
+        // A count typed on the device's number pad, past what an int holds, is more than the coins pay for:
+        // the shop says so and sends nothing.
+        [Fact]
+        public void AnEvolutionItemCountPastAnIntIsRefusedForTheCoins()
+        {
+            using (var tabs = OpenShop("reverseCoin_mc", "evoItem_btn"))
+            {
+                tabs.Tap("purchase_btn");
+                var field = tabs.Shown<InputNumberView>().Single();
+                tabs.Tap(field);
+                var keyboard = (TouchScreenKeyboard)typeof(InputTextView).GetField("mKeyboard", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(field);
+                keyboard.text = "9999999999";
+                keyboard.active = false;
+                tabs.Settle();
+                tabs.Tap("AlertButton_DARK_BROWN_2");
+                Assert.Contains(tabs.Texts(), t => t.StartsWith("逆転コインが足りないので交換できません。"));
+                Assert.DoesNotContain(tabs.Start.Run.Server.Requests, r => r.Path == "/api/reversecoinshop/buyevoitem");
+                Assert.Equal(900L, UserManager.Instance.User.ReverseCoin);
+                Assert.Empty(tabs.Errors);
             }
         }
 

@@ -18,9 +18,9 @@ namespace BraleZo.ReversiD.Views
 		
 		public int Number
 		{
-			// Throws when the text is empty, and on overflow, since up to 10 digits can exceed
-			// int.MaxValue.
-			get { return int.Parse(this.Text); }
+			// Throws when the text is empty. A number above int.MaxValue, as ten digits can be, reads
+			// as int.MaxValue, which callers refuse as more than is held or paid for.
+			get { return (int)System.Math.Min(long.Parse(this.Text), int.MaxValue); }
 			set { this.Text = value.ToString(); }
 		}
 
