@@ -57,7 +57,8 @@ namespace ReversiD.Tests.BattleScreens.PvP
         // cards fill the card cache, whose save as the Main scene is left makes the user's folder for the battle's
         // snapshots) and hands the chosen deck, the ready flow (Main/PvP's PvPReady, worked as its screens work it)
         // invites the rival, and the navigation controller enters the battle. The rival enters the room the game
-        // made and accepts; runs until the game has sent its deck, which the rival is to answer with its own.
+        // made and accepts; runs until the game has sent its deck and the rival's player has taken a moment to choose
+        // its own, which the rival is to answer with.
         public PvPReady InviteAsHost(string board)
         {
             Scene.ListDecks();
@@ -80,6 +81,10 @@ namespace ReversiD.Tests.BattleScreens.PvP
             Until(() => ++frames > 10, "the rival's answer");
             Rival.Game(CommandType.ACCEPT_INVITE, "{accept: true}");
             Until(() => Rival.Heard.ContainsKey(CommandType.DECK_NO), "the game's deck");
+            // The rival's player chooses its deck, as the game's deck screen waits for a tap: the game listens for the
+            // rival's deck once its own has gone out.
+            frames = 0;
+            Until(() => ++frames > 30, "the rival's deck choice");
             return ready;
         }
 

@@ -138,5 +138,47 @@ namespace ReversiD.Tests.BattleScreens.PvP
                 match.Dispose();
             }
         }
+
+        // Game messages sent from the play connection two in one frame, each with a success callback (as a
+        // battle's step sends while the heartbeat's ping is on its way): both of a pair have gone out before
+        // the next frame, and each send's callback runs. A send may complete before its callback's wait has
+        // started, so pairs follow one another, each a frame after the last.
+        [Fact]
+        public void TwoSendsInOneFrameEachCallTheirOwnSuccess()
+        {
+            UnityEngine.FrameLoop.Reset();
+            var match = new Stubs.MatchServerStandIn(PvPBattleRun.MatchKey);
+            match.Start();
+            var host = new PvPPlayConnection("Play_UserId_1");
+            var guest = new PvPPlayConnection("Play_UserId_2");
+            try
+            {
+                host.Connect(match.Url, "s-host", 1);
+                guest.Connect(match.Url, "s-guest", 2);
+                Assert.True(Server.GameServerRun.RunFramesUntil(() => host.AuthSucceed && guest.AuthSucceed));
+                host.CreateRoom("2", "FL", "2");
+                Assert.True(Server.GameServerRun.RunFramesUntil(() => host.EnteredRoomAsHost));
+                guest.EnterRoom(host.RoomId);
+                Assert.True(Server.GameServerRun.RunFramesUntil(() => guest.EnteredRoomAsGuest));
+
+                for (int pair = 1; pair <= 8; pair++)
+                {
+                    bool first = false, second = false;
+                    host.Game(CommandType.TURN_START_SYNC, () => first = true);
+                    host.Game(CommandType.PLACED_PIECE, () => second = true);
+                    Assert.True(System.Threading.SpinWait.SpinUntil(() => match.Messages.Count(m => m.MemId == "1" && m.Command == "PLACED_PIECE") == pair, 10000));
+                    // The sends' completions, which come on the socket's worker thread as the messages go out.
+                    System.Threading.Thread.Sleep(100);
+                    // Within the heartbeat's 3 seconds, which each message puts off, so no ping's send comes between.
+                    Assert.True(Server.GameServerRun.RunFramesUntil(() => first && second, 2), "pair " + pair);
+                }
+            }
+            finally
+            {
+                host.Destroy();
+                guest.Destroy();
+                match.Dispose();
+            }
+        }
     }
 }

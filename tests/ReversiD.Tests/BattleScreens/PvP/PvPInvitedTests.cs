@@ -73,6 +73,10 @@ namespace ReversiD.Tests.BattleScreens.PvP
                 Assert.Equal("2", (string)run.Scene.Sent("/api/pvpbattle/opponent")["user_id"]);
                 TabsRun.Press(yes);
                 run.Until(() => run.Match.Messages.Any(m => m.MemId == "1" && m.Command == "ACCEPT_INVITE"), "the game's answer");
+                // The host's player chooses its deck, as the game's deck screen waits for a tap: the game listens for the
+                // host's deck once its answer has gone out.
+                frames = 0;
+                run.Until(() => ++frames > 30, "the host's deck choice");
                 rival.Game(CommandType.DECK_NO, "{deck_no: 2}");
                 TabsRun.Press(Shown(run, CameraHelper.Front2DStage, "ready_btn"));
                 run.Until(() => rival.Heard.ContainsKey(CommandType.DECK_NO), "the game's deck");

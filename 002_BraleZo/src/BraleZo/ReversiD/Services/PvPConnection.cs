@@ -16,7 +16,6 @@ namespace BraleZo.ReversiD.Services
 		static bool tryReservedPort;
 		IEnumerator errorWatcher;
 		Action<string> errorCallBack;
-		volatile bool isSendSucceed;
 		volatile bool haserror;
 
 		public event EventHandler<DisconnectPlayerEventArgs> DisconnectPlayerHandler = (sender, args) => {};
@@ -192,18 +191,18 @@ namespace BraleZo.ReversiD.Services
 
 			var encrypt = AES.EncryptStringToBytes("YOUR_16CHAR_KEY!", wrapper.ToString());
 			errorCallBack = error;
+			var isSendSucceed = false;
 			_webSocket.SendAsync(encrypt, (sent) => { isSendSucceed = sent; haserror = !sent; });
 			
 			if (success != null)
-				UnityUtils.StartCoroutine(SyncCallSuccessCallback(success));
+				UnityUtils.StartCoroutine(SyncCallSuccessCallback(() => isSendSucceed, success));
 		}
 		
-		IEnumerator SyncCallSuccessCallback(Action success)
+		IEnumerator SyncCallSuccessCallback(Func<bool> isSendSucceed, Action success)
 		{
-			while (!isSendSucceed)
+			while (!isSendSucceed())
 				yield return null;
 			
-			isSendSucceed = false;
 			success();
 		}
 
