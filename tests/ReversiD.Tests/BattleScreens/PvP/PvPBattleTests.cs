@@ -102,21 +102,8 @@ namespace ReversiD.Tests.BattleScreens.PvP
         [Fact]
         public void DeckSenderSendsTheDeckInChunksToTheRoom()
         {
-            UnityEngine.FrameLoop.Reset();
-            var match = new Stubs.MatchServerStandIn(PvPBattleRun.MatchKey);
-            match.Start();
-            var host = new PvPPlayConnection("Play_UserId_1");
-            var guest = new PvPPlayConnection("Play_UserId_2");
-            try
+            InRoom((match, host) =>
             {
-                host.Connect(match.Url, "s-host", 1);
-                guest.Connect(match.Url, "s-guest", 2);
-                Assert.True(Server.GameServerRun.RunFramesUntil(() => host.AuthSucceed && guest.AuthSucceed));
-                host.CreateRoom("2", "FL", "2");
-                Assert.True(Server.GameServerRun.RunFramesUntil(() => host.EnteredRoomAsHost));
-                guest.EnterRoom(host.RoomId);
-                Assert.True(Server.GameServerRun.RunFramesUntil(() => guest.EnteredRoomAsGuest));
-
                 var deck = Enumerable.Range(1, 100).Select(i => "card" + i).ToList();
                 var serialized = ReversidUtils.Serialize(deck);
                 bool sent = false;
@@ -130,13 +117,7 @@ namespace ReversiD.Tests.BattleScreens.PvP
                 Assert.Equal(Enumerable.Range(0, count), chunks().Select(c => c["index"].AsInt));
                 Assert.Equal(Enumerable.Range(0, count).Select(i => i == count - 1), chunks().Select(c => c["eof"].AsBool));
                 Assert.Equal(serialized, string.Concat(chunks().Select(c => (string)c["data"])));
-            }
-            finally
-            {
-                host.Destroy();
-                guest.Destroy();
-                match.Dispose();
-            }
+            });
         }
 
         // Game messages sent from the play connection two in one frame, each with a success callback (as a
@@ -145,6 +126,25 @@ namespace ReversiD.Tests.BattleScreens.PvP
         // started, so pairs follow one another, each a frame after the last.
         [Fact]
         public void TwoSendsInOneFrameEachCallTheirOwnSuccess()
+        {
+            InRoom((match, host) =>
+            {
+                for (int pair = 1; pair <= 8; pair++)
+                {
+                    bool first = false, second = false;
+                    host.Game(CommandType.TURN_START_SYNC, () => first = true);
+                    host.Game(CommandType.PLACED_PIECE, () => second = true);
+                    Assert.True(System.Threading.SpinWait.SpinUntil(() => match.Messages.Count(m => m.MemId == "1" && m.Command == "PLACED_PIECE") == pair, 10000));
+                    // The sends' completions, which come on the socket's worker thread as the messages go out.
+                    System.Threading.Thread.Sleep(100);
+                    // Within the heartbeat's 3 seconds, which each message puts off, so no ping's send comes between.
+                    Assert.True(Server.GameServerRun.RunFramesUntil(() => first && second, 2), "pair " + pair);
+                }
+            });
+        }
+
+        // Host and guest, each with the game's play connection, in one room on the match server stand-in.
+        static void InRoom(System.Action<Stubs.MatchServerStandIn, PvPPlayConnection> body)
         {
             UnityEngine.FrameLoop.Reset();
             var match = new Stubs.MatchServerStandIn(PvPBattleRun.MatchKey);
@@ -161,17 +161,7 @@ namespace ReversiD.Tests.BattleScreens.PvP
                 guest.EnterRoom(host.RoomId);
                 Assert.True(Server.GameServerRun.RunFramesUntil(() => guest.EnteredRoomAsGuest));
 
-                for (int pair = 1; pair <= 8; pair++)
-                {
-                    bool first = false, second = false;
-                    host.Game(CommandType.TURN_START_SYNC, () => first = true);
-                    host.Game(CommandType.PLACED_PIECE, () => second = true);
-                    Assert.True(System.Threading.SpinWait.SpinUntil(() => match.Messages.Count(m => m.MemId == "1" && m.Command == "PLACED_PIECE") == pair, 10000));
-                    // The sends' completions, which come on the socket's worker thread as the messages go out.
-                    System.Threading.Thread.Sleep(100);
-                    // Within the heartbeat's 3 seconds, which each message puts off, so no ping's send comes between.
-                    Assert.True(Server.GameServerRun.RunFramesUntil(() => first && second, 2), "pair " + pair);
-                }
+                body(match, host);
             }
             finally
             {
